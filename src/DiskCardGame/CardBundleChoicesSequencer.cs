@@ -1,0 +1,48 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace DiskCardGame
+{
+	public class CardBundleChoicesSequencer : CardChoicesSequencer
+	{
+		/// <summary>
+		/// Each array takes the list at its own index, so bundles may hold no more arrays than
+		/// GenerateBundles returns.
+		/// </summary>
+		public override IEnumerator CardSelectionSequence(SpecialNodeData choicesData)
+		{
+			List<List<CardInfo>> list = this.GenerateBundles(choicesData);
+			foreach (SelectableCardArray item in this.bundles)
+			{
+				List<CardInfo> cards = list[this.bundles.IndexOf(item)];
+				base.StartCoroutine(item.SelectCardFrom(cards, null, null, null, true));
+			}
+			// Never completes; it yields once per frame until stopped from outside.
+			for (;;)
+			{
+				yield return new WaitForEndOfFrame();
+			}
+		}
+
+		/// <summary>
+		/// One bundle of three random cards.
+		/// </summary>
+		private List<List<CardInfo>> GenerateBundles(SpecialNodeData choicesData)
+		{
+			return new List<List<CardInfo>>
+			{
+				new List<CardInfo>
+				{
+					CardLoader.GetPureRandomCard(),
+					CardLoader.GetPureRandomCard(),
+					CardLoader.GetPureRandomCard()
+				}
+			};
+		}
+
+		[SerializeField]
+		private List<SelectableCardArray> bundles;
+	}
+}

@@ -1,0 +1,58 @@
+using UnityEngine;
+
+namespace DiskCardGame;
+
+public class CardStatIcons : ManagedBehaviour
+{
+	[SerializeField]
+	private Renderer healthIconRenderer;
+
+	[SerializeField]
+	private Renderer attackIconRenderer;
+
+	/// <summary>
+	/// Both icons are cleared first, so a new icon for one stat also removes an old icon from the
+	/// other.
+	/// </summary>
+	public void AssignStatIcon(SpecialStatIcon icon, PlayableCard playableCard)
+	{
+		StatIconInteractable component = attackIconRenderer.GetComponent<StatIconInteractable>();
+		StatIconInteractable component2 = healthIconRenderer.GetComponent<StatIconInteractable>();
+		attackIconRenderer.material.mainTexture = null;
+		component.AssignStat(SpecialStatIcon.None, playableCard);
+		healthIconRenderer.material.mainTexture = null;
+		component2.AssignStat(SpecialStatIcon.None, playableCard);
+		if (icon != SpecialStatIcon.None)
+		{
+			StatIconInfo iconInfo = StatIconInfo.GetIconInfo(icon);
+			// An icon may apply to both stats; both then show the same graphic.
+			if (iconInfo.appliesToAttack)
+			{
+				attackIconRenderer.material.mainTexture = iconInfo.iconGraphic;
+				component.AssignStat(icon, playableCard);
+			}
+			if (iconInfo.appliesToHealth)
+			{
+				healthIconRenderer.material.mainTexture = iconInfo.iconGraphic;
+				component2.AssignStat(icon, playableCard);
+			}
+		}
+	}
+
+	public void UpdateIconsActive(bool attackActive, bool healthActive)
+	{
+		attackIconRenderer.gameObject.SetActive(attackActive);
+		healthIconRenderer.gameObject.SetActive(healthActive);
+	}
+
+	public void SetInteractionEnabled(bool interactionEnabled)
+	{
+		StatIconInteractable[] componentsInChildren = GetComponentsInChildren<StatIconInteractable>(includeInactive: true);
+		foreach (StatIconInteractable statIconInteractable in componentsInChildren)
+		{
+			// Enabling only affects icons that have a stat assigned. Inactive icons are included
+			// so hidden ones stay in step.
+			statIconInteractable.SetEnabled(interactionEnabled && statIconInteractable.StatAssigned);
+		}
+	}
+}

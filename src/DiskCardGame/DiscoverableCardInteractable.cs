@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+namespace DiskCardGame;
+
+public class DiscoverableCardInteractable : DiscoverableObjectInteractable
+{
+	[SerializeField]
+	private List<CardInfo> cardsToUnlock = new List<CardInfo>();
+
+	[SerializeField]
+	private List<CardInfo> rigDraws = new List<CardInfo>();
+
+	[HeaderAttribute("Unlock Cards")]
+	[SerializeField]
+	private bool requireStoryEventToAddToDeck;
+
+	[ShowIf("requireStoryEventToAddToDeck", true)]
+	[SerializeField]
+	private StoryEvent requiredStoryEvent;
+
+	protected SelectableCard Card => GetComponentInChildren<SelectableCard>();
+
+	/// <summary>
+	/// With the requirement off, the cards are always added. Otherwise they are added only once
+	/// requiredStoryEvent is completed.
+	/// </summary>
+	protected override void UnlockObject()
+	{
+		if (!requireStoryEventToAddToDeck || StoryEventsData.EventCompleted(requiredStoryEvent))
+		{
+			foreach (CardInfo item in cardsToUnlock)
+			{
+				SaveManager.SaveFile.CurrentDeck.AddCard(item);
+			}
+			// Rigged draws are stored by card name.
+			foreach (CardInfo item2 in rigDraws)
+			{
+				SaveManager.SaveFile.RiggedDraws.Add(item2.name);
+			}
+		}
+	}
+}

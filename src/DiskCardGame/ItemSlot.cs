@@ -1,0 +1,45 @@
+using UnityEngine;
+
+namespace DiskCardGame;
+
+public class ItemSlot : MainInputInteractable
+{
+	public Item Item { get; private set; }
+
+	public Vector3 OriginalLocalPos { get; private set; }
+
+	private void Awake()
+	{
+		// Captured in Awake, before anything moves the slot.
+		OriginalLocalPos = base.transform.localPosition;
+	}
+
+	/// <summary>
+	/// Replaces any existing item. The new item is parented and centred on the slot. Without
+	/// skipDropAnimation, no enter animation is played here.
+	/// </summary>
+	public virtual void CreateItem(ItemData data, bool skipDropAnimation = false)
+	{
+		if (Item != null)
+		{
+			Object.Destroy(((Component)Item).gameObject);
+		}
+		GameObject obj = Object.Instantiate(ResourceBank.Get<GameObject>("Prefabs/Items/" + data.PrefabId), base.transform);
+		obj.transform.localPosition = Vector3.zero;
+		Item = obj.GetComponent<Item>();
+		Item.SetData(data);
+		if (skipDropAnimation)
+		{
+			Item.PlayEnterAnimation(immediate: true);
+		}
+	}
+
+	/// <summary>
+	/// Item must be set, since it is dereferenced before being cleared.
+	/// </summary>
+	public void DestroyItem()
+	{
+		Object.Destroy(((Component)Item).gameObject);
+		Item = null;
+	}
+}

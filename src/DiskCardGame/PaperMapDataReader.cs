@@ -1,0 +1,10 @@
+namespace DiskCardGame
+{
+    /// <summary>
+    /// Inherits all behaviour from MapDataReader unchanged.
+    /// </summary>
+    public class PaperMapDataReader : MapDataReader
+    {
+
+    }
+}
