@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DiskCardGame.GBC;
+using GBC;
 using UnityEngine;
 
 namespace DiskCardGame
