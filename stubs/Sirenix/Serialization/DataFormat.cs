@@ -1,0 +1,9 @@
+// Stand-in for Sirenix.Serialization.DataFormat: the format SerializationUtility writes. Only JSON
+// is used.
+namespace Sirenix.Serialization
+{
+    public enum DataFormat
+    {
+        JSON
+    }
+}

@@ -1,0 +1,87 @@
+// Stand-in for Sirenix.Serialization.SerializationUtility: writes a value to UTF-8 JSON bytes and
+// reads it back, through Newtonsoft.Json. As the engine's serializer does, it keeps public fields
+// and private fields marked [SerializeField] (not properties, readonly or [NonSerialized] fields),
+// and writes a "$type" name wherever a field's value is of a type other than the one declared, so
+// polymorphic save data round-trips. Engine object references (UnityEngine.Object) are written as
+// null.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using UnityEngine;
+
+namespace Sirenix.Serialization
+{
+    public static class SerializationUtility
+    {
+        private static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+        {
+            TypeNameHandling = TypeNameHandling.Auto,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
+            ContractResolver = new SerializedFieldsResolver(),
+            Converters = { new EngineObjectConverter() },
+            Formatting = Formatting.Indented
+        };
+
+        public static byte[] SerializeValue<T>(T value, DataFormat format)
+        {
+            return Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(value, settings));
+        }
+
+        public static T DeserializeValue<T>(byte[] bytes, DataFormat format)
+        {
+            return JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(bytes), settings);
+        }
+
+        private sealed class SerializedFieldsResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                List<MemberInfo> members = new List<MemberInfo>();
+                HashSet<string> names = new HashSet<string>();
+                for (Type type = objectType; type != null && type != typeof(object); type = type.BaseType)
+                {
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), true);
+                        if (serialized && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false) && names.Add(field.Name))
+                        {
+                            members.Add(field);
+                        }
+                    }
+                }
+                return members;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                JsonProperty property = base.CreateProperty(member, memberSerialization);
+                property.Readable = true;
+                property.Writable = true;
+                return property;
+            }
+        }
+
+        private sealed class EngineObjectConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType)
+            {
+                return typeof(UnityEngine.Object).IsAssignableFrom(objectType);
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                writer.WriteNull();
+            }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                reader.Skip();
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for UnityEngine.SpriteRenderer: holds the sprite, tint and flips it is given; draws nothing.
+namespace UnityEngine
+{
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+
+        public Color color { get; set; } = Color.white;
+
+        public bool flipX { get; set; }
+
+        public bool flipY { get; set; }
+    }
+}
