@@ -94,7 +94,7 @@ public class PauseMenu : MonoBehaviour
 			this.PlayOnPausedEffects();
 			return;
 		}
-		this.menuController.ResetToDefaultState(false);
+		this.menuController.ResetToDefaultState();
 	}
 
 	private void PlayOnPausedEffects()

@@ -13,6 +13,6 @@ public class ActivatedSacrificeDrawCards : ActivatedAbilityBehaviour
 		{
 			yield return Singleton<CardDrawPiles>.Instance.DrawCardFromDeck();
 		}
-		yield return base.Card.Die(playSound: false, base.Card);
+		yield return base.Card.Die(wasSacrifice: false, base.Card);
 	}
 }

@@ -24,7 +24,7 @@ namespace DiskCardGame
             // When boons are off this yields nothing, so callers can always yield on it.
             if (BoonsEnabled)
             {
-                FirstPersonAnimationController puppet = Singleton<FirstPersonController>.Instance.AnimController.PlayOneShotAnimation("BoonCardTriggerAnimation");
+                GameObject puppet = Singleton<FirstPersonController>.Instance.AnimController.PlayOneShotAnimation("BoonCardTriggerAnimation");
                 puppet.GetComponentInChildren<SelectableCard>().SetInfo(BoonsUtil.CreateCardForBoon(boonType));
 
                 // Gives the one-shot animation time to show before the boon's effect follows.

@@ -40,7 +40,7 @@ public class Brittle : AbilityBehaviour
 				Singleton<ViewManager>.Instance.SwitchToView(View.Board);
 				yield return new WaitForSeconds(0.1f);
 			}
-			yield return base.Card.Die(playSound: false);
+			yield return base.Card.Die(wasSacrifice: false);
 			yield return LearnAbility(0.25f);
 			if (!SaveManager.SaveFile.IsPart2)
 			{

@@ -31,7 +31,7 @@ public class CardMinigameBehaviour : SpecialCardBehaviour
 	{
 		SetupMinigame();
 		Singleton<ViewManager>.Instance.SwitchToView(View.MinigameCard, immediate: false, lockAfter: true);
-		(Singleton<PlayerHand>.Instance as PlayerHand3D).SetHandShaking(showHandShaking: false);
+		(Singleton<PlayerHand>.Instance as PlayerHand3D).SetHandShaking(shaking: false);
 		Singleton<PlayerHand>.Instance.InspectingLocked = true;
 	}
 
@@ -40,7 +40,7 @@ public class CardMinigameBehaviour : SpecialCardBehaviour
 		// StartMinigame locked the view, so it must be unlocked before switching back.
 		Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;
 		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
-		(Singleton<PlayerHand>.Instance as PlayerHand3D).SetHandShaking(showHandShaking: true);
+		(Singleton<PlayerHand>.Instance as PlayerHand3D).SetHandShaking(shaking: true);
 		Singleton<PlayerHand>.Instance.InspectingLocked = false;
 	}
 }

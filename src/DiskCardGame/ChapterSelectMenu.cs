@@ -9,7 +9,7 @@ namespace DiskCardGame
 	{
 		private void Start()
 		{
-			if (Localization.CurrentLanguage != LocalizationManager.Language.English)
+			if (Localization.CurrentLanguage != Language.English)
 			{
 				confirmPromptText.text = Localization.TranslateWithID("OPTIONSUI_VALUE_953");
 			}

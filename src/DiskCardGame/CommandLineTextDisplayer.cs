@@ -86,7 +86,7 @@ namespace DiskCardGame
                 }
             }
             // Lines are cleared one at a time, each with a click, 0.02 s apart.
-            for (int i = 0; i < pixelTexts.Count; i++)
+            for (int i = 0; i < NumLineRenderers; i++)
             {
                 if (UsesTextMeshes)
                 {

@@ -121,8 +121,8 @@ public class ConsumableItemSlot : ItemSlot
 	{
 		ProgressionData.SetMechanicLearned(MechanicsConcept.UsingConsumables);
 		ActivatingItem = true;
-		Singleton<RuleBookController>.Instance.SetShown(shown: false, playSound: true);
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, lockAfter: true);
+		Singleton<RuleBookController>.Instance.SetShown(shown: false, offsetView: true);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: true);
 		Singleton<InteractionCursor>.Instance.InteractionDisabled = true;
 		SetEnabled(enabled: false);
 		// Reset before the sequence so only a cancel raised during this activation counts.
@@ -137,7 +137,7 @@ public class ConsumableItemSlot : ItemSlot
 		{
 			CompleteItemActivation();
 		}
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, lockAfter: false);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		// A short wait before unlocking the view and re-enabling the cursor.
 		yield return new WaitForSeconds(0.1f);
 		Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;

@@ -38,7 +38,7 @@ public abstract class CreateCardsAdjacent : AbilityBehaviour
 		{
 			yield return LearnAbility(0f);
 		}
-		else if (!base.HasLearned && (Localization.CurrentLanguage == Language.ENGLISH || Localization.Translate(CannotSpawnDialogue) != CannotSpawnDialogue))
+		else if (!base.HasLearned && (Localization.CurrentLanguage == Language.English || Localization.Translate(CannotSpawnDialogue) != CannotSpawnDialogue))
 		{
 			yield return Singleton<TextDisplayer>.Instance.ShowUntilInput(CannotSpawnDialogue);
 		}

@@ -31,7 +31,7 @@ namespace DiskCardGame
 			EncounterBlueprintData blueprint = ResourceBank.Get<EncounterBlueprintData>("Data/EncounterBlueprints/Part3/DamageRace_1");
 			// The turn plan covers 10 turns (6 + 4), more than the countdown, so the opponent
 			// still has turns planned when it ends.
-			encounterData.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(blueprint, NUM_TURNS_TO_COMPLETE + 4, showScales: false);
+			encounterData.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(blueprint, NUM_TURNS_TO_COMPLETE + 4, removeLockedCards: false);
 			if (nodeData.PredefinedStartConditions != null)
 			{
 				encounterData.startConditions = nodeData.PredefinedStartConditions;

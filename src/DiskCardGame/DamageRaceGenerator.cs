@@ -46,7 +46,7 @@ namespace DiskCardGame
 		{
 			for (int i = 0; i < amount; i++)
 			{
-				GameObject gameObject = WeightUtil.SpawnWeight(base.transform, dropWeightMarker.position, makeKinematic: true);
+				GameObject gameObject = WeightUtil.SpawnWeight(base.transform, dropWeightMarker.position, tweenScale: true);
 				Object.Destroy(gameObject, 0.5f);
 				yield return WeightUtil.DropWeight(gameObject);
 				yield return new WaitForSeconds(waitTime);

@@ -25,7 +25,7 @@ public class Deathtouch : AbilityBehaviour
 		target.Anim.LightNegationEffect();
 		yield return new WaitForSeconds(0.15f);
 		// This card is passed as the killer.
-		yield return target.Die(playSound: false, base.Card);
+		yield return target.Die(wasSacrifice: false, base.Card);
 		yield return LearnAbility(0f);
 	}
 }

@@ -65,12 +65,12 @@ namespace DiskCardGame
 
         void TestSetStatus(NetworkManager.TeleCardStatus status)
         {
-            NetworkManager.SetTeleCardStatus(teleCardId, status, () => { Debug.Log("Set Status: " + status.ToString()); });
+            NetworkManager.SetTeleCardStatus(teleCardId, status, () => { Debug.Log("Set Status: " + status.ToString()); }, null);
         }
 
         void TestGetStatus()
         {
-            NetworkManager.GetTeleCardStatus(teleCardId, (status) => { Debug.Log(status.ToString()); });
+            NetworkManager.GetTeleCardStatus(teleCardId, (status) => { Debug.Log(status.ToString()); }, null);
         }
 
     }

@@ -715,7 +715,7 @@ namespace DiskCardGame
 				// Outside English, Power and Health use fixed translation ids. Every other case
 				// translates the enum name with underscores turned to spaces, so The_Winged
 				// becomes "The Winged".
-				if (Localization.CurrentLanguage != LocalizedText.Language.ENGLISH)
+				if (Localization.CurrentLanguage != Language.English)
 				{
 					if (this.type == DeckTrialSequencer.Trial.Type.Power)
 					{

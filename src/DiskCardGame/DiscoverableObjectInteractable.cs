@@ -83,7 +83,7 @@ public class DiscoverableObjectInteractable : MainInputInteractable
 		bool oldMoveLockedState = Singleton<FirstPersonController>.Instance.MoveLocked;
 		Singleton<FirstPersonController>.Instance.MoveLocked = true;
 		Singleton<InteractionCursor>.Instance.InteractionDisabled = true;
-		FirstPersonItemHolder.SetObjectFirstPersonLit(base.gameObject);
+		FirstPersonItemHolder.SetObjectFirstPersonLit(base.gameObject, firstPersonLit: true);
 		if (onDiscoverAnimator != null)
 		{
 			onDiscoverAnimator.Play("discover", 0, 0f);

@@ -40,7 +40,7 @@ namespace DiskCardGame
 		/// repeated calls don't add up. For example, Default (0, 7.65, -6.86) with an offset of (0,
 		/// 0, 1) goes to (0, 7.65, -5.86).
 		/// </summary>
-		public void OffsetPosition(Vector3 cameraOffset, float transitionDuration)
+		public void OffsetPosition(Vector3 cameraOffset, float transitionDuration = TRANSITION_SPEED)
 		{
 			Vector3 pos = ViewManager.GetViewInfo(this.CurrentView).camPosition + cameraOffset;
 			Tween.LocalPosition(this.cameraParent, pos, transitionDuration, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);

@@ -34,7 +34,7 @@ namespace DiskCardGame
 			if (cardsFromDeck.Count == 0)
 			{
 				yield return new WaitForSeconds(0.75f);
-				if (Localization.CurrentLanguage == Language.ENGLISH)
+				if (Localization.CurrentLanguage == Language.English)
 				{
 					yield return Singleton<TextDisplayer>.Instance.ShowUntilInput("[c:bR]What?[c:] You have no valid choices at all?", -2.5f, 0.5f, Emotion.Anger, TextDisplayer.LetterAnimation.Jitter, DialogueEvent.Speaker.Single, null, true);
 				}

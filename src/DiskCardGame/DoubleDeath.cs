@@ -31,7 +31,7 @@ public class DoubleDeath : AbilityBehaviour
 		yield return new WaitForSeconds(0.1f);
 		if (deathSlot.Card != null)
 		{
-			yield return deathSlot.Card.Die(playSound: false, base.Card);
+			yield return deathSlot.Card.Die(wasSacrifice: false, base.Card);
 		}
 		yield return LearnAbility(0.5f);
 		// Cleared only after the whole sequence, so the guard stays in place during the second

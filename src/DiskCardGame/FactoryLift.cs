@@ -71,7 +71,7 @@ public class FactoryLift : ManagedBehaviour
 		AudioController.Instance.CrossFadeLoop("factory_ambience", 10f, 1f);
 		yield return LiftToZone(topZone, 10f, up: true);
 		// Set only after the return trip finishes.
-		StoryEventsData.SetEventCompleted(StoryEvent.Part3MetScrybes, completeImmediate: false);
+		StoryEventsData.SetEventCompleted(StoryEvent.Part3MetScrybes, saveToFile: false);
 	}
 
 	private IEnumerator LiftToZone(NavigationZone3D zone, float duration, bool up)
@@ -99,7 +99,7 @@ public class FactoryLift : ManagedBehaviour
 		// SetZone runs on arrival.
 		Tween.Position(Singleton<FirstPersonController>.Instance.transform, zone.transform.position + Vector3.up * 9.5f, duration, 0f, Tween.EaseInOut);
 		yield return new WaitForSeconds(duration);
-		Singleton<FirstPersonController>.Instance.SetZone(zone, applyQuailty: true);
+		Singleton<FirstPersonController>.Instance.SetZone(zone, immediate: true);
 		liftParticles.SetActive(value: false);
 		disableDuringLift.ForEach(delegate(GameObject x)
 		{

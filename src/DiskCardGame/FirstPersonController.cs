@@ -168,7 +168,7 @@ namespace DiskCardGame
 				// Goo steps play at a quarter of the volume. The clip id is the lowercased enum
 				// name, e.g. footsteps_metal.
 				float volume = footstepVolume * ((footstepSound != FootstepSound.Goo) ? 1f : 0.25f);
-				AudioController.Instance.PlaySound2D("footsteps_" + footstepSound.ToString().ToLowerInvariant(), MixerGroup.ExplorationSFX, volume, randomization: new AudioParams.Randomization(useRandomSample: true), pitch: new AudioParams.Pitch(AudioParams.Pitch.Variation.Small));
+				AudioController.Instance.PlaySound2D("footsteps_" + footstepSound.ToString().ToLowerInvariant(), MixerGroup.ExplorationSFX, volume, randomization: new AudioParams.Randomization(useRandomClip: true), pitch: new AudioParams.Pitch(AudioParams.Pitch.Variation.Small));
 				Tween.Position(base.transform, localPosition, 0.2f, 0f, Tween.EaseInOut);
 			}
 			// Entry events may force a look, and the view offset below then uses the final

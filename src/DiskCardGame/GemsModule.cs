@@ -84,9 +84,8 @@ namespace DiskCardGame
 				{
 					SetGemColor(gem, darkGemColor);
 				};
-				// Non-immediate changes flicker between the new colour and dark, timed in unscaled
-				// time.
-				CustomCoroutine.FlickerSequence(turnGemOn, turnGemOff, flickerOn: false, unscaledTime: true, 0.05f, 2);
+				// Non-immediate changes flicker between dark and the new colour.
+				CustomCoroutine.FlickerSequence(turnGemOn, turnGemOff, startOn: false, endOn: true, 0.05f, 2);
 			}
 		}
 

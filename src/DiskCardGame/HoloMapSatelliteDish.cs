@@ -69,7 +69,7 @@ namespace DiskCardGame
 				AudioController.Instance.PlaySound2D("holomap_waypoint_activate", MixerGroup.TableObjectsSFX);
 				// Only the temple dish records the current area's checkpoint and refreshes the
 				// items and map colors.
-				Part3SaveData.Data.OnReachedCheckpoint(Singleton<HoloMapAreaManager>.Instance.CurrentArea.CheckpointId, dontNotifyOfNewLocation: false);
+				Part3SaveData.Data.OnReachedCheckpoint(Singleton<HoloMapAreaManager>.Instance.CurrentArea.CheckpointId, setCheckpointPos: false);
 				Singleton<ItemsManager>.Instance.UpdateItems(false);
 				HoloGameMap.Instance.UpdateColors(false);
 				HoloGameMap.Instance.Jump();

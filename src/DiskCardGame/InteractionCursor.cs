@@ -63,7 +63,7 @@ public class InteractionCursor : Singleton<InteractionCursor>
 
 	public CursorType DefaultCursorType { private get; set; }
 
-	public bool Hidden => base.gameObject.activeSelf;
+	public bool Hidden => !base.gameObject.activeSelf;
 
 	public bool OSCursorShown { get; set; }
 

@@ -98,7 +98,7 @@ namespace DiskCardGame
         {
             // Fires once per battle, for a combat death of a card whose lowercase name contains
             // "moon".
-            return fromCombat && !playedMoonDeathDialogue && card.name.ToLowerInvariant().Contains("moon");
+            return fromCombat && !playedMoonDeathDialogue && card.Info.name.ToLowerInvariant().Contains("moon");
         }
 
         public override IEnumerator OnOtherCardDie(PlayableCard card, CardSlot deathSlot, bool fromCombat, PlayableCard killer)

@@ -20,7 +20,7 @@ public class LeshyGoodbyeBattleSequencer : SpecialBattleSequencer
 		EncounterData encounterData = new EncounterData();
 		EncounterBlueprintData encounterBlueprintData = ResourceBank.Get<EncounterBlueprintData>("Data/EncounterBlueprints/Finale/Leshy_Goodbye");
 		// The opponent turn plan is built without a boss card.
-		encounterData.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(encounterBlueprintData, 5, addBossCard: false);
+		encounterData.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(encounterBlueprintData, 5, removeLockedCards: false);
 		return encounterData;
 	}
 
@@ -52,7 +52,7 @@ public class LeshyGoodbyeBattleSequencer : SpecialBattleSequencer
 		}
 		if (Singleton<TurnManager>.Instance.TurnNumber == 2)
 		{
-			Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, immediate: false);
+			Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 			// The candle holder is removed on turn 2; it is destroyed, not hidden.
 			GlitchOutAssetEffect.GlitchModel(Singleton<CandleHolder>.Instance.transform, reappear: false, destroy: true);
 			// The candle holder line is skipped if the scales are already gone.
@@ -142,7 +142,7 @@ public class LeshyGoodbyeBattleSequencer : SpecialBattleSequencer
 	{
 		// Input is disabled first so the player cannot act while the table is taken apart.
 		Singleton<InteractionCursor>.Instance.InteractionDisabled = true;
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, immediate: true);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: true);
 		AudioController.Instance.StopLoop(1);
 		GlitchOutAssetEffect.GlitchModel((Singleton<BoardManager>.Instance as BoardManager3D).Bell.transform, reappear: false, destroy: true);
 		yield return new WaitForSeconds(0.2f);

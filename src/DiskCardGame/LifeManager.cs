@@ -65,7 +65,7 @@ namespace DiskCardGame
 			{
 				if (P03AnimationController.Instance != null && P03AnimationController.Instance.CurrentFace == P03AnimationController.Face.Default)
 				{
-					P03AnimationController.Instance.SwitchToFace((!toPlayer) ? P03AnimationController.Face.Laser1 : P03AnimationController.Face.Laser2, skipTransition: false, instant: true);
+					P03AnimationController.Instance.SwitchToFace((!toPlayer) ? P03AnimationController.Face.Laser1 : P03AnimationController.Face.Laser2, showEffects: false, playSound: true);
 				}
 				else if (scales != null)
 				{
@@ -76,7 +76,7 @@ namespace DiskCardGame
 			// unchanged and only the face and look-target steps run.
 			if (scales != null)
 			{
-				Singleton<ViewManager>.Instance.SwitchToView(scalesView, lockAfter: false, abortIfActive: false);
+				Singleton<ViewManager>.Instance.SwitchToView(scalesView, immediate: false, lockAfter: false);
 				yield return new WaitForSeconds(0.1f);
 				yield return scales.AddDamage(damage, numWeights, toPlayer, alternateWeightPrefab);
 				// The weights land first, and the counters are updated after the optional extra
@@ -118,14 +118,14 @@ namespace DiskCardGame
 			}
 			if (scales != null)
 			{
-				Singleton<ViewManager>.Instance.SwitchToView(scalesView, lockAfter: false, abortIfActive: false);
+				Singleton<ViewManager>.Instance.SwitchToView(scalesView, immediate: false, lockAfter: false);
 				yield return new WaitForSeconds(0.75f);
 				yield return scales.ClearDamage();
 			}
 			// The counters are zeroed even when there are no scales to clear.
 			Reset();
 			yield return new WaitForSeconds(0.75f);
-			Singleton<ViewManager>.Instance.SwitchToView(Singleton<BoardManager>.Instance.DefaultView, lockAfter: false, abortIfActive: false);
+			Singleton<ViewManager>.Instance.SwitchToView(Singleton<BoardManager>.Instance.DefaultView, immediate: false, lockAfter: false);
 			if (Singleton<PlayerHand>.Instance != null)
 			{
 				Singleton<PlayerHand>.Instance.PlayingLocked = false;

@@ -50,7 +50,7 @@ namespace DiskCardGame
         {
             Magnificus.BrushAnim.Show();
             yield return new WaitForSeconds(0.25f);
-            yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("MagnificusBossBrushIntro", GBC.TextBox.Style.Magic, emotion: Magnificus.DialogueSpeaker);
+            yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("MagnificusBossBrushIntro", GBC.TextBox.Style.Magic, speaker: Magnificus.DialogueSpeaker);
             yield return new WaitForSeconds(0.25f);
         }
 
@@ -97,7 +97,7 @@ namespace DiskCardGame
             {
                 if (!playedPaintGemDialogue)
                 {
-                    yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("MagnificusBossPaintGem", GBC.TextBox.Style.Magic, emotion: Magnificus.DialogueSpeaker);
+                    yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("MagnificusBossPaintGem", GBC.TextBox.Style.Magic, speaker: Magnificus.DialogueSpeaker);
                     playedPaintGemDialogue = true;
                 }
             }
@@ -109,7 +109,7 @@ namespace DiskCardGame
                 {
                     if (!playedBleachDialogue)
                     {
-                        yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("MagnificusBossBleach", GBC.TextBox.Style.Magic, emotion: Magnificus.DialogueSpeaker);
+                        yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("MagnificusBossBleach", GBC.TextBox.Style.Magic, speaker: Magnificus.DialogueSpeaker);
                         playedBleachDialogue = true;
                     }
 
@@ -119,7 +119,7 @@ namespace DiskCardGame
                 }
                 if (!playedPaintDialogue)
                 {
-                    yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("MagnificusBossPaint", GBC.TextBox.Style.Magic, emotion: Magnificus.DialogueSpeaker);
+                    yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("MagnificusBossPaint", GBC.TextBox.Style.Magic, speaker: Magnificus.DialogueSpeaker);
                     playedPaintDialogue = true;
                 }
                 yield return Magnificus.BrushAnim.Paint();
@@ -244,7 +244,7 @@ namespace DiskCardGame
                 if (slot.Card != null && !slot.Card.Info.HasTrait(Trait.Gem))
                 {
                     RemoveCardAbilities(slot.Card);
-                    Magnificus.BrushAnim.InstantiateParticles(bleach: true, new Vector2(slot.transform.position.x, Magnificus.BrushAnim.transform.position.y - 0.1f));
+                    Magnificus.BrushAnim.InstantiateParticles(isBleach: true, new Vector2(slot.transform.position.x, Magnificus.BrushAnim.transform.position.y - 0.1f));
                 }
             }
             yield return new WaitForSeconds(0.3f);
@@ -260,7 +260,7 @@ namespace DiskCardGame
                 if (slot.Card != null && !slot.Card.Info.HasTrait(Trait.Gem))
                 {
                     AddNewAbility(slot.Card);
-                    Magnificus.BrushAnim.InstantiateParticles(bleach: false, new Vector2(slot.transform.position.x, Magnificus.BrushAnim.transform.position.y - 0.1f));
+                    Magnificus.BrushAnim.InstantiateParticles(isBleach: false, new Vector2(slot.transform.position.x, Magnificus.BrushAnim.transform.position.y - 0.1f));
                 }
             }
         }

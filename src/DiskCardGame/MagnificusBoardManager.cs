@@ -8,7 +8,7 @@ namespace DiskCardGame
 		{
 			yield return base.Initialize();
 			// Portrait slots appear silently once the base board setup finishes.
-			Singleton<WizardPortraitSlotManager>.Instance.SetSlotsShown(true, playSound: false);
+			Singleton<WizardPortraitSlotManager>.Instance.SetSlotsShown(true, immediate: false);
 		}
 
 		protected override void MoveQueuedCardToSlot(PlayableCard card, CardSlot slot, float transitionDuration = 0.1f, bool doTween = true, bool setStartPosition = true)

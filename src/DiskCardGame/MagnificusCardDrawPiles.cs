@@ -131,7 +131,7 @@ namespace DiskCardGame
 		protected override IEnumerator ChooseDraw(int numDrawnThisPhase)
 		{
 			yield return base.ChooseDraw(numDrawnThisPhase);
-			Singleton<ViewManager>.Instance.SwitchToView(View.WizardBattleSlots, lockAfter: false, abortIfActive: false);
+			Singleton<ViewManager>.Instance.SwitchToView(View.WizardBattleSlots, immediate: false, lockAfter: false);
 			// An emptied deck is rebuilt 0.1 s later from the full current list, so drawing never
 			// runs dry.
 			if (Deck.CardsInDeck == 0)

@@ -98,7 +98,7 @@ namespace DiskCardGame
 			// The deletion window manager may not exist, so it is only advanced when an instance
 			// is present.
 			if (FinaleDeletionWindowManager.instance != null)
-				FinaleDeletionWindowManager.instance.ProgressToCompletion(0.95f);
+				FinaleDeletionWindowManager.instance.ProgressToCompletion(0.95f, 500f);
 
 			SaveManager.SaveToFile();
 		}

@@ -32,8 +32,8 @@ public class MagnificusLifeManager : LifeManager
 	{
 		// Both counters are set to the starting totals before being hidden, so they show 400 when
 		// Initialize reveals them.
-		playerLifeCounter.ShowValue(playerLife, forceUpdate: true);
-		opponentLifeCounter.ShowValue(opponentLife, forceUpdate: true);
+		playerLifeCounter.ShowValue(playerLife, immediate: true);
+		opponentLifeCounter.ShowValue(opponentLife, immediate: true);
 		playerLifeCounter.gameObject.SetActive(value: false);
 		opponentLifeCounter.gameObject.SetActive(value: false);
 	}

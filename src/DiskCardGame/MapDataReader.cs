@@ -64,7 +64,7 @@ namespace DiskCardGame
 
 			MaterialPropertyBlock properties = new MaterialPropertyBlock();
 			// Built from the saved seed, so the same map data always yields the same scenery.
-			SceneryElementData[] array = MapGenerator.GenerateScenery(mapData.sceneryRandomSeed, RunState.CurrentMapRegion, mapData.nodeData, mapData.mapLength, RunState.CurrentMapRegion.predefinedScenery);
+			List<SceneryElementData> array = MapGenerator.GenerateScenery(mapData.sceneryRandomSeed, RunState.CurrentMapRegion, mapData.nodeData, mapData.mapLength, RunState.CurrentMapRegion.predefinedScenery);
 			foreach (SceneryElementData elementData in array)
 			{
 				if (this.ElementWithinRange(elementData.position, sampleRange))

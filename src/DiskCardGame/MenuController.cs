@@ -115,7 +115,7 @@ namespace DiskCardGame
         /// <summary>
         /// Both volumes share the "menucrunch" repetition key and 0.1 s window.
         /// </summary>
-        public static void PlayMenuCrunchSound(bool loud)
+        public static void PlayMenuCrunchSound(bool loud = false)
         {
             if (loud)
             {

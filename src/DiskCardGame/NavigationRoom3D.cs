@@ -101,7 +101,7 @@ namespace DiskCardGame
 				}, delegate
 				{
 					SetObjectsActive(active: false, newRoom);
-				}, reverse: true, randomize: false);
+				}, startOn: true, endOn: false);
 			}
 		}
 

@@ -156,7 +156,7 @@ namespace DiskCardGame
             // unsolved.
             if (!FirstRun && !state.puzzleSolved)
             {
-                return PuzzleIsSolved(Singleton<BoardManager>.Instance.GetSlots(friendlySlots: true));
+                return PuzzleIsSolved(Singleton<BoardManager>.Instance.GetSlots(playerSlots: true));
             }
             return false;
         }

@@ -19,7 +19,7 @@ namespace DiskCardGame
 			this.selectionConfirmed = false;
 			this.leftCoil.gameObject.SetActive(false);
 			this.rightCoil.gameObject.SetActive(false);
-			this.selectionSlot.Disable(false);
+			this.selectionSlot.Disable();
 			this.selectionSlot.SetShown(false, true);
 			Singleton<TableRuleBook>.Instance.SetOnBoard(true, false);
 			Singleton<ViewManager>.Instance.Controller.SwitchToControlMode(ViewController.ControlMode.CardMerging, false);

@@ -529,6 +529,9 @@ namespace DiskCardGame
 			MycologistTalkingSide,
 			MycologistAngry,
 			AddBeastMod,
+			Anxious,
+			Laser1,
+			Laser2,
 			NUM_FACES
 		}
 	}

@@ -34,7 +34,7 @@ namespace DiskCardGame
             // Turn 1 only plays the intro. The belts don't move.
             if (TurnManager.Instance.TurnNumber == 1)
             {
-                yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("P03BossBattleIntro", GBC.TextBox.Style.Tech, emotion: P03.DialogueSpeaker);
+                yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("P03BossBattleIntro", GBC.TextBox.Style.Tech, speaker: P03.DialogueSpeaker);
                 yield break;
             }
 
@@ -49,7 +49,7 @@ namespace DiskCardGame
             if (!playedConveyorBeltDialogue)
             {
                 yield return new WaitForSeconds(0.25f);
-                yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("P03BossBattleConveyorBelts", GBC.TextBox.Style.Tech, emotion: P03.DialogueSpeaker);
+                yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("P03BossBattleConveyorBelts", GBC.TextBox.Style.Tech, speaker: P03.DialogueSpeaker);
                 playedConveyorBeltDialogue = true;
             }
         }

@@ -34,7 +34,7 @@ public abstract class Part1BossOpponent : Part1Opponent
 		// Runs before the skull appears, so the player is at one life before the boss is shown.
 		yield return ReducePlayerLivesSequence();
 		yield return new WaitForSeconds(0.25f);
-		Singleton<ViewManager>.Instance.SwitchToView(View.BossSkull, instant: false, immediate: true);
+		Singleton<ViewManager>.Instance.SwitchToView(View.BossSkull, immediate: false, lockAfter: true);
 		yield return new WaitForSeconds(0.5f);
 		GameObject skullObj = UnityEngine.Object.Instantiate(ResourceBank.Get<GameObject>("Prefabs/CardBattle/BossSkull"), base.transform);
 		// Only the intro sets bossSkull; later sequences assume it has already run.
@@ -47,7 +47,7 @@ public abstract class Part1BossOpponent : Part1Opponent
 	{
 		Singleton<InteractionCursor>.Instance.InteractionDisabled = true;
 		yield return new WaitForSeconds(0.25f);
-		Singleton<ViewManager>.Instance.SwitchToView(View.BossSkull, instant: false, immediate: true);
+		Singleton<ViewManager>.Instance.SwitchToView(View.BossSkull, immediate: false, lockAfter: true);
 		yield return new WaitForSeconds(1f);
 		// Receives the lives left after the loss, so the skull can tell which candle to put out.
 		bossSkull.BlowOutCandle(NumLives);
@@ -63,7 +63,7 @@ public abstract class Part1BossOpponent : Part1Opponent
 		if (NumLives == 0)
 		{
 			yield return new WaitForSeconds(0.25f);
-			Singleton<ViewManager>.Instance.SwitchToView(View.BossSkull, instant: false, immediate: true);
+			Singleton<ViewManager>.Instance.SwitchToView(View.BossSkull, immediate: false, lockAfter: true);
 			yield return new WaitForSeconds(0.5f);
 			bossSkull.PlayExitAnimation();
 			yield return new WaitForSeconds(1.2f);
@@ -128,7 +128,7 @@ public abstract class Part1BossOpponent : Part1Opponent
 		// Emptying the turn plan first stops queued opponent cards from arriving during the
 		// glitch.
 		TurnPlan.Clear();
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, immediate: false);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		yield return new WaitForSeconds(0.1f);
 		yield return ClearBoard();
 		yield return ClearQueue();
@@ -158,7 +158,7 @@ public abstract class Part1BossOpponent : Part1Opponent
 				ProgressionData.SetMechanicLearned(MechanicsConcept.BossSuddenDeath);
 			}
 			Singleton<PlayerHand>.Instance.Initialize();
-			Singleton<ViewManager>.Instance.SwitchToView(View.Hand, instant: false, immediate: true);
+			Singleton<ViewManager>.Instance.SwitchToView(View.Hand, immediate: false, lockAfter: true);
 			yield return new WaitForSeconds(0.1f);
 			string smokeId = "Smoke";
 			// The improved Smoke takes priority. The no-bones variant is used only while Bones is
@@ -187,7 +187,7 @@ public abstract class Part1BossOpponent : Part1Opponent
 			}
 			// The hand stays unusable until the battle hands control back.
 			Singleton<PlayerHand>.Instance.InspectingLocked = true;
-			Singleton<PlayerHand>.Instance.SetCardsInteractionEnabled(active: false);
+			Singleton<PlayerHand>.Instance.SetCardsInteractionEnabled(interactionEnabled: false);
 			yield return new WaitForSeconds(learnedSuddenDeath ? 0.4f : 1f);
 		}
 	}
@@ -210,7 +210,7 @@ public abstract class Part1BossOpponent : Part1Opponent
 		{
 			yield return BitSummitDemoEnd();
 		}
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, immediate: true);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: true);
 		yield return new WaitForSeconds(0.8f);
 		yield return Singleton<TextDisplayer>.Instance.PlayDialogueEvent("ReplenishLives");
 		yield return new WaitForSeconds(0.25f);

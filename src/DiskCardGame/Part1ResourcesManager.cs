@@ -31,7 +31,7 @@ public class Part1ResourcesManager : ResourcesManager
 	{
 		foreach (BoneTokenInteractable boneToken in boneTokens)
 		{
-			GlitchOutAssetEffect.GlitchModel(boneToken.transform, spawn: false, destroy: true);
+			GlitchOutAssetEffect.GlitchModel(boneToken.transform, reappear: false, destroy: true);
 		}
 		boneTokens.Clear();
 	}

@@ -27,8 +27,8 @@ public class Part3CombatPhaseManager : CombatPhaseManager3D
 			AudioController.Instance.PlaySound3D("holomap_node_pickup_alt", MixerGroup.TableObjectsSFX, gameObject.transform.position, 1f, 0f, new AudioParams.Pitch(0.95f + (float)i * 0.01f)).spatialBlend = 0.25f;
 		}
 		yield return new WaitForSeconds(0.5f);
-		yield return P03AnimationController.Instance.ShowChangeCurrency(excessDamage, add: true);
-		P03AnimationController.Instance.SwitchToFace(P03AnimationController.Face.Angry, immediate: true);
+		yield return P03AnimationController.Instance.ShowChangeCurrency(excessDamage, changeView: true);
+		P03AnimationController.Instance.SwitchToFace(P03AnimationController.Face.Angry, showEffects: true);
 		// Save data changes only after the currency animation has played.
 		Part3SaveData.Data.currency += excessDamage;
 		Part3SaveData.Data.IncreaseBounty(excessDamage);

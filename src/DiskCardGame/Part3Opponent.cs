@@ -26,7 +26,7 @@ namespace DiskCardGame
 			yield return Singleton<TextDisplayer>.Instance.PlayDialogueEvent(dialogueId, TextDisplayer.MessageAdvanceMode.Input, TextDisplayer.EventIntersectMode.Wait);
 			// Passes the card's current offset from the hand, so it animates in from where it
 			// floats.
-			yield return (Singleton<PlayerHand>.Instance as PlayerHand3D).AddCardToHand(card, card.transform.position - Singleton<PlayerHand>.Instance.transform.position);
+			yield return (Singleton<PlayerHand>.Instance as PlayerHand3D).AddCardToHand(card, card.transform.position - Singleton<PlayerHand>.Instance.transform.position, 0f);
 			Singleton<PlayerHand>.Instance.InspectingLocked = false;
 			Singleton<PlayerHand>.Instance.SetCardsInteractionEnabled(true);
 		}

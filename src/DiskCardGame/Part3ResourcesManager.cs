@@ -6,7 +6,7 @@ public class Part3ResourcesManager : ResourcesManager
 {
 	public override IEnumerator Setup()
 	{
-		Singleton<ResourceDrone>.Instance.SetOnBoard();
+		Singleton<ResourceDrone>.Instance.SetOnBoard(onBoard: true);
 		Singleton<ResourceDrone>.Instance.Gems.SetAllGemsOn(on: false, immediate: true);
 		yield return new UnityEngine.WaitForSeconds(0.5f);
 	}
@@ -19,7 +19,7 @@ public class Part3ResourcesManager : ResourcesManager
 		Singleton<ResourceDrone>.Instance.Gems.SetAllGemsOn(on: false, immediate: false);
 		Singleton<ResourceDrone>.Instance.CloseAllCells();
 		yield return new UnityEngine.WaitForSeconds(0.2f);
-		Singleton<ResourceDrone>.Instance.SetOnBoard(setOnBoard: false);
+		Singleton<ResourceDrone>.Instance.SetOnBoard(onBoard: false);
 	}
 
 	protected override IEnumerator ShowAddMaxEnergy(int amount)

@@ -46,6 +46,6 @@ public class PastVictoryDeathcards : ManagedBehaviour
 		deathcard.RenderInfo.hiddenAttack = (deathcard.RenderInfo.hiddenHealth = true);
 		deathcard.SetInfo(cardByName);
 		deathcard.SetEnabled(enabled: false);
-		deathcard.SetInteractionEnabled(inputEnabled: false);
+		deathcard.SetInteractionEnabled(enabled: false);
 	}
 }

@@ -29,7 +29,7 @@ public class PhotographerBattleSequencer : BossBattleSequencer
 	{
 		EncounterData obj = base.BuildCustomEncounter(nodeData);
 		EncounterBlueprintData encounterBlueprintData = ResourceBank.Get<EncounterBlueprintData>("Data/EncounterBlueprints/Part3/PhotographerBossP1");
-		obj.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(encounterBlueprintData);
+		obj.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(encounterBlueprintData, 0);
 		return obj;
 	}
 
@@ -50,10 +50,10 @@ public class PhotographerBattleSequencer : BossBattleSequencer
 
 	private IEnumerator DroneSequence()
 	{
-		StoryEventsData.SetEventCompleted(StoryEvent.Part3PhotoDroneActive, playIfAppropriate: false, _saveFileToo: true);
+		StoryEventsData.SetEventCompleted(StoryEvent.Part3PhotoDroneActive, saveToFile: false, sendAnalytics: true);
 		InteractionCursor.Instance.InteractionDisabled = true;
 		yield return new WaitForSeconds(0.1f);
-		ViewManager.Instance.SwitchToView(View.Default, instant: false, lockAfter: true);
+		ViewManager.Instance.SwitchToView(View.Default, immediate: false, lockAfter: true);
 		yield return new WaitForSeconds(0.2f);
 		Photographer.Drone.MoveToActivePosition();
 		if (!ProgressionData.LearnedMechanic(MechanicsConcept.PhotographerTakeSnapshot))
@@ -65,7 +65,7 @@ public class PhotographerBattleSequencer : BossBattleSequencer
 			InteractionCursor.Instance.InteractionDisabled = true;
 		}
 		yield return new WaitForSeconds(0.5f);
-		ViewManager.Instance.SwitchToView(View.PhotographerDroneView, instant: false, lockAfter: false);
+		ViewManager.Instance.SwitchToView(View.PhotographerDroneView, immediate: false, lockAfter: false);
 		yield return new WaitForSeconds(0.05f);
 		UIManager.Instance.Effects.GetEffect<EyelidMaskEffect>().SetIntensity(1f, 0.075f);
 		UIManager.Instance.Effects.GetEffect<ScreenColorEffect>().SetColor(GameColors.Instance.nearBlack);
@@ -73,21 +73,21 @@ public class PhotographerBattleSequencer : BossBattleSequencer
 		yield return new WaitForSeconds(0.2f);
 		UIManager.Instance.Effects.GetEffect<EyelidMaskEffect>().SetIntensity(0f, 0f);
 		UIManager.Instance.Effects.GetEffect<ScreenColorEffect>().SetIntensity(0f, float.MaxValue);
-		UIManager.Instance.SetTVScreenEffectEnabled(enabled: true);
+		UIManager.Instance.SetTVScreenEffectEnabled(effectEnabled: true);
 		CameraEffects.Instance.SetColorCorrectionEnabled(enabled: true);
 		// The drone is hidden while the player looks through it, and is shown again once the UI
 		// closes.
 		Photographer.Drone.SetVisible(visible: false);
 		// This switch is instant because the screen is already covered by the eyelid and color
 		// effects.
-		ViewManager.Instance.SwitchToView(View.Board, instant: true);
+		ViewManager.Instance.SwitchToView(View.Board, immediate: true);
 		CustomCoroutine.FlickerSequence(delegate
 		{
 			UIManager.Instance.Effects.GetEffect<ScreenColorEffect>().SetIntensity(0f, float.MaxValue);
 		}, delegate
 		{
 			UIManager.Instance.Effects.GetEffect<ScreenColorEffect>().SetIntensity(1f, float.MaxValue);
-		}, waitForFirstTransition: true, waitForEndOfCycle: true);
+		}, startOn: true, endOn: true);
 		ViewManager.Instance.Controller.SwitchToControlMode(ViewController.ControlMode.PhotographerDrone, true);
 		ViewManager.Instance.Controller.LockState = ViewLockState.Unlocked;
 		GameObject droneUIObj = Object.Instantiate(ResourceBank.Get<GameObject>("Prefabs/UI/PhotographerDroneUI"), UIManager.Instance.Canvas.transform);
@@ -102,7 +102,7 @@ public class PhotographerBattleSequencer : BossBattleSequencer
 		AudioController.Instance.SetLoopVolume(0.2f, 0.5f);
 		Object.Destroy(droneUIObj);
 		Photographer.Drone.SetVisible(visible: true);
-		UIManager.Instance.SetTVScreenEffectEnabled(enabled: false);
+		UIManager.Instance.SetTVScreenEffectEnabled(effectEnabled: false);
 		CameraEffects.Instance.SetColorCorrectionEnabled(enabled: false);
 		UIManager.Instance.Effects.GetEffect<EyelidMaskEffect>().SetIntensity(1f, 0f);
 		UIManager.Instance.Effects.GetEffect<ScreenColorEffect>().SetColor(GameColors.Instance.nearBlack);
@@ -110,9 +110,9 @@ public class PhotographerBattleSequencer : BossBattleSequencer
 		CameraEffects.Instance.TweenBlur(3f, 0f);
 		// The camera jumps to the drone view and then animates to Default, so it appears to return
 		// from the drone. The frame wait lets the instant switch apply first.
-		ViewManager.Instance.SwitchToView(View.PhotographerDroneView, instant: true);
+		ViewManager.Instance.SwitchToView(View.PhotographerDroneView, immediate: true);
 		yield return new WaitForEndOfFrame();
-		ViewManager.Instance.SwitchToView(View.Default, instant: false, lockAfter: false);
+		ViewManager.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		UIManager.Instance.Effects.GetEffect<ScreenColorEffect>().SetIntensity(0f, 15f);
 		UIManager.Instance.Effects.GetEffect<EyelidMaskEffect>().SetIntensity(0f, 0.2f);
 		yield return new WaitForSeconds(0.4f);

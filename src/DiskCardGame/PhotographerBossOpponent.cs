@@ -19,7 +19,7 @@ public class PhotographerBossOpponent : Part3BossOpponent
 	{
 		yield return new WaitForSeconds(1f);
 		yield return TextDisplayer.Instance.PlayDialogueEvent("PhotographerIntro");
-		ViewManager.Instance.SwitchToView(View.Default, instant: false, lockAfter: false);
+		ViewManager.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		SpawnScenery("PhotographerDrone");
 		// Read now, because after the next SpawnScenery call the same sceneryObject field is used
 		// for the rings.
@@ -30,12 +30,12 @@ public class PhotographerBossOpponent : Part3BossOpponent
 		sceneryObject.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
 		yield return new WaitForSeconds(0.4f);
 		Drone.MoveToBackgroundPosition();
-		yield return new WaitForSeconds(Part3BossOpponent.PART3_BOSS_MUSIC_VOLUME);
+		yield return new WaitForSeconds(0.4f);
 	}
 
 	protected override IEnumerator StartNewPhaseSequence()
 	{
-		ViewManager.Instance.SwitchToView(View.Default, instant: false, lockAfter: false);
+		ViewManager.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		yield return ClearBoard();
 		yield return ClearQueue();
 		yield return new WaitForSeconds(0.25f);

@@ -152,7 +152,7 @@ public class PhotographerSnapshotManager : ManagedBehaviour
 	{
 		yield return Singleton<BoardManager>.Instance.CreateCardInSlot(slotState.card.info, slot, 0f, false);
 		PlayableCard card = slot.Card;
-		((DiskCardAnimationController)card.Anim).Expand(expanded: true);
+		((DiskCardAnimationController)card.Anim).Expand(immediate: true);
 		// A new list and status object are made so the stored snapshot isn't changed as the card
 		// changes, and it stays reusable.
 		card.TemporaryMods = new List<CardModificationInfo>(slotState.card.temporaryMods);

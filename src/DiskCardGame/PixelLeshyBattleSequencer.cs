@@ -77,7 +77,7 @@ namespace DiskCardGame
         public override IEnumerator PreHandDraw()
         {
             yield return new WaitForSeconds(0.5f);
-            yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("LeshyGBCBossPhase1", GBC.TextBox.Style.Nature, emotion: Leshy.DialogueSpeaker);
+            yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("LeshyGBCBossPhase1", GBC.TextBox.Style.Nature, speaker: Leshy.DialogueSpeaker);
         }
 
         public override bool RespondsToOtherCardPreDeath(CardSlot deathSlot, bool fromCombat, PlayableCard killer)
@@ -107,7 +107,7 @@ namespace DiskCardGame
                 deathcardAbilitiesCard = CardLoader.GetCardByName(deathSlot.Card.Info.name);
                 yield return PhotographCard(deathSlot.Card, new Vector2(0f, -0.1f), "LeshyGBCBossAbilitiesCard");
                 DeathcardSetComplete = true;
-                yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("LeshyGBCBossCompletedCard", GBC.TextBox.Style.Nature, emotion: Leshy.DialogueSpeaker, position: GBC.TextBox.ScreenPosition.OppositeOfPlayer);
+                yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("LeshyGBCBossCompletedCard", GBC.TextBox.Style.Nature, speaker: Leshy.DialogueSpeaker, screenPosition: GBC.TextBox.ScreenPosition.OppositeOfPlayer);
             }
         }
 
@@ -119,7 +119,7 @@ namespace DiskCardGame
             cameraAnim.transform.position = card.transform.position + (Vector3)offset;
             yield return new WaitForSeconds(0.5f);
 
-            yield return GBC.DialogueHandler.Instance.PlayDialogueEvent(dialogueId, GBC.TextBox.Style.Nature, emotion: Leshy.DialogueSpeaker, position: GBC.TextBox.ScreenPosition.ForceTop);
+            yield return GBC.DialogueHandler.Instance.PlayDialogueEvent(dialogueId, GBC.TextBox.Style.Nature, speaker: Leshy.DialogueSpeaker, screenPosition: GBC.TextBox.ScreenPosition.ForceTop);
             yield return new WaitForSeconds(0.1f);
 
             // Random.value lies in [0, 1], so the refocus plays roughly 15% of the time.

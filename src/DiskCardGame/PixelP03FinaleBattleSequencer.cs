@@ -67,7 +67,7 @@ namespace DiskCardGame
                     // Parented to the stats layer so the glitch effect moves with the card.
                     glitchObj.transform.parent = slotToSpawn.Card.StatsLayer.transform;
                     glitchObj.transform.localPosition = Vector3.zero;
-                    yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("Part2FinaleBattle2", GBC.TextBox.Style.Tech, emotion: P03.DialogueSpeaker, position: GBC.TextBox.ScreenPosition.OppositeOfPlayer);
+                    yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("Part2FinaleBattle2", GBC.TextBox.Style.Tech, speaker: P03.DialogueSpeaker, screenPosition: GBC.TextBox.ScreenPosition.OppositeOfPlayer);
                     spawnedGlitchCard = true;
                 }
             }
@@ -86,7 +86,7 @@ namespace DiskCardGame
 
         public override bool RespondsToOtherCardDealtDamage(PlayableCard attacker, int amount, PlayableCard target)
         {
-            return target.name == CORRUPTED_CARD_NAME;
+            return target.Info.name == CORRUPTED_CARD_NAME;
         }
 
         public override IEnumerator OnOtherCardDealtDamage(PlayableCard attacker, int amount, PlayableCard target)
@@ -103,7 +103,7 @@ namespace DiskCardGame
             Singleton<GBC.CameraEffects>.Instance.Shake(0.01f, float.MaxValue);
             yield return new WaitForSeconds(2f);
 
-            yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("Part2FinaleBattle3", GBC.TextBox.Style.Tech, emotion: P03.DialogueSpeaker, position: GBC.TextBox.ScreenPosition.OppositeOfPlayer);
+            yield return GBC.DialogueHandler.Instance.PlayDialogueEvent("Part2FinaleBattle3", GBC.TextBox.Style.Tech, speaker: P03.DialogueSpeaker, screenPosition: GBC.TextBox.ScreenPosition.OppositeOfPlayer);
             PauseMenu.pausingDisabled = true;
             yield return new WaitForSeconds(0.5f);
             SceneLoader.Load(GBC.SaveData.Data.overworldScene);

@@ -171,7 +171,7 @@ public class PlayerHand : Singleton<PlayerHand>
 		{
 			yield return card.TriggerHandler.OnTrigger(Trigger.Drawn);
 		}
-		yield return Singleton<GlobalTriggerHandler>.Instance.TriggerAll(Trigger.OtherCardDrawn, respondAll: false, card);
+		yield return Singleton<GlobalTriggerHandler>.Instance.TriggerAll(Trigger.OtherCardDrawn, triggerFacedown: false, card);
 		// The card joins the list only after the Drawn and OtherCardDrawn triggers, so it is not
 		// laid out or counted in CardsInHand while they run.
 		cardsInHand.Add(card);

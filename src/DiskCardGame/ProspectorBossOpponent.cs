@@ -21,7 +21,7 @@ public class ProspectorBossOpponent : Part1BossOpponent
 		yield return new WaitForSeconds(0.5f);
 		AudioController.Instance.PlaySound2D("prospector_trees_enter", MixerGroup.TableObjectsSFX, 0.2f);
 		yield return new WaitForSeconds(0.25f);
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, immediate: false);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		yield return new WaitForSeconds(1.25f);
 		yield return Singleton<TextDisplayer>.Instance.PlayDialogueEvent("ProspectorPreIntro");
 		yield return new WaitForSeconds(0.15f);
@@ -36,7 +36,7 @@ public class ProspectorBossOpponent : Part1BossOpponent
 		// intro.
 		pickAxeSlam = InstantiateBossBehaviour<PickAxeSlam>();
 		yield return Singleton<TextDisplayer>.Instance.PlayDialogueEvent("ProspectorIntro");
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, immediate: false);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;
 	}
 

@@ -47,7 +47,7 @@ public class RareCardChoicesSequencer : CardSingleChoicesSequencer
 		{
 			selectableCards[i].gameObject.SetActive(value: true);
 			selectableCards[i].ChoiceInfo = choices[i];
-			selectableCards[i].Initialize(choices[i].CardInfo, OnRewardChosen, OnCardFlipped, showInfo: true, OnCardInspected);
+			selectableCards[i].Initialize(choices[i].CardInfo, OnRewardChosen, OnCardFlipped, startFlipped: true, OnCardInspected);
 			selectableCards[i].SetEnabled(enabled: false);
 			selectableCards[i].SetFaceDown(faceDown: true, immediate: true);
 		}
@@ -56,7 +56,7 @@ public class RareCardChoicesSequencer : CardSingleChoicesSequencer
 		yield return new WaitForSeconds(2f);
 		Singleton<ViewManager>.Instance.SwitchToView(View.OpponentQueueCentered);
 		Singleton<InteractionCursor>.Instance.InteractionDisabled = false;
-		SetCollidersEnabled(enabled: true);
+		SetCollidersEnabled(collidersEnabled: true);
 		gamepadGrid.enabled = true;
 		// Reset before waiting so a reward left from an earlier choice cannot end the wait at
 		// once.
@@ -66,7 +66,7 @@ public class RareCardChoicesSequencer : CardSingleChoicesSequencer
 		chosenReward.transform.parent = null;
 		Singleton<RuleBookController>.Instance.SetShown(shown: false);
 		gamepadGrid.enabled = false;
-		deckPile.MoveCardToPile(chosenReward);
+		deckPile.MoveCardToPile(chosenReward, true);
 		AddChosenCardToDeck();
 		CleanupMushrooms();
 		yield return new WaitForSeconds(0.5f);

@@ -97,7 +97,7 @@ public class RecycleCardSequencer : ManagedBehaviour
 			string lines = evnt.repeatLines[Random.Range(0, evnt.repeatLines.Count)].lines[0].text;
 			Singleton<TextDisplayer>.Instance.ShowMessage(lines);
 			Singleton<TableRuleBook>.Instance.SetOnBoard(onBoard: true);
-			Singleton<ViewManager>.Instance.SwitchToView(View.Choices, lockAfter: false, freeze: true);
+			Singleton<ViewManager>.Instance.SwitchToView(View.Choices, immediate: false, lockAfter: true);
 			SelectableCard selectedCard = null;
 			// A copy, so the array works on a snapshot rather than the saved list.
 			List<CardInfo> cardChoices = new List<CardInfo>(Part3SaveData.Data.deck.Cards);
@@ -108,7 +108,7 @@ public class RecycleCardSequencer : ManagedBehaviour
 			Singleton<TextDisplayer>.Instance.Clear();
 			if (Singleton<RuleBookController>.Instance.Shown)
 			{
-				Singleton<RuleBookController>.Instance.SetShown(shown: false, playSound: true);
+				Singleton<RuleBookController>.Instance.SetShown(shown: false, offsetView: true);
 			}
 			Singleton<TableRuleBook>.Instance.SetOnBoard(onBoard: false);
 			selectedCardInfo = selectedCard.Info;

@@ -82,7 +82,7 @@ public class RecycleMachine : ManagedBehaviour
 
 	public void DisplayCard(CardInfo card, int currencyValue, string format)
 	{
-		cardDisplayScreen.DisplayCard(card, null, Displaying: true);
+		cardDisplayScreen.DisplayCard(card, null, blink: true);
 		iconScreen.SetActive(value: false);
 		// The card flickers 4 times at 0.05s before the screen becomes clickable, so a press can't
 		// land mid-flicker.
@@ -92,7 +92,7 @@ public class RecycleMachine : ManagedBehaviour
 		}, delegate
 		{
 			cardDisplayScreen.gameObject.SetActive(value: false);
-		}, unpause: true, unmute: true, 0.05f, 4, delegate
+		}, startOn: true, endOn: true, 0.05f, 4, delegate
 		{
 			screenInteractable.SetEnabled(enabled: true);
 		});
@@ -204,7 +204,7 @@ public class RecycleMachine : ManagedBehaviour
 			}, delegate
 			{
 				currencyScreen.SetActive(value: false);
-			}, unpause: true, unmute: false, 0.05f, 4, delegate
+			}, startOn: true, endOn: false, 0.05f, 4, delegate
 			{
 				iconScreen.SetActive(value: true);
 			});

@@ -204,8 +204,8 @@ public class RuleBookController : Singleton<RuleBookController>
 			Singleton<UIManager>.Instance.ShowRulebookHint();
 			return;
 		}
-		Singleton<UIManager>.Instance.SetControlsHintShown(shown: false, highlightMouse: true);
-		Singleton<UIManager>.Instance.SetControlsHintShown(shown: false, highlightMouse: false);
+		Singleton<UIManager>.Instance.SetControlsHintShown(shown: false, right: true);
+		Singleton<UIManager>.Instance.SetControlsHintShown(shown: false, right: false);
 	}
 
 	private IEnumerator WaitThenDisableRig()
@@ -229,11 +229,11 @@ public class RuleBookController : Singleton<RuleBookController>
 				{
 					result = false;
 				}
-				Singleton<ViewManager>.Instance.SwitchToView(Singleton<BoardManager>.Instance.BoardView, lockAfter: false, subtleTransition: false);
+				Singleton<ViewManager>.Instance.SwitchToView(Singleton<BoardManager>.Instance.BoardView, immediate: false, lockAfter: false);
 			}
 			if (card.InHand && ((PlayerHand3D)Singleton<PlayerHand>.Instance).InDefaultPosition)
 			{
-				Singleton<ViewManager>.Instance.SwitchToView(View.Hand, lockAfter: false, subtleTransition: false);
+				Singleton<ViewManager>.Instance.SwitchToView(View.Hand, immediate: false, lockAfter: false);
 			}
 		}
 		return result;

@@ -81,7 +81,7 @@ public class RunIntroSequencer : ManagedBehaviour
 		// The controls hint is hidden only if it was shown.
 		if (gaveHint)
 		{
-			Singleton<UIManager>.Instance.SetControlsHintShown(show: false);
+			Singleton<UIManager>.Instance.SetControlsHintShown(shown: false);
 		}
 		Singleton<ViewManager>.Instance.SwitchToView(View.MapDefault, false, true);
 		Singleton<DeckReviewSequencer>.Instance.SetDeckReviewShown(shown: false);

@@ -48,16 +48,16 @@ public class SelectCardFromDeckSlot : HighlightedInteractable
 	public void RevealAndEnable()
 	{
 		SetShown(shown: true);
-		ShowState(HighlightedInteractable.State.Interactable, playSound: false, 0.2f);
+		ShowState(HighlightedInteractable.State.Interactable, immediate: false, 0.2f);
 		if (Card != null)
 		{
-			Card.SetInteractionEnabled(interactionEnabled: true);
+			Card.SetInteractionEnabled(enabled: true);
 		}
 	}
 
 	public void Disable()
 	{
-		ShowState(HighlightedInteractable.State.NonInteractable, playSound: false, 0.15f);
+		ShowState(HighlightedInteractable.State.NonInteractable, immediate: false, 0.15f);
 		SetEnabled(enabled: false);
 		if (Card != null)
 		{
@@ -106,7 +106,7 @@ public class SelectCardFromDeckSlot : HighlightedInteractable
 
 	protected virtual void SetCardDisabled(SelectableCard card)
 	{
-		Card.SetInteractionEnabled(interactionEnabled: false);
+		Card.SetInteractionEnabled(enabled: false);
 	}
 
 	protected virtual void DestroyCard(SelectableCard card)

@@ -27,8 +27,8 @@ public class SelectCardPairFromDeckSlot : SelectCardFromDeckSlot
 	protected override void SetCardDisabled(SelectableCard card)
 	{
 		SelectableCardPair componentInParent = card.GetComponentInParent<SelectableCardPair>();
-		componentInParent.LeftCard.SetInteractionEnabled(interactionEnabled: false);
-		componentInParent.RightCard.SetInteractionEnabled(interactionEnabled: false);
+		componentInParent.LeftCard.SetInteractionEnabled(enabled: false);
+		componentInParent.RightCard.SetInteractionEnabled(enabled: false);
 	}
 
 	protected override void DestroyCard(SelectableCard card)

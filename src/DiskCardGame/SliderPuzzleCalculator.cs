@@ -34,7 +34,7 @@ namespace DiskCardGame
 					}
 				}
 			}
-			BoardStateSimulator.SimulateCombatPhase(boardState, playerTurn: true);
+			BoardStateSimulator.SimulateCombatPhase(boardState, playerIsAttacker: true);
 			return boardState.opponentDamage;
 		}
 	}

@@ -248,7 +248,7 @@ public abstract class TalkingCard : SpecialCardBehaviour
 	{
 		Singleton<TurnManager>.Instance.TalkingCardsDrawnThisGame.Add(base.Card.Info);
 		base.Card.SetInteractionEnabled(enabled: false);
-		Singleton<PlayerHand>.Instance.SetCardsInteractionEnabled(enabled: false);
+		Singleton<PlayerHand>.Instance.SetCardsInteractionEnabled(interactionEnabled: false);
 		// Drawn as part of another card's multi-speaker line: lift it and wait until it is
 		// released.
 		if (Singleton<TalkingCardDialogueHandler>.Instance.CurrentSpeakers.Contains(this))
@@ -292,7 +292,7 @@ public abstract class TalkingCard : SpecialCardBehaviour
 				Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;
 			}
 		}
-		Singleton<PlayerHand>.Instance.SetCardsInteractionEnabled(enabled: true);
+		Singleton<PlayerHand>.Instance.SetCardsInteractionEnabled(interactionEnabled: true);
 		base.Card.SetInteractionEnabled(enabled: true);
 	}
 

@@ -304,7 +304,7 @@ namespace DiskCardGame
             }
         }
 
-        public IEnumerator ShowThenClear(string message, float length, float waitAfterClear = 0f, Emotion emotion = Emotion.Neutral, LetterAnimation letterAnimation = LetterAnimation.Jitter, DialogueEvent.Speaker speaker = DialogueEvent.Speaker.Single, string[] variableStrings = null)
+        public IEnumerator ShowThenClear(string message, float length = 2.5f, float waitAfterClear = 0f, Emotion emotion = Emotion.Neutral, LetterAnimation letterAnimation = LetterAnimation.Jitter, DialogueEvent.Speaker speaker = DialogueEvent.Speaker.Single, string[] variableStrings = null)
         {
             // The message is shown before the empty check, so an empty result still opens the box
             // and plays a voice, but skips the waits.

@@ -45,9 +45,9 @@ public class TradeCardsSequencer : CardSingleChoicesSequencer
 
 	private IEnumerator ChooseCardToGiveAndCompleteTrade(SelectableCard cardToTake)
 	{
-		Singleton<RuleBookController>.Instance.SetShown(shown: false, playSound: true);
+		Singleton<RuleBookController>.Instance.SetShown(shown: false, offsetView: true);
 		yield return Singleton<TextDisplayer>.Instance.PlayDialogueEvent("TradeCards2");
-		Singleton<ViewManager>.Instance.SwitchToView(View.Choices, lockAfter: false, freeze: true);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Choices, immediate: false, lockAfter: true);
 		Tween.Position(cardToTake.transform, selectedCardPosMarker.position, 0.2f, 0f, Tween.EaseOut);
 		Tween.Rotation(cardToTake.transform, new Vector3(85f, 14.5f, 0f), 0.2f, 0f, Tween.EaseOut);
 		SelectableCard selectedCard = null;

@@ -17,7 +17,7 @@ public class TrapperTraderBossOpponent : Part1BossOpponent
 		// Table colours change straight after the shared intro, before the trapper dialogue.
 		SetSceneEffectsShown(showEffects: true);
 		yield return new WaitForSeconds(0.75f);
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, immediate: false);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		AudioController.Instance.SetLoopAndPlay("boss_trappertrader_ambient", 1);
 		AudioController.Instance.SetLoopVolume(0.25f, 0f, 1);
 		yield return new WaitForSeconds(0.75f);
@@ -28,7 +28,7 @@ public class TrapperTraderBossOpponent : Part1BossOpponent
 		yield return new WaitForSeconds(1.5f);
 		yield return FaceZoomSequence();
 		yield return Singleton<TextDisplayer>.Instance.PlayDialogueEvent("TrapperTraderIntro");
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, immediate: false);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;
 		SpawnScenery("KnivesTableEffects");
 		AudioController.Instance.PlaySound2D("trapper_knives_enter", MixerGroup.TableObjectsSFX, 0.75f, 0.1f);
@@ -58,7 +58,7 @@ public class TrapperTraderBossOpponent : Part1BossOpponent
 		Singleton<ViewManager>.Instance.SwitchToView(View.BossCloseup, immediate: false, lockAfter: false);
 		yield return new WaitForSeconds(0.1f);
 		yield return Singleton<TextDisplayer>.Instance.PlayDialogueEvent("TrapperTraderPhase2");
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, immediate: false);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;
 		// Destroyed first because SpawnScenery replaces the field without destroying the old
 		// object.

@@ -259,7 +259,7 @@ public class VideoCameraRig : Singleton<VideoCameraRig>
 	private void EnterCameraUI()
 	{
 		InteractionCursor.Instance.SetEnabled(enabled: false);
-		InteractionCursor.Instance.SetHidden(hideCurosr: true);
+		InteractionCursor.Instance.SetHidden(hidden: true);
 		Cursor.visible = true;
 	}
 
@@ -270,7 +270,7 @@ public class VideoCameraRig : Singleton<VideoCameraRig>
 	private void ExitCameraUI()
 	{
 		Cursor.visible = false;
-		InteractionCursor.Instance.SetHidden(hideCurosr: false);
+		InteractionCursor.Instance.SetHidden(hidden: false);
 		InteractionCursor.Instance.SetEnabled(enabled: true);
 		SwitchToState(State.Recording);
 		FrameLoopManager.Instance.SetIterationDisabled(disabled: false);

@@ -177,7 +177,7 @@ public class WardrobeDrawerInteractable : ZoomInteractable
 		// Swaps to the drawer-open markers before SetZoomed below, so the zoom uses them.
 		UnlockDrawerAnimation();
 		SetMarkingsShown(shown: false);
-		SetZoomed(zoomed: true, immediate: false, ZOOM_DURATION);
+		SetZoomed(zoomed: true, toAnotherZoom: false, ZOOM_DURATION);
 	}
 
 	private IEnumerator ShowIncorrectSolution(int damage)
@@ -276,7 +276,7 @@ public class WardrobeDrawerInteractable : ZoomInteractable
 		ShowScalesGlowing(shown, immediate);
 		if (!shown)
 		{
-			button.ShowState(HighlightedInteractable.State.NonInteractable, noCursorFeedback: false, 0.15f);
+			button.ShowState(HighlightedInteractable.State.NonInteractable, immediate: false, 0.15f);
 		}
 	}
 

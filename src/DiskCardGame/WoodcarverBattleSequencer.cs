@@ -22,7 +22,7 @@ public class WoodcarverBattleSequencer : BossBattleSequencer
 
 	public override IEnumerator OpponentUpkeep()
 	{
-		Singleton<ViewManager>.Instance.SwitchToView(View.Default, instant: false, immediate: false);
+		Singleton<ViewManager>.Instance.SwitchToView(View.Default, immediate: false, lockAfter: false);
 		yield return new WaitForSeconds(0.25f);
 		// The totems are lit for the opponent's turn and turned off again in PlayerUpkeep.
 		SetBackgroundTotemsLit(lit: true);

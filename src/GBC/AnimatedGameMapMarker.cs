@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 using Pixelplacement;
 
-namespace GBC
+namespace DiskCardGame
 {
 	public class AnimatedGameMapMarker : ManagedBehaviour
 	{

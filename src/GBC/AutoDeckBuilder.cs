@@ -143,7 +143,7 @@ namespace GBC
 
 		private static bool DeckIsAffordable(List<CardInfo> deck)
 		{
-			return GetBloodBalance(deck) >= 0 && GetBloodBalance(deck) >= 0 && GetGreenGemBalance(deck) >= 0 && GetOrangeGemBalance(deck) >= 0 && GetBlueGemBalance(deck) >= 0;
+			return GetBloodBalance(deck) >= 0 && GetBoneBalance(deck) >= 0 && GetGreenGemBalance(deck) >= 0 && GetOrangeGemBalance(deck) >= 0 && GetBlueGemBalance(deck) >= 0;
 		}
 
 		/// <summary>

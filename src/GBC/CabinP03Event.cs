@@ -34,7 +34,7 @@ public class CabinP03Event : ManagedBehaviour
 
         yield return new WaitForSeconds(0.15f);
         // Movement stays locked through all three dialogues and returns only at the end.
-        PlayerMovementController.Instance.SetEnabled(enable: false);
+        PlayerMovementController.Instance.SetEnabled(isEnabled: false);
         yield return DialogueHandler.Instance.PlayDialogueEvent("CabinP031", TextBox.Style.Nature, leshySpeaker, null, TextBox.ScreenPosition.ForceTop, true);
 
         yield return new WaitForSeconds(1.5f);
@@ -62,7 +62,7 @@ public class CabinP03Event : ManagedBehaviour
 
         yield return new WaitForSeconds(2f);
         yield return DialogueHandler.Instance.PlayDialogueEvent("CabinP033", TextBox.Style.Nature, leshySpeaker, null, TextBox.ScreenPosition.ForceTop, true);
-        PlayerMovementController.Instance.SetEnabled(enable: true);
+        PlayerMovementController.Instance.SetEnabled(isEnabled: true);
     }
 
     public override void ManagedUpdate()

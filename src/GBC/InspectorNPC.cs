@@ -80,7 +80,7 @@ namespace GBC
             yield return new WaitForSeconds(0.05f);
             Tween.Position(headRider.transform, headConveyorMarker.position, 0.1f, 0f, Tween.EaseIn);
             Tween.Position(knockedOffRider.transform, knockedOffRider.transform.position + (Vector3.down * 4), 1.25f, 0f, Tween.EaseOut);
-            Destroy(knockedOffRider, 1f);
+            Destroy(knockedOffRider.gameObject, 1f);
 
             // The head joins the belt in place of the rider it knocked off.
             mover.AddRider(headRider);

@@ -153,7 +153,7 @@ public class PixelCardAnimationController : CardAnimationController
 
 	private void ShowExpanded()
 	{
-		GetComponentInChildren<PixelCardDisplayer>().SetQueuedDisplayMode(queuedModeActive: false);
+		GetComponentInChildren<PixelCardDisplayer>().SetQueuedDisplayMode(queued: false);
 	}
 
 	/// <summary>

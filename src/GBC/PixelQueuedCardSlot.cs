@@ -24,7 +24,7 @@ public class PixelQueuedCardSlot : PixelCardSlot
 		PixelPlayableCard cardInSlot = GetCard();
 		if (cardInSlot != null)
 		{
-			cardInSlot.GetComponentInChildren<PixelCardDisplayer>().SetQueuedDisplayMode(queuedModeActive: true);
+			cardInSlot.GetComponentInChildren<PixelCardDisplayer>().SetQueuedDisplayMode(queued: true);
 		}
 	}
 

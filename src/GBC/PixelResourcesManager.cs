@@ -85,18 +85,18 @@ namespace GBC
 			}
 		}
 
-		public void SetResourceTypeHighlighted(ResourceType type, bool highlighted)
+		public void SetResourceTypeHighlighted(ResourceType type, bool value)
 		{
 			switch (type)
 			{
 			case ResourceType.Energy:
-				highlightEnergyFrame.SetActive(highlighted);
+				highlightEnergyFrame.SetActive(value);
 				break;
 			case ResourceType.Bone:
-				highlightBonesFrame.SetActive(highlighted);
+				highlightBonesFrame.SetActive(value);
 				break;
 			case ResourceType.Gems:
-				highlightGemsFrame.SetActive(highlighted);
+				highlightGemsFrame.SetActive(value);
 				break;
 			}
 		}

@@ -35,7 +35,7 @@ public class PixelScrollBar : ManagedBehaviour
 
 	public override bool UpdateWhenPaused => true;
 
-	public bool Shown => ((Component)barParent.gameObject).activeSelf;
+	public bool Shown => barParent.gameObject.activeSelf;
 
 	/// <summary>
 	/// Small insets keep the handle inside the caps.

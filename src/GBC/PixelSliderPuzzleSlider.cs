@@ -37,7 +37,7 @@ public class PixelSliderPuzzleSlider : SliderPuzzleSlider
 	{
 		attackText.SetText(sliderInfo.cardInfo.Attack.ToString());
 		healthText.SetText(sliderInfo.cardInfo.Health.ToString());
-		abilityIcons.DisplayAbilities(sliderInfo.cardInfo.Abilities);
+		abilityIcons.DisplayAbilities(sliderInfo.cardInfo.Abilities, null);
 		((Component)this).GetComponent<SpriteRenderer>().sprite = (sliderInfo.positionLocked ? lockedSprite : defaultSprite);
 		((Component)moveUpInteractable).gameObject.SetActive(!sliderInfo.positionLocked);
 		((Component)moveDownInteractable).gameObject.SetActive(!sliderInfo.positionLocked);

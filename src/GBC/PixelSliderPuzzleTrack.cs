@@ -12,7 +12,7 @@ public class PixelSliderPuzzleTrack : SliderPuzzleTrack
 		PixelSliderPuzzleSlider[] componentsInChildren = ((Component)this).GetComponentsInChildren<PixelSliderPuzzleSlider>(true);
 		for (int i = 0; i < componentsInChildren.Length; i++)
 		{
-			MoveSliderToPosition(componentsInChildren[i], i, instant: true);
+			MoveSliderToPosition(componentsInChildren[i], i, immediate: true);
 		}
 	}
 }

@@ -256,7 +256,7 @@ public class ShopUI : GBCUIWindow
 			{
 				((Component)currencyNumeral).gameObject.SetActive(false);
 			};
-			CustomCoroutine.FlickerSequence(showCurrency, hideCurrency, forceActive: false, queue: true, 0.1f, 3, delegate
+			CustomCoroutine.FlickerSequence(showCurrency, hideCurrency, startOn: false, endOn: true, 0.1f, 3, delegate
 			{
 				flashingFoils = false;
 			});

@@ -70,7 +70,7 @@ public class SingleCardGainUI : GBCUIWindow
 	{
 		// Collected before the confirmation message is shown.
 		SaveManager.SaveFile.CollectGBCCard(currentCard);
-		yield return Singleton<TextBox>.Instance.ShowUntilInput("The card was added to your collection.", (TextBox.Style)currentCard.temple, null, TextBox.ScreenPosition.ForceBottom, 0f, showSkip: true, speakOnce: false, null, AdjustAudioVolume);
+		yield return Singleton<TextBox>.Instance.ShowUntilInput("The card was added to your collection.", (TextBox.Style)currentCard.temple, null, TextBox.ScreenPosition.ForceBottom, 0f, hideAfter: true, speakOnce: false, null, AdjustAudioVolume);
 	}
 
 	protected override void OnHideEnd()

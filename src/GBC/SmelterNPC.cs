@@ -90,7 +90,7 @@ namespace GBC
 
             bodyRider.transform.position = closestToBody.transform.position;
             mover.Riders.Remove(closestToBody);
-            Destroy(closestToBody);
+            Destroy(closestToBody.gameObject);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace GBC
             // The visuals update before the subclass callback runs.
             ShowActiveTab(tabIndex);
             OnTabSelected(tabIndex);
-            MenuController.PlayMenuCrunchSound(resetPitch: true);
+            MenuController.PlayMenuCrunchSound(loud: true);
         }
     }
 }

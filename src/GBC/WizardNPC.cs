@@ -54,8 +54,8 @@ namespace GBC
                 unlockDoorDialogueId,
                 style: TextBox.Style.Magic,
                 speaker: speaker,
-                posOverride: TextBox.ScreenPosition.OppositeOfPlayer,
-                initialPause: true);
+                screenPosition: TextBox.ScreenPosition.OppositeOfPlayer,
+                adjustAudioVolume: true);
 
             yield return new WaitForSeconds(0.25f);
             stairsDoor.SetOpen(true);

@@ -16,9 +16,13 @@ namespace UnityEngine
 
         public float time { get; set; }
 
+        public bool loop { get; set; }
+
         public float reverbZoneMix { get; set; } = 1f;
 
         public float dopplerLevel { get; set; } = 1f;
+
+        public float spatialBlend { get; set; }
 
         public bool isPlaying { get; private set; }
 
