@@ -81,6 +81,20 @@ namespace DiskCardGame
 			yield break;
 		}
 
+		/// <summary>
+		/// Lets go of any hooked card before the behaviour is removed.
+		/// </summary>
+		public override IEnumerator CleanUpAndDestroy()
+		{
+			if (this.targetSlot != null && this.targetSlot.Card != null)
+			{
+				this.targetSlot.Card.Status.anglerHooked = false;
+			}
+			this.targetSlot = null;
+			yield return base.CleanUpAndDestroy();
+			yield break;
+		}
+
 		private CardSlot targetSlot;
 
 		/// <summary>
