@@ -209,7 +209,8 @@ namespace UnityEngine
         {
             ContractResolver = new FieldResolver(),
             Converters = { new ObjectReferenceConverter() },
-            ObjectCreationHandling = ObjectCreationHandling.Replace
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            TypeNameHandling = TypeNameHandling.Auto
         };
 
         // Fills the fields the engine would serialize: public ones and those marked [SerializeField].
