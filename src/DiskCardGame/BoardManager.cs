@@ -494,6 +494,11 @@ namespace DiskCardGame
             {
                 card.Slot.Card = null;
             }
+            // A dying card still in the slot lets go of it, so its death does not empty the slot.
+            if (slot.Card != null && slot.Card != card)
+            {
+                slot.Card.Slot = null;
+            }
             card.Slot = slot;
             slot.Card = card;
             card.transform.SetParent(slot.transform, true);

@@ -162,6 +162,11 @@ namespace UnityEngine
         {
             string file = FindFile(path);
             string name = Path.GetFileName(path);
+            // An asset asked for by an abstract type (a node in a graph) names its own type in a root "$type".
+            if (file != null && type.IsAbstract && file.EndsWith(".json", StringComparison.OrdinalIgnoreCase) && Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["$type"] is Newtonsoft.Json.Linq.JToken stated)
+            {
+                type = Type.GetType((string)stated, false) ?? type;
+            }
             if (file != null && (type == typeof(TextAsset) || type == typeof(Object)))
             {
                 return new TextAsset(File.ReadAllBytes(file)) { name = name };

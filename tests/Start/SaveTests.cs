@@ -2,20 +2,23 @@ using System.IO;
 using DiskCardGame;
 using Xunit;
 
-public class SaveTests : EngineTest
+namespace Tests.Start
 {
-    [Fact]
-    public void SaveFileRoundTripsAndKeepsABackupOfThePreviousSave()
+    public class SaveTests : EngineTest
     {
-        SaveManager.SaveFile.currentScene = "Part1_Cabin";
-        SaveManager.SaveToFile(false);
-        SaveManager.SaveFile.currentScene = "Part3_Cabin";
-        SaveManager.SaveToFile(false);
+        [Fact]
+        public void SaveFileRoundTripsAndKeepsABackupOfThePreviousSave()
+        {
+            SaveManager.SaveFile.currentScene = "Part1_Cabin";
+            SaveManager.SaveToFile(false);
+            SaveManager.SaveFile.currentScene = "Part3_Cabin";
+            SaveManager.SaveToFile(false);
 
-        SaveManager.LoadFromFile();
+            SaveManager.LoadFromFile();
 
-        Assert.Equal("Part3_Cabin", SaveManager.SaveFile.currentScene);
-        string backup = Path.Combine(Path.GetDirectoryName(SaveManager.SaveFilePath), "SaveFile-Backup.gwsave");
-        Assert.Contains("Part1_Cabin", File.ReadAllText(backup));
+            Assert.Equal("Part3_Cabin", SaveManager.SaveFile.currentScene);
+            string backup = Path.Combine(Path.GetDirectoryName(SaveManager.SaveFilePath), "SaveFile-Backup.gwsave");
+            Assert.Contains("Part1_Cabin", File.ReadAllText(backup));
+        }
     }
 }

@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using DiskCardGame;
+using Tests.Battle;
+using UnityEngine;
+
+namespace Tests.Bosses
+{
+    /// <summary>
+    /// The cabin table of a Part 1 run as a boss battle finds it: the battle scene, plus the host
+    /// across the table (arms, face, eyes, olive branch), the player's candles, camera effects,
+    /// the UI effects layer, and the prefabs a boss loads (skull, masks, table scenery).
+    /// </summary>
+    public class BossTable
+    {
+        public BattleScene Scene;
+        public LeshyAnimationController Leshy;
+        public CandleHolder Candles;
+        public CameraEffects CameraFx;
+        public GameObject Fog;
+        public GameObject FogPlane;
+
+        public static readonly string[] SCENERY = new string[]
+        {
+            "ForestTableEffects", "WoodcarverTableEffects", "KnivesTableEffects", "CratesTableEffects",
+            "LightQuadTableEffect", "MoonTableEffects", "NetworkTableEffects", "PhotographerDrone",
+            "PhotographerRingsEffect", "MaskOrbiter"
+        };
+
+        /// <summary>
+        /// Every mechanic learned, so the opponent plays with a queue and no tutorial lines wait.
+        /// </summary>
+        public static void LearnAllMechanics()
+        {
+            foreach (MechanicsConcept concept in Enum.GetValues(typeof(MechanicsConcept)))
+            {
+                ProgressionData.SetMechanicLearned(concept);
+            }
+        }
+
+        public static BossTable Build(Action<BossTable> extra = null)
+        {
+            BossTable t = new BossTable();
+            t.Scene = BattleScene.Build(s =>
+            {
+                t.Scene = s;
+                t.BuildPrefabs();
+                t.BuildUI();
+                t.BuildLeshy();
+                t.BuildCandles();
+                t.BuildCameraEffects();
+                t.BuildRoom();
+                extra?.Invoke(t);
+            });
+            return t;
+        }
+
+        /// <summary>
+        /// A boss node as the map makes it: boss type and the sequencer id named after it.
+        /// </summary>
+        public static BossBattleNodeData BossNode(Opponent.Type boss, int difficulty = 0)
+        {
+            BossBattleNodeData node = new BossBattleNodeData();
+            node.bossType = boss;
+            node.specialBattleId = BossBattleSequencer.GetSequencerIdForBoss(boss);
+            node.difficulty = difficulty;
+            return node;
+        }
+
+        /// <summary>
+        /// Presses Select each frame until the condition holds, so lines waiting for input go on.
+        /// </summary>
+        public static bool RunClickingThrough(Func<bool> condition, int maxFrames = 6000)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (condition())
+                {
+                    return true;
+                }
+                if (i % 4 == 0)
+                {
+                    Input.TapKey(KeyCode.Return);
+                }
+                EngineHost.RunFrame();
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// RunClickingThrough that fails with the first engine error when the condition never holds.
+        /// </summary>
+        public static void Until(Func<bool> condition, int maxFrames = 6000)
+        {
+            if (!RunClickingThrough(condition, maxFrames))
+            {
+                TurnManager turns = UnityEngine.Object.FindObjectOfType<TurnManager>();
+                string state = turns == null ? "" : " turn " + turns.TurnNumber + " phase " + turns.PlayerPhase + " playerTurn " + turns.IsPlayerTurn + " setup " + turns.IsSetupPhase + " ended " + turns.GameEnded
+                    + (turns.Opponent != null ? " lives " + turns.Opponent.NumLives : "") + " balance " + Singleton<LifeManager>.Instance?.Balance + " text '" + (Singleton<TextDisplayer>.Instance != null && Singleton<TextDisplayer>.Instance.Displaying ? Get<UnityEngine.UI.Text>(Singleton<TextDisplayer>.Instance, "textMesh").text : "") + "'";
+                throw new Xunit.Sdk.XunitException("condition not met" + state + (EngineHost.Errors.Count > 0 ? ": " + EngineHost.Errors[0] : ""));
+            }
+        }
+
+        private static T Get<T>(object target, string field)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    return (T)f.GetValue(target);
+                }
+            }
+            return default(T);
+        }
+
+        public static GameObject Obj(string name, Transform parent = null)
+        {
+            GameObject go = new GameObject(name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            return go;
+        }
+
+        private static T Child<T>(string name, Transform parent) where T : Component
+        {
+            return Obj(name, parent).AddComponent<T>();
+        }
+
+        private void BuildPrefabs()
+        {
+            GameObject skull = Obj("BossSkull");
+            BossSkull bossSkull = skull.AddComponent<BossSkull>();
+            List<Animator> flames = new List<Animator>();
+            List<GameObject> smoke = new List<GameObject>();
+            for (int i = 0; i < 2; i++)
+            {
+                flames.Add(Child<Animator>("Flame" + i, skull.transform));
+                GameObject s = Obj("Smoke" + i, skull.transform);
+                s.SetActive(false);
+                smoke.Add(s);
+            }
+            BattleScene.SetField(bossSkull, "anim", skull.AddComponent<Animator>());
+            BattleScene.SetField(bossSkull, "candleFlames", flames);
+            BattleScene.SetField(bossSkull, "candleSmoke", smoke);
+            Light light = Child<Light>("Light", skull.transform);
+            light.intensity = 3f;
+            BattleScene.SetField(bossSkull, "light", light);
+            BattleScene.SetField(bossSkull, "handAnim", Child<Animator>("Hand", skull.transform));
+            BattleScene.SetField(bossSkull, "handCandle", Child<Animator>("HandCandle", skull.transform));
+            Resources.Register("Prefabs/CardBattle/BossSkull", EngineHost.MakePrefab(skull));
+
+            foreach (LeshyAnimationController.Mask mask in Enum.GetValues(typeof(LeshyAnimationController.Mask)))
+            {
+                Resources.Register("Prefabs/Opponents/Leshy/Masks/Mask" + mask, EngineHost.MakePrefab(Obj("Mask" + mask)));
+            }
+            foreach (string id in SCENERY)
+            {
+                Resources.Register("Prefabs/Environment/TableEffects/" + id, EngineHost.MakePrefab(Obj(id)));
+            }
+        }
+
+        private void BuildUI()
+        {
+            if (UnityEngine.Object.FindObjectOfType<UIManager>() != null)
+            {
+                return;
+            }
+            GameObject ui = Obj("UIManager");
+            UIManager manager = ui.AddComponent<UIManager>();
+            foreach (string side in new[] { "controlsHintRight", "controlsHintLeft" })
+            {
+                Animator hint = Child<Animator>(side, ui.transform);
+                hint.gameObject.AddComponent<SpriteRenderer>();
+                hint.gameObject.AddComponent<AnimatingSprite>();
+                BattleScene.SetField(manager, side, hint);
+            }
+            GameObject layer = Obj("ScreenEffects", ui.transform);
+            layer.AddComponent<ScreenEffectsLayer>();
+            EyelidMaskEffect eyelids = Child<EyelidMaskEffect>("Eyelids", layer.transform);
+            BattleScene.SetField(eyelids, "maskRenderer", eyelids.gameObject.AddComponent<MeshRenderer>());
+            ScreenColorEffect color = Child<ScreenColorEffect>("Color", layer.transform);
+            BattleScene.SetField(color, "colorRenderer", color.gameObject.AddComponent<SpriteRenderer>());
+        }
+
+        private void BuildLeshy()
+        {
+            GameObject leshy = Obj("Leshy");
+            Leshy = leshy.AddComponent<LeshyAnimationController>();
+            Animator head = Child<Animator>("Head", leshy.transform);
+            BattleScene.SetField(Leshy, "headAnim", head);
+            BattleScene.SetField(Leshy, "bodyParent", leshy.transform);
+            BattleScene.SetField(Leshy, "leftArm", MakeArm("LeftArm", leshy.transform));
+            BattleScene.SetField(Leshy, "rightArm", MakeArm("RightArm", leshy.transform));
+            BattleScene.SetField(Leshy, "faceParent", Obj("Face", head.transform).transform);
+            GameObject bonelord = Obj("BonelordMask", head.transform);
+            bonelord.SetActive(false);
+            BattleScene.SetField(Leshy, "bonelordMask", bonelord);
+            BattleScene.SetField(Leshy, "eyesAnim", Child<Animator>("Eyes", head.transform));
+            BattleScene.SetField(Leshy, "eyesRenderer", Child<MeshRenderer>("EyesRenderer", head.transform));
+            BattleScene.SetField(Leshy, "hairRenderer", Child<MeshRenderer>("Hair", head.transform));
+            BattleScene.SetField(Leshy, "heldObjectParents", new List<Transform> { Obj("HeldObjects", leshy.transform).transform });
+            GameObject branch = Obj("OliveBranch", leshy.transform);
+            branch.AddComponent<BoxCollider>();
+            BattleScene.SetField(Leshy, "oliveBranch", branch.AddComponent<HighlightedInteractable>());
+        }
+
+        private static LeshyAnimationController.Arm MakeArm(string name, Transform parent)
+        {
+            GameObject armObj = Obj(name, parent);
+            LeshyAnimationController.Arm arm = armObj.AddComponent<LeshyAnimationController.Arm>();
+            BattleScene.SetField(arm, "anim", armObj.AddComponent<Animator>());
+            GameObject hand = Obj("Hand", armObj.transform);
+            hand.AddComponent<BoxCollider>();
+            BattleScene.SetField(arm, "hand", hand.AddComponent<HighlightedInteractable>());
+            armObj.SetActive(false);
+            return arm;
+        }
+
+        private void BuildCandles()
+        {
+            GameObject holder = Obj("CandleHolder");
+            Candles = holder.AddComponent<CandleHolder>();
+            List<Animator> flames = new List<Animator>();
+            List<GameObject> smoke = new List<GameObject>();
+            for (int i = 0; i < 3; i++)
+            {
+                flames.Add(Child<Animator>("Flame" + i, holder.transform));
+                GameObject s = Obj("Smoke" + i, holder.transform);
+                s.SetActive(false);
+                smoke.Add(s);
+            }
+            BattleScene.SetField(Candles, "anim", holder.AddComponent<Animator>());
+            BattleScene.SetField(Candles, "flames", flames);
+            BattleScene.SetField(Candles, "smoke", smoke);
+            BattleScene.SetField(Candles, "extraCandle", Obj("ExtraCandle", holder.transform));
+        }
+
+        /// <summary>
+        /// The cabin around the table: its hanging lights and the table's dust and fog plane.
+        /// </summary>
+        private void BuildRoom()
+        {
+            if (UnityEngine.Object.FindObjectOfType<ExplorableAreaManager>() == null)
+            {
+                GameObject cabin = Obj("Cabin");
+                CabinManager manager = cabin.AddComponent<CabinManager>();
+                BattleScene.SetField(manager, "handLight", Child<Light>("HandLight", cabin.transform));
+                BattleScene.SetField(manager, "hangingLight", Child<Light>("HangingLight", cabin.transform));
+                BattleScene.SetField(manager, "hangingCardsLight", Child<Light>("HangingCardsLight", cabin.transform));
+            }
+            TableVisualEffectsManager effects = UnityEngine.Object.FindObjectOfType<TableVisualEffectsManager>();
+            BattleScene.SetField(effects, "table", Obj("Table", effects.transform).transform);
+            BattleScene.SetField(effects, "dustParticles", Child<ParticleSystem>("Dust", effects.transform));
+            FogPlane = Obj("FogPlane", effects.transform);
+            FogPlane.SetActive(false);
+            BattleScene.SetField(effects, "fogPlane", FogPlane);
+        }
+
+        private void BuildCameraEffects()
+        {
+            if (UnityEngine.Object.FindObjectOfType<CameraEffects>() != null)
+            {
+                CameraFx = UnityEngine.Object.FindObjectOfType<CameraEffects>();
+                return;
+            }
+            GameObject fx = Obj("CameraEffects", Scene.Views.CameraParent);
+            CameraFx = fx.AddComponent<CameraEffects>();
+            BattleScene.SetField(CameraFx, "fadeAnim", fx.AddComponent<Animator>());
+            Fog = Obj("Fog", fx.transform);
+            Fog.SetActive(false);
+            BattleScene.SetField(CameraFx, "fog", Fog);
+            BattleScene.SetField(CameraFx, "underwaterEffect", Obj("Underwater", fx.transform));
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using DiskCardGame;
+using Tests.Battle;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Bosses
+{
+    public class Part1BossTests : EngineTest
+    {
+        private BossTable StartProspector()
+        {
+            BossTable.LearnAllMechanics();
+            BattleScene.SetDeck("Squirrel", "Squirrel", "Squirrel", "Squirrel", "Squirrel");
+            BossTable table = BossTable.Build();
+            table.Scene.StartBattle(BossTable.BossNode(Opponent.Type.ProspectorBoss), false);
+            BossTable.Until(() => table.Scene.PlayerCanAct);
+            return table;
+        }
+
+        [Fact]
+        public void ProspectorSnuffsACandleLosesALifeToPhaseTwoAndRefillsLivesWhenBeaten()
+        {
+            BossTable table = StartProspector();
+            BattleScene scene = table.Scene;
+
+            Assert.Equal(1, RunState.Run.playerLives);
+            Assert.NotNull(scene.HandCard("Smoke"));
+            Assert.Equal("Boulder", scene.PlayerSlots[3].Card.Info.name);
+            Assert.Equal(2, scene.Turns.Opponent.NumLives);
+
+            scene.PutCard("Grizzly", scene.PlayerSlots[0]);
+            scene.RingBell();
+            BossTable.Until(() => scene.Turns.Opponent.NumLives == 1 && scene.Turns.IsPlayerDrawPhase);
+            BossSkull skull = scene.Turns.Opponent.GetComponentInChildren<BossSkull>();
+            Assert.Equal(2f, skull.Light.intensity);
+            Assert.True(Get<System.Collections.Generic.List<GameObject>>(skull, "candleSmoke")[1].activeSelf);
+            scene.DrawFrom(scene.Pile);
+            Assert.Equal("PeltGolden", scene.PlayerSlots[0].Card.Info.name);
+
+            scene.PutCard("Grizzly", scene.PlayerSlots[1]);
+            scene.RingBell();
+            BossTable.Until(() => scene.Turns.GameEnded);
+
+            Assert.True(scene.Turns.PlayerWon);
+            Assert.Equal(RunState.Run.maxPlayerLives, RunState.Run.playerLives);
+            Assert.True(StoryEventsData.EventCompleted(StoryEvent.ProspectorDefeated));
+            Assert.IsType<ChooseRareCardNodeData>(typeof(TurnManager).GetProperty("PostBattleSpecialNode").GetGetMethod(true).Invoke(scene.Turns, null));
+            Assert.Null(Object.FindObjectOfType<BossSkull>());
+            AssertNoEngineErrors();
+        }
+    }
+}

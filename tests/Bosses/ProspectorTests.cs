@@ -1,0 +1,100 @@
+using DiskCardGame;
+using Tests.Battle;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Bosses
+{
+    public class ProspectorTests : EngineTest
+    {
+        public override void Dispose()
+        {
+            ScriptDefines.SPECIAL_TRAILER_BUILD = false;
+            base.Dispose();
+        }
+
+        private static BossTable Start(bool untilMainPhase = true)
+        {
+            BossTable.LearnAllMechanics();
+            BattleScene.SetDeck("Squirrel", "Squirrel", "Squirrel", "Squirrel", "Squirrel");
+            BossTable table = BossTable.Build();
+            table.Scene.StartBattle(BossTable.BossNode(Opponent.Type.ProspectorBoss), false);
+            if (untilMainPhase)
+            {
+                BossTable.Until(() => table.Scene.PlayerCanAct);
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// The plan is built at difficulty 5 plus the run's modifier, one more until the tutorial
+        /// run is done; the first card of the plan turns into a Bloodhound from difficulty 6.
+        /// </summary>
+        [Theory]
+        [InlineData(false, 0, "Bloodhound")]
+        [InlineData(true, 0, "Coyote")]
+        [InlineData(true, 1, "Bloodhound")]
+        public void DifficultyIsFivePlusModifierPlusOneBeforeTheTutorialRunIsDone(bool tutorialDone, int modifier, string firstCard)
+        {
+            if (tutorialDone)
+            {
+                StoryEventsData.SetEventCompleted(StoryEvent.TutorialRunCompleted, false, true);
+            }
+            RunState.Run.difficultyModifier = modifier;
+            BossTable table = Start();
+
+            Assert.Equal(firstCard, table.Scene.Turns.Opponent.Queue[0].Info.name);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void AnOpponentBloodhoundAttackingCallsGitEmOnce()
+        {
+            BossTable table = Start();
+            BattleScene scene = table.Scene;
+            int shown = 0;
+            string lastText = "";
+            scene.RingBell();
+            for (int i = 0; i < 3000 && !scene.Turns.GameEnded; i++)
+            {
+                string text = scene.Text.Displaying ? Object.FindObjectOfType<TextDisplayer>().GetComponentInChildren<UnityEngine.UI.Text>(true).text : "";
+                if (text == "GIT 'EM!" && lastText != text)
+                {
+                    shown++;
+                }
+                lastText = text;
+                if (scene.Turns.IsPlayerDrawPhase)
+                {
+                    scene.DrawFrom(scene.Pile);
+                    scene.RingBell();
+                }
+                EngineHost.RunFrame();
+            }
+
+            Assert.True(scene.Turns.GameEnded);
+            Assert.False(scene.Turns.PlayerWon);
+            Assert.Equal(1, shown);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void TrailerBuildDealsTheTalkingStoatAndKeyDDeletesTheStoatCard()
+        {
+            ScriptDefines.SPECIAL_TRAILER_BUILD = true;
+            BossTable table = Start(false);
+            BattleScene scene = table.Scene;
+            GameObject stoat = null;
+            EngineHost.Build(() => stoat = new GameObject("Card (Stoat)"));
+            BossTable.Until(() => scene.HandCard("Stoat_Talking") != null);
+
+            EngineHost.RunSeconds(5f);
+            Assert.False(scene.PlayerCanAct);
+            Assert.True(stoat != null);
+            Input.TapKey(KeyCode.D);
+            EngineHost.RunFrames(3);
+
+            Assert.True(stoat == null);
+            AssertNoEngineErrors();
+        }
+    }
+}

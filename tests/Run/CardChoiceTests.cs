@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using DiskCardGame;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests.Run
+{
+    public class CardChoiceTests : RunTest
+    {
+        private readonly ITestOutputHelper output;
+
+        public CardChoiceTests(ITestOutputHelper output)
+        {
+            this.output = output;
+            MapTravelTests.StartPostTutorialRun();
+        }
+
+        [Fact]
+        public void ChoiceNodeOffersThreeCardsAndThePickedOneJoinsTheDeck()
+        {
+            TableScene scene = TableScene.Build();
+            scene.RunUntilBackOnMap();
+            int deckSize = RunState.DeckList.Count;
+
+            scene.StartNode(new CardChoicesNodeData());
+            EngineHost.RunUntil(() => scene.CardChoices.GetComponentsInChildren<SelectableCard>().Length == 3 && scene.CardChoices.GetComponentInChildren<SelectableCard>().Enabled, 600);
+            SelectableCard[] offered = scene.CardChoices.GetComponentsInChildren<SelectableCard>();
+            Assert.Equal(3, offered.Length);
+            string picked = offered[1].Info.name;
+            scene.Click(offered[1]);
+            scene.RunUntilBackOnMap();
+            foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
+
+            Assert.Equal(deckSize + 1, RunState.DeckList.Count);
+            Assert.Equal(picked, RunState.DeckList[deckSize].name);
+            Assert.True(ProgressionData.LearnedMechanic(MechanicsConcept.CardChoice));
+            Assert.Equal(GameState.Map, scene.Flow.CurrentGameState);
+            AssertNoEngineErrors();
+        }
+    }
+}

@@ -1,0 +1,144 @@
+using DiskCardGame;
+using GBC;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Start
+{
+    /// <summary>
+    /// The pause menu of a pixel scene: its own menu of cards and cursor under a parent shown while paused, a close
+    /// button and the last-saved text.
+    /// </summary>
+    public class PauseMenuTests : EngineTest
+    {
+        private GBCPauseMenu pause;
+        private GameObject menuParent;
+        private MenuController menu;
+        private InteractionCursor mainCursor;
+        private GenericMainInputInteractable closeButton;
+        private PixelText lastSaved;
+
+        public PauseMenuTests()
+        {
+            SetStatic(typeof(GameOptions), "optionsData", null);
+            StartScreenController.startedGame = false;
+            EngineHost.Build(() =>
+            {
+                GameObject cam = StartScene.Obj("Camera", null);
+                cam.tag = "MainCamera";
+                mainCursor = StartScene.BuildCursor(cam.AddComponent<Camera>());
+                Set(cam.AddComponent<DiskCardGame.CameraEffects>(), "fadeAnim", cam.AddComponent<Animator>());
+                StartScene.Obj("GamepadInput", null).AddComponent<GamepadInputHandler>();
+
+                GameObject obj = StartScene.Obj("PauseMenu", null);
+                pause = obj.AddComponent<GBCPauseMenu>();
+                menuParent = StartScene.Obj("Menu", obj.transform, false);
+                InteractionCursor2D pauseCursor = StartScene.BuildCursor(cam.GetComponent<Camera>());
+                pauseCursor.transform.SetParent(menuParent.transform, false);
+                menu = StartScene.BuildMenu(StartScene.Obj("Cards", menuParent.transform), pauseCursor, new (string, MenuAction, StoryEvent?)[]
+                {
+                    ("Return", MenuAction.ReturnToStartMenu, null),
+                    ("Options", MenuAction.Options, null),
+                }, StartScene.Obj("Options", menuParent.transform, false));
+                Set(menu, "screenshake", false);
+                closeButton = StartScene.Obj("Close", menuParent.transform).AddComponent<GenericMainInputInteractable>();
+                closeButton.gameObject.AddComponent<BoxCollider2D>();
+                lastSaved = StartScene.Text("LastSaved", menuParent.transform);
+                Set(pause, "menuParent", menuParent);
+                Set(pause, "menuController", menu);
+                Set(pause, "closeMenuInteractable", closeButton);
+                Set(pause, "pauseCursor", pauseCursor);
+                Set(pause, "screenLines", StartScene.Obj("ScreenLines", menuParent.transform).AddComponent<SpriteRenderer>());
+                Set(pause, "lastSavedText", lastSaved);
+                Set(pause, "lastSavedTextShadow", StartScene.Text("LastSavedShadow", menuParent.transform));
+            });
+            EngineHost.RunFrame();
+        }
+
+        public override void Dispose()
+        {
+            PauseMenu.pausingDisabled = false;
+            FrameLoopManager.Instance.SetIterationDisabled(false);
+            base.Dispose();
+        }
+
+        [Fact]
+        public void MenuKeyPausesTheGameWithTheLastSavedTimeAndCancelResumesIt()
+        {
+            SaveManager.SaveToFile(false);
+            Input.TapKey(KeyCode.Escape);
+            EngineHost.RunFrame();
+
+            Assert.True(pause.Paused);
+            Assert.True(menuParent.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(FrameLoopManager.Instance.IterationDisabled);
+            Assert.Equal("LAST SAVED 1 SECOND AGO", lastSaved.Text);
+            EngineHost.RunSeconds(0.25f);
+            Assert.Equal(1f, Get<InteractionCursor>(pause, "pauseCursor").transform.localScale.x);
+
+            Input.TapKey(KeyCode.Backspace);
+            EngineHost.RunFrame();
+            Assert.True(pause.Unpausing);
+            Assert.True(pause.Paused);
+            EngineHost.RunSeconds(0.1f);
+            Assert.False(pause.Paused);
+            Assert.False(menuParent.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(FrameLoopManager.Instance.IterationDisabled);
+            AssertNoEngineErrors();
+        }
+
+        [Theory]
+        [InlineData(true, false)]
+        [InlineData(false, true)]
+        public void PausingIsBlockedWhileDisabledOrWhileTheCursorIsHidden(bool pausingDisabled, bool cursorHidden)
+        {
+            PauseMenu.pausingDisabled = pausingDisabled;
+            mainCursor.SetHidden(cursorHidden);
+
+            Input.TapKey(KeyCode.Tab);
+            EngineHost.RunFrames(2);
+
+            Assert.False(pause.Paused);
+            Assert.Equal(1f, Time.timeScale);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void TheCloseButtonResumesAndHidesWhileACardIsSlotted()
+        {
+            Input.TapKey(KeyCode.Escape);
+            EngineHost.RunFrame();
+            StartScene.Click(closeButton);
+            EngineHost.RunSeconds(0.1f);
+            Assert.False(pause.Paused);
+
+            Input.TapKey(KeyCode.Escape);
+            EngineHost.RunFrame();
+            menu.PlayMenuCardImmediate(Get<System.Collections.Generic.List<MenuCard>>(menu, "cards")[1]);
+            EngineHost.RunFrame();
+            Assert.False(closeButton.gameObject.activeSelf);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void ReturnCardLeavesThePauseForTheStartScreen()
+        {
+            StartScene.RegisterScenes();
+            Input.TapKey(KeyCode.Escape);
+            EngineHost.RunFrame();
+            MenuCard returnCard = Get<System.Collections.Generic.List<MenuCard>>(menu, "cards")[0];
+            EngineHost.RunSeconds(1.5f);
+
+            StartScene.Click(returnCard);
+            StartScene.Click(Get<MenuSlot>(menu, "menuSlot"));
+            Assert.True(EngineHost.RunUntil(() => SceneLoader.ActiveSceneName == SceneLoader.StartSceneName, 300));
+
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(FrameLoopManager.Instance.IterationDisabled);
+            Assert.True(StartScreenController.startedGame);
+            AssertNoEngineErrors();
+        }
+    }
+}
