@@ -75,7 +75,7 @@ namespace DiskCardGame
 
         /// <summary>
         /// Does nothing when screenshake is disabled in the options. The camera shakes in x and y
-        /// about its resting position.
+        /// about its resting position, on unscaled time so it also shows while the game is paused.
         /// </summary>
         public void Shake(float intensity, float duration)
         {
@@ -83,7 +83,7 @@ namespace DiskCardGame
             {
                 return;
             }
-            Tween.Shake(base.transform, this.defaultLocalPosition, new Vector3(intensity, intensity, 0f), duration, 0f, Tween.LoopType.None, null, null, false);
+            Tween.Shake(base.transform, this.defaultLocalPosition, new Vector3(intensity, intensity, 0f), duration, 0f, Tween.LoopType.None, null, null, true);
         }
 
         public void StopShake()

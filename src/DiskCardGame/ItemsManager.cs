@@ -128,7 +128,7 @@ namespace DiskCardGame
 			}
 		}
 
-		public void OnBattleEnd()
+		public virtual void OnBattleEnd()
 		{
 			if (this.hammerSlot != null && this.hammerSlot.Item != null)
 			{

@@ -76,6 +76,18 @@ namespace DiskCardGame
 			}
 		}
 
+		/// <summary>
+		/// The totem forgets which cards it has shown off, so the next battle shows them again.
+		/// </summary>
+		public override void OnBattleEnd()
+		{
+			base.OnBattleEnd();
+			foreach (Totem totem in this.Totems)
+			{
+				totem.TriggerReceiver.OnBattleEnd();
+			}
+		}
+
 		[SerializeField]
 		private TotemItemSlot totemSlot;
 	}

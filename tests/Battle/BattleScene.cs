@@ -35,6 +35,9 @@ namespace Tests.Battle
         public BoonsHandler Boons;
         public GlobalTriggerHandler Triggers;
         public TextDisplayer Text;
+        public Transform Table;
+        public CardRenderCamera RenderCamera;
+        public CardDisplayer3D Displayer;
         public GameObject CardPrefab;
         public GameObject GiantCardPrefab;
 
@@ -49,6 +52,7 @@ namespace Tests.Battle
             {
                 s.BuildPrefabs();
                 s.BuildCamera();
+                s.BuildCardRenderCamera();
                 s.BuildCursor();
                 s.BuildTable();
                 extra?.Invoke(s);
@@ -115,7 +119,7 @@ namespace Tests.Battle
 
         public bool RunUntilMainPhase(int maxFrames = 6000)
         {
-            return EngineHost.RunUntil(() => PlayerCanAct || Turns.GameEnded, maxFrames);
+            return RunUntil(() => PlayerCanAct || Turns.GameEnded, maxFrames);
         }
 
         /// <summary>
@@ -149,13 +153,13 @@ namespace Tests.Battle
                 Click(slot);
                 EngineHost.RunFrames(30);
             }
-            EngineHost.RunUntil(() => !Hand.ChoosingSlot, 600);
+            RunUntil(() => !Hand.ChoosingSlot, 600);
             Physics.PointerHit = null;
         }
 
         public void RingBell()
         {
-            EngineHost.RunUntil(() => Bell.Pressable, 600);
+            RunUntil(() => Bell.Pressable, 600);
             Click(Bell);
             Physics.PointerHit = null;
         }
@@ -168,7 +172,7 @@ namespace Tests.Battle
         {
             int turn = Turns.TurnNumber;
             RingBell();
-            EngineHost.RunUntil(() => Turns.GameEnded || (Turns.TurnNumber > turn && (PlayerCanAct || (Turns.IsPlayerDrawPhase && (Pile.Enabled || SidePile.Enabled)))), maxFrames);
+            RunUntil(() => Turns.GameEnded || (Turns.TurnNumber > turn && (PlayerCanAct || (Turns.IsPlayerDrawPhase && (Pile.Enabled || SidePile.Enabled)))), maxFrames);
             if (draw && Turns.IsPlayerDrawPhase)
             {
                 DrawFrom(Piles.Deck.CardsInDeck > 0 ? Pile : SidePile);
@@ -180,7 +184,7 @@ namespace Tests.Battle
         /// </summary>
         public void DrawFrom(CardPile pile)
         {
-            EngineHost.RunUntil(() => Turns.IsPlayerDrawPhase && pile.Enabled, 600);
+            RunUntil(() => Turns.IsPlayerDrawPhase && pile.Enabled, 600);
             Click(pile);
             Physics.PointerHit = null;
             RunUntilMainPhase();
@@ -212,7 +216,7 @@ namespace Tests.Battle
             modify?.Invoke(info);
             bool done = false;
             Board.StartCoroutine(Sequence());
-            EngineHost.RunUntil(() => done, 600);
+            RunUntil(() => done, 600);
             return slot.Card;
 
             System.Collections.IEnumerator Sequence()
@@ -229,7 +233,7 @@ namespace Tests.Battle
         {
             bool done = false;
             Turns.StartCoroutine(Wrap());
-            EngineHost.RunUntil(() => done, maxFrames);
+            RunUntil(() => done, maxFrames);
             if (!done)
             {
                 throw new TimeoutException("coroutine did not end");
@@ -240,6 +244,23 @@ namespace Tests.Battle
                 yield return routine;
                 done = true;
             }
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds, clicking through any line that waits for input
+        /// (as a player reading the dialogue does).
+        /// </summary>
+        public bool RunUntil(Func<bool> condition, int maxFrames = 6000)
+        {
+            int frame = 0;
+            return EngineHost.RunUntil(() =>
+            {
+                if (Text.Displaying && Text.CurrentAdvanceMode == TextDisplayer.MessageAdvanceMode.Input && frame++ % 4 == 0)
+                {
+                    Input.TapKey(KeyCode.Return);
+                }
+                return condition();
+            }, maxFrames);
         }
 
         public static void SetField(object target, string field, object value)
@@ -297,6 +318,7 @@ namespace Tests.Battle
             animObj.AddComponent<Animator>();
             PaperCardAnimationController anim = animObj.AddComponent<PaperCardAnimationController>();
             MeshRenderer cardBase = Child<MeshRenderer>("CardBase", animObj.transform);
+            cardBase.gameObject.AddComponent<PaperRenderStatsLayer>();
             SetField(anim, "cardRenderer", cardBase);
             SetField(anim, "sacrificeMarker", Obj("SacrificeMarker", animObj.transform));
             SetField(anim, "sacrificeHoverMarker", Obj("SacrificeHoverMarker", animObj.transform));
@@ -320,6 +342,81 @@ namespace Tests.Battle
             SetField(Views, "cameraParent", rig.transform);
             SetField(Views, "pixelCamera", cam);
             SetField(Views, "controller", controller);
+        }
+
+        /// <summary>
+        /// The shared snapshot camera with its card displayer (name, attack and health texts,
+        /// portrait, sigil and stat icons), and the live-render camera prefabs.
+        /// </summary>
+        private void BuildCardRenderCamera()
+        {
+            GameObject rig = Obj("CardRenderCamera");
+            RenderCamera = rig.AddComponent<CardRenderCamera>();
+            Displayer = MakeDisplayer(rig.transform);
+            SetField(RenderCamera, "cardDisplayer", Displayer);
+            SetField(RenderCamera, "snapshotRenderTexture", new RenderTexture(125, 190, 0));
+            SetField(RenderCamera, "snapshotEmissionRenderTexture", new RenderTexture(125, 190, 0));
+            SetField(RenderCamera, "liveRenderTexture", new RenderTexture(125, 190, 0));
+            SetField(RenderCamera, "liveEmissionRenderTexture", new RenderTexture(125, 190, 0));
+            SetField(RenderCamera, "giantLiveRenderTexture", new RenderTexture(250, 190, 0));
+            SetField(RenderCamera, "liveCardCameraPrefab", EngineHost.MakePrefab(MakeLiveCamera("LiveCardCamera")));
+            SetField(RenderCamera, "giantLiveCardCameraPrefab", EngineHost.MakePrefab(MakeLiveCamera("GiantLiveCardCamera")));
+        }
+
+        private static GameObject MakeLiveCamera(string name)
+        {
+            GameObject cam = Obj(name);
+            cam.AddComponent<Camera>();
+            Child<Camera>("EmissionRenderCamera", cam.transform);
+            MakeDisplayer(cam.transform);
+            return cam;
+        }
+
+        private static CardDisplayer3D MakeDisplayer(Transform parent)
+        {
+            GameObject obj = Obj("CardDisplayer", parent);
+            obj.AddComponent<MeshRenderer>();
+            CardDisplayer3D displayer = obj.AddComponent<CardDisplayer3D>();
+            foreach (string text in new[] { "nameText", "healthText", "attackText" })
+            {
+                GameObject textObj = Obj(text, obj.transform);
+                textObj.AddComponent<MeshRenderer>();
+                SetField(displayer, text, textObj.AddComponent<TMPro.TextMeshPro>());
+            }
+            SetField(displayer, "portraitRenderer", Child<SpriteRenderer>("Portrait", obj.transform));
+            SetField(displayer, "emissivePortraitRenderer", Child<SpriteRenderer>("EmissivePortrait", obj.transform));
+            SetField(displayer, "decalRenderers", new List<Renderer> { Child<MeshRenderer>("Decal", obj.transform) });
+            SetField(displayer, "tribeIconRenderers", new List<SpriteRenderer> { Child<SpriteRenderer>("TribeIcon0", obj.transform), Child<SpriteRenderer>("TribeIcon1", obj.transform) });
+            SetField(displayer, "defaultCardBackground", new Texture2D());
+            CardAbilityIcons icons = Child<CardAbilityIcons>("AbilityIcons", obj.transform);
+            List<GameObject> groups = new List<GameObject>();
+            for (int i = 1; i <= 2; i++)
+            {
+                GameObject group = Obj("DefaultIcons_" + i, icons.transform);
+                for (int j = 0; j < i; j++)
+                {
+                    GameObject icon = Obj("Icon" + j, group.transform);
+                    icon.AddComponent<MeshRenderer>();
+                    icon.AddComponent<BoxCollider>();
+                    icon.AddComponent<AbilityIconInteractable>();
+                }
+                groups.Add(group);
+            }
+            SetField(icons, "defaultIconGroups", groups);
+            GameObject extra = Obj("ExtraIcon", icons.transform);
+            extra.AddComponent<MeshRenderer>();
+            extra.AddComponent<BoxCollider>();
+            SetField(icons, "extraIcons", new List<AbilityIconInteractable> { extra.AddComponent<AbilityIconInteractable>() });
+            CardStatIcons stats = Child<CardStatIcons>("StatIcons", obj.transform);
+            foreach (string field in new[] { "healthIconRenderer", "attackIconRenderer" })
+            {
+                GameObject icon = Obj(field, stats.transform);
+                MeshRenderer renderer = icon.AddComponent<MeshRenderer>();
+                icon.AddComponent<BoxCollider>();
+                icon.AddComponent<StatIconInteractable>();
+                SetField(stats, field, renderer);
+            }
+            return displayer;
         }
 
         private void BuildCursor()
@@ -356,8 +453,10 @@ namespace Tests.Battle
             Triggers = Obj("GlobalTriggerHandler").AddComponent<GlobalTriggerHandler>();
             Boons = Obj("BoonsHandler").AddComponent<BoonsHandler>();
             Obj("ItemsManager").AddComponent<Part1ItemsManager>();
-            Obj("TableVisualEffectsManager").AddComponent<TableVisualEffectsManager>();
+            Table = Obj("Table").transform;
+            SetField(Obj("TableVisualEffectsManager").AddComponent<TableVisualEffectsManager>(), "table", Table);
             BuildTextDisplayer();
+            BuildUI();
 
             GameObject spawnerObj = Obj("CardSpawner");
             Spawner = spawnerObj.AddComponent<CardSpawner>();
@@ -407,6 +506,21 @@ namespace Tests.Battle
             return arm;
         }
 
+        private void BuildUI()
+        {
+            GameObject uiObj = Obj("UIManager");
+            UIManager ui = uiObj.AddComponent<UIManager>();
+            Animator right = Child<Animator>("ControlsHintRight", uiObj.transform);
+            right.gameObject.AddComponent<AnimatingSprite>();
+            Animator left = Child<Animator>("ControlsHintLeft", uiObj.transform);
+            left.gameObject.AddComponent<AnimatingSprite>();
+            SetField(ui, "controlsHintRight", right);
+            SetField(ui, "controlsHintLeft", left);
+            ScreenEffectsLayer effects = Child<ScreenEffectsLayer>("Effects", uiObj.transform);
+            EyelidMaskEffect eyelids = Child<EyelidMaskEffect>("EyelidMask", effects.transform);
+            SetField(eyelids, "maskRenderer", eyelids.gameObject.AddComponent<MeshRenderer>());
+        }
+
         private void BuildTextDisplayer()
         {
             GameObject textObj = Obj("TextDisplayer");
@@ -426,7 +540,7 @@ namespace Tests.Battle
 
         private void BuildBoard()
         {
-            GameObject boardObj = Obj("Board");
+            GameObject boardObj = Obj("Board", Table);
             Board = boardObj.AddComponent<BoardManager3D>();
             for (int i = 0; i < 4; i++)
             {

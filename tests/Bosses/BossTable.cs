@@ -24,7 +24,7 @@ namespace Tests.Bosses
         {
             "ForestTableEffects", "WoodcarverTableEffects", "KnivesTableEffects", "CratesTableEffects",
             "LightQuadTableEffect", "MoonTableEffects", "NetworkTableEffects", "PhotographerDrone",
-            "PhotographerRingsEffect", "MaskOrbiter"
+            "PhotographerRingsEffect"
         };
 
         /// <summary>
@@ -50,6 +50,7 @@ namespace Tests.Bosses
                 t.BuildCandles();
                 t.BuildCameraEffects();
                 t.BuildRoom();
+                t.BuildVideoCamera();
                 extra?.Invoke(t);
             });
             return t;
@@ -135,7 +136,7 @@ namespace Tests.Bosses
             BossSkull bossSkull = skull.AddComponent<BossSkull>();
             List<Animator> flames = new List<Animator>();
             List<GameObject> smoke = new List<GameObject>();
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < 3; i++)
             {
                 flames.Add(Child<Animator>("Flame" + i, skull.transform));
                 GameObject s = Obj("Smoke" + i, skull.transform);
@@ -158,31 +159,88 @@ namespace Tests.Bosses
             }
             foreach (string id in SCENERY)
             {
-                Resources.Register("Prefabs/Environment/TableEffects/" + id, EngineHost.MakePrefab(Obj(id)));
+                GameObject scenery = Obj(id);
+                scenery.AddComponent<Animation>();
+                Child<Light>("Light", scenery.transform);
+                Resources.Register("Prefabs/Environment/TableEffects/" + id, EngineHost.MakePrefab(scenery));
             }
+            GameObject orbiter = Obj("MaskOrbiter");
+            LeshyMaskOrbiter maskOrbiter = orbiter.AddComponent<LeshyMaskOrbiter>();
+            AutoRotate rotator = Child<AutoRotate>("Rotator", orbiter.transform);
+            List<Transform> maskParents = new List<Transform>();
+            for (int i = 0; i < 3; i++)
+            {
+                Transform parent = Obj("MaskParent" + i, rotator.transform).transform;
+                parent.localPosition = Quaternion.Euler(0f, -120f * i, 0f) * new Vector3(0f, 0f, -3f);
+                maskParents.Add(parent);
+            }
+            BattleScene.SetField(maskOrbiter, "maskParents", maskParents);
+            BattleScene.SetField(maskOrbiter, "rotator", rotator);
+            Resources.Register("Prefabs/Environment/TableEffects/MaskOrbiter", EngineHost.MakePrefab(orbiter));
+            Resources.Register("Prefabs/Cards/SelectableCard", EngineHost.MakePrefab(MakeSelectableCard("SelectableCard")));
         }
 
+        private static GameObject MakeSelectableCard(string name)
+        {
+            GameObject card = Obj(name);
+            card.AddComponent<BoxCollider>();
+            SelectableCard selectable = card.AddComponent<SelectableCard>();
+            GameObject animObj = Obj("Anim", card.transform);
+            BattleScene.SetField(selectable, "animationParent", animObj.transform);
+            animObj.AddComponent<Animator>();
+            PaperCardAnimationController anim = animObj.AddComponent<PaperCardAnimationController>();
+            BattleScene.SetField(anim, "cardRenderer", Child<MeshRenderer>("CardBase", animObj.transform));
+            BattleScene.SetField(anim, "sacrificeMarker", Obj("SacrificeMarker", animObj.transform));
+            BattleScene.SetField(anim, "sacrificeHoverMarker", Obj("SacrificeHoverMarker", animObj.transform));
+            BattleScene.SetField(anim, "damageParticles", Child<ParticleSystem>("DamageParticles", animObj.transform));
+            BattleScene.SetField(anim, "deathParticles", Obj("DeathParticles", animObj.transform));
+            BattleScene.SetField(anim, "damageMarks", Child<MeshRenderer>("DamageMarks", animObj.transform));
+            BattleScene.SetField(anim, "dustParticles", Obj("DustParticles", animObj.transform));
+            BattleScene.SetField(anim, "bloodCostParticles", Obj("BloodCostParticles", animObj.transform));
+            BattleScene.SetField(anim, "fishHookMarker", Child<MeshRenderer>("FishHookMarker", animObj.transform));
+            return card;
+        }
+
+        /// <summary>
+        /// The UI with its screen effects (eyelids, glitch, colour); effects the battle scene
+        /// already holds are kept.
+        /// </summary>
         private void BuildUI()
         {
-            if (UnityEngine.Object.FindObjectOfType<UIManager>() != null)
+            UIManager manager = UnityEngine.Object.FindObjectOfType<UIManager>();
+            if (manager == null)
             {
-                return;
+                GameObject ui = Obj("UIManager");
+                manager = ui.AddComponent<UIManager>();
+                foreach (string side in new[] { "controlsHintRight", "controlsHintLeft" })
+                {
+                    Animator hint = Child<Animator>(side, ui.transform);
+                    hint.gameObject.AddComponent<AnimatingSprite>();
+                    BattleScene.SetField(manager, side, hint);
+                }
             }
-            GameObject ui = Obj("UIManager");
-            UIManager manager = ui.AddComponent<UIManager>();
-            foreach (string side in new[] { "controlsHintRight", "controlsHintLeft" })
+            ScreenEffectsLayer layer = manager.GetComponentInChildren<ScreenEffectsLayer>(true);
+            if (layer == null)
             {
-                Animator hint = Child<Animator>(side, ui.transform);
-                hint.gameObject.AddComponent<SpriteRenderer>();
-                hint.gameObject.AddComponent<AnimatingSprite>();
-                BattleScene.SetField(manager, side, hint);
+                layer = Child<ScreenEffectsLayer>("ScreenEffects", manager.transform);
             }
-            GameObject layer = Obj("ScreenEffects", ui.transform);
-            layer.AddComponent<ScreenEffectsLayer>();
-            EyelidMaskEffect eyelids = Child<EyelidMaskEffect>("Eyelids", layer.transform);
-            BattleScene.SetField(eyelids, "maskRenderer", eyelids.gameObject.AddComponent<MeshRenderer>());
-            ScreenColorEffect color = Child<ScreenColorEffect>("Color", layer.transform);
-            BattleScene.SetField(color, "colorRenderer", color.gameObject.AddComponent<SpriteRenderer>());
+            if (layer.GetEffect<EyelidMaskEffect>() == null)
+            {
+                EyelidMaskEffect eyelids = Child<EyelidMaskEffect>("Eyelids", layer.transform);
+                BattleScene.SetField(eyelids, "maskRenderer", eyelids.gameObject.AddComponent<MeshRenderer>());
+            }
+            if (layer.GetEffect<ScreenGlitchEffect>() == null)
+            {
+                ScreenGlitchEffect glitch = Child<ScreenGlitchEffect>("Glitch", layer.transform);
+                GameObject overlay = Obj("GlitchOverlay", glitch.transform);
+                overlay.SetActive(false);
+                BattleScene.SetField(glitch, "glitchOverlay", overlay);
+            }
+            if (layer.GetEffect<ScreenColorEffect>() == null)
+            {
+                ScreenColorEffect color = Child<ScreenColorEffect>("Color", layer.transform);
+                BattleScene.SetField(color, "colorRenderer", color.gameObject.AddComponent<SpriteRenderer>());
+            }
         }
 
         private void BuildLeshy()
@@ -239,6 +297,41 @@ namespace Tests.Bosses
         }
 
         /// <summary>
+        /// The player's video camera, whose animations a demo's end plays.
+        /// </summary>
+        private void BuildVideoCamera()
+        {
+            if (UnityEngine.Object.FindObjectOfType<VideoCameraRig>() != null)
+            {
+                return;
+            }
+            GameObject obj = Obj("VideoCameraRig");
+            VideoCameraRig rig = obj.AddComponent<VideoCameraRig>();
+            BattleScene.SetField(rig, "mainAnim", obj.AddComponent<Animator>());
+            foreach (string field in new[] { "recordingParent", "footagePlayerParent", "logoScreenParent", "batteryChargedScreenParent", "newMemoryCardScreenParent", "batteryUI" })
+            {
+                GameObject part = Obj(field, obj.transform);
+                part.SetActive(false);
+                BattleScene.SetField(rig, field, part);
+            }
+            GameObject footage = Obj("FootageMenu", obj.transform);
+            footage.SetActive(false);
+            BattleScene.SetField(rig, "footageMenu", footage.AddComponent<VideoFootageMenu>());
+            GameObject chapters = Obj("ChapterSelect", obj.transform);
+            chapters.SetActive(false);
+            BattleScene.SetField(rig, "chapterSelectMenu", chapters.AddComponent<ChapterSelectMenu>());
+        }
+
+        /// <summary>
+        /// Five damage onto the opponent's side of the scales during the player's turn, as a card
+        /// effect would deal it: the turn ends and the opponent loses a life.
+        /// </summary>
+        public void DamageOpponent(int damage = 5)
+        {
+            Scene.Run(Singleton<LifeManager>.Instance.ShowDamageSequence(damage, damage, false));
+        }
+
+        /// <summary>
         /// The cabin around the table: its hanging lights and the table's dust and fog plane.
         /// </summary>
         private void BuildRoom()
@@ -250,9 +343,13 @@ namespace Tests.Bosses
                 BattleScene.SetField(manager, "handLight", Child<Light>("HandLight", cabin.transform));
                 BattleScene.SetField(manager, "hangingLight", Child<Light>("HangingLight", cabin.transform));
                 BattleScene.SetField(manager, "hangingCardsLight", Child<Light>("HangingCardsLight", cabin.transform));
+                BattleScene.SetField(manager, "westWall", Obj("WestWall", cabin.transform));
             }
             TableVisualEffectsManager effects = UnityEngine.Object.FindObjectOfType<TableVisualEffectsManager>();
-            BattleScene.SetField(effects, "table", Obj("Table", effects.transform).transform);
+            if (Scene.Table == null)
+            {
+                BattleScene.SetField(effects, "table", Obj("Table", effects.transform).transform);
+            }
             BattleScene.SetField(effects, "dustParticles", Child<ParticleSystem>("Dust", effects.transform));
             FogPlane = Obj("FogPlane", effects.transform);
             FogPlane.SetActive(false);

@@ -106,8 +106,15 @@ namespace Tests.Holo
             Set(new GameObject("TableRuleBook").AddComponent<TableRuleBook>(), "anim", new GameObject("anim").AddComponent<Animator>());
             BuildRuleBook();
             BuildCameraRig();
+            BuildUI();
             BuildFactory();
             BuildMap();
+            GameObject cuff = new GameObject("HandcuffArm");
+            HandcuffArmAnimationController cuffArm = cuff.AddComponent<HandcuffArmAnimationController>();
+            GameObject arm = Child(cuff, "Arm");
+            Set(cuffArm, "armObject", arm);
+            Set(cuffArm, "anim", arm.AddComponent<Animator>());
+            arm.SetActive(false);
         }
 
         private InteractionCursor BuildCursor(Camera camera)
@@ -178,10 +185,7 @@ namespace Tests.Holo
                 P03AnimationController.Face face = (P03AnimationController.Face)i;
                 GameObject faceObj = Child(FaceObjects, face.ToString());
                 faceObj.AddComponent<SpriteRenderer>();
-                if (face == P03AnimationController.Face.Currency)
-                {
-                    BuildCurrencyFace(faceObj);
-                }
+                BuildFace(face, faceObj);
                 faces.Add(faceObj);
             }
             Set(faceRenderer, "faceObjects", faces);
@@ -192,10 +196,72 @@ namespace Tests.Holo
             return p03;
         }
 
-        protected virtual void BuildCurrencyFace(GameObject faceObj)
+        /// <summary>
+        /// The parts of the faces that show more than a picture: the "$" counter, the card and
+        /// mod previews, the gem and the sigil icon.
+        /// </summary>
+        private static void BuildFace(P03AnimationController.Face face, GameObject faceObj)
         {
-            P03CurrencyFace currencyFace = faceObj.AddComponent<P03CurrencyFace>();
-            Set(currencyFace, "text", Child(faceObj, "Amount").AddComponent<TMPro.TextMeshPro>());
+            switch (face)
+            {
+            case P03AnimationController.Face.Currency:
+                Set(faceObj.AddComponent<P03CurrencyFace>(), "text", Child(faceObj, "Amount").AddComponent<TMPro.TextMeshPro>());
+                break;
+            case P03AnimationController.Face.AbilityIcon:
+                Set(faceObj.AddComponent<P03AbilityFace>(), "abilityRenderer", Child(faceObj, "Icon").AddComponent<MeshRenderer>());
+                break;
+            case P03AnimationController.Face.AddMod:
+            case P03AnimationController.Face.GemifyDetails:
+            case P03AnimationController.Face.AddBeastMod:
+                P03AddModFace addMod = faceObj.AddComponent<P03AddModFace>();
+                Set(addMod, "abilityRenderer", Child(faceObj, "Icon").AddComponent<MeshRenderer>());
+                Set(addMod, "cardDisplayer", BuildFaceCard(faceObj));
+                if (face == P03AnimationController.Face.AddBeastMod)
+                {
+                    Set(faceObj.AddComponent<P03AddBeastModFace>(), "beastPortrait", Child(faceObj, "BeastPortrait").AddComponent<SpriteRenderer>());
+                }
+                break;
+            case P03AnimationController.Face.BeastCard:
+                P03BeastCardFace beast = faceObj.AddComponent<P03BeastCardFace>();
+                Set(beast, "cardDisplayer", BuildFaceCard(faceObj));
+                Set(beast, "leftDecal", Child(faceObj, "LeftDecal").AddComponent<SpriteRenderer>());
+                Set(beast, "rightDecal", Child(faceObj, "RightDecal").AddComponent<SpriteRenderer>());
+                break;
+            case P03AnimationController.Face.GemIcon:
+                P03GemFace gem = faceObj.AddComponent<P03GemFace>();
+                Set(gem, "gemRenderer", Child(faceObj, "Gem").AddComponent<MeshRenderer>());
+                Set(gem, "gemMats", new List<Material> { new Material { name = "Green" }, new Material { name = "Orange" }, new Material { name = "Blue" } });
+                break;
+            }
+        }
+
+        protected static P03FaceCardDisplayer BuildFaceCard(GameObject faceObj)
+        {
+            GameObject cardObj = Child(faceObj, "Card");
+            P03FaceCardDisplayer card = cardObj.AddComponent<P03FaceCardDisplayer>();
+            TMPro.TextMeshPro attack = Child(cardObj, "Attack").AddComponent<TMPro.TextMeshPro>();
+            attack.gameObject.AddComponent<BlinkColor>();
+            TMPro.TextMeshPro health = Child(cardObj, "Health").AddComponent<TMPro.TextMeshPro>();
+            health.gameObject.AddComponent<BlinkColor>();
+            Set(card, "attackText", attack);
+            Set(card, "healthText", health);
+            Set(card, "portraitRenderer", Child(cardObj, "Portrait").AddComponent<SpriteRenderer>());
+            GameObject iconsObj = Child(cardObj, "Icons");
+            CardAbilityIcons icons = iconsObj.AddComponent<CardAbilityIcons>();
+            AbilityIconInteractable extra = Child(iconsObj, "ModIcon").AddComponent<AbilityIconInteractable>();
+            extra.gameObject.AddComponent<MeshRenderer>();
+            Set(icons, "defaultIconGroups", new List<GameObject>());
+            Set(icons, "extraIcons", new List<AbilityIconInteractable> { extra });
+            Set(card, "abilityIcons", icons);
+            List<SpriteRenderer> bars = new List<SpriteRenderer>();
+            for (int i = 0; i < 6; i++)
+            {
+                SpriteRenderer bar = Child(cardObj, "Energy" + i).AddComponent<SpriteRenderer>();
+                bar.gameObject.AddComponent<BlinkColor>();
+                bars.Add(bar);
+            }
+            Set(card, "energyBars", bars);
+            return card;
         }
 
         private void BuildRuleBook()
@@ -207,6 +273,28 @@ namespace Tests.Holo
             RuleBookInfo info = ScriptableObject.CreateInstance<RuleBookInfo>();
             info.pageRanges = new List<PageRangeInfo>();
             Set(book, "bookInfo", info);
+        }
+
+        private void BuildUI()
+        {
+            GameObject obj = new GameObject("UIManager");
+            UIManager ui = obj.AddComponent<UIManager>();
+            Set(ui, "noiseEffect", obj.AddComponent<UnityStandardAssets.ImageEffects.NoiseAndGrain>());
+            Set(ui, "tvScreenEffect", obj.AddComponent<OLDTVScreen>());
+            GameObject layer = Child(obj, "Effects");
+            layer.AddComponent<ScreenEffectsLayer>();
+            Set(Child(layer, "Eyelids").AddComponent<EyelidMaskEffect>(), "maskRenderer", layer.AddComponent<MeshRenderer>());
+            Set(Child(layer, "Color").AddComponent<ScreenColorEffect>(), "colorRenderer", layer.AddComponent<SpriteRenderer>());
+        }
+
+        /// <summary>
+        /// Presses and releases the select key, which moves a dialogue on to its next line.
+        /// </summary>
+        protected static void AdvanceDialogue()
+        {
+            EngineHost.RunSeconds(0.5f);
+            Input.TapKey(KeyCode.Return);
+            EngineHost.RunSeconds(0.5f);
         }
 
         private void BuildCameraRig()
@@ -223,7 +311,16 @@ namespace Tests.Holo
             {
                 Set(rig, parent, Child(obj, parent));
             }
-            Set(rig, "footageMenu", Child(obj, "FootageMenu").AddComponent<VideoFootageMenu>());
+            VideoFootageMenu footage = Child(obj, "FootageMenu").AddComponent<VideoFootageMenu>();
+            List<VideoFootageMenu.FootageBatch> batches = new List<VideoFootageMenu.FootageBatch>();
+            for (int i = 0; i < 3; i++)
+            {
+                batches.Add(new VideoFootageMenu.FootageBatch { clipsData = new List<VideoClipData>() });
+            }
+            Set(footage, "clipsBatches", batches);
+            Set(footage, "footageButtons", new List<VideoFootageButton>());
+            Set(footage, "exitPrompt", Child(footage.gameObject, "ExitPrompt"));
+            Set(rig, "footageMenu", footage);
             Set(rig, "chapterSelectMenu", Child(obj, "ChapterSelect").AddComponent<ChapterSelectMenu>());
         }
 
@@ -234,7 +331,11 @@ namespace Tests.Holo
             Set(factory, "handLight", Child(obj, "HandLight").AddComponent<Light>());
             Set(factory, "hangingLight", Child(obj, "HangingLight").AddComponent<Light>());
             Set(factory, "hangingCardsLight", Child(obj, "HangingCardsLight").AddComponent<Light>());
+            Set(factory, "objectTransitions", new List<ExplorableAreaManager.CabinObjectTransition>());
             Set(factory, "overheadLights", new List<Light> { Child(obj, "Overhead").AddComponent<Light>() });
+            GameObject scanner = Child(obj, "Scanner");
+            Set(factory, "scanner", scanner.AddComponent<ScannerChamber>());
+            Set(scanner.GetComponent<ScannerChamber>(), "scannerLight", scanner.AddComponent<Light>());
         }
 
         private void BuildMap()

@@ -175,7 +175,7 @@ namespace Tests.Holo
             Wire(InArea<HoloMapGenericInteractable>(), crank.OnHandleCranked);
 
             Click(InArea<HoloMapGenericInteractable>());
-            EngineHost.RunSeconds(0.5f);
+            EngineHost.RunSeconds(1f);
 
             Assert.Equal(bossAnimState, Get<Animator>(crank, "bossAnim").CurrentStateName);
             Assert.Equal(templeDishOn ? ViewLockState.Locked : ViewLockState.Unlocked, Views.Controller.LockState);

@@ -19,7 +19,25 @@ namespace Tests.Pixel
         /// </summary>
         public List<string> Messages = new List<string>();
 
-        public static PixelBattle Start(string deckCard, EncounterData encounter, int deckSize = 20)
+        private bool recorded;
+
+        /// <summary>
+        /// Runs before each frame, where a test plays the engine's part of firing animation
+        /// events.
+        /// </summary>
+        public System.Action EachFrame;
+
+        public static PixelBattle Start(string deckCard, EncounterData encounter, int deckSize = 20, string specialBattleId = null)
+        {
+            PixelBattle battle = Begin(deckCard, encounter, deckSize, specialBattleId);
+            battle.RunUntil(() => battle.Scene.Bell.Pressable);
+            return battle;
+        }
+
+        /// <summary>
+        /// The deck saved, the scene loaded and the game started, before its first frame.
+        /// </summary>
+        public static PixelBattle Begin(string deckCard, EncounterData encounter, int deckSize = 20, string specialBattleId = null)
         {
             ProgressionData.SetMechanicLearned(MechanicsConcept.OpponentQueue);
             SaveData.Data.deck.Cards.Clear();
@@ -29,8 +47,7 @@ namespace Tests.Pixel
             }
             PixelBattle battle = new PixelBattle { Scene = PixelBattleScene.Load() };
             EngineHost.RunFrame();
-            battle.Scene.Turns.StartGame(encounter);
-            battle.RunUntil(() => battle.Scene.Bell.Pressable);
+            battle.Scene.Turns.StartGame(encounter, specialBattleId);
             return battle;
         }
 
@@ -46,12 +63,17 @@ namespace Tests.Pixel
                 {
                     return true;
                 }
-                if (TextShown)
+                EachFrame?.Invoke();
+                PixelSequentialText text = EngineTestAccess.Get<PixelSequentialText>(Scene.TextBox, "text");
+                string shown = Plain(EngineTestAccess.Get<PixelText>(text, "pixelText").Text);
+                bool done = TextShown && !text.PlayingMessage && shown.Length > 0;
+                if (done && !recorded)
                 {
-                    if (EngineTestAccess.Get<GameObject>(Scene.TextBox, "continueArrow").activeSelf)
-                    {
-                        Messages.Add(Plain(EngineTestAccess.Get<PixelText>(EngineTestAccess.Get<PixelSequentialText>(Scene.TextBox, "text"), "pixelText").Text));
-                    }
+                    Messages.Add(shown);
+                }
+                recorded = done;
+                if (TextShown && !Input.GetKey(KeyCode.Return))
+                {
                     Input.TapKey(KeyCode.Return);
                 }
                 return false;
@@ -80,6 +102,35 @@ namespace Tests.Pixel
             EngineHost.RunFrame();
             Input.TapKey(KeyCode.Mouse0);
             EngineHost.RunFrames(2);
+        }
+
+        /// <summary>
+        /// Plays free cards from the hand into the empty player slots, then rings the bell.
+        /// </summary>
+        public void FillBoardAndRing()
+        {
+            foreach (PixelCardSlot slot in Scene.PlayerSlots)
+            {
+                PlayableCard card = Scene.Hand.CardsInHand.Find(x => x.CanPlay());
+                if (slot.Card == null && card != null)
+                {
+                    PlayFromHand(card, slot);
+                }
+            }
+            Click(Scene.Bell);
+        }
+
+        /// <summary>
+        /// Fills the board and rings each turn until the battle ends.
+        /// </summary>
+        public void PlayUntilEnded(int maxTurns = 6)
+        {
+            for (int i = 0; i < maxTurns && !Scene.Turns.GameEnded; i++)
+            {
+                FillBoardAndRing();
+                RunUntil(() => Scene.Bell.Pressable || Scene.Turns.GameEnded);
+            }
+            Assert.True(Scene.Turns.GameEnded);
         }
 
         public void PlayFromHand(PlayableCard card, CardSlot slot)

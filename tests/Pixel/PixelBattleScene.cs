@@ -112,8 +112,9 @@ namespace Tests.Pixel
                 EngineTestAccess.Set(playable, "anim", controller);
                 EngineTestAccess.Set(playable, "statsLayer", layer);
                 Wire(playable);
+                EngineHost.MakePrefab(card);
             });
-            return EngineHost.MakePrefab(card);
+            return card;
         }
 
         private void Build()
@@ -202,7 +203,6 @@ namespace Tests.Pixel
             GameObject hammerObj = new GameObject("HammerButton");
             Hammer = hammerObj.AddComponent<HammerButton>();
             GenericUIButton hammerButton = Child<GenericUIButton>(Hammer, "Button");
-            hammerButton.gameObject.AddComponent<BoxCollider2D>();
             EngineTestAccess.Set(Hammer, "button", hammerButton);
             Wire(Hammer);
             Get<GameObject>(Hammer, "slotsFrame").SetActive(false);

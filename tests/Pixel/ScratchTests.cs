@@ -14,19 +14,13 @@ namespace Tests.Pixel
         [Fact]
         public void Scratch()
         {
-            EncounterData encounter = new EncounterData();
-            EncounterData.StartCondition start = new EncounterData.StartCondition();
-            start.cardsInOpponentQueue[0] = CardLoader.GetCardByName("Stoat");
-            start.cardsInOpponentSlots[0] = CardLoader.GetCardByName("Squirrel");
-            encounter.startConditions.Add(start);
-            PixelBattle battle = PixelBattle.Start("Angler_Fish_Good", encounter);
-            battle.PlayFromHand(battle.Scene.Hand.CardsInHand[0], battle.Scene.PlayerSlots[0]);
-            output.WriteLine($"opp slot {battle.Scene.OpponentSlots[0].Card?.Info.name} queue {battle.Scene.Turns.Opponent.Queue.Count} {battle.Scene.Turns.Opponent.Queue[0].QueuedSlot == battle.Scene.OpponentSlots[0]}");
-            battle.Click(battle.Scene.Bell);
-            for (int i = 0; i < 40; i++) {
-                EngineHost.RunFrames(10);
-                output.WriteLine($"{Time.frameCount} phase {battle.Scene.Turns.PlayerPhase} turn {battle.Scene.Turns.IsPlayerTurn} opp {battle.Scene.OpponentSlots[0].Card?.Info.name} q {battle.Scene.Turns.Opponent.Queue[0].Health} text {battle.TextShown} life {battle.Scene.Life.Balance}");
-            }
+            PixelBattle battle = PixelBattle.Start("Stoat", new EncounterData());
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            EngineHost.RunFrames(600);
+            output.WriteLine($"600 frames {sw.ElapsedMilliseconds} ms, objs {Object.FindObjectsOfType<GameObject>().Length}");
+            sw.Restart();
+            for (int i = 0; i < 100000; i++) { var x = Singleton<ConduitCircuitManager>.Instance; }
+            output.WriteLine($"100k absent lookups {sw.ElapsedMilliseconds} ms");
         }
     }
 }

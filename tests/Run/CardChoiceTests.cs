@@ -38,5 +38,34 @@ namespace Tests.Run
             Assert.Equal(GameState.Map, scene.Flow.CurrentGameState);
             AssertNoEngineErrors();
         }
+    
+        [Fact]
+        public void CostChoicesStartFaceDownAndOneIsTakenOnlyOnceAllAreTurnedOver()
+        {
+            TableScene scene = TableScene.Build();
+            scene.RunUntilBackOnMap();
+            int deckSize = RunState.DeckList.Count;
+
+            scene.StartNode(new CardChoicesNodeData { choicesType = CardChoicesType.Cost });
+            EngineHost.RunUntil(() => scene.CardChoices.GetComponentsInChildren<SelectableCard>().Length == 3 && scene.CardChoices.GetComponentInChildren<SelectableCard>().Enabled, 600);
+            SelectableCard[] offered = scene.CardChoices.GetComponentsInChildren<SelectableCard>();
+            Assert.All(offered, c => Assert.True(c.FaceDown));
+
+            scene.Click(offered[0]);
+            Assert.False(offered[0].Flipped);
+            Assert.Equal(1, offered[0].Info.BloodCost);
+            scene.Click(offered[0], 30);
+            Assert.Equal(deckSize, RunState.DeckList.Count);
+
+            scene.Click(offered[1]);
+            scene.Click(offered[2]);
+            scene.Click(offered[0]);
+            scene.RunUntilBackOnMap();
+
+            Assert.Equal(deckSize + 1, RunState.DeckList.Count);
+            Assert.Equal(1, RunState.DeckList[deckSize].BloodCost);
+            Assert.True(ProgressionData.LearnedMechanic(MechanicsConcept.CostBasedCardChoice));
+            AssertNoEngineErrors();
+        }
     }
 }

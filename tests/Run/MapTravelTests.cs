@@ -16,22 +16,20 @@ namespace Tests.Run
         }
 
         /// <summary>
-        /// A save past the three tutorial runs, with a new run whose intro has played.
+        /// A save past the three tutorial runs (the game's own phase setter), with a new run whose
+        /// intro has played.
         /// </summary>
         public static void StartPostTutorialRun()
         {
-            StoryEventsData.SetEventCompleted(StoryEvent.BasicTutorialCompleted);
-            StoryEventsData.SetEventCompleted(StoryEvent.TutorialRunCompleted);
-            StoryEventsData.SetEventCompleted(StoryEvent.TutorialRun2Completed);
-            StoryEventsData.SetEventCompleted(StoryEvent.TutorialRun3Completed);
-            RunState.Run.Initialize();
+            GameProgressConfig.SetPhase(GameProgressConfig.GamePhase.PostTutorial);
             RunState.Run.runIntroCompleted = true;
         }
 
         [Fact]
         public void TableMapUnrollsWithTheMarkerOnTheRootAndOnlyItsNeighboursClickable()
         {
-            TableScene scene = TableScene.Build();
+            // Without the choice sequencer, an event node hands straight back to the map.
+            TableScene scene = TableScene.Build(s => Set(s.Handler, "cardChoiceSequencer", null));
             EngineHost.RunUntil(() => scene.Map.FullyUnrolled && InteractionCursor.Instance.gameObject.activeSelf, 600);
 
             MapNode root = scene.Nodes.nodes.Find(n => n.nodeId == RunState.Run.currentNodeId);

@@ -34,6 +34,15 @@ namespace Tests.Run
         public GameObject SelectableCardPrefab;
         public CardPile DeckPile;
         public CardSingleChoicesSequencer CardChoices;
+        public BoulderChoiceSequencer Boulders;
+        public BuyPeltsSequencer Trapper;
+        public TradePeltsSequencer Trader;
+        public BuildTotemSequencer Woodcarver;
+        public List<SelectableItemSlot> PieceSlots = new List<SelectableItemSlot>();
+        public List<SelectableItemSlot> InventorySlots = new List<SelectableItemSlot>();
+        public SelectableItemSlot CompleteTotemSlot;
+        public CardPile PurchasedPile;
+        public CurrencyBowl Bowl;
 
         public static TableScene Build(Action<TableScene> extra = null)
         {
@@ -107,6 +116,13 @@ namespace Tests.Run
 
         private void BuildRoom()
         {
+            ScreenEffectsLayer effects = UnityEngine.Object.FindObjectOfType<UIManager>().GetComponentInChildren<ScreenEffectsLayer>();
+            if (effects.GetEffect<ScreenColorEffect>() == null)
+            {
+                ScreenColorEffect color = Child<ScreenColorEffect>("Color", effects.transform);
+                Set(color, "colorRenderer", color.gameObject.AddComponent<SpriteRenderer>());
+            }
+
             GameObject room = Obj("ExplorableArea");
             ExplorableAreaManager area = room.AddComponent<ExplorableAreaManager>();
             Set(area, "handLight", Child<Light>("HandLight", room.transform));
@@ -157,12 +173,133 @@ namespace Tests.Run
             Handler = Obj("SpecialNodeHandler").AddComponent<SpecialNodeHandler>();
             DeckPile = MakePile("DeckPile", Handler.transform, new Vector3(4f, 0f, -1f));
 
-            GameObject choicesObj = Obj("CardChoices", Handler.transform);
-            CardChoices = choicesObj.AddComponent<CardSingleChoicesSequencer>();
-            Set(CardChoices, "choiceGenerator", choicesObj.AddComponent<Part1CardChoiceGenerator>());
-            Set(CardChoices, "deckPile", DeckPile);
-            Set(CardChoices, "selectableCardPrefab", SelectableCardPrefab);
-            Set(Handler, "cardChoiceSequencer", CardChoices);
+            CardChoices = AddChoices<CardSingleChoicesSequencer>("cardChoiceSequencer");
+            Set(CardChoices, "choiceGenerator", CardChoices.gameObject.AddComponent<Part1CardChoiceGenerator>());
+            Boulders = AddChoices<BoulderChoiceSequencer>("boulderChoiceSequencer");
+
+            Trader = AddChoices<TradePeltsSequencer>("tradePeltsSequencer");
+            Set(Trader, "tradeCrates", Prop("TradeCrates", Trader.transform));
+
+            BuildWoodcarver();
+
+            GameObject bowlObj = Obj("CurrencyBowl", null, new Vector3(0f, 0f, -10f));
+            Bowl = bowlObj.AddComponent<CurrencyBowl>();
+
+            GameObject trapperObj = Obj("BuyPelts", Handler.transform);
+            Trapper = trapperObj.AddComponent<BuyPeltsSequencer>();
+            PurchasedPile = MakePile("PurchasedPile", trapperObj.transform, new Vector3(2.5f, 0f, -1f));
+            Set(Trapper, "deckPile", DeckPile);
+            Set(Trapper, "purchasedPile", PurchasedPile);
+            Set(Trapper, "weightsBlocker", Obj("WeightsBlocker", trapperObj.transform));
+            Set(Trapper, "trap", Prop("Trap", trapperObj.transform));
+            Set(Trapper, "knife", Prop("Knife", trapperObj.transform));
+            Set(Trapper, "weightOrganizeAnchor", Obj("WeightAnchor", trapperObj.transform).transform);
+            Set(Trapper, "selectableCardPrefab", SelectableCardPrefab);
+            GameObject pricetag = Obj("Pricetag");
+            Child<MeshRenderer>("Tag", pricetag.transform);
+            Set(Trapper, "pricetagPrefab", EngineHost.MakePrefab(pricetag));
+            Texture[] prices = new Texture[20];
+            for (int i = 0; i < prices.Length; i++)
+            {
+                prices[i] = new Texture2D();
+            }
+            Set(Trapper, "pricetagTextures", prices);
+            Set(Handler, "buyPeltsSequencer", Trapper);
+        }
+
+        private void BuildWoodcarver()
+        {
+            foreach (Tribe tribe in new[] { Tribe.Bird, Tribe.Canine, Tribe.Hooved, Tribe.Insect, Tribe.Reptile, Tribe.Squirrel })
+            {
+                UnityEngine.Resources.Register("Prefabs/Items/TotemPieces/TotemTop_" + tribe, TotemPiece("TotemTop_" + tribe));
+            }
+            UnityEngine.Resources.Register("Prefabs/Items/TotemPieces/TotemBottom_" + TotemEffect.CardGainAbility, TotemPiece("TotemBottom_CardGainAbility"));
+            GameObject totem = Obj("CompositeTotem");
+            Child<Animator>("Model", totem.transform);
+            Totem totemItem = totem.AddComponent<Totem>();
+            Set(totemItem, "topPieceParent", Obj("Top", totem.transform).transform);
+            Set(totemItem, "bottomPieceParent", Obj("Bottom", totem.transform).transform);
+            UnityEngine.Resources.Register("Prefabs/Items/CompositeTotem", totem);
+
+            GameObject carverObj = Obj("BuildTotem", Handler.transform);
+            for (int i = 0; i < 3; i++)
+            {
+                PieceSlots.Add(ItemSlot("PieceSlot" + i, carverObj.transform, new Vector3(-1.5f + 1.5f * i, 0f, 0f)));
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                InventorySlots.Add(ItemSlot("InventorySlot" + i, carverObj.transform, new Vector3(-2f + i, 0f, -2f)));
+            }
+            CompleteTotemSlot = ItemSlot("CompleteTotemSlot", carverObj.transform, new Vector3(0f, 0f, 1.5f));
+            GameObject back = Obj("ReturnToInventory", carverObj.transform);
+            back.AddComponent<BoxCollider>();
+            Woodcarver = carverObj.AddComponent<BuildTotemSequencer>();
+            Set(Woodcarver, "slots", PieceSlots);
+            Set(Woodcarver, "slotsGamepadControl", carverObj.AddComponent<GamepadGridControl>());
+            Set(Woodcarver, "inventorySlots", InventorySlots);
+            Set(Woodcarver, "log", Prop("Log", carverObj.transform));
+            Set(Woodcarver, "completeTotemSlot", CompleteTotemSlot);
+            Set(Woodcarver, "selectableCardPrefab", SelectableCardPrefab);
+            Set(Woodcarver, "returnToInventoryInteractable", back.AddComponent<MainInputInteractable>());
+            Set(Handler, "buildTotemSequencer", Woodcarver);
+        }
+
+        private static SelectableItemSlot ItemSlot(string name, Transform parent, Vector3 pos)
+        {
+            GameObject slot = Obj(name, parent, pos);
+            slot.AddComponent<BoxCollider>();
+            return slot.AddComponent<SelectableItemSlot>();
+        }
+
+        private static GameObject TotemPiece(string name)
+        {
+            GameObject piece = Obj(name);
+            Child<Animator>("Model", piece.transform);
+            CompositeTotemPiece item = piece.AddComponent<CompositeTotemPiece>();
+            GameObject icon = Obj("Icon", piece.transform);
+            icon.AddComponent<BoxCollider>();
+            Set(item, "emissiveRenderer", icon.AddComponent<MeshRenderer>());
+            icon.AddComponent<AbilityIconInteractable>();
+            return piece;
+        }
+
+        /// <summary>
+        /// A hidden table prop with an animated model, as the trap and knife are.
+        /// </summary>
+        private static GameObject Prop(string name, Transform parent)
+        {
+            GameObject prop = Obj(name, parent);
+            Child<Animator>("Model", prop.transform);
+            prop.SetActive(false);
+            return prop;
+        }
+
+        /// <summary>
+        /// A sequencer object under the handler, with the deck pile and card prefab that card
+        /// choice sequencers share, set in the handler's field.
+        /// </summary>
+        private T AddChoices<T>(string handlerField) where T : CardChoicesSequencer
+        {
+            T sequencer = Obj(typeof(T).Name, Handler.transform).AddComponent<T>();
+            Set(sequencer, "deckPile", DeckPile);
+            Set(sequencer, "selectableCardPrefab", SelectableCardPrefab);
+            Set(Handler, handlerField, sequencer);
+            return sequencer;
+        }
+
+        /// <summary>
+        /// Runs frames, pressing Select every few frames so lines that wait for input go on,
+        /// until the condition holds.
+        /// </summary>
+        public static bool RunClickingThrough(Func<bool> condition, int maxFrames = 3000)
+        {
+            Physics.PointerHit = null;
+            return BossTable.RunClickingThrough(condition, maxFrames);
+        }
+
+        public static List<SelectableCard> EnabledCards(Component parent)
+        {
+            return new List<SelectableCard>(parent.GetComponentsInChildren<SelectableCard>()).FindAll(c => c.Enabled);
         }
 
         /// <summary>

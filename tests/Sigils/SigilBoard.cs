@@ -24,6 +24,7 @@ namespace Tests.Sigils
         public static SigilBoard Build(System.Action<BattleScene> extra = null)
         {
             SigilBoard scene = new SigilBoard();
+            LinesRead.Clear();
             scene.Battle = BattleScene.Build(s =>
             {
                 BuildScreenEffects();
@@ -46,7 +47,7 @@ namespace Tests.Sigils
         {
             bool done = false;
             CustomCoroutine.Instance.StartCoroutine(Wrap(routine, () => done = true));
-            if (!EngineHost.RunUntil(() => done, 3600))
+            if (!EngineHost.RunUntil(() => done || ReadOnDialogue(), 3600) || !done)
             {
                 throw new System.TimeoutException("coroutine did not finish: " + (EngineHost.Errors.Count > 0 ? EngineHost.Errors[0].ToString() : "no error"));
             }
@@ -93,6 +94,29 @@ namespace Tests.Sigils
         public void Activate(PlayableCard card, Ability ability)
         {
             Run(card.TriggerHandler.OnTrigger(Trigger.ActivatedAbility, ability));
+        }
+
+        /// <summary>
+        /// Lines of dialogue the player has read on (Select pressed) while Run waited.
+        /// </summary>
+        public static List<string> LinesRead = new List<string>();
+
+        private static bool ReadOnDialogue()
+        {
+            TextDisplayer text = Singleton<TextDisplayer>.Instance;
+            if (text != null && text.Displaying && EngineHost.Errors.Count == 0)
+            {
+                string line = ((UnityEngine.UI.Text)typeof(TextDisplayer).GetField("textMesh", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(text)).text;
+                if (LinesRead.Count == 0 || LinesRead[LinesRead.Count - 1] != line)
+                {
+                    LinesRead.Add(line);
+                }
+                if (Time.frameCount % 4 == 0)
+                {
+                    Input.TapKey(KeyCode.Return);
+                }
+            }
+            return false;
         }
 
         private static IEnumerator Wrap(IEnumerator routine, System.Action onDone)

@@ -84,7 +84,7 @@ namespace Tests.Start
             });
             EngineHost.RunFrame();
             Input.TapKey(KeyCode.T);
-            EngineHost.RunFrame();
+            EngineHost.RunFrames(2);
             Assert.False(staticMask.activeSelf);
 
             Input.SetKey(KeyCode.LeftShift, true);
@@ -92,7 +92,7 @@ namespace Tests.Start
             EngineHost.RunFrames(2);
 
             Assert.True(staticMask.activeSelf);
-            Assert.True(p03.GetComponentInChildren<Animator>().IsTriggerSet("switch"));
+            Assert.True(Get<Animator>(p03, "headAnim").IsTriggerSet("switch"));
             EngineHost.RunSeconds(0.2f);
             Assert.False(staticMask.activeSelf);
             AssertNoEngineErrors();
@@ -145,6 +145,19 @@ namespace Tests.Start
             Assert.Equal("Stoat", scene.PlayerSlots[0].Card.Info.name);
             Assert.Equal("Squirrel", scene.OpponentSlots[1].Card.Info.name);
             AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void TheDebugSpecialNodeStartsItsNodeSequenceOnTheTable()
+        {
+            Tests.Run.MapTravelTests.StartPostTutorialRun();
+            Tests.Run.TableScene scene = Tests.Run.TableScene.Build(s =>
+            {
+                DebugSpecialNode debug = new GameObject("DebugSpecialNode").AddComponent<DebugSpecialNode>();
+                debug.debugNodeData = new CardChoicesNodeData();
+            });
+
+            Assert.True(EngineHost.RunUntil(() => scene.CardChoices.GetComponentsInChildren<SelectableCard>().Length == 3, 600));
         }
 
         [Fact]

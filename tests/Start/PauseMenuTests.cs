@@ -11,17 +11,26 @@ namespace Tests.Start
     /// </summary>
     public class PauseMenuTests : EngineTest
     {
-        private GBCPauseMenu pause;
+        private PauseMenu pause;
         private GameObject menuParent;
         private MenuController menu;
         private InteractionCursor mainCursor;
         private GenericMainInputInteractable closeButton;
         private PixelText lastSaved;
 
+        private Camera orthographicCamera;
+
         public PauseMenuTests()
         {
             SetStatic(typeof(GameOptions), "optionsData", null);
             StartScreenController.startedGame = false;
+        }
+
+        /// <summary>
+        /// The pause menu of a pixel scene, or of a 3D scene with its orthographic UI camera.
+        /// </summary>
+        private void BuildPause(bool threeD = false)
+        {
             EngineHost.Build(() =>
             {
                 GameObject cam = StartScene.Obj("Camera", null);
@@ -31,7 +40,13 @@ namespace Tests.Start
                 StartScene.Obj("GamepadInput", null).AddComponent<GamepadInputHandler>();
 
                 GameObject obj = StartScene.Obj("PauseMenu", null);
-                pause = obj.AddComponent<GBCPauseMenu>();
+                pause = threeD ? obj.AddComponent<PauseMenu3D>() : obj.AddComponent<GBCPauseMenu>();
+                if (threeD)
+                {
+                    orthographicCamera = StartScene.Obj("UICamera", null).AddComponent<Camera>();
+                    Set(pause, "orthographicUICamera", orthographicCamera);
+                    Set(pause, "mainCursor", mainCursor);
+                }
                 menuParent = StartScene.Obj("Menu", obj.transform, false);
                 InteractionCursor2D pauseCursor = StartScene.BuildCursor(cam.GetComponent<Camera>());
                 pauseCursor.transform.SetParent(menuParent.transform, false);
@@ -39,8 +54,9 @@ namespace Tests.Start
                 {
                     ("Return", MenuAction.ReturnToStartMenu, null),
                     ("Options", MenuAction.Options, null),
+                    ("Concede", MenuAction.Concede, null),
                 }, StartScene.Obj("Options", menuParent.transform, false));
-                Set(menu, "screenshake", false);
+                Set(menu, "screenshake", threeD);
                 closeButton = StartScene.Obj("Close", menuParent.transform).AddComponent<GenericMainInputInteractable>();
                 closeButton.gameObject.AddComponent<BoxCollider2D>();
                 lastSaved = StartScene.Text("LastSaved", menuParent.transform);
@@ -65,6 +81,7 @@ namespace Tests.Start
         [Fact]
         public void MenuKeyPausesTheGameWithTheLastSavedTimeAndCancelResumesIt()
         {
+            BuildPause();
             SaveManager.SaveToFile(false);
             Input.TapKey(KeyCode.Escape);
             EngineHost.RunFrame();
@@ -94,6 +111,7 @@ namespace Tests.Start
         [InlineData(false, true)]
         public void PausingIsBlockedWhileDisabledOrWhileTheCursorIsHidden(bool pausingDisabled, bool cursorHidden)
         {
+            BuildPause();
             PauseMenu.pausingDisabled = pausingDisabled;
             mainCursor.SetHidden(cursorHidden);
 
@@ -108,6 +126,7 @@ namespace Tests.Start
         [Fact]
         public void TheCloseButtonResumesAndHidesWhileACardIsSlotted()
         {
+            BuildPause();
             Input.TapKey(KeyCode.Escape);
             EngineHost.RunFrame();
             StartScene.Click(closeButton);
@@ -125,6 +144,7 @@ namespace Tests.Start
         [Fact]
         public void ReturnCardLeavesThePauseForTheStartScreen()
         {
+            BuildPause();
             StartScene.RegisterScenes();
             Input.TapKey(KeyCode.Escape);
             EngineHost.RunFrame();
@@ -138,6 +158,41 @@ namespace Tests.Start
             Assert.Equal(1f, Time.timeScale);
             Assert.False(FrameLoopManager.Instance.IterationDisabled);
             Assert.True(StartScreenController.startedGame);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void InA3DScenePausingHidesTheOrthographicUIAndShakesTheCamera()
+        {
+            BuildPause(true);
+            Input.TapKey(KeyCode.Escape);
+            EngineHost.RunFrames(2);
+            Assert.True(pause.Paused);
+            Assert.Equal(0, orthographicCamera.cullingMask);
+            Assert.NotEqual(Vector3.zero, Camera.main.transform.localPosition);
+
+            Input.TapKey(KeyCode.Escape);
+            EngineHost.RunSeconds(0.1f);
+
+            Assert.False(pause.Paused);
+            Assert.Equal(LayerMask.GetMask("OrthographicUI"), orthographicCamera.cullingMask);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void ConcedeResumesTheGameAndSurrendersTheBattle()
+        {
+            BuildPause();
+            TurnManager turns = Make<TurnManager>("Turns", t => t.enabled = false);
+            Input.TapKey(KeyCode.Escape);
+            EngineHost.RunFrames(2);
+
+            StartScene.Click(Get<System.Collections.Generic.List<MenuCard>>(menu, "cards")[2]);
+            StartScene.Click(Get<MenuSlot>(menu, "menuSlot"));
+            EngineHost.RunSeconds(1f);
+
+            Assert.False(pause.Paused);
+            Assert.True(turns.PlayerSurrendered);
             AssertNoEngineErrors();
         }
     }

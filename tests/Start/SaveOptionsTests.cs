@@ -32,9 +32,17 @@ namespace Tests.Start
         [InlineData(3, GameOptions.QualityLevel.Low)]
         public void TheQualityIndexGivesTheGraphicsLevel(int index, GameOptions.QualityLevel level)
         {
-            QualitySettings.SetQualityLevel(index);
+            int before = QualitySettings.GetQualityLevel();
+            try
+            {
+                QualitySettings.SetQualityLevel(index);
 
-            Assert.Equal(level, GameOptions.GraphicsQuality);
+                Assert.Equal(level, GameOptions.GraphicsQuality);
+            }
+            finally
+            {
+                QualitySettings.SetQualityLevel(before);
+            }
         }
     }
 }

@@ -182,5 +182,26 @@ namespace Tests.Start
             Assert.True(EngineHost.QuitRequested);
             AssertNoEngineErrors();
         }
+
+        [Fact]
+        public void TheThemeOfTheLastCompletedStoryEventDressesTheScreen()
+        {
+            StoryEventsData.SetEventCompleted(StoryEvent.Part2Completed);
+            StartScene scene = StartScene.Load();
+            StartScreenThemeSetter setter = Object.FindObjectOfType<StartScreenThemeSetter>();
+            Sprite slot = new Sprite { name = "slot_part2" };
+            Set(setter, "themes", new System.Collections.Generic.List<StartScreenThemeSetter.Theme>
+            {
+                new StartScreenThemeSetter.Theme { slotSpriteDefault = new Sprite { name = "slot" } },
+                new StartScreenThemeSetter.Theme { triggeringEvent = StoryEvent.Part2Completed, slotSpriteDefault = slot, fillColor = Color.gray },
+                new StartScreenThemeSetter.Theme { triggeringEvent = StoryEvent.Part3Completed, slotSpriteDefault = new Sprite { name = "slot_part3" } },
+            });
+
+            EngineHost.RunFrame();
+
+            Assert.Same(slot, scene.Slot.GetComponent<SpriteRenderer>().sprite);
+            Assert.Equal(Color.gray, Get<SpriteRenderer>(setter, "fill1").color);
+            AssertNoEngineErrors();
+        }
     }
 }

@@ -152,5 +152,31 @@ namespace Tests.Start
             Assert.Equal(part == 1 ? "7" : "12", text.text);
             AssertNoEngineErrors();
         }
+
+        [Fact]
+        public void PaletteLoadsFromItsDataAndColoursRichText()
+        {
+            GameColors colors = GameColors.Instance;
+
+            Assert.NotEqual(colors.nearBlack, colors.nearWhite);
+            Assert.Equal(1f, colors.nearBlack.a);
+            Assert.Equal("<color=#" + ColorUtility.ToHtmlStringRGBA(colors.red) + ">x</color>", GameColors.ColorCharacter('x', colors.red));
+        }
+
+        [Fact]
+        public void AMechanicNodeIsSatisfiedOnceItsMechanicAndItsPrerequisitesAreLearned()
+        {
+            MechanicNode first = ScriptableObject.CreateInstance<MechanicNode>();
+            first.mechanic = MechanicsConcept.AltInput;
+            MechanicNode second = ScriptableObject.CreateInstance<MechanicNode>();
+            second.mechanic = MechanicsConcept.Rulebook;
+            second.GetPort("prerequisite").Connect(first.GetPort("dependant"));
+
+            ProgressionData.SetMechanicLearned(MechanicsConcept.Rulebook);
+            Assert.False(second.IsSatisfied());
+            ProgressionData.SetMechanicLearned(MechanicsConcept.AltInput);
+            Assert.True(second.IsSatisfied());
+            Assert.True(first.IsSatisfied());
+        }
     }
 }

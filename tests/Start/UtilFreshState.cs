@@ -13,12 +13,27 @@ namespace Tests.Start
     {
         protected FreshStateTest()
         {
+            DropStatics();
+        }
+
+        /// <summary>
+        /// Also on the way out, so a language or option set here does not reach other tests.
+        /// </summary>
+        public override void Dispose()
+        {
+            DropStatics();
+            base.Dispose();
+        }
+
+        private static void DropStatics()
+        {
             SetStatic(typeof(GameOptions), "optionsData", null);
             Localization.Translations.Clear();
             SetStatic(typeof(SaveManager), "loadedCorruptedSaveScene", false);
             SetStatic(typeof(AchievementManager), "platformHandler", null);
             SetStatic(typeof(ScriptableObjectLoader<CardInfo>), "allData", null);
             SetStatic(typeof(ScriptableObjectLoader<AbilityInfo>), "allData", null);
+            SetStatic(typeof(ConceptProgressionTree), "tree", null);
             ((IDictionary)typeof(ResourceBank).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 

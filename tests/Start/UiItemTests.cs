@@ -1,0 +1,168 @@
+using System.Collections.Generic;
+using System.Reflection;
+using DiskCardGame;
+using Tests.Battle;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Start
+{
+    /// <summary>
+    /// A consumable item in its slot on the battle table: used in the main phase, refused with a hint and a shake
+    /// otherwise, and alt-clicked to its rule book page.
+    /// </summary>
+    public class UiItemTests : EngineTest
+    {
+        private BattleScene battle;
+        private ConsumableItemSlot slot;
+        private GenericAltInputInteractable rulebookInteractable;
+        private RuleBookController book;
+
+        private void Build()
+        {
+            battle = BattleScene.Build(s =>
+            {
+                GameObject itemPrefab = new GameObject("ShieldGenerator");
+                itemPrefab.AddComponent<ShieldGeneratorItem>();
+                GameObject model = new GameObject("Model");
+                model.transform.SetParent(itemPrefab.transform);
+                model.AddComponent<Animator>();
+                Resources.Register("Prefabs/Items/ShieldGenerator", EngineHost.MakePrefab(itemPrefab));
+
+                GameObject slotObj = new GameObject("ItemSlot");
+                slotObj.AddComponent<BoxCollider>();
+                slot = slotObj.AddComponent<ConsumableItemSlot>();
+                GameObject alt = new GameObject("Rulebook");
+                alt.transform.SetParent(slotObj.transform);
+                alt.AddComponent<BoxCollider>();
+                rulebookInteractable = alt.AddComponent<GenericAltInputInteractable>();
+                Set(slot, "rulebookInteractable", rulebookInteractable);
+
+                GameObject bookObj = new GameObject("RuleBook");
+                book = bookObj.AddComponent<RuleBookController>();
+                GameObject rig = new GameObject("Rig");
+                rig.transform.SetParent(bookObj.transform);
+                RulebookPageFlipper flipper = rig.AddComponent<RulebookPageFlipper>();
+                foreach (int i in new[] { 1, 2 })
+                {
+                    GameObject page = new GameObject("Page" + i);
+                    page.transform.SetParent(rig.transform);
+                    page.AddComponent<Animator>();
+                    Set(flipper, "page" + i, page.transform);
+                    Set(flipper, "pageLoader" + i, page.AddComponent<PageContentLoader>());
+                }
+                GameObject itemPage = new GameObject("ItemPage");
+                ItemPage pageComponent = itemPage.AddComponent<ItemPage>();
+                Set(pageComponent, "iconRenderer", itemPage.AddComponent<SpriteRenderer>());
+                foreach (string field in new[] { "headerTextMesh", "nameTextMesh", "descriptionTextMesh" })
+                {
+                    GameObject text = new GameObject(field);
+                    text.transform.SetParent(itemPage.transform);
+                    Set(pageComponent, field, text.AddComponent<TMPro.TextMeshPro>());
+                }
+                RuleBookInfo info = ScriptableObject.CreateInstance<RuleBookInfo>();
+                info.pageRanges = new List<PageRangeInfo>
+                {
+                    new PageRangeInfo { type = PageRangeType.Items, rangePrefab = EngineHost.MakePrefab(itemPage), additivePrefabs = new List<AdditivePrefabInfo>() }
+                };
+                Set(book, "abilityCategory", AbilityMetaCategory.Part3Rulebook);
+                Set(book, "rigParent", rig);
+                Set(book, "bookInfo", info);
+                Set(book, "flipper", flipper);
+                Set(book, "bookAnim", bookObj.AddComponent<Animator>());
+
+                GameFlowManager flow = new GameObject("GameFlow").AddComponent<GameFlowManager>();
+                flow.enabled = false;
+            });
+            ProgressionData.SetMechanicLearned(MechanicsConcept.Rulebook);
+            RunState.Run.consumables.Add("ShieldGenerator");
+            slot.CreateItem("ShieldGenerator");
+            EngineHost.RunFrame();
+        }
+
+        private void StartBattle()
+        {
+            GameFlowManager.Instance.CurrentGameState = GameState.CardBattle;
+            battle.StartBattle();
+            Assert.True(battle.PlayerCanAct);
+        }
+
+        private static void ResetHint(string field)
+        {
+            object hint = typeof(HintsHandler).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            hint.GetType().GetField("playDialogueAttempts", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, 0);
+        }
+
+        [Fact]
+        public void UsingTheItemInTheMainPhaseShieldsTheCardsAndUsesItUp()
+        {
+            Build();
+            StartBattle();
+            PlayableCard stoat = battle.PutCard("Stoat", battle.PlayerSlots[0]);
+            Assert.False(stoat.HasShield());
+
+            battle.Click(slot);
+            EngineHost.RunFrames(2);
+            Assert.True(slot.ActivatingItem);
+            Assert.True(InteractionCursor.Instance.InteractionDisabled);
+            Assert.True(EngineHost.RunUntil(() => !slot.ActivatingItem, 600));
+
+            Assert.True(stoat.HasShield());
+            Assert.Null(slot.Item);
+            Assert.DoesNotContain("ShieldGenerator", RunState.Run.consumables);
+            Assert.True(ProgressionData.LearnedMechanic(MechanicsConcept.UsingConsumables));
+            Assert.False(InteractionCursor.Instance.InteractionDisabled);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void WithNoCardToShieldTheItemShakesAndStays()
+        {
+            Build();
+            StartBattle();
+
+            battle.Click(slot);
+            EngineHost.RunFrames(2);
+
+            Assert.False(slot.ActivatingItem);
+            Assert.Equal("shake", slot.Item.Anim.CurrentStateName);
+            Assert.Contains("ShieldGenerator", RunState.Run.consumables);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void OutsideABattleInPart1TheItemGivesAHint()
+        {
+            ResetHint("consumableOutsideOfBattleHint");
+            Build();
+
+            battle.Click(slot);
+            EngineHost.RunFrames(2);
+
+            Assert.Equal("shake", slot.Item.Anim.CurrentStateName);
+            Assert.True(battle.Text.Displaying);
+            Assert.True(DialogueEventsData.EventIsPlayed("Hint_ConsumableOutsideOfBattle") || battle.Text.PlayingEvent);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void AltClickOpensTheRuleBookAtTheItem()
+        {
+            Build();
+            StartBattle();
+            rulebookInteractable.SetEnabled(true);
+
+            Physics.PointerHit = rulebookInteractable.GetComponent<Collider>();
+            EngineHost.RunFrame();
+            Input.TapKey(KeyCode.Mouse1);
+            EngineHost.RunFrames(2);
+
+            Assert.True(book.Shown);
+            EngineHost.RunSeconds(0.3f);
+            ItemPage shown = Get<Transform>(book.GetComponentInChildren<RulebookPageFlipper>(), "topPage").GetComponentInChildren<ItemPage>();
+            Assert.Equal("Shield Generator", Get<TMPro.TextMeshPro>(shown, "nameTextMesh").text);
+            Assert.Equal("To the user: Gives each of your cards on the board that has no shield a death shield.", Get<TMPro.TextMeshPro>(shown, "descriptionTextMesh").text);
+            AssertNoEngineErrors();
+        }
+    }
+}
