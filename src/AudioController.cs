@@ -95,11 +95,15 @@ public class AudioController : MonoBehaviour
     }
 
     /// <summary>
-    /// Loads the clip with this sound id from Resources/Audio, or null when there is none.
+    /// Loads the clip with this sound id from Resources/Audio, or null when there is none (or no id).
     /// </summary>
     public AudioClip GetAudioClip(string soundId)
     {
         this.IndexClips();
+        if (soundId == null)
+        {
+            return null;
+        }
         if (!this.clips.TryGetValue(soundId, out AudioClip clip) || clip == null)
         {
             clip = Resources.Load<AudioClip>(AUDIO_PATH + soundId);

@@ -28,8 +28,9 @@ public class CustomCoroutine : MonoBehaviour
     }
 
     /// <summary>
-    /// Calls the action after the given seconds. With waitIfPaused the wait is in game time, so it
-    /// stalls while the game is paused (timeScale 0); otherwise it is in real time.
+    /// Calls the action after the given seconds. With waitIfPaused the wait goes on while the game
+    /// is paused (real time), as the pause menu's actions need; otherwise it is in game time and
+    /// stalls while paused (timeScale 0).
     /// </summary>
     public static void WaitThenExecute(float wait, Action action, bool waitIfPaused = true)
     {

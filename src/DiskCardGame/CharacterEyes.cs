@@ -32,7 +32,10 @@ public class CharacterEyes : ManagedBehaviour
 				{
 					this.TryDoubleBlink();
 				}
-				this.doubleBlinked = false;
+				else
+				{
+					this.doubleBlinked = false;
+				}
 				return;
 			}
 		}

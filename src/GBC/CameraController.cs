@@ -20,8 +20,11 @@ namespace GBC
 		public void SetRoom(Vector2 roomPosition, string roomId)
 		{
 			base.transform.position = new Vector3(roomPosition.x, roomPosition.y, base.transform.position.z);
-			this.GetTempleSaveData().cameraPosition = roomPosition;
-			this.GetTempleSaveData().roomId = roomId;
+			if (this.GetTempleSaveData() != null)
+			{
+				this.GetTempleSaveData().cameraPosition = roomPosition;
+				this.GetTempleSaveData().roomId = roomId;
+			}
 		}
 
 		private TempleSaveData GetTempleSaveData()

@@ -37,6 +37,19 @@ namespace GBC
         private Sprite npcCardSprite;
 
         [SerializeField]
+        private PixelBoardSpriteSetter.BoardTheme boardTheme;
+
+        /// <summary>
+        /// Set on a temple's boss: winning completes the temple's boss story event, and the defeat
+        /// reaction shows the temple's beam where the scene has a ShowBossDefeatedSequencer.
+        /// </summary>
+        [SerializeField]
+        private bool templeBoss;
+
+        [SerializeField]
+        private CardTemple temple;
+
+        [SerializeField]
         private UnityEvent onDefeated = new UnityEvent();
 
         public bool Defeated
@@ -115,9 +128,22 @@ namespace GBC
             SaveData.ObjectStateData state = this.State;
             EncounterData encounterData = this.BuildEncounter();
             string battleId = this.specialBattleId;
+            PixelBoardSpriteSetter.BoardTheme theme = this.boardTheme;
+            DialogueSpeaker.Params speakerParams = this.speaker != null ? this.speaker.GetParams() : null;
+            StoryEvent bossEvent = this.templeBoss ? BossDefeatedEvent(this.temple) : StoryEvent.NUM_EVENTS;
+            SaveData.Data.overworldScene = SceneLoader.ActiveSceneName;
             SceneLoader.Load(BATTLE_SCENE);
             yield return null;
+            if (Singleton<PixelBoardSpriteSetter>.Instance != null)
+            {
+                Singleton<PixelBoardSpriteSetter>.Instance.SetSpritesForTheme(theme);
+            }
             Singleton<TurnManager>.Instance.StartGame(encounterData, battleId);
+            // The opponent speaks with this NPC's voice and portrait.
+            if (speakerParams != null && Singleton<TurnManager>.Instance.Opponent is PixelOpponent)
+            {
+                (Singleton<TurnManager>.Instance.Opponent as PixelOpponent).InitializeDialogueSpeaker(speakerParams);
+            }
             // A battle may load another scene itself when it ends, which removes the turn manager.
             yield return new WaitUntil(() => Singleton<TurnManager>.Instance == null || Singleton<TurnManager>.Instance.GameEnded);
             if (Singleton<TurnManager>.Instance != null)
@@ -126,6 +152,10 @@ namespace GBC
                 {
                     state.boolVal = true;
                     state.intVal = DEFEAT_PENDING;
+                    if (bossEvent != StoryEvent.NUM_EVENTS)
+                    {
+                        StoryEventsData.SetEventCompleted(bossEvent, false, true);
+                    }
                 }
                 SceneLoader.Load(SaveData.Data.overworldScene);
                 yield return null;
@@ -152,7 +182,26 @@ namespace GBC
             yield return null;
             yield return this.OnNPCDefeated();
             this.onDefeated.Invoke();
+            if (this.templeBoss && Singleton<ShowBossDefeatedSequencer>.Instance != null)
+            {
+                yield return Singleton<ShowBossDefeatedSequencer>.Instance.ShowBossDefeated(this.temple);
+            }
             this.RunningSequence = false;
+        }
+
+        private static StoryEvent BossDefeatedEvent(CardTemple temple)
+        {
+            switch (temple)
+            {
+                case CardTemple.Undead:
+                    return StoryEvent.GBCGrimoraDefeated;
+                case CardTemple.Tech:
+                    return StoryEvent.GBCPoeDefeated;
+                case CardTemple.Wizard:
+                    return StoryEvent.GBCMagnificusDefeated;
+                default:
+                    return StoryEvent.GBCLeshyDefeated;
+            }
         }
     }
 }

@@ -16,6 +16,8 @@ namespace Tests.Battle
     {
         public const string DECK_PREFAB = "Prefabs/CardBattle/Deck";
 
+        private static SaveFile deckSetFor;
+
         public TurnManager Turns;
         public BoardManager3D Board;
         public CombatBell3D Bell;
@@ -47,6 +49,10 @@ namespace Tests.Battle
         /// </summary>
         public static BattleScene Build(Action<BattleScene> extra = null)
         {
+            if (deckSetFor != SaveManager.SaveFile)
+            {
+                SetDeck("Stoat", "Wolf", "Wolf", "Snapper");
+            }
             BattleScene s = new BattleScene();
             EngineHost.Build(() =>
             {
@@ -191,10 +197,13 @@ namespace Tests.Battle
         }
 
         /// <summary>
-        /// Replaces the run's deck (the Part 1 current deck) with the named cards.
+        /// Replaces the run's deck (the Part 1 current deck) with the named cards and drops the
+        /// run's rigged draws. Without it, Build uses plain Stoat, Wolf, Wolf, Snapper.
         /// </summary>
         public static void SetDeck(params string[] names)
         {
+            deckSetFor = SaveManager.SaveFile;
+            RunState.Run.riggedDraws.Clear();
             RunState.Run.playerDeck.Cards.Clear();
             foreach (string name in names)
             {
@@ -318,7 +327,8 @@ namespace Tests.Battle
             animObj.AddComponent<Animator>();
             PaperCardAnimationController anim = animObj.AddComponent<PaperCardAnimationController>();
             MeshRenderer cardBase = Child<MeshRenderer>("CardBase", animObj.transform);
-            cardBase.gameObject.AddComponent<PaperRenderStatsLayer>();
+            PaperRenderStatsLayer layer = cardBase.gameObject.AddComponent<PaperRenderStatsLayer>();
+            SetField(layer, "bendableCardRenderer", Child<SkinnedMeshRenderer>("CardBase_Bendable", cardBase.transform));
             SetField(anim, "cardRenderer", cardBase);
             SetField(anim, "sacrificeMarker", Obj("SacrificeMarker", animObj.transform));
             SetField(anim, "sacrificeHoverMarker", Obj("SacrificeHoverMarker", animObj.transform));

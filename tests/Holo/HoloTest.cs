@@ -49,7 +49,7 @@ namespace Tests.Holo
         /// Area prefabs of the worlds in the data, with direction nodes N, E, S, W. A test may
         /// register another prefab under one of these names before it loads the scene.
         /// </summary>
-        protected virtual void RegisterAreaPrefabs()
+        private void RegisterAreaPrefabs()
         {
             RegisterArea("StartingArea_2_0", false, true, true, true);
             RegisterArea("StartingArea_2_1", true, false, false, false);
@@ -102,7 +102,7 @@ namespace Tests.Holo
             GameObject flowObj = new GameObject("GameFlowManager");
             Flow = flowObj.AddComponent<Part3GameFlowManager>();
             new GameObject("MapNodeManager").AddComponent<MapNodeManager>();
-            new GameObject("ItemsManager").AddComponent<ItemsManager>().gameObject.GetComponent<ItemsManager>();
+            new GameObject("ItemsManager").AddComponent<ItemsManager>();
             Set(new GameObject("TableRuleBook").AddComponent<TableRuleBook>(), "anim", new GameObject("anim").AddComponent<Animator>());
             BuildRuleBook();
             BuildCameraRig();
@@ -281,6 +281,7 @@ namespace Tests.Holo
             UIManager ui = obj.AddComponent<UIManager>();
             Set(ui, "noiseEffect", obj.AddComponent<UnityStandardAssets.ImageEffects.NoiseAndGrain>());
             Set(ui, "tvScreenEffect", obj.AddComponent<OLDTVScreen>());
+            Set(ui, "uiCanvas", Child(obj, "Canvas").AddComponent<Canvas>());
             GameObject layer = Child(obj, "Effects");
             layer.AddComponent<ScreenEffectsLayer>();
             Set(Child(layer, "Eyelids").AddComponent<EyelidMaskEffect>(), "maskRenderer", layer.AddComponent<MeshRenderer>());

@@ -26,6 +26,33 @@ namespace Tests.Holo
             AssertNoEngineErrors();
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ALostBattleCostsTheLifeButOnlyANormalLossLeavesTheCurrencyBehind(bool toBoss)
+        {
+            Part3SaveData.Data.playerPos = new Part3SaveData.WorldPosition("StartingArea", 2, 1);
+            Part3SaveData.Data.currency = 7;
+            LoadPart3Scene(() =>
+            {
+                TableVisualEffectsManager table = new GameObject("TableVisualEffectsManager").AddComponent<TableVisualEffectsManager>();
+                Set(table, "table", Child(table.gameObject, "Table").transform);
+                Set(table, "dustParticles", Child(table.gameObject, "Dust").AddComponent<ParticleSystem>());
+            });
+            Opponent opponent = toBoss ? (Opponent)Make<ArchivistBossOpponent>("Opponent") : Make<Part3Opponent>("Opponent");
+
+            Flow.StartCoroutine(Flow.PlayerLostBattleSequence(opponent));
+            EngineHost.RunSeconds(1.5f);
+            Assert.Equal(0, Part3SaveData.Data.playerLives);
+            Flow.TransitionToGameState(GameState.Map);
+            Assert.True(EngineHost.RunUntil(() => Part3SaveData.Data.playerLives == 1 && !Flow.Transitioning, 1200));
+
+            Assert.Equal(0, Areas.CurrentArea.GridY);
+            Assert.Equal(toBoss ? 7 : 0, Part3SaveData.Data.currency);
+            Assert.Equal(toBoss, Part3SaveData.Data.bloodstainPos == null);
+            AssertNoEngineErrors();
+        }
+
         [Fact]
         public void TheBloodstainWaitsInItsCellAndClickingItReturnsTheCurrency()
         {

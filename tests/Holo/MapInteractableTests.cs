@@ -279,7 +279,6 @@ namespace Tests.Holo
                 Set(shop, "specialNodeWorlds", new List<HoloMapWorldData> { HoloMapDataLoader.GetWorldById("StartingArea"), HoloMapDataLoader.GetWorldById("NorthNeutralPath") });
                 Child(area, "Grounded0").SetActive(false);
             });
-            ScriptableObjectLoader<HoloMapWorldData>.LoadData();
             LoadPart3Scene();
             Transform area = Areas.CurrentArea.transform;
 

@@ -9,7 +9,7 @@ namespace Tests.Holo
     public class MapNodeTests : HoloTest
     {
         [Fact]
-        public void ABeatenBossShowsItsTorrentInTheStartAreaThenSpewsItsLoot()
+        public void AfterAWonBossBattleTheBossIsSavedAsBeatenItsTorrentShowsInTheStartAreaAndItsLootSpews()
         {
             RegisterArea("StartingArea_2_0", false, true, true, true, setup: (area, holo) =>
             {
@@ -25,8 +25,16 @@ namespace Tests.Holo
             LoadPart3Scene();
             Assert.False(Areas.CurrentArea.transform.Find("Loot").gameObject.activeSelf);
 
+            HoloMapBossNode boss = Areas.CurrentArea.BossNode;
+            Set(boss, "bossDefeatedStoryEvent", StoryEvent.PhotographerDefeated);
+            TurnManager turns = Make<TurnManager>("TurnManager");
+            Set(turns, "<PlayerWon>k__BackingField", true);
             StoryEventsData.SetEventCompleted(StoryEvent.PhotographerDefeated, false, false);
-            Map.ShowBossDefeated(StoryEvent.PhotographerDefeated);
+            Flow.ActiveNode = boss;
+            Flow.TransitionToGameState(GameState.Map);
+            EngineHost.RunUntil(() => Areas.CurrentArea.GridY == 0, 600);
+            AssertNoEngineErrors();
+            Assert.True(boss.Completed);
             EngineHost.RunSeconds(1.5f);
             Assert.Equal(0, Areas.CurrentArea.GridY);
             Assert.True(Areas.CurrentArea.transform.Find("Torrent").gameObject.activeSelf);

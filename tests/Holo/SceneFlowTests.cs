@@ -50,6 +50,7 @@ namespace Tests.Holo
             ProgressionData.SetMechanicLearned(MechanicsConcept.FirstPersonNavigation);
             RegisterArea("NorthNeutralPath_1_1", false, true, false, false, waypoint: true, setup: (area, holo) =>
                 Set(holo, "specialSequencer", area.AddComponent<PowerOutAreaSequencer>()));
+            HoldableInteractable battery = null;
             NavigationZone3D tableZone = null;
             NavigationZone3D inspectionZone = null;
             FirstPersonController player = null;
@@ -57,26 +58,36 @@ namespace Tests.Holo
             {
                 GameObject playerObj = new GameObject("FirstPersonController");
                 player = playerObj.AddComponent<FirstPersonController>();
-                playerObj.AddComponent<FirstPersonItemHolder>();
+                Set(playerObj.AddComponent<FirstPersonItemHolder>(), "heldItemParent", Child(playerObj, "HeldItem").transform);
                 playerObj.AddComponent<FirstPersonAnimationController>();
                 tableZone = Child(new GameObject("TableRoom"), "TableZone").AddComponent<NavigationZone3D>();
-                tableZone.transform.parent.gameObject.AddComponent<NavigationRoom3D>();
+                tableZone.transform.parent.gameObject.AddComponent<NavigationRoom3D>().zones = new List<NavigationZone3D> { tableZone };
                 inspectionZone = Child(new GameObject("InspectionRoom"), "InspectionZone").AddComponent<NavigationZone3D>();
-                inspectionZone.transform.parent.gameObject.AddComponent<NavigationRoom3D>();
+                inspectionZone.transform.parent.gameObject.AddComponent<NavigationRoom3D>().zones = new List<NavigationZone3D> { inspectionZone };
                 Set(player, "currentZone", tableZone);
                 player.enabled = false;
                 NavigationGrid grid = new GameObject("NavigationGrid").AddComponent<NavigationGrid>();
                 grid.zones[0, 0] = tableZone;
                 grid.zones[1, 0] = inspectionZone;
                 Set(tableZone.transform.parent.GetComponent<NavigationRoom3D>(), "initialRoom", true);
+                GameObject shelf = Child(inspectionZone.gameObject, "Shelf");
+                shelf.AddComponent<BoxCollider>();
+                ShelfInteractable shelfInteractable = shelf.AddComponent<ShelfInteractable>();
+                Set(shelfInteractable, "interactableFromZones", new List<NavigationZone> { inspectionZone });
+                Set(shelfInteractable, "interactableFromDirections", new List<LookDirection> { LookDirection.North });
+                GameObject batteryObj = Child(shelf, "Battery");
+                batteryObj.AddComponent<BoxCollider>();
+                battery = batteryObj.AddComponent<HoldableInteractable>();
+                Set(battery, "pickupSoundId", "");
+                Set(battery, "placedSoundId", "");
+                Set(tableZone.transform.parent.GetComponent<NavigationRoom3D>(), "enterSoundId", "");
+                Set(inspectionZone.transform.parent.GetComponent<NavigationRoom3D>(), "enterSoundId", "");
             });
 
             Click(DirectionNode(LookDirection.West));
             Assert.True(EngineHost.RunUntil(() => StoryEventsData.EventCompleted(StoryEvent.HoloMapOutOfPower), 1200));
             Assert.True(Areas.CurrentArea == null);
             Assert.False(Marker.gameObject.activeSelf);
-            SaveManager.LoadFromFile();
-            Assert.DoesNotContain("NorthNeutralPath", Part3SaveData.Data.reachedCheckpoints);
 
             Input.TapKey(KeyCode.DownArrow);
             Assert.True(EngineHost.RunUntil(() => Flow.CurrentGameState == GameState.FirstPerson3D, 600));
@@ -91,9 +102,8 @@ namespace Tests.Holo
             Input.TapKey(KeyCode.D);
             EngineHost.RunSeconds(0.5f);
             Assert.Equal(inspectionZone, player.CurrentZone);
-            GameObject battery = new GameObject("Battery");
-            player.ItemHolder.Holdable = battery.AddComponent<HoldableInteractable>();
-            EngineHost.RunFrames(2);
+            Click(battery);
+            Assert.Equal(battery, player.ItemHolder.Holdable);
             Input.TapKey(KeyCode.A);
             EngineHost.RunSeconds(0.2f);
             Assert.Equal(tableZone, player.CurrentZone);

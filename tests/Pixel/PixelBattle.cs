@@ -17,9 +17,9 @@ namespace Tests.Pixel
         /// <summary>
         /// Every message the text box showed and the player read on from.
         /// </summary>
-        public List<string> Messages = new List<string>();
+        public List<string> Messages => reader.Messages;
 
-        private bool recorded;
+        private TextBoxReader reader = new TextBoxReader();
 
         /// <summary>
         /// Runs before each frame, where a test plays the engine's part of firing animation
@@ -64,32 +64,13 @@ namespace Tests.Pixel
                     return true;
                 }
                 EachFrame?.Invoke();
-                PixelSequentialText text = EngineTestAccess.Get<PixelSequentialText>(Scene.TextBox, "text");
-                string shown = Plain(EngineTestAccess.Get<PixelText>(text, "pixelText").Text);
-                bool done = TextShown && !text.PlayingMessage && shown.Length > 0;
-                if (done && !recorded)
-                {
-                    Messages.Add(shown);
-                }
-                recorded = done;
-                if (TextShown && !Input.GetKey(KeyCode.Return))
-                {
-                    Input.TapKey(KeyCode.Return);
-                }
+                reader.Step(Scene.TextBox);
                 return false;
             }, maxFrames);
             Assert.True(met && condition(), "condition not met; errors: " + (EngineHost.Errors.Count > 0 ? EngineHost.Errors[0].ToString() : "none"));
         }
 
-        /// <summary>
-        /// What the player reads: the text without its colour tags.
-        /// </summary>
-        public static string Plain(string text)
-        {
-            return System.Text.RegularExpressions.Regex.Replace(text, "<[^>]*>", "");
-        }
-
-        public bool TextShown => EngineTestAccess.Get<GameObject>(Scene.TextBox, "boxParent").activeSelf;
+        public bool TextShown => TextBoxReader.Shown(Scene.TextBox);
 
         public void RunUntilEnded()
         {

@@ -65,6 +65,13 @@ namespace Tests.Pixel
                         field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), 0));
                         continue;
                     }
+                    // Serialized events and other serializable classes are never null in a scene.
+                    if (value == null && (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(field.FieldType) || (field.FieldType.IsSerializable && field.FieldType.IsClass))
+                        && !field.FieldType.IsAbstract && field.FieldType != typeof(string) && field.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        field.SetValue(component, Activator.CreateInstance(field.FieldType));
+                        continue;
+                    }
                     if (value == null && field.FieldType == typeof(string))
                     {
                         field.SetValue(component, "");

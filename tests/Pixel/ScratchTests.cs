@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DiskCardGame;
 using GBC;
 using UnityEngine;
@@ -11,16 +12,21 @@ namespace Tests.Pixel
         private readonly ITestOutputHelper output;
         public ScratchTests(ITestOutputHelper output) { this.output = output; }
 
+        private static List<CardInfo> Cards(params (string, int)[] spec)
+        {
+            var l = new List<CardInfo>();
+            foreach (var (n, c) in spec) for (int i = 0; i < c; i++) l.Add(CardLoader.GetCardByName(n));
+            return l;
+        }
+
         [Fact]
         public void Scratch()
         {
-            PixelBattle battle = PixelBattle.Start("Stoat", new EncounterData());
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            EngineHost.RunFrames(600);
-            output.WriteLine($"600 frames {sw.ElapsedMilliseconds} ms, objs {Object.FindObjectsOfType<GameObject>().Length}");
-            sw.Restart();
-            for (int i = 0; i < 100000; i++) { var x = Singleton<ConduitCircuitManager>.Instance; }
-            output.WriteLine($"100k absent lookups {sw.ElapsedMilliseconds} ms");
+            var d = AutoDeckBuilder.CompleteDeck(new List<CardInfo>(), Cards(("Wolf", 10), ("Squirrel", 15)));
+            output.WriteLine(string.Join(",", d.ConvertAll(x => x.name)));
+            output.WriteLine($"wolf pl {CardLoader.GetCardByName("Wolf").PowerLevel} tier {CardLoader.GetCardByName("Wolf").CostTier} sq {CardLoader.GetCardByName("Squirrel").PowerLevel}");
+            d = AutoDeckBuilder.CompleteDeck(new List<CardInfo>(), Cards(("JuniorSage", 6), ("MoxEmerald", 3), ("OrangeMage", 6), ("MoxRuby", 3), ("BlueMage", 6), ("MoxSapphire", 3), ("Stoat", 5)));
+            output.WriteLine(string.Join(",", d.ConvertAll(x => x.name)));
         }
     }
 }

@@ -49,5 +49,60 @@ namespace Tests.Run
             Assert.Equal(new List<Tribe> { picked }, RunState.Run.totemTops);
             AssertNoEngineErrors();
         }
+    
+        [Fact]
+        public void AFullInventoryGetsAnAmalgamWithASigilThenThePlayerAssemblesTheTotem()
+        {
+            RunState.Run.totemTops.AddRange(new[] { Tribe.Bird, Tribe.Canine });
+            RunState.Run.totemBottoms.AddRange(new[] { Ability.Sharp, Ability.Evolve });
+            int deckSize = RunState.DeckList.Count;
+            TableScene scene = Open();
+            TableScene.RunClickingThrough(() => Object.FindObjectOfType<SelectableCard>()?.Info != null);
+            SelectableCard amalgam = Object.FindObjectOfType<SelectableCard>();
+            Assert.Equal("Amalgam", amalgam.Info.name);
+            scene.Click(amalgam);
+            TableScene.RunClickingThrough(() => scene.InventorySlots.TrueForAll(s => s.Enabled));
+            EngineHost.RunFrames(10);
+
+            scene.Click(scene.InventorySlots.Find(s => (s.Item.Data as TotemTopData)?.prerequisites.tribe == Tribe.Canine));
+            scene.Click(scene.InventorySlots.Find(s => (s.Item.Data as TotemBottomData)?.effectParams.ability == Ability.Evolve));
+            TableScene.RunClickingThrough(() => scene.CompleteTotemSlot.Item != null);
+            scene.Click(scene.CompleteTotemSlot);
+            scene.RunUntilBackOnMap();
+
+            Assert.Equal(deckSize + 1, RunState.DeckList.Count);
+            CardInfo added = RunState.DeckList[deckSize];
+            Assert.Equal("Amalgam", added.name);
+            Assert.Single(added.Abilities);
+            TotemDefinition totem = Assert.Single(RunState.Run.totems);
+            Assert.Equal(Tribe.Canine, totem.tribe);
+            Assert.Equal(Ability.Evolve, totem.ability);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void UntilTotemsAreLearnedTheOfferIsThreeLearnedModularBottomsThenThreeTops()
+        {
+            ProgressionData.Data.learnedMechanics.Remove(MechanicsConcept.BuildingTotems);
+            ProgressionData.SetAbilityLearned(Ability.Sharp);
+            ProgressionData.SetAbilityLearned(Ability.Evolve);
+            ProgressionData.SetAbilityLearned(Ability.Deathtouch);
+            TableScene scene = Open();
+            TableScene.RunClickingThrough(() => scene.PieceSlots.TrueForAll(s => s.Enabled && s.Item != null));
+
+            List<Ability> bottoms = scene.PieceSlots.ConvertAll(s => ((TotemBottomData)s.Item.Data).effectParams.ability);
+            Assert.All(bottoms, a => Assert.True(ProgressionData.LearnedAbility(a) && AbilitiesUtil.GetInfo(a).metaCategories.Contains(AbilityMetaCategory.Part1Modular)));
+            Assert.Equal(3, new HashSet<Ability>(bottoms).Count);
+            scene.Click(scene.PieceSlots[0]);
+            scene.RunUntilBackOnMap();
+            Assert.Equal(new List<Ability> { bottoms[0] }, RunState.Run.totemBottoms);
+            Assert.Empty(RunState.Run.totems);
+
+            List<Item> firstOffer = scene.PieceSlots.ConvertAll(s => s.Item);
+            scene.StartNode(new BuildTotemNodeData());
+            TableScene.RunClickingThrough(() => scene.PieceSlots.TrueForAll(s => s.Enabled && s.Item != null && !firstOffer.Contains(s.Item)));
+            Assert.All(scene.PieceSlots, s => Assert.IsType<TotemTopData>(s.Item.Data));
+            AssertNoEngineErrors();
+        }
     }
 }

@@ -38,6 +38,8 @@ namespace Tests.Run
         public BuyPeltsSequencer Trapper;
         public TradePeltsSequencer Trader;
         public BuildTotemSequencer Woodcarver;
+        public DeckTrialSequencer Trial;
+        public Transform TrialCards;
         public List<SelectableItemSlot> PieceSlots = new List<SelectableItemSlot>();
         public List<SelectableItemSlot> InventorySlots = new List<SelectableItemSlot>();
         public SelectableItemSlot CompleteTotemSlot;
@@ -182,6 +184,17 @@ namespace Tests.Run
 
             BuildWoodcarver();
 
+            Trial = AddChoices<DeckTrialSequencer>("deckTrialSequencer");
+            GameObject cave = Obj("CaveEntrance", Trial.transform);
+            cave.SetActive(false);
+            Set(Trial, "caveEntranceAnim", cave.AddComponent<Animator>());
+            Set(Trial, "caveLight", Child<Light>("CaveLight", Trial.transform));
+            Set(Trial, "snakeEyeTexture", new Texture2D());
+            TrialCards = Obj("TrialCards", Trial.transform).transform;
+            Set(Trial, "trialCardsAnchor", TrialCards);
+            Set(Trial, "drawnCardsAnchor", Obj("DrawnCards", Trial.transform, new Vector3(0f, 0f, -2f)).transform);
+            Set(Trial, "selectedTrialMarker", Obj("SelectedTrial", Trial.transform, new Vector3(-3f, 0f, 0f)).transform);
+
             GameObject bowlObj = Obj("CurrencyBowl", null, new Vector3(0f, 0f, -10f));
             Bowl = bowlObj.AddComponent<CurrencyBowl>();
 
@@ -215,7 +228,7 @@ namespace Tests.Run
             }
             UnityEngine.Resources.Register("Prefabs/Items/TotemPieces/TotemBottom_" + TotemEffect.CardGainAbility, TotemPiece("TotemBottom_CardGainAbility"));
             GameObject totem = Obj("CompositeTotem");
-            Child<Animator>("Model", totem.transform);
+            totem.AddComponent<Animator>();
             Totem totemItem = totem.AddComponent<Totem>();
             Set(totemItem, "topPieceParent", Obj("Top", totem.transform).transform);
             Set(totemItem, "bottomPieceParent", Obj("Bottom", totem.transform).transform);
@@ -254,7 +267,7 @@ namespace Tests.Run
         private static GameObject TotemPiece(string name)
         {
             GameObject piece = Obj(name);
-            Child<Animator>("Model", piece.transform);
+            piece.AddComponent<Animator>();
             CompositeTotemPiece item = piece.AddComponent<CompositeTotemPiece>();
             GameObject icon = Obj("Icon", piece.transform);
             icon.AddComponent<BoxCollider>();
@@ -343,7 +356,10 @@ namespace Tests.Run
             GameObject animObj = Obj("Anim", card.transform);
             animObj.AddComponent<Animator>();
             PaperCardAnimationController anim = animObj.AddComponent<PaperCardAnimationController>();
-            Set(anim, "cardRenderer", Child<MeshRenderer>("CardBase", animObj.transform));
+            MeshRenderer cardBase = Child<MeshRenderer>("CardBase", animObj.transform);
+            PaperRenderStatsLayer layer = cardBase.gameObject.AddComponent<PaperRenderStatsLayer>();
+            Set(layer, "bendableCardRenderer", Child<SkinnedMeshRenderer>("CardBase_Bendable", cardBase.transform));
+            Set(anim, "cardRenderer", cardBase);
             Set(anim, "sacrificeMarker", Obj("SacrificeMarker", animObj.transform));
             Set(anim, "sacrificeHoverMarker", Obj("SacrificeHoverMarker", animObj.transform));
             Set(anim, "damageParticles", Child<ParticleSystem>("DamageParticles", animObj.transform));

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DiskCardGame;
 using Tests.Battle;
-using Tests.Pixel;
 using UnityEngine;
 
 namespace Tests.Sigils
@@ -25,11 +24,7 @@ namespace Tests.Sigils
         {
             SigilBoard scene = new SigilBoard();
             LinesRead.Clear();
-            scene.Battle = BattleScene.Build(s =>
-            {
-                BuildScreenEffects();
-                extra?.Invoke(s);
-            });
+            scene.Battle = BattleScene.Build(extra);
             scene.Board = scene.Battle.Board;
             scene.Hand = scene.Battle.Hand;
             scene.Resources = scene.Battle.Resources;
@@ -123,19 +118,6 @@ namespace Tests.Sigils
         {
             yield return routine;
             onDone();
-        }
-
-        /// <summary>
-        /// The UI manager with its screen effects layer (eyelids), which a line of dialogue uses.
-        /// </summary>
-        private static void BuildScreenEffects()
-        {
-            UIManager ui = new GameObject("UIManager").AddComponent<UIManager>();
-            SceneWiring.Wire(ui);
-            GameObject layer = new GameObject("ScreenEffects");
-            layer.transform.SetParent(ui.transform);
-            layer.AddComponent<ScreenEffectsLayer>();
-            SceneWiring.Child<EyelidMaskEffect>(layer.transform, "Eyelids");
         }
     }
 }

@@ -24,31 +24,36 @@ namespace Tests.Sigils
             scene = SigilBoard.Build(s =>
             {
                 GameObject card = Object.Instantiate(s.CardPrefab);
-                GameObject stats = new GameObject("CardStats");
-                stats.transform.SetParent(card.transform.Find("Anim"));
-                stats.AddComponent<MeshRenderer>();
-                SceneWiring.Wire(stats.AddComponent<RenderLiveStatsLayer>());
+                Object.DestroyImmediate(card.GetComponentInChildren<PaperRenderStatsLayer>());
+                card.GetComponentInChildren<MeshRenderer>().gameObject.AddComponent<RenderLiveStatsLayer>();
                 Set(s.Spawner, "playableCardPrefab", EngineHost.MakePrefab(card));
 
-                GameObject liveCamera = new GameObject("LiveCardCamera");
-                liveCamera.AddComponent<Camera>();
-                new GameObject("EmissionRenderCamera").AddComponent<Camera>().transform.SetParent(liveCamera.transform);
-                SceneWiring.Child<CardDisplayer3D>(liveCamera.transform, "CardDisplayer");
+                GameObject liveCamera = Object.Instantiate(Get<GameObject>(s.RenderCamera, "liveCardCameraPrefab"));
                 GameObject text = new GameObject("Text");
                 text.transform.SetParent(liveCamera.transform);
                 text.AddComponent<TextMeshPro>();
                 text.AddComponent<Animator>();
-                SceneWiring.Wire(text.AddComponent<SequentialText>());
-                SceneWiring.Child<CharacterFace>(liveCamera.transform, "Face");
-                CardRenderCamera renderCamera = SceneWiring.Wire(new GameObject("CardRenderCamera").AddComponent<CardRenderCamera>());
-                Set(renderCamera, "liveCardCameraPrefab", EngineHost.MakePrefab(liveCamera));
-                foreach (string texture in new[] { "liveRenderTexture", "liveEmissionRenderTexture", "giantLiveRenderTexture", "snapshotRenderTexture", "snapshotEmissionRenderTexture" })
-                {
-                    Set(renderCamera, texture, new RenderTexture(128, 128, 0));
-                }
+                text.AddComponent<SequentialText>();
+                CharacterFace face = new GameObject("Face").AddComponent<CharacterFace>();
+                face.transform.SetParent(liveCamera.transform);
+                Set(face, "anim", face.gameObject.AddComponent<Animator>());
+                Set(face, "face", face.gameObject.AddComponent<SpriteRenderer>());
+                Set(face, "eyes", FacePart<CharacterEyes>(face, "Eyes"));
+                Set(face, "mouth", FacePart<CharacterMouth>(face, "Mouth"));
+                Set(face, "emotionSprites", new List<CharacterFace.EmotionSprites>());
+                Set(face, "voiceSoundId", "cardvoice_stoat");
+                Set(s.RenderCamera, "liveCardCameraPrefab", EngineHost.MakePrefab(liveCamera));
                 new GameObject("TalkingCardDialogueHandler").AddComponent<TalkingCardDialogueHandler>();
             });
             SigilBoard.Run(scene.Battle.Piles.Initialize());
+        }
+
+        private static T FacePart<T>(CharacterFace face, string name) where T : Component
+        {
+            GameObject part = new GameObject(name);
+            part.transform.SetParent(face.transform);
+            part.AddComponent<SpriteRenderer>();
+            return part.AddComponent<T>();
         }
 
         private PlayableCard Draw(string name)
@@ -74,6 +79,74 @@ namespace Tests.Sigils
             Assert.True(DialogueEventsData.EventIsPlayed("StoatIntro"));
             Assert.True(StoryEventsData.EventCompleted(StoryEvent.StoatIntroduction));
             Assert.Contains(stoat.Info, scene.Battle.Turns.TalkingCardsDrawnThisGame);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void TalkingCardsSpeakOnDrawOncePerGame()
+        {
+            StoryEventsData.SetEventCompleted(StoryEvent.BasicTutorialCompleted);
+            StoryEventsData.SetEventCompleted(StoryEvent.BonesTutorialCompleted);
+            Build("Stoat_Talking");
+            PlayableCard stoat = Draw("Stoat_Talking");
+
+            SigilBoard.Run(Singleton<CardSpawner>.Instance.SpawnCardToHand(stoat.Info, 0f));
+
+            Assert.False(StoryEventsData.EventCompleted(StoryEvent.StoatIntroduction2));
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void ABossLineComesBeforeTheStoryLine()
+        {
+            StoryEventsData.SetEventCompleted(StoryEvent.BasicTutorialCompleted);
+            StoryEventsData.SetEventCompleted(StoryEvent.BonesTutorialCompleted);
+            Build("Stoat_Talking");
+            Set(scene.Battle.Turns, "<SpecialSequencer>k__BackingField", scene.Battle.Turns.gameObject.AddComponent<ProspectorBattleSequencer>());
+
+            Draw("Stoat_Talking");
+
+            Assert.True(DialogueEventsData.EventIsPlayed("StoatDrawnProspector"));
+            Assert.False(StoryEventsData.EventCompleted(StoryEvent.StoatIntroduction));
+            AssertNoEngineErrors();
+        }
+
+        [Theory]
+        [InlineData("Stinkbug_Talking", StoryEvent.StinkbugCardDiscovered, "StoatStinkbugReunite")]
+        [InlineData("Wolf_Talking", StoryEvent.BasicTutorialCompleted, "StoatWolfReunite")]
+        public void AReunionLineDrawsTheStoatFromTheDeckToSpeakToo(string card, StoryEvent discovered, string reunion)
+        {
+            StoryEventsData.SetEventCompleted(StoryEvent.BasicTutorialCompleted);
+            StoryEventsData.SetEventCompleted(StoryEvent.BonesTutorialCompleted);
+            StoryEventsData.SetEventCompleted(discovered);
+            Build(card, "Wolf", "Stoat_Talking");
+
+            Draw(card);
+            EngineHost.RunSeconds(1f);
+
+            Assert.Equal(new[] { card, "Stoat_Talking" }, scene.Hand.CardsInHand.Select(c => c.Info.name).ToArray());
+            Assert.True(DialogueEventsData.EventIsPlayed(reunion));
+            Assert.False(DialogueEventsData.EventIsPlayed("StoatIntro"));
+            Assert.Empty(Singleton<TalkingCardDialogueHandler>.Instance.CurrentSpeakers);
+            AssertNoEngineErrors();
+        }
+
+        [Theory]
+        [InlineData(false, typeof(StoatTalkingCardTutorial))]
+        [InlineData(true, typeof(StoatTalkingCardTutorial2))]
+        public void InTheTutorialsTheStoatKeepsItsEyesShut(bool basicDone, System.Type behaviour)
+        {
+            if (basicDone)
+            {
+                StoryEventsData.SetEventCompleted(StoryEvent.BasicTutorialCompleted);
+            }
+            Build("Stoat_Talking");
+
+            PlayableCard stoat = Draw("Stoat_Talking");
+
+            Assert.IsType(behaviour, stoat.GetComponent<TalkingCard>());
+            Assert.False(Object.FindObjectOfType<CharacterEyes>().enabled);
+            Assert.False(StoryEventsData.EventCompleted(StoryEvent.StoatIntroduction));
             AssertNoEngineErrors();
         }
     }

@@ -20,6 +20,7 @@ namespace Tests.Start
 
         private void Build()
         {
+            BattleScene.SetDeck("Stoat", "Stoat", "Stoat", "Stoat", "Stoat", "Stoat");
             battle = BattleScene.Build(s =>
             {
                 GameObject itemPrefab = new GameObject("ShieldGenerator");
