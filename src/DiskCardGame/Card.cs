@@ -153,12 +153,11 @@ namespace DiskCardGame
         }
 
         /// <summary>
-        /// A lock stronger than SetEnabled: while interaction is off, SetEnabled(true) cannot turn
-        /// the card back on.
+        /// Turns interaction on or off now; a later SetEnabled(true) turns it back on (the deck
+        /// trial's reward cards rely on that).
         /// </summary>
         public void SetInteractionEnabled(bool enabled)
         {
-            this.interactionLocked = !enabled;
             this.SetEnabled(enabled);
         }
 
@@ -181,11 +180,6 @@ namespace DiskCardGame
         public virtual void AddPermanentBehaviour<T>() where T : TriggerReceiver
         {
             base.gameObject.AddComponent<T>();
-        }
-
-        protected override bool CanEnable()
-        {
-            return !this.interactionLocked;
         }
 
         protected virtual void AttachAbilities(CardInfo info)
@@ -233,7 +227,5 @@ namespace DiskCardGame
         private RenderStatsLayer statsLayer;
 
         private CardRenderInfo renderInfo = new CardRenderInfo();
-
-        private bool interactionLocked;
     }
 }

@@ -283,7 +283,7 @@ public class CardDisplayer3D : CardDisplayer
 		AbilityIcons.UpdateAbilityIcons(info, renderInfo.temporaryMods, playableCard, hiddenAbilities);
 		// Icons count as charged only in a Part 3 save, for a card in a slot inside a conduit
 		// circuit.
-		bool charged = playableCard != null && playableCard.Slot != null && SaveManager.SaveFile.IsPart3 && Singleton<ConduitCircuitManager>.Instance.SlotIsWithinCircuit(playableCard.Slot);
+		bool charged = playableCard != null && playableCard.Slot != null && SaveManager.SaveFile.IsPart3 && playableCard.Slot.WithinConduitCircuit;
 		AbilityIcons.SetColorOfDefaultIcons(renderInfo.defaultAbilityColor, charged);
 		foreach (Ability flippedAbilityIcon in renderInfo.flippedAbilityIcons)
 		{

@@ -1,19 +1,11 @@
 using DiskCardGame;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests.Battle
 {
     public class BattleLoopTests : EngineTest
     {
-        private readonly ITestOutputHelper output;
-
-        public BattleLoopTests(ITestOutputHelper output)
-        {
-            this.output = output;
-        }
-
         [Fact]
         public void PlayerWinsOnceTheScalesTipFiveTowardTheOpponent()
         {

@@ -12,7 +12,7 @@ namespace Tests.Battle
     /// life manager with scales, camera rig and view manager, interaction cursor, and the card,
     /// deck and weight prefabs. Build() makes it; StartBattle() runs TurnManager.StartGame.
     /// </summary>
-    public class BattleScene
+    public partial class BattleScene
     {
         public const string DECK_PREFAB = "Prefabs/CardBattle/Deck";
 
@@ -25,12 +25,12 @@ namespace Tests.Battle
         public List<CardSlot> OpponentSlots = new List<CardSlot>();
         public List<HighlightedInteractable> QueueSlots = new List<HighlightedInteractable>();
         public PlayerHand3D Hand;
-        public Part1CardDrawPiles Piles;
+        public CardDrawPiles3D Piles;
         public CardPile Pile;
         public CardPile SidePile;
-        public Part1ResourcesManager Resources;
+        public ResourcesManager Resources;
         public LifeManager Life;
-        public Part1Scales Scales;
+        public Scales3D Scales;
         public ViewManager Views;
         public InteractionCursor Cursor;
         public CardSpawner Spawner;
@@ -41,6 +41,7 @@ namespace Tests.Battle
         public CardRenderCamera RenderCamera;
         public CardDisplayer3D Displayer;
         public GameObject CardPrefab;
+        public GameObject SelectableCardPrefab;
         public GameObject GiantCardPrefab;
 
         /// <summary>
@@ -64,6 +65,18 @@ namespace Tests.Battle
                 extra?.Invoke(s);
             });
             return s;
+        }
+
+        /// <summary>
+        /// Builds the table as the named scene (loaded through SceneManager, so the save reads the
+        /// part from the scene name, e.g. "Part1_Grimora" for a Grimora run).
+        /// </summary>
+        public static BattleScene BuildScene(string sceneName, Action<BattleScene> extra = null)
+        {
+            BattleScene scene = null;
+            UnityEngine.SceneManagement.SceneManager.RegisterSceneBuilder(sceneName, () => scene = Build(extra));
+            UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName);
+            return scene;
         }
 
         /// <summary>
@@ -178,7 +191,7 @@ namespace Tests.Battle
         {
             int turn = Turns.TurnNumber;
             RingBell();
-            RunUntil(() => Turns.GameEnded || (Turns.TurnNumber > turn && (PlayerCanAct || (Turns.IsPlayerDrawPhase && (Pile.Enabled || SidePile.Enabled)))), maxFrames);
+            RunUntil(() => Turns.GameEnded || (Turns.TurnNumber > turn && (PlayerCanAct || CanDrawFrom(Pile) || CanDrawFrom(SidePile))), maxFrames);
             if (draw && Turns.IsPlayerDrawPhase)
             {
                 DrawFrom(Piles.Deck.CardsInDeck > 0 ? Pile : SidePile);
@@ -190,7 +203,7 @@ namespace Tests.Battle
         /// </summary>
         public void DrawFrom(CardPile pile)
         {
-            RunUntil(() => Turns.IsPlayerDrawPhase && pile.Enabled, 600);
+            RunUntil(() => CanDrawFrom(pile), 600);
             Click(pile);
             Physics.PointerHit = null;
             RunUntilMainPhase();
@@ -198,17 +211,40 @@ namespace Tests.Battle
 
         /// <summary>
         /// Replaces the run's deck (the Part 1 current deck) with the named cards and drops the
-        /// run's rigged draws. Without it, Build uses plain Stoat, Wolf, Wolf, Snapper.
+        /// run's rigged draws; the first call for a save also fixes its random seed to 0. Without
+        /// it, Build uses plain Stoat, Wolf, Wolf, Snapper.
         /// </summary>
         public static void SetDeck(params string[] names)
         {
+            // A new save takes its seed from the clock; a fixed one keeps shuffles and picks the
+            // same from run to run.
+            if (deckSetFor != SaveManager.SaveFile)
+            {
+                SaveManager.SaveFile.randomSeed = 0;
+            }
             deckSetFor = SaveManager.SaveFile;
             RunState.Run.riggedDraws.Clear();
-            RunState.Run.playerDeck.Cards.Clear();
+            FillDeck(RunState.Run.playerDeck, names);
+        }
+
+        /// <summary>
+        /// Replaces a deck's cards, e.g. FillDeck(Part3SaveData.Data.deck, "Automaton").
+        /// </summary>
+        public static void FillDeck(DeckInfo deck, params string[] names)
+        {
+            deck.Cards.Clear();
             foreach (string name in names)
             {
-                RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName(name));
+                deck.AddCard(CardLoader.GetCardByName(name));
             }
+        }
+
+        /// <summary>
+        /// The draw phase is waiting for a click on this pile.
+        /// </summary>
+        public bool CanDrawFrom(CardPile pile)
+        {
+            return Turns.IsPlayerDrawPhase && pile.Enabled && (bool)typeof(CardPile).GetProperty("CanDrawFromPile", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(pile);
         }
 
         public PlayableCard HandCard(string name)
@@ -304,11 +340,19 @@ namespace Tests.Battle
 
         private void BuildPrefabs()
         {
-            CardPrefab = EngineHost.MakePrefab(MakeCard("PlayableCard"));
+            bool part3 = SaveManager.SaveFile.IsPart3;
+            CardPrefab = EngineHost.MakePrefab(part3 ? MakeDiskCard("DiskCard") : MakeCard("PlayableCard"));
             GiantCardPrefab = EngineHost.MakePrefab(MakeCard("PlayableCard_Giant"));
+            if (part3)
+            {
+                BuildPart3Prefabs();
+            }
 
             GameObject deck = Obj("Deck");
-            deck.AddComponent<Deck>();
+            Deck deckComponent = deck.AddComponent<Deck>();
+            SetField(deckComponent, "tutorCardArray", Child<SelectableCardArray>("TutorCardArray", deck.transform));
+            SelectableCardPrefab = MakeSelectableCard("SelectableCard");
+            UnityEngine.Resources.Register("Prefabs/Cards/SelectableCard", SelectableCardPrefab);
             UnityEngine.Resources.Register(DECK_PREFAB, EngineHost.MakePrefab(deck));
 
             GameObject weight = Obj("Weight");
@@ -316,6 +360,53 @@ namespace Tests.Battle
             weight.AddComponent<BoxCollider>();
             weight.AddComponent<Rigidbody>();
             UnityEngine.Resources.Register("Prefabs/Environment/ScaleWeights/Weight", EngineHost.MakePrefab(weight));
+        }
+
+        /// <summary>
+        /// A card the player picks from a spread (tutor, choices); its face drawn like a hand card.
+        /// </summary>
+        public static GameObject MakeSelectableCard(string name)
+        {
+            GameObject card = Obj(name);
+            card.AddComponent<BoxCollider>();
+            SelectableCard selectable = card.AddComponent<SelectableCard>();
+            GameObject animObj = Obj("Anim", card.transform);
+            animObj.AddComponent<Animator>();
+            PaperCardAnimationController anim = animObj.AddComponent<PaperCardAnimationController>();
+            MeshRenderer cardBase = Child<MeshRenderer>("CardBase", animObj.transform);
+            PaperRenderStatsLayer layer = cardBase.gameObject.AddComponent<PaperRenderStatsLayer>();
+            SetField(layer, "bendableCardRenderer", Child<SkinnedMeshRenderer>("CardBase_Bendable", cardBase.transform));
+            SetField(anim, "cardRenderer", cardBase);
+            SetField(selectable, "animationParent", animObj.transform);
+            SetField(selectable, "dustParticles", Child<ParticleSystem>("Dust", card.transform));
+            return card;
+        }
+
+        /// <summary>
+        /// The player's first-person rig, whose one-shot animations show boon cards; call inside
+        /// Build.
+        /// </summary>
+        public void BuildFirstPersonRig()
+        {
+            GameObject boonAnimation = Obj("BoonCardTriggerAnimation");
+            MakeSelectableCard("BoonCard").transform.SetParent(boonAnimation.transform);
+            UnityEngine.Resources.Register("Prefabs/FirstPersonAnimations/BoonCardTriggerAnimation", boonAnimation);
+            GameObject player = Obj("FirstPersonController");
+            player.AddComponent<FirstPersonController>().enabled = false;
+            SetField(player.AddComponent<FirstPersonAnimationController>(), "pixelCamera", Views.GetComponent<ViewManager>() != null ? Get<Camera>(Views, "pixelCamera") : null);
+        }
+
+        private static T Get<T>(object target, string field)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    return (T)f.GetValue(target);
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
         }
 
         private static GameObject MakeCard(string name)
@@ -362,7 +453,7 @@ namespace Tests.Battle
         {
             GameObject rig = Obj("CardRenderCamera");
             RenderCamera = rig.AddComponent<CardRenderCamera>();
-            Displayer = MakeDisplayer(rig.transform);
+            Displayer = SaveManager.SaveFile.IsPart3 ? MakeDisplayer<DiskScreenCardDisplayer>(rig.transform) : MakeDisplayer(rig.transform);
             SetField(RenderCamera, "cardDisplayer", Displayer);
             SetField(RenderCamera, "snapshotRenderTexture", new RenderTexture(125, 190, 0));
             SetField(RenderCamera, "snapshotEmissionRenderTexture", new RenderTexture(125, 190, 0));
@@ -384,9 +475,17 @@ namespace Tests.Battle
 
         private static CardDisplayer3D MakeDisplayer(Transform parent)
         {
+            return MakeDisplayer<CardDisplayer3D>(parent);
+        }
+
+        /// <summary>
+        /// A card face displayer with its texts, portrait, tribe icons, decal, sigil and stat icons.
+        /// </summary>
+        public static T MakeDisplayer<T>(Transform parent) where T : CardDisplayer3D
+        {
             GameObject obj = Obj("CardDisplayer", parent);
             obj.AddComponent<MeshRenderer>();
-            CardDisplayer3D displayer = obj.AddComponent<CardDisplayer3D>();
+            T displayer = obj.AddComponent<T>();
             foreach (string text in new[] { "nameText", "healthText", "attackText" })
             {
                 GameObject textObj = Obj(text, obj.transform);
@@ -459,10 +558,29 @@ namespace Tests.Battle
         {
             GameObject managers = Obj("CardBattleManagers");
             Turns = managers.AddComponent<TurnManager>();
-            managers.AddComponent<CombatPhaseManager3D>();
+            if (SaveManager.SaveFile.IsPart3)
+            {
+                managers.AddComponent<Part3CombatPhaseManager>();
+                BuildP03();
+            }
+            else
+            {
+                managers.AddComponent<CombatPhaseManager3D>();
+            }
             Triggers = Obj("GlobalTriggerHandler").AddComponent<GlobalTriggerHandler>();
             Boons = Obj("BoonsHandler").AddComponent<BoonsHandler>();
-            Obj("ItemsManager").AddComponent<Part1ItemsManager>();
+            if (SaveManager.SaveFile.IsGrimora)
+            {
+                Obj("ItemsManager").AddComponent<GrimoraItemsManager>();
+            }
+            else if (SaveManager.SaveFile.IsPart3)
+            {
+                Obj("ItemsManager").AddComponent<ItemsManager>();
+            }
+            else
+            {
+                Obj("ItemsManager").AddComponent<Part1ItemsManager>();
+            }
             Table = Obj("Table").transform;
             SetField(Obj("TableVisualEffectsManager").AddComponent<TableVisualEffectsManager>(), "table", Table);
             BuildTextDisplayer();
@@ -608,7 +726,19 @@ namespace Tests.Battle
         private void BuildPiles()
         {
             GameObject pilesObj = Obj("CardDrawPiles");
-            Piles = pilesObj.AddComponent<Part1CardDrawPiles>();
+            // The Grimora scene's table holds her piles (Skeleton side deck) instead of Part 1's.
+            if (SaveManager.SaveFile.IsGrimora)
+            {
+                Piles = pilesObj.AddComponent<GrimoraCardDrawPiles>();
+            }
+            else if (SaveManager.SaveFile.IsPart3)
+            {
+                Piles = pilesObj.AddComponent<Part3CardDrawPiles>();
+            }
+            else
+            {
+                Piles = pilesObj.AddComponent<Part1CardDrawPiles>();
+            }
             GameObject cardBack = Obj("CardBack");
             cardBack.AddComponent<Animator>();
             cardBack.AddComponent<MeshRenderer>();
@@ -619,8 +749,11 @@ namespace Tests.Battle
             SetField(Piles, "sidePile", SidePile);
             GameObject squirrel = Obj("SquirrelFigurine", SidePile.transform);
             GameObject bee = Obj("BeeFigurine", SidePile.transform);
-            SetField(Piles, "sidePileFigurineObjects", new List<GameObject> { squirrel, bee });
-            SetField(Piles, "sidePileCardBacks", new List<GameObject> { cardBackPrefab, cardBackPrefab });
+            if (Piles is Part1CardDrawPiles)
+            {
+                SetField(Piles, "sidePileFigurineObjects", new List<GameObject> { squirrel, bee });
+                SetField(Piles, "sidePileCardBacks", new List<GameObject> { cardBackPrefab, cardBackPrefab });
+            }
         }
 
         private static CardPile MakePile(string name, Transform parent, Vector3 pos, GameObject cardBackPrefab)
@@ -639,6 +772,12 @@ namespace Tests.Battle
         private void BuildResources()
         {
             GameObject resObj = Obj("ResourcesManager");
+            if (SaveManager.SaveFile.IsPart3)
+            {
+                Resources = resObj.AddComponent<Part3ResourcesManager>();
+                BuildResourceDrone();
+                return;
+            }
             Resources = resObj.AddComponent<Part1ResourcesManager>();
             GameObject token = Obj("BoneToken");
             token.AddComponent<BoxCollider>();
@@ -668,15 +807,18 @@ namespace Tests.Battle
             GameObject highlight = Obj("Highlight", scalesObj.transform);
             highlight.AddComponent<BoxCollider>();
             HighlightedInteractable interactable = highlight.AddComponent<HighlightedInteractable>();
-            Scales = scalesObj.AddComponent<Part1Scales>();
+            Scales = SaveManager.SaveFile.IsPart3 ? MakePart3Scales(scalesObj) : scalesObj.AddComponent<Part1Scales>();
             SetField(Scales, "anim", scalesObj.GetComponent<Animator>());
             SetField(Scales, "rotator", rotator);
             SetField(Scales, "playerSide", playerSide);
             SetField(Scales, "opponentSide", opponentSide);
             SetField(Scales, "highlightedInteractable", interactable);
-            SetField(Scales, "upperEyelid", Obj("UpperEyelid", scalesObj.transform).transform);
-            SetField(Scales, "lowerEyelid", Obj("LowerEyelid", scalesObj.transform).transform);
-            SetField(Scales, "arrow", Obj("Arrow", scalesObj.transform).transform);
+            if (Scales is Part1Scales)
+            {
+                SetField(Scales, "upperEyelid", Obj("UpperEyelid", scalesObj.transform).transform);
+                SetField(Scales, "lowerEyelid", Obj("LowerEyelid", scalesObj.transform).transform);
+                SetField(Scales, "arrow", Obj("Arrow", scalesObj.transform).transform);
+            }
             SetField(Life, "scales", Scales);
         }
     }

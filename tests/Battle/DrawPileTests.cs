@@ -115,5 +115,46 @@ namespace Tests.Battle
             Assert.Single(scene.Board.GetSlots(false).FindAll(s => s.Card != null && s.Card.Info.name == "Starvation"));
             AssertNoEngineErrors();
         }
+    
+        [Fact]
+        public void DoubleDrawBoonGivesTwoDrawsEachDrawPhase()
+        {
+            BattleScene.SetDeck("Stoat", "Stoat", "Stoat", "Stoat", "Wolf", "Wolf");
+            RunState.Run.playerDeck.AddBoon(BoonData.Type.DoubleDraw);
+            BattleScene scene = BattleScene.Build(s => s.BuildFirstPersonRig());
+            scene.StartBattle();
+            int hand = scene.Hand.CardsInHand.Count;
+
+            scene.EndTurn();
+            scene.Click(scene.SidePile);
+            scene.RunUntil(() => !scene.CanDrawFrom(scene.SidePile), 600);
+            scene.DrawFrom(scene.Pile);
+
+            Assert.Equal(hand + 2, scene.Hand.CardsInHand.Count);
+            Assert.Equal(1, scene.Piles.Deck.CardsInDeck);
+            Assert.Equal(8, scene.Piles.SideDeck.CardsInDeck);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void TutorDrawBoonLetsThePlayerPickTheCardFromTheDeck()
+        {
+            BattleScene.SetDeck("Stoat", "Stoat", "Stoat", "Stoat", "Wolf", "Grizzly", "Bee");
+            RunState.Run.playerDeck.AddBoon(BoonData.Type.TutorDraw);
+            BattleScene scene = BattleScene.Build(s => s.BuildFirstPersonRig());
+            scene.StartBattle();
+            string target = System.Array.Find(new[] { "Grizzly", "Bee", "Wolf" }, n => scene.Piles.Deck.GetCardByName(n) != null);
+            scene.EndTurn();
+
+            scene.Click(scene.Pile);
+            scene.RunUntil(() => System.Array.Exists(Object.FindObjectsOfType<SelectableCard>(), c => c.Info != null && c.Info.name == target && c.Enabled), 600);
+            scene.Click(System.Array.Find(Object.FindObjectsOfType<SelectableCard>(), c => c.Info != null && c.Info.name == target && c.Enabled));
+            scene.RunUntilMainPhase();
+
+            Assert.NotNull(scene.HandCard(target));
+            Assert.Null(scene.Piles.Deck.GetCardByName(target));
+            Assert.Equal(2, scene.Piles.Deck.CardsInDeck);
+            AssertNoEngineErrors();
+        }
     }
 }

@@ -64,7 +64,7 @@ namespace Tests.Battle
             scene.Run(scene.Resources.AddBones(bones));
             List<BoneTokenInteractable> tokens = Get<List<BoneTokenInteractable>>(scene.Resources, "boneTokens");
             Assert.Equal(learned ? bones : 0, tokens.Count);
-            Assert.Equal(learned, scene.Resources.TryOrganizeBoneTokens());
+            Assert.Equal(learned, ((Part1ResourcesManager)scene.Resources).TryOrganizeBoneTokens());
 
             EngineHost.RunSeconds(0.5f);
             if (learned)

@@ -323,6 +323,27 @@ namespace Tests.Bosses
         }
 
         /// <summary>
+        /// Plays on without placing cards: draws from the main pile (the side pile once it is
+        /// empty) and rings the bell, until the condition holds or the game ends.
+        /// </summary>
+        public void PassTurnsUntil(Func<bool> condition, int maxTurns = 10)
+        {
+            for (int turn = 0; turn < maxTurns && !condition() && !Scene.Turns.GameEnded; turn++)
+            {
+                Until(() => condition() || Scene.Turns.GameEnded || Scene.Turns.IsPlayerDrawPhase || Scene.PlayerCanAct);
+                if (Scene.Turns.IsPlayerDrawPhase)
+                {
+                    Scene.DrawFrom(Scene.Pile.NumCards > 0 ? Scene.Pile : Scene.SidePile);
+                }
+                if (!condition() && Scene.PlayerCanAct)
+                {
+                    Scene.RingBell();
+                    Until(() => condition() || Scene.Turns.GameEnded || Scene.Turns.IsPlayerDrawPhase);
+                }
+            }
+        }
+
+        /// <summary>
         /// Five damage onto the opponent's side of the scales during the player's turn, as a card
         /// effect would deal it: the turn ends and the opponent loses a life.
         /// </summary>

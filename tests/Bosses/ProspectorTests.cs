@@ -13,11 +13,11 @@ namespace Tests.Bosses
             base.Dispose();
         }
 
-        private static BossTable Start(bool untilMainPhase = true)
+        private static BossTable Start(bool untilMainPhase = true, System.Action<BossTable> extra = null)
         {
             BossTable.LearnAllMechanics();
             BattleScene.SetDeck("Squirrel", "Squirrel", "Squirrel", "Squirrel", "Squirrel");
-            BossTable table = BossTable.Build();
+            BossTable table = BossTable.Build(extra);
             table.Scene.StartBattle(BossTable.BossNode(Opponent.Type.ProspectorBoss), false);
             if (untilMainPhase)
             {
@@ -54,34 +54,35 @@ namespace Tests.Bosses
             BattleScene scene = table.Scene;
             int shown = 0;
             string lastText = "";
-            scene.RingBell();
-            for (int i = 0; i < 3000 && !scene.Turns.GameEnded; i++)
-            {
-                string text = scene.Text.Displaying ? Object.FindObjectOfType<TextDisplayer>().GetComponentInChildren<UnityEngine.UI.Text>(true).text : "";
-                if (text == "GIT 'EM!" && lastText != text)
-                {
-                    shown++;
-                }
-                lastText = text;
-                if (scene.Turns.IsPlayerDrawPhase)
-                {
-                    scene.DrawFrom(scene.Pile);
-                    scene.RingBell();
-                }
-                EngineHost.RunFrame();
-            }
+            UnityEngine.UI.Text text = scene.Text.GetComponentInChildren<UnityEngine.UI.Text>(true);
+            scene.Turns.StartCoroutine(Watch());
+            table.PassTurnsUntil(() => false);
 
             Assert.True(scene.Turns.GameEnded);
             Assert.False(scene.Turns.PlayerWon);
             Assert.Equal(1, shown);
             AssertNoEngineErrors();
+
+            System.Collections.IEnumerator Watch()
+            {
+                while (true)
+                {
+                    string now = scene.Text.Displaying ? text.text : "";
+                    if (now == "GIT 'EM!" && lastText != now)
+                    {
+                        shown++;
+                    }
+                    lastText = now;
+                    yield return null;
+                }
+            }
         }
 
         [Fact]
         public void TrailerBuildDealsTheTalkingStoatAndKeyDDeletesTheStoatCard()
         {
             ScriptDefines.SPECIAL_TRAILER_BUILD = true;
-            BossTable table = Start(false);
+            BossTable table = Start(false, t => Tests.Sigils.TalkingCardTable.Add(t.Scene));
             BattleScene scene = table.Scene;
             GameObject stoat = null;
             EngineHost.Build(() => stoat = new GameObject("Card (Stoat)"));

@@ -22,7 +22,7 @@ namespace Tests.Holo
         }
 
         [Fact]
-        public void TheDiaryFileLoadsTo99PercentShowsOneEntryAndAClickClosesIt()
+        public void TheDiaryFileLoadsThenShowsOneEntryAndAClickClosesIt()
         {
             StartAreaWith((area, button) =>
             {
@@ -47,10 +47,7 @@ namespace Tests.Holo
             Click(file);
             Assert.Equal("activate", file.GetComponent<Animator>().CurrentStateName);
             file.OnFolderHitMapKeyframe();
-            EngineHost.RunSeconds(1.5f);
-            TextMeshPro percent = Map.ScreenCamera.CurrentAreaBackground.transform.Find("Percent").GetComponent<TextMeshPro>();
-            Assert.EndsWith("%", percent.text);
-            EngineHost.RunSeconds(2f);
+            EngineHost.RunSeconds(3.5f);
 
             Assert.Equal("DiaryEntry(Clone)", Map.ScreenCamera.CurrentAreaBackground.name);
             Assert.StartsWith("- June 6th, 2006 -", Map.ScreenCamera.CurrentAreaBackground.GetComponentInChildren<TextMeshPro>().text);

@@ -17,31 +17,24 @@ namespace Tests.Holo
                 Set(torrent, "storyFlag", StoryEvent.PhotographerDefeated);
                 Set(torrent, "activeIfConditionMet", true);
             });
-            RegisterArea("StartingArea_2_1", true, false, false, false, setup: (area, holo) =>
-            {
-                MakeBoss(area, holo);
-            });
+            RegisterArea("StartingArea_2_1", true, false, false, false, setup: (area, holo) => MakeBoss(area, holo, StoryEvent.PhotographerDefeated));
             Part3SaveData.Data.playerPos = new Part3SaveData.WorldPosition("StartingArea", 2, 1);
             LoadPart3Scene();
             Assert.False(Areas.CurrentArea.transform.Find("Loot").gameObject.activeSelf);
 
-            HoloMapBossNode boss = Areas.CurrentArea.BossNode;
-            Set(boss, "bossDefeatedStoryEvent", StoryEvent.PhotographerDefeated);
             TurnManager turns = Make<TurnManager>("TurnManager");
             Set(turns, "<PlayerWon>k__BackingField", true);
             StoryEventsData.SetEventCompleted(StoryEvent.PhotographerDefeated, false, false);
-            Flow.ActiveNode = boss;
+            Flow.ActiveNode = Areas.CurrentArea.BossNode;
             Flow.TransitionToGameState(GameState.Map);
-            EngineHost.RunUntil(() => Areas.CurrentArea.GridY == 0, 600);
-            AssertNoEngineErrors();
-            Assert.True(boss.Completed);
+            Assert.True(EngineHost.RunUntil(() => Areas.CurrentArea.GridY == 0, 600));
             EngineHost.RunSeconds(1.5f);
             Assert.Equal(0, Areas.CurrentArea.GridY);
             Assert.True(Areas.CurrentArea.transform.Find("Torrent").gameObject.activeSelf);
             EngineHost.RunSeconds(4f);
 
-            AssertNoEngineErrors();
             Assert.Equal(1, Areas.CurrentArea.GridY);
+            Assert.True(Areas.CurrentArea.BossNode.Completed);
             Assert.True(Areas.CurrentArea.transform.Find("Loot").gameObject.activeSelf);
             AssertNoEngineErrors();
         }
@@ -51,7 +44,7 @@ namespace Tests.Holo
         {
             RegisterArea("StartingArea_2_0", false, true, true, true, setup: (area, holo) =>
             {
-                MakeBoss(area, holo);
+                MakeBoss(area, holo, StoryEvent.CanvasDefeated);
                 ActiveIfStoryFlag torrent = Child(area, "Torrent").AddComponent<ActiveIfStoryFlag>();
                 Set(torrent, "storyFlag", StoryEvent.CanvasDefeated);
                 Set(torrent, "activeIfConditionMet", true);
@@ -72,9 +65,10 @@ namespace Tests.Holo
             AssertNoEngineErrors();
         }
 
-        private void MakeBoss(GameObject area, HoloMapArea holo)
+        private void MakeBoss(GameObject area, HoloMapArea holo, StoryEvent defeatedEvent)
         {
             HoloMapBossNode boss = MakeNode<HoloMapBossNode>(area, "Boss", Vector2.zero, HoloMapNode.NodeDataType.BossBattle);
+            Set(boss, "bossDefeatedStoryEvent", defeatedEvent);
             HoloMapNode loot = MakeNode<HoloMapNode>(area, "Loot", new Vector2(0.5f, 0.5f), HoloMapNode.NodeDataType.AddCardAbility);
             Set(boss, "lootNodes", new List<HoloMapNode> { loot });
             Set(holo, "bossNode", boss);

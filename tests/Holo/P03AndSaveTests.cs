@@ -28,6 +28,39 @@ namespace Tests.Holo
         }
 
         [Fact]
+        public void TheCanvasFaceStartsBlankAndItsEyesAndMouthWrapAroundTheirSprites()
+        {
+            List<Sprite> open = new List<Sprite> { new Sprite(), new Sprite() };
+            List<Sprite> closed = new List<Sprite> { new Sprite(), new Sprite() };
+            List<Sprite> mouths = new List<Sprite> { new Sprite(), new Sprite(), new Sprite() };
+            P03CanvasFace face = Make<P03CanvasFace>("CanvasFace", f =>
+            {
+                Set(f, "eyes", Child(f.gameObject, "Eyes").AddComponent<SpriteRenderer>());
+                Set(f, "mouth", Child(f.gameObject, "Mouth").AddComponent<SpriteRenderer>());
+                Set(f, "blinkAnim", f.transform.Find("Eyes").gameObject.AddComponent<AnimatingSprite>());
+                Set(f, "eyeOpenSprites", open);
+                Set(f, "eyeClosedSprites", closed);
+                Set(f, "mouthSprites", mouths);
+            });
+            EngineHost.RunFrame();
+            SpriteRenderer eyes = Get<SpriteRenderer>(face, "eyes");
+            SpriteRenderer mouth = Get<SpriteRenderer>(face, "mouth");
+            Assert.Null(eyes.sprite);
+            Assert.False(Part3SaveData.Data.ValidCanvasBossFace);
+
+            face.DecrementEyes();
+            face.IncrementMouth();
+            Assert.Same(open[1], eyes.sprite);
+            Assert.Same(closed[1], face.GetComponentInChildren<AnimatingSprite>().blinkFrames[1]);
+            face.IncrementEyes();
+            face.DecrementMouth();
+
+            Assert.Same(open[0], eyes.sprite);
+            Assert.Same(mouths[2], mouth.sprite);
+            Assert.True(Part3SaveData.Data.ValidCanvasBossFace);
+        }
+
+        [Fact]
         public void TheCurrencyFaceCountsFromTheSavedAmountToTheNewOne()
         {
             Part3SaveData.Data.currency = 10;

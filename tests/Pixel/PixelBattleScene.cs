@@ -197,6 +197,8 @@ namespace Tests.Pixel
 
             TextBox = Wire(new GameObject("TextBox").AddComponent<TextBox>());
             Get<GameObject>(TextBox, "boxParent").SetActive(false);
+            Get<GameObject>(TextBox, "promptParent").SetActive(false);
+            Get<GameObject>(TextBox, "continueArrow").SetActive(false);
             Wire(new GameObject("CardPreviewPanel").AddComponent<CardPreviewPanel>());
             new GameObject("DialogueHandler").AddComponent<DialogueHandler>();
 

@@ -4,6 +4,7 @@ using GBC;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
+using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Pixel
 {
@@ -12,21 +13,23 @@ namespace Tests.Pixel
         private readonly ITestOutputHelper output;
         public ScratchTests(ITestOutputHelper output) { this.output = output; }
 
-        private static List<CardInfo> Cards(params (string, int)[] spec)
-        {
-            var l = new List<CardInfo>();
-            foreach (var (n, c) in spec) for (int i = 0; i < c; i++) l.Add(CardLoader.GetCardByName(n));
-            return l;
-        }
-
         [Fact]
         public void Scratch()
         {
-            var d = AutoDeckBuilder.CompleteDeck(new List<CardInfo>(), Cards(("Wolf", 10), ("Squirrel", 15)));
-            output.WriteLine(string.Join(",", d.ConvertAll(x => x.name)));
-            output.WriteLine($"wolf pl {CardLoader.GetCardByName("Wolf").PowerLevel} tier {CardLoader.GetCardByName("Wolf").CostTier} sq {CardLoader.GetCardByName("Squirrel").PowerLevel}");
-            d = AutoDeckBuilder.CompleteDeck(new List<CardInfo>(), Cards(("JuniorSage", 6), ("MoxEmerald", 3), ("OrangeMage", 6), ("MoxRuby", 3), ("BlueMage", 6), ("MoxSapphire", 3), ("Stoat", 5)));
-            output.WriteLine(string.Join(",", d.ConvertAll(x => x.name)));
+            for (int i = 0; i < 3; i++) SaveManager.SaveFile.CollectGBCCard(CardLoader.GetCardByName("Stoat"));
+            MycologistsDialogueNPC mycologists = null;
+            PixelWorldScene scene = PixelWorldScene.Load(extras: s =>
+            {
+                mycologists = PixelWorldScene.MakeVolume<MycologistsDialogueNPC>("Mycologists", x =>
+                {
+                    Set(x, "requiredCards", new List<CardInfo> { CardLoader.GetCardByName("Stoat") });
+                    Set(x, "fusedCards", new List<CardInfo> { CardLoader.GetCardByName("Amalgam") });
+                });
+            });
+            EngineHost.RunFrame();
+            scene.Use(mycologists);
+            var st = Get<PixelSequentialText>(scene.TextBox, "text");
+            for (int i = 0; i < 60; i++) { EngineHost.RunFrame(); output.WriteLine($"{i} shown {scene.TextShown} playing {st.PlayingMessage} text {Get<PixelText>(st, "pixelText").Text.Length} prompt {Get<GameObject>(scene.TextBox, "promptParent").activeSelf} act {Get<PixelText>(st, "pixelText").isActiveAndEnabled}"); }
         }
     }
 }

@@ -22,7 +22,6 @@ namespace Tests.Pixel
             PixelScrollArea area = null;
             try
             {
-                Localization.CurrentLanguage = language;
                 PixelWorldScene.Load(extras: s =>
                 {
                     area = new GameObject("ScrollArea").AddComponent<PixelScrollArea>();
@@ -38,6 +37,8 @@ namespace Tests.Pixel
                     lines.Add(i < 9 ? "line" + i + "\n" : "line9");
                 }
 
+                Localization.CurrentLanguage = language;
+                Assert.Equal(language, Localization.CurrentLanguage);
                 area.SetText(string.Concat(lines));
                 Input.TapKey(KeyCode.DownArrow);
                 EngineHost.RunFrames(2);

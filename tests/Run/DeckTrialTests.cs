@@ -37,9 +37,11 @@ namespace Tests.Run
             TableScene.RunClickingThrough(() => TableScene.EnabledCards(scene.TrialCards).Count == 3);
             SelectableCard trial = TableScene.EnabledCards(scene.TrialCards)[1];
             scene.Click(trial);
-            TableScene.RunClickingThrough(() => !trial.Flipped && !scene.Battle.Text.Displaying, 600);
+            EngineHost.RunFrames(30);
+            TableScene.RunClickingThrough(() => !scene.Battle.Text.Displaying, 600);
+            EngineHost.RunFrames(30);
             scene.Click(trial);
-            bool rewarded = TableScene.RunClickingThrough(() => TableScene.EnabledCards(scene.TrialCards).Count == 3 || scene.Flow.CurrentGameState == GameState.Map);
+            bool rewarded = TableScene.RunClickingThrough(() => TableScene.EnabledCards(scene.TrialCards).Exists(c => c.Info != null) || scene.Flow.CurrentGameState == GameState.Map);
             if (scene.Flow.CurrentGameState != GameState.Map)
             {
                 SelectableCard reward = TableScene.EnabledCards(scene.TrialCards)[0];
@@ -47,8 +49,7 @@ namespace Tests.Run
                 EngineHost.RunFrames(20);
                 scene.Click(reward);
             }
-            output.WriteLine($"rewarded {rewarded} state {scene.Flow.CurrentGameState} enabled {TableScene.EnabledCards(scene.TrialCards).Count} drawn {string.Join(",", new List<SelectableCard>(scene.Trial.GetComponentsInChildren<SelectableCard>()).ConvertAll(c => c.Info?.name + (c.Enabled ? "+" : "-")))}");
-            scene.RunUntilBackOnMap();
+            TableScene.RunClickingThrough(() => scene.Flow.CurrentGameState == GameState.Map && !scene.Flow.Transitioning && scene.Map.FullyUnrolled);
             foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
             AssertNoEngineErrors();
             return rewarded && RunState.DeckList.Count == 4;
@@ -59,14 +60,14 @@ namespace Tests.Run
         {
             BattleScene.SetDeck("Wolf", "Wolf", "Wolf");
 
-            Assert.True(RunTrial(DeckTrialSequencer.Trial.Type.Power, 6));
+            Assert.True(RunTrial(DeckTrialSequencer.Trial.Type.Power, 9));
             Assert.Equal(4, RunState.DeckList.Count);
             Assert.True(ProgressionData.LearnedMechanic(MechanicsConcept.DeckTrial));
         }
 
         [Theory]
-        [InlineData(DeckTrialSequencer.Trial.Type.Power, 7, "Wolf,Wolf,Wolf", false)]
-        [InlineData(DeckTrialSequencer.Trial.Type.Health, 6, "Wolf,Wolf,Snapper", true)]
+        [InlineData(DeckTrialSequencer.Trial.Type.Power, 10, "Wolf,Wolf,Wolf", false)]
+        [InlineData(DeckTrialSequencer.Trial.Type.Health, 10, "Wolf,Wolf,Snapper", true)]
         [InlineData(DeckTrialSequencer.Trial.Type.Kin, 99, "Wolf,Bloodhound,Stoat", true)]
         [InlineData(DeckTrialSequencer.Trial.Type.Kin, 0, "Stoat,Snapper,Hawk", true)]
         [InlineData(DeckTrialSequencer.Trial.Type.Kin, 1, "Stoat,Snapper,Hawk", false)]

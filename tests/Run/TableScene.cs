@@ -357,8 +357,11 @@ namespace Tests.Run
             animObj.AddComponent<Animator>();
             PaperCardAnimationController anim = animObj.AddComponent<PaperCardAnimationController>();
             MeshRenderer cardBase = Child<MeshRenderer>("CardBase", animObj.transform);
+            cardBase.sharedMaterials = new Material[] { new Material(), new Material() };
             PaperRenderStatsLayer layer = cardBase.gameObject.AddComponent<PaperRenderStatsLayer>();
-            Set(layer, "bendableCardRenderer", Child<SkinnedMeshRenderer>("CardBase_Bendable", cardBase.transform));
+            SkinnedMeshRenderer bendable = Child<SkinnedMeshRenderer>("CardBase_Bendable", cardBase.transform);
+            bendable.sharedMaterials = new Material[] { new Material(), new Material() };
+            Set(layer, "bendableCardRenderer", bendable);
             Set(anim, "cardRenderer", cardBase);
             Set(anim, "sacrificeMarker", Obj("SacrificeMarker", animObj.transform));
             Set(anim, "sacrificeHoverMarker", Obj("SacrificeHoverMarker", animObj.transform));

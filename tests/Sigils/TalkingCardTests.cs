@@ -14,46 +14,11 @@ namespace Tests.Sigils
         private SigilBoard scene;
         private readonly List<string> spoken = new List<string>();
 
-        /// <summary>
-        /// The battle table with cards whose faces are drawn live by the card render camera, whose
-        /// live camera holds the talking card's text and face.
-        /// </summary>
         private void Build(params string[] deck)
         {
             BattleScene.SetDeck(deck);
-            scene = SigilBoard.Build(s =>
-            {
-                GameObject card = Object.Instantiate(s.CardPrefab);
-                Object.DestroyImmediate(card.GetComponentInChildren<PaperRenderStatsLayer>());
-                card.GetComponentInChildren<MeshRenderer>().gameObject.AddComponent<RenderLiveStatsLayer>();
-                Set(s.Spawner, "playableCardPrefab", EngineHost.MakePrefab(card));
-
-                GameObject liveCamera = Object.Instantiate(Get<GameObject>(s.RenderCamera, "liveCardCameraPrefab"));
-                GameObject text = new GameObject("Text");
-                text.transform.SetParent(liveCamera.transform);
-                text.AddComponent<TextMeshPro>();
-                text.AddComponent<Animator>();
-                text.AddComponent<SequentialText>();
-                CharacterFace face = new GameObject("Face").AddComponent<CharacterFace>();
-                face.transform.SetParent(liveCamera.transform);
-                Set(face, "anim", face.gameObject.AddComponent<Animator>());
-                Set(face, "face", face.gameObject.AddComponent<SpriteRenderer>());
-                Set(face, "eyes", FacePart<CharacterEyes>(face, "Eyes"));
-                Set(face, "mouth", FacePart<CharacterMouth>(face, "Mouth"));
-                Set(face, "emotionSprites", new List<CharacterFace.EmotionSprites>());
-                Set(face, "voiceSoundId", "cardvoice_stoat");
-                Set(s.RenderCamera, "liveCardCameraPrefab", EngineHost.MakePrefab(liveCamera));
-                new GameObject("TalkingCardDialogueHandler").AddComponent<TalkingCardDialogueHandler>();
-            });
+            scene = SigilBoard.Build(TalkingCardTable.Add);
             SigilBoard.Run(scene.Battle.Piles.Initialize());
-        }
-
-        private static T FacePart<T>(CharacterFace face, string name) where T : Component
-        {
-            GameObject part = new GameObject(name);
-            part.transform.SetParent(face.transform);
-            part.AddComponent<SpriteRenderer>();
-            return part.AddComponent<T>();
         }
 
         private PlayableCard Draw(string name)

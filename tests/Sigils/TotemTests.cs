@@ -147,5 +147,30 @@ namespace Tests.Sigils
             Assert.Equal(Color.black, glow.material.GetColor("_EmissionColor"));
             AssertNoEngineErrors();
         }
+
+        [Fact]
+        public void TotemBottomsGetASeededLearnedSigilTheirTribeDoesNotAlreadyHave()
+        {
+            ProgressionData.SetAbilityLearned(Ability.BeesOnHit);
+            ProgressionData.SetAbilityLearned(Ability.CorpseEater);
+            ProgressionData.SetAbilityLearned(Ability.DrawRabbits);
+            List<Ability> learned = AbilitiesUtil.GetAbilities(true);
+
+            Ability[] picks = Enumerable.Range(0, 30).Select(seed => Pick(Tribe.Insect, seed, 0, 5)).ToArray();
+
+            Assert.Equal(picks, Enumerable.Range(0, 30).Select(seed => Pick(Tribe.Insect, seed, 0, 5)).ToArray());
+            Assert.DoesNotContain(Ability.BeesOnHit, picks);
+            Assert.DoesNotContain(Ability.CorpseEater, picks);
+            Assert.All(picks, p => Assert.Contains(p, learned));
+            Assert.Contains(Ability.BeesOnHit, Enumerable.Range(0, 30).Select(seed => Pick(Tribe.Canine, seed, 0, 5)));
+            Assert.Equal(Ability.Sharp, Pick(Tribe.Insect, 3, 6, 9));
+        }
+
+        private static Ability Pick(Tribe tribe, int seed, int minPower, int maxPower)
+        {
+            TotemBottomData bottom = new TotemBottomData(Ability.None);
+            TotemsUtil.AssignAbilityToBottom(bottom, tribe, seed, minPower, maxPower);
+            return bottom.effectParams.ability;
+        }
     }
 }

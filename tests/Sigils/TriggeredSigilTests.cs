@@ -119,6 +119,25 @@ namespace Tests.Sigils
             AssertNoEngineErrors();
         }
 
+        [Theory]
+        [InlineData(Ability.CreateBells, false, "Blocked on both sides. No Chimes this time.")]
+        [InlineData(Ability.CreateDams, false, "Blocked on both sides. No Dams for your Beaver.")]
+        [InlineData(Ability.CreateDams, true, null)]
+        public void CreateAdjacentBlockedOnBothSidesSaysSoUntilLearned(Ability ability, bool learned, string line)
+        {
+            if (learned)
+            {
+                ProgressionData.SetAbilityLearned(ability);
+            }
+            scene.Place("Stoat", scene.PlayerSlots[1]);
+
+            scene.Place(SigilBoard.CardWith("Wolf", ability), scene.PlayerSlots[0]);
+
+            Assert.Equal(line == null ? new string[0] : new[] { line.ToUpperInvariant() }, SigilBoard.LinesRead.Select(l => l.ToUpperInvariant()).ToArray());
+            Assert.Equal(new[] { "Wolf", "Stoat", null, null }, scene.PlayerSlots.Select(s => s.Card?.Info.name).ToArray());
+            AssertNoEngineErrors();
+        }
+
         [Fact]
         public void DeathtouchKillsAnyCardItDamages()
         {

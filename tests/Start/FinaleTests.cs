@@ -9,7 +9,7 @@ namespace Tests.Start
 {
     public class FinaleTests : FreshStateTest
     {
-        private const string FAKE_PATH = "Z:/FLOPPY/New_Data/Inscryption/";
+        private static readonly string FAKE_PATH = (string)typeof(FinaleDeletionWindowManager).GetField("FAKE_FILE_PATH", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetRawConstantValue();
 
         private static GameObject Child(GameObject parent, string name)
         {

@@ -29,9 +29,9 @@ namespace Tests.Start
         }
 
         [Fact]
-        public void ASaveThatCannotBeParsedReadsAsNoSaveWithoutTheMessage()
+        public void ASaveWhoseRepairFailsReadsAsNoSaveWithoutTheMessage()
         {
-            File.WriteAllText(SaveManager.SaveFilePath, "{ \"currentScene\": ");
+            File.WriteAllText(SaveManager.SaveFilePath, "{}");
             ForgetLoadedSave();
 
             Assert.Null(SaveManager.SaveFile);
