@@ -14,7 +14,8 @@ using UnityEngine.SceneManagement;
 public static class Program
 {
     private const string HELP = "Commands: start (the intro's start button), enter (any key), 1-5 or a card name (play that menu card),\n"
-        + "  yes / no (answer a prompt), gameplay / video / audio (options tabs), esc, back, wait, help, exit";
+        + "  yes / no (answer a prompt), gameplay / video / audio (options tabs), esc (back from a card; else chapter select:\n"
+        + "  1-5 picks a chapter, exit chapter select), back, wait, help, exit";
 
     private static readonly Dictionary<string, string> shown = new Dictionary<string, string>();
 
@@ -72,6 +73,14 @@ public static class Program
         else if (scene == null)
         {
             Console.WriteLine("(nothing to click here)");
+        }
+        else if (scene.ChapterSelect.gameObject.activeInHierarchy && number >= 1 && number <= scene.ChapterButtons.Count)
+        {
+            scene.ChapterButtons[number - 1].onClick.Invoke();
+        }
+        else if (scene.ChapterSelect.gameObject.activeInHierarchy && (command == "yes" || command == "no" || command == "exit chapter select"))
+        {
+            (command == "yes" ? scene.ChapterConfirm : command == "no" ? scene.ChapterCancel : scene.ChapterSelect.transform.Find("Exit").GetComponent<UnityEngine.UI.Button>()).onClick.Invoke();
         }
         else if (command == "start")
         {
@@ -150,7 +159,8 @@ public static class Program
             ? string.Join("  ", s.Cards.Select((c, i) => (i + 1) + " " + c.TitleText + (c.Locked ? " (locked)" : ""))) : null);
         yield return Pair("menu title", start && s.Menu.gameObject.activeInHierarchy && s.MenuTitle.sprite != null ? s.MenuTitle.sprite.name : null);
         yield return Pair("selected card", start && s.Menu.SelectedCard != null ? s.Menu.SelectedCard.TitleText + (s.Menu.CardInSlot ? " (in the slot)" : "") : null);
-        yield return Pair("camcorder", start && s.ChapterSelect.gameObject.activeInHierarchy ? "chapter select"
+        yield return Pair("camcorder", start && s.ChapterSelect.gameObject.activeInHierarchy
+            ? "chapter select" + (s.ChapterConfirm.gameObject.activeInHierarchy ? ", start a new save at this chapter? (yes/no)" : "")
             : start && s.FootageMenu.gameObject.activeInHierarchy ? "footage menu" : null);
         yield return Pair("glitch", start && s.GlitchOverlay.activeInHierarchy ? "the screen glitches" : null);
         yield return Pair("options", start && s.OptionsObject.activeInHierarchy

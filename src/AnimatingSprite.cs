@@ -165,6 +165,8 @@ public class AnimatingSprite : ManagedBehaviour
             {
                 this.framePosition = Mathf.Clamp(this.framePosition, 0f, this.LastPosition);
                 this.animating = false;
+                // A finished one-shot switches itself off; callers wait on that.
+                base.enabled = false;
             }
         }
         this.ShowCurrentFrame();

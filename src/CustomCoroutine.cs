@@ -61,11 +61,11 @@ public class CustomCoroutine : MonoBehaviour
     {
         if (waitIfPaused)
         {
-            yield return new WaitForSeconds(wait);
+            yield return new WaitForSecondsRealtime(wait);
         }
         else
         {
-            yield return new WaitForSecondsRealtime(wait);
+            yield return new WaitForSeconds(wait);
         }
         action();
         yield break;

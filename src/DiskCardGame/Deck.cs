@@ -85,10 +85,10 @@ namespace DiskCardGame
         }
 
         /// <summary>
-        /// Picks an opening hand of numCards from this deck without drawing it. The hand starts
-        /// with startingCards; those not in the deck (a side-deck card) come on top of numCards.
-        /// With cheapCardRequired, a card that costs no blood, bones or gems and at most 1 energy
-        /// is added first when the hand has none. The rest are seeded picks from the deck.
+        /// Picks an opening hand of numCards without drawing it. The hand starts with startingCards
+        /// (which need not be in the deck). With cheapCardRequired, a card that costs no blood,
+        /// bones or gems and at most 1 energy is added first when the hand has none. The rest are
+        /// seeded picks from the deck.
         /// </summary>
         public List<CardInfo> GetFairHand(int numCards, bool cheapCardRequired = true, List<CardInfo> startingCards = null)
         {
@@ -98,7 +98,6 @@ namespace DiskCardGame
                 hand.AddRange(startingCards);
             }
             List<CardInfo> pool = cards.FindAll((CardInfo x) => !hand.Contains(x));
-            numCards += hand.FindAll((CardInfo x) => !cards.Contains(x)).Count;
             if (cheapCardRequired && hand.Count < numCards && !hand.Exists(IsCheap))
             {
                 List<CardInfo> cheapCards = pool.FindAll(IsCheap);

@@ -49,6 +49,7 @@ public class SelectCardFromDeckSlot : HighlightedInteractable
 	{
 		SetShown(shown: true);
 		ShowState(HighlightedInteractable.State.Interactable, immediate: false, 0.2f);
+		SetEnabled(enabled: true);
 		if (Card != null)
 		{
 			Card.SetInteractionEnabled(enabled: true);

@@ -70,15 +70,30 @@ namespace DiskCardGame
         private IEnumerator SpawnCards(List<CardInfo> cards, CardPile pile, bool forPositiveEffect, Action<SelectableCard> cardSelected)
         {
             this.ClearCardsImmediate();
-            for (int i = 0; i < cards.Count; i++)
+            // A pair prefab (the duplicate merge's) shows the cards two at a time, one pick per
+            // pair; a click on the pair picks its left card.
+            int perObject = this.CardPrefab.GetComponent<SelectableCardPair>() != null ? 2 : 1;
+            for (int i = 0; i + perObject <= cards.Count; i += perObject)
             {
                 GameObject cardObject = UnityEngine.Object.Instantiate<GameObject>(this.CardPrefab, base.transform);
-                SelectableCard card = cardObject.GetComponent<SelectableCard>();
-                card.Initialize(cards[i], cardSelected, null, false, null);
+                SelectableCardPair pair = cardObject.GetComponent<SelectableCardPair>();
+                SelectableCard card = pair != null ? pair.LeftCard : cardObject.GetComponent<SelectableCard>();
+                if (pair != null)
+                {
+                    pair.SetCardInfos(cards[i], cards[i + 1]);
+                    pair.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(pair.CursorSelectStarted, new Action<MainInputInteractable>(delegate(MainInputInteractable p)
+                    {
+                        cardSelected(pair.LeftCard);
+                    }));
+                }
+                else
+                {
+                    card.Initialize(cards[i], cardSelected, null, false, null);
+                }
                 card.SetEnabled(false);
-                card.transform.position = (pile != null) ? pile.TopCardPosition : (base.transform.position + Vector3.up);
-                card.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
-                Tween.LocalPosition(card.transform, this.GetCardPosition(i, cards.Count), 0.15f, 0f, Tween.EaseOut);
+                cardObject.transform.position = (pile != null) ? pile.TopCardPosition : (base.transform.position + Vector3.up);
+                cardObject.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
+                Tween.LocalPosition(cardObject.transform, this.GetCardPosition(i / perObject, cards.Count / perObject), 0.15f, 0f, Tween.EaseOut);
                 card.Anim.PlayQuickRiffleSound();
                 this.displayedCards.Add(card);
                 yield return new WaitForSeconds(CardPile.GetPauseBetweenCardTime(cards.Count));
@@ -93,7 +108,15 @@ namespace DiskCardGame
             }
             this.displayedCards.ForEach(delegate(SelectableCard x)
             {
-                x.SetEnabled(true);
+                SelectableCardPair pair = x.GetComponentInParent<SelectableCardPair>();
+                if (pair != null)
+                {
+                    pair.SetEnabled(true);
+                }
+                else
+                {
+                    x.SetEnabled(true);
+                }
             });
         }
 
@@ -112,7 +135,13 @@ namespace DiskCardGame
                     continue;
                 }
                 card.SetEnabled(false);
-                if (pile != null)
+                SelectableCardPair pair = card.GetComponentInParent<SelectableCardPair>();
+                if (pair != null)
+                {
+                    pair.SetEnabled(false);
+                    base.StartCoroutine(pair.CleanUp(0.2f, Vector3.back * 4f));
+                }
+                else if (pile != null)
                 {
                     pile.MoveCardToPile(card, true, 0f, 0.7f);
                     UnityEngine.Object.Destroy(card.gameObject, 0.65f);

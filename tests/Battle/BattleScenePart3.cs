@@ -121,6 +121,10 @@ namespace Tests.Battle
             staticMask.AddComponent<SpriteRenderer>();
             SetField(face, "staticMask", staticMask);
             SetField(P03, "faceRenderer", face);
+            P03ScreenInteractables screen = p03Obj.AddComponent<P03ScreenInteractables>();
+            BoxCollider faceCollider = face.gameObject.AddComponent<BoxCollider>();
+            faceCollider.enabled = false;
+            SetField(screen, "faceCollider", faceCollider);
         }
 
         private void BuildResourceDrone()

@@ -104,5 +104,21 @@ namespace Tests.Battle
                 Assert.Equal(1, Part3SaveData.Data.battlesSinceBountyHunter);
             }
         }
+    
+        [Fact]
+        public void DeckIsSavedAsCardNamesWithEachCardsMods()
+        {
+            BattleScene.FillDeck(RunState.Run.playerDeck, "Stoat", "Wolf");
+            RunState.Run.playerDeck.ModifyCard(RunState.Run.playerDeck.Cards[1], new CardModificationInfo(2, 1));
+            SaveManager.SaveToFile(false);
+
+            SaveManager.LoadFromFile();
+
+            List<CardInfo> cards = RunState.Run.playerDeck.Cards;
+            Assert.Equal(new[] { "Stoat", "Wolf" }, cards.ConvertAll(c => c.name).ToArray());
+            Assert.Equal(5, cards[1].Attack);
+            Assert.Equal(3, cards[1].Health);
+            Assert.Empty(cards[0].Mods);
+        }
     }
 }

@@ -106,5 +106,17 @@ namespace Tests.Battle
             Assert.True(camA == null);
             AssertNoEngineErrors();
         }
+    
+        [Fact]
+        public void TerrainCardsDrawOnTheTerrainBackground()
+        {
+            BattleScene scene = BattleScene.Build();
+            PlayableCard boulder = Spawn("Boulder");
+            EngineHost.RunFrames(5);
+
+            Assert.Equal("card_terrain_empty", boulder.RenderInfo.baseTextureOverride.name);
+            Assert.Equal("card_terrain_empty", scene.Displayer.GetComponent<Renderer>().material.mainTexture.name);
+            AssertNoEngineErrors();
+        }
     }
 }

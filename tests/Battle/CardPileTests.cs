@@ -15,7 +15,7 @@ namespace Tests.Battle
             scene.StartBattle();
             EngineHost.RunSeconds(2.5f);
 
-            Assert.Equal(3, scene.Pile.NumCards);
+            Assert.Equal(4, scene.Pile.NumCards);
             Assert.Equal(9, scene.SidePile.NumCards);
             Transform top = scene.SidePile.transform.GetChild(scene.SidePile.transform.childCount - 1);
             Assert.Same(top, Get<List<Transform>>(scene.SidePile, "cards")[8]);

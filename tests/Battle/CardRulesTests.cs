@@ -106,9 +106,11 @@ namespace Tests.Battle
             LateLogReceiver late = new GameObject("Late").AddComponent<LateLogReceiver>();
             new GameObject("Early").AddComponent<EarlyLogReceiver>();
 
+            int triggersBefore = scene.Triggers.NumTriggersThisBattle;
             scene.Run(scene.Triggers.TriggerAll(Trigger.Upkeep, false, true));
 
             Assert.Equal(new[] { "early", "board", "late", "hand" }, OrderLog.Entries.ToArray());
+            Assert.Equal(SaveManager.SaveFile.GetCurrentRandomSeed() + triggersBefore + 1, OrderLog.EarlySeed);
             Assert.True(late == null);
             Assert.Equal(0, scene.Triggers.StackSize);
             AssertNoEngineErrors();
@@ -117,6 +119,8 @@ namespace Tests.Battle
         private static class OrderLog
         {
             public static readonly List<string> Entries = new List<string>();
+
+            public static int EarlySeed;
         }
 
         private class LogReceiver : NonCardTriggerReceiver
@@ -140,6 +144,12 @@ namespace Tests.Battle
             public override bool TriggerBeforeCards => true;
 
             protected override string Label => "early";
+
+            public override IEnumerator OnUpkeep(bool playerUpkeep)
+            {
+                OrderLog.EarlySeed = GetRandomSeed();
+                yield return base.OnUpkeep(playerUpkeep);
+            }
         }
 
         private class LateLogReceiver : LogReceiver

@@ -24,15 +24,15 @@ namespace Tests.Battle
 
             Assert.Equal(sidePile ? side - 1 : side, scene.Piles.SideDeck.CardsInDeck);
             Assert.Equal(sidePile ? main : main - 1, scene.Piles.Deck.CardsInDeck);
-            Assert.Equal(6, scene.Hand.CardsInHand.Count);
-            Assert.NotNull(scene.HandCard(sidePile ? "Squirrel" : "Grizzly"));
+            Assert.Equal(5, scene.Hand.CardsInHand.Count);
+            Assert.Equal(sidePile, scene.Hand.CardsInHand[4].Info.name == "Squirrel");
             Assert.Equal(scene.Piles.SideDeck.CardsInDeck, scene.SidePile.NumCards);
             Assert.Equal(scene.Piles.Deck.CardsInDeck, scene.Pile.NumCards);
             AssertNoEngineErrors();
         }
 
         [Fact]
-        public void OpeningHandIsOneSideCardAndFourDeckCardsWithRiggedDrawsIncluded()
+        public void OpeningHandIsOneSideCardAndThreeDeckCardsWithRiggedDrawsIncluded()
         {
             BattleScene.SetDeck("Stoat", "Stoat", "Stoat", "Stoat", "Stoat", "Wolf", "Grizzly");
             RunState.Run.riggedDraws.Add("Grizzly");
@@ -40,10 +40,10 @@ namespace Tests.Battle
             scene.StartBattle();
 
             List<PlayableCard> hand = scene.Hand.CardsInHand;
-            Assert.Equal(5, hand.Count);
+            Assert.Equal(4, hand.Count);
             Assert.Equal("Squirrel", hand[0].Info.name);
             Assert.Contains(hand, c => c.Info.name == "Grizzly");
-            Assert.Equal(3, scene.Piles.Deck.CardsInDeck);
+            Assert.Equal(4, scene.Piles.Deck.CardsInDeck);
             Assert.Equal(9, scene.Piles.SideDeck.CardsInDeck);
             Assert.Empty(RunState.Run.riggedDraws);
             AssertNoEngineErrors();
@@ -78,7 +78,7 @@ namespace Tests.Battle
         [InlineData(8, true, 1)]
         public void WithBothPilesEmptyAStarvationCardJoinsTheOpponent(int turnsExhausted, bool flying, int damageToPlayer)
         {
-            BattleScene.SetDeck("Stoat", "Stoat", "Stoat", "Stoat");
+            BattleScene.SetDeck("Stoat", "Stoat", "Stoat");
             BattleScene scene = BattleScene.Build();
             scene.StartBattle();
             scene.Piles.SideDeck.ClearCards();
@@ -99,7 +99,7 @@ namespace Tests.Battle
         [Fact]
         public void StarvationKillsACardWhenTheOpponentRowIsFull()
         {
-            BattleScene.SetDeck("Stoat", "Stoat", "Stoat", "Stoat");
+            BattleScene.SetDeck("Stoat", "Stoat", "Stoat");
             BattleScene scene = BattleScene.Build();
             scene.StartBattle();
             scene.Piles.SideDeck.ClearCards();
@@ -131,7 +131,7 @@ namespace Tests.Battle
             scene.DrawFrom(scene.Pile);
 
             Assert.Equal(hand + 2, scene.Hand.CardsInHand.Count);
-            Assert.Equal(1, scene.Piles.Deck.CardsInDeck);
+            Assert.Equal(2, scene.Piles.Deck.CardsInDeck);
             Assert.Equal(8, scene.Piles.SideDeck.CardsInDeck);
             AssertNoEngineErrors();
         }
@@ -153,7 +153,7 @@ namespace Tests.Battle
 
             Assert.NotNull(scene.HandCard(target));
             Assert.Null(scene.Piles.Deck.GetCardByName(target));
-            Assert.Equal(2, scene.Piles.Deck.CardsInDeck);
+            Assert.Equal(3, scene.Piles.Deck.CardsInDeck);
             AssertNoEngineErrors();
         }
     }

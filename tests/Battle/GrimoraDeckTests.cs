@@ -16,10 +16,10 @@ namespace Tests.Battle
 
             List<PlayableCard> hand = scene.Hand.CardsInHand;
             Assert.Equal("Skeleton", hand[0].Info.name);
-            Assert.Equal(5, hand.Count);
+            Assert.Equal(4, hand.Count);
             Assert.Equal(3, GrimoraSaveData.Data.deck.Cards.FindAll(c => c.name == "Gravedigger").Count);
             Assert.Equal(2, GrimoraSaveData.Data.deck.Cards.FindAll(c => c.name == "FrankNStein").Count);
-            Assert.Equal(1, scene.Piles.Deck.CardsInDeck);
+            Assert.Equal(2, scene.Piles.Deck.CardsInDeck);
             Assert.Equal(9, scene.Piles.SideDeck.CardsInDeck);
             Assert.Empty(Singleton<ItemsManager>.Instance.SaveDataItemsList);
             AssertNoEngineErrors();

@@ -117,5 +117,54 @@ namespace Tests.Battle
             Assert.NotEqual(invalid, cells[3].material.GetColor("_EmissionColor"));
             AssertNoEngineErrors();
         }
+    
+        [Fact]
+        public void OpponentSniperMarksItsTargetSlotWhileAiming()
+        {
+            BattleScene scene = Part3Scene();
+            EngineHost.Build(() =>
+            {
+                GameObject icon = new GameObject("SniperTargetIcon");
+                icon.AddComponent<SpriteRenderer>();
+                Resources.Register("Prefabs/Cards/SpecificCardModels/SniperTargetIcon", icon);
+            });
+            scene.StartBattle(Opponent.Type.Default);
+            scene.PutCard("Sniper", scene.OpponentSlots[1], i => i.Mods.Add(new CardModificationInfo(0, 5))).SetIsOpponentCard(true);
+            scene.PutCard("Thickbot", scene.PlayerSlots[0]);
+            scene.PutCard("Thickbot", scene.PlayerSlots[1]);
+            scene.PutCard("Thickbot", scene.PlayerSlots[2]);
+
+            scene.RingBell();
+            CardSlot marked = null;
+            scene.RunUntil(() => (marked = scene.PlayerSlots.Find(s => s.transform.Find("SniperTargetIcon(Clone)") != null)) != null, 3000);
+            Assert.Same(scene.PlayerSlots[3], marked);
+            scene.RunUntil(() => scene.PlayerCanAct || scene.CanDrawFrom(scene.Pile), 3000);
+
+            Assert.Null(marked.transform.Find("SniperTargetIcon(Clone)"));
+            Assert.Equal(1, scene.Life.PlayerDamage);
+            AssertNoEngineErrors();
+        }
+    
+        [Fact]
+        public void BeatenP03RaisesTheFlagAndClickingHisFaceAcceptsTheSurrender()
+        {
+            BattleScene scene = Part3Scene();
+            scene.StartBattle(Opponent.Type.Default);
+            scene.Turns.Opponent.ExtraTurnsToSurrender = 0;
+            scene.PutCard("LeapBot", scene.PlayerSlots[0]);
+            for (int i = 0; i < 4 && !scene.Turns.Opponent.OfferingSurrender; i++)
+            {
+                scene.EndTurn(draw: true);
+            }
+            Assert.Equal(P03AnimationController.Face.SurrenderFlag, scene.P03.CurrentFace);
+
+            scene.Hover(scene.P03.FaceRenderer);
+            Assert.Equal(P03AnimationController.Face.SurrenderAccept, scene.P03.CurrentFace);
+            scene.Click(scene.P03.FaceRenderer);
+            scene.RunUntil(() => scene.Turns.GameEnded, 3000);
+
+            Assert.True(scene.Turns.PlayerWon);
+            AssertNoEngineErrors();
+        }
     }
 }

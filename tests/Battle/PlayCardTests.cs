@@ -6,6 +6,20 @@ namespace Tests.Battle
 {
     public class PlayCardTests : EngineTest
     {
+        /// <summary>
+        /// Hint counters are static; earlier tests in the same run may have advanced them.
+        /// </summary>
+        public PlayCardTests()
+        {
+            foreach (System.Reflection.FieldInfo field in typeof(HintsHandler).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+            {
+                if (field.GetValue(null) is HintsHandler.Hint hint)
+                {
+                    Set(hint, "playDialogueAttempts", 0);
+                }
+            }
+        }
+
         [Fact]
         public void BloodCardIsPlayedBySacrificingMarkedCardsThenPickingAnEmptySlot()
         {
@@ -22,7 +36,7 @@ namespace Tests.Battle
             Assert.Null(scene.PlayerSlots[0].Card);
             Assert.True(squirrel == null || squirrel.Dead);
             Assert.Equal(1, scene.Resources.PlayerBones);
-            Assert.Equal(3, scene.Hand.CardsInHand.Count);
+            Assert.Equal(2, scene.Hand.CardsInHand.Count);
             AssertNoEngineErrors();
         }
 
@@ -43,6 +57,26 @@ namespace Tests.Battle
             Assert.False(scene.Hand.ChoosingSlot);
             Assert.Contains(hint.ToUpperInvariant(), Get<UnityEngine.UI.Text>(scene.Text, "textMesh").text.ToUpperInvariant());
             Assert.Equal("light_shake", played.GetComponentInChildren<Animator>().CurrentStateName);
+            AssertNoEngineErrors();
+        }
+    
+        [Fact]
+        public void AHintRepeatsOnlyEveryThirdTry()
+        {
+            BattleScene.SetDeck("Wolf", "Wolf", "Wolf", "Wolf");
+            BattleScene scene = BattleScene.Build();
+            scene.StartBattle();
+            UnityEngine.UI.Text text = Get<UnityEngine.UI.Text>(scene.Text, "textMesh");
+            PlayableCard wolf = scene.HandCard("Wolf");
+            bool[] shown = new bool[4];
+            for (int i = 0; i < 4; i++)
+            {
+                scene.Click(wolf);
+                shown[i] = text.gameObject.activeSelf;
+                scene.RunUntil(() => !scene.Text.PlayingEvent, 600);
+            }
+
+            Assert.Equal(new[] { true, false, false, true }, shown);
             AssertNoEngineErrors();
         }
     }

@@ -10,7 +10,7 @@ namespace Tests.Battle
         [Fact]
         public void MoxCardsGiveTheirGemsWhilePlayedAndTheGemsAreRebuiltFromTheBoard()
         {
-            BattleScene.SetDeck("MoxEmerald", "MoxTriple", "Stoat", "Stoat");
+            BattleScene.SetDeck("MoxEmerald", "MoxTriple", "Stoat");
             BattleScene scene = BattleScene.Build();
             scene.StartBattle();
 

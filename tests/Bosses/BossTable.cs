@@ -57,6 +57,21 @@ namespace Tests.Bosses
         }
 
         /// <summary>
+        /// Talking cards on the table (Tests.Sigils.TalkingCardTable); the live stats layer gets the
+        /// bendable renderer a card's death animation reads. Call inside Build.
+        /// </summary>
+        public void AddTalkingCards()
+        {
+            Tests.Sigils.TalkingCardTable.Add(Scene);
+            GameObject prefab = Get<GameObject>(Scene.Spawner, "playableCardPrefab");
+            RenderLiveStatsLayer layer = prefab.GetComponentInChildren<RenderLiveStatsLayer>(true);
+            if (Get<SkinnedMeshRenderer>(layer, "bendableCardRenderer") == null)
+            {
+                BattleScene.SetField(layer, "bendableCardRenderer", Child<SkinnedMeshRenderer>("CardBase_Bendable", layer.transform));
+            }
+        }
+
+        /// <summary>
         /// A boss node as the map makes it: boss type and the sequencer id named after it.
         /// </summary>
         public static BossBattleNodeData BossNode(Opponent.Type boss, int difficulty = 0)
@@ -89,6 +104,15 @@ namespace Tests.Bosses
         }
 
         /// <summary>
+        /// The line the text box shows now, or "" when it is hidden.
+        /// </summary>
+        public static string ShownText()
+        {
+            TextDisplayer text = Singleton<TextDisplayer>.Instance;
+            return text != null && text.Displaying ? Get<UnityEngine.UI.Text>(text, "textMesh").text : "";
+        }
+
+        /// <summary>
         /// RunClickingThrough that fails with the first engine error when the condition never holds.
         /// </summary>
         public static void Until(Func<bool> condition, int maxFrames = 6000)
@@ -97,7 +121,7 @@ namespace Tests.Bosses
             {
                 TurnManager turns = UnityEngine.Object.FindObjectOfType<TurnManager>();
                 string state = turns == null ? "" : " turn " + turns.TurnNumber + " phase " + turns.PlayerPhase + " playerTurn " + turns.IsPlayerTurn + " setup " + turns.IsSetupPhase + " ended " + turns.GameEnded
-                    + (turns.Opponent != null ? " lives " + turns.Opponent.NumLives : "") + " balance " + Singleton<LifeManager>.Instance?.Balance + " text '" + (Singleton<TextDisplayer>.Instance != null && Singleton<TextDisplayer>.Instance.Displaying ? Get<UnityEngine.UI.Text>(Singleton<TextDisplayer>.Instance, "textMesh").text : "") + "'";
+                    + (turns.Opponent != null ? " lives " + turns.Opponent.NumLives : "") + " balance " + Singleton<LifeManager>.Instance?.Balance + " text '" + ShownText() + "'";
                 throw new Xunit.Sdk.XunitException("condition not met" + state + (EngineHost.Errors.Count > 0 ? ": " + EngineHost.Errors[0] : ""));
             }
         }

@@ -104,9 +104,16 @@ namespace Tests.Bosses
         }
 
         [Fact]
-        public void FirstLifeLostBlocksAttackersAndQueuesTheOpponentUsableDeathcards()
+        public void FirstLifeLostBlocksAttackersAndPlansTheOpponentUsableDeathcardsTwoOneOneNoneTwoNoneOne()
         {
             StartLeshy();
+            for (int i = 0; i < 5; i++)
+            {
+                CardModificationInfo usable = new CardModificationInfo(1, 1);
+                usable.nameReplacement = "Usable" + i;
+                usable.abilities.Add(Ability.Sharp);
+                SaveManager.SaveFile.deathCardMods.Add(usable);
+            }
             CardModificationInfo unusable = new CardModificationInfo(1, 1);
             unusable.nameReplacement = "Unusable";
             unusable.abilities.Add(Ability.ActivatedDealDamage);
@@ -120,21 +127,12 @@ namespace Tests.Bosses
             Assert.Equal("Tree", Scene.OpponentSlots[0].Card.Info.name);
             Assert.Equal("Stump", Scene.OpponentSlots[1].Card.Info.name);
             Assert.Null(Scene.OpponentSlots[3].Card);
-            List<PlayableCard> queued = Leshy.Queue;
-            Assert.Equal(2, queued.Count);
-            Assert.All(queued, c => Assert.Equal("!DEATHCARD_BASE", c.Info.name));
-
-            List<string> all = queued.ConvertAll(c => c.Info.Mods.Find(m => m.nameReplacement != null).nameReplacement);
-            for (int turn = 0; turn < 3; turn++)
-            {
-                Scene.DrawFrom(Scene.Pile);
-                table.DamageOpponent(0);
-                Scene.RingBell();
-                BossTable.Until(() => Scene.Turns.IsPlayerDrawPhase || Scene.Turns.GameEnded);
-                all.AddRange(Leshy.Queue.ConvertAll(c => c.Info.Mods.Find(m => m.nameReplacement != null).nameReplacement).Where(n => !all.Contains(n)));
-            }
-            Assert.Equal(4, all.Distinct().Count());
-            Assert.DoesNotContain("Unusable", all);
+            Assert.Equal(2, Leshy.Queue.Count);
+            List<List<CardInfo>> plan = (List<List<CardInfo>>)typeof(Opponent).GetProperty("TurnPlan").GetGetMethod(true).Invoke(Leshy, null);
+            Assert.Equal(new[] { 2, 1, 1, 0, 2, 0, 1, 0 }, plan.ConvertAll(t => t.Count));
+            List<string> names = plan.SelectMany(t => t).Select(c => c.Mods.Find(m => m.nameReplacement != null).nameReplacement).ToList();
+            Assert.Equal(7, names.Distinct().Count());
+            Assert.DoesNotContain("Unusable", names);
             AssertNoEngineErrors();
         }
 
@@ -150,9 +148,9 @@ namespace Tests.Bosses
             BossTable.Until(() => Scene.Turns.Opponent.NumLives == 1 && Scene.Turns.IsPlayerDrawPhase);
 
             Assert.Equal("!GIANTCARD_MOON", Scene.OpponentSlots[0].Card.Info.name);
-            Assert.Empty(Scene.PlayerSlots.FindAll(s => s.Card != null));
+            Assert.Empty(Scene.OpponentSlots.FindAll(s => s.Card != null && s.Card.Info.name != "!GIANTCARD_MOON"));
             Assert.Empty(Leshy.Queue);
-            Assert.False(Object.FindObjectOfType<LeshyMaskOrbiter>().gameObject.activeSelf);
+            Assert.Null(Object.FindObjectOfType<LeshyMaskOrbiter>());
             AssertNoEngineErrors();
         }
     }

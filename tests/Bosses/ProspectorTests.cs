@@ -82,7 +82,7 @@ namespace Tests.Bosses
         public void TrailerBuildDealsTheTalkingStoatAndKeyDDeletesTheStoatCard()
         {
             ScriptDefines.SPECIAL_TRAILER_BUILD = true;
-            BossTable table = Start(false, t => Tests.Sigils.TalkingCardTable.Add(t.Scene));
+            BossTable table = Start(false, t => t.AddTalkingCards());
             BattleScene scene = table.Scene;
             GameObject stoat = null;
             EngineHost.Build(() => stoat = new GameObject("Card (Stoat)"));

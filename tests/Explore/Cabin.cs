@@ -24,6 +24,7 @@ namespace Tests.Explore
         public static Cabin Build(Action<Cabin> extra = null)
         {
             GameProgressConfig.SetPhase(GameProgressConfig.GamePhase.PostTutorial);
+            SaveManager.SaveFile.NewPart1Run();
             RunState.Run.runIntroCompleted = true;
             Cabin c = new Cabin();
             c.Scene = TableScene.Build(s =>

@@ -66,28 +66,22 @@ namespace Tests.Explore
         }
 
         [Fact]
-        public void TheMushroomIsHitTheEyeballStopsUnderTheCursorAndTheStinkbugGlitchesAway()
+        public void TheMushroomIsHitAndTheEyeballStopsUnderTheCursor()
         {
             MushroomInteractable mushroom = null;
             EyeballInteractable eyeball = null;
-            StinkbugInteractable stinkbug = null;
             Cabin c = Cabin.Build(b =>
             {
                 mushroom = Cabin.Add<MushroomInteractable>("Mushroom", b.Seat);
                 Set(mushroom, "anim", Cabin.Child<Animator>("Cap", mushroom));
                 eyeball = Cabin.Add<EyeballInteractable>("Eyeball", b.Seat);
                 eyeball.gameObject.AddComponent<Rigidbody>().velocity = Vector3.one;
-                stinkbug = Cabin.Add<StinkbugInteractable>("Stinkbug", b.Seat);
-                stinkbug.gameObject.AddComponent<MeshRenderer>();
             }).EnterFirstPerson();
 
             Cabin.Click(mushroom);
             Assert.Equal("hit", Get<Animator>(mushroom, "anim").CurrentStateName);
             Assert.Equal(CursorType.Default, Cabin.Hover(eyeball));
             Assert.Equal(Vector3.zero, eyeball.GetComponent<Rigidbody>().velocity);
-            Cabin.Click(stinkbug);
-            EngineHost.RunSeconds(0.3f);
-            Assert.False(stinkbug.gameObject.activeSelf);
             AssertNoEngineErrors();
         }
 
@@ -108,6 +102,55 @@ namespace Tests.Explore
             Cabin.Click(globe);
             EngineHost.RunSeconds(5f);
             Assert.Equal(270f, sphere.localEulerAngles.y, 0);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void SmallPropsGlitchShowTheDroneAfterFiveRunsAndPlayOnTheirZoneEvents()
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                SaveManager.SaveFile.pastRuns.Add(new RunState());
+            }
+            StinkbugInteractable stinkbug = null;
+            PhotographerDroneEvent drone = null;
+            TriggerAnimationEvent crow = null;
+            Cabin c = Cabin.Build(b =>
+            {
+                stinkbug = Cabin.Add<StinkbugInteractable>("Stinkbug", b.Seat);
+                stinkbug.gameObject.AddComponent<MeshRenderer>();
+                drone = Cabin.Add<PhotographerDroneEvent>("Drone", b.Hall);
+                Set(drone, "anim", Cabin.Obj("DroneAnim", drone.transform));
+                crow = Cabin.Add<TriggerAnimationEvent>("Crow", b.Hall);
+                Set(crow, "anim", Cabin.Child<Animator>("CrowAnim", crow));
+                Set(crow, "animationName", "fly");
+                Set(crow, "timeToDestroy", 1f);
+                TriggerEyesAnimated eyes = Cabin.Add<TriggerEyesAnimated>("Eyes", b.Seat);
+                b.Hall.events.Add(new NavigationEvent { triggerOnEnter = true, eventToTrigger = drone.OnEnteredNavZone });
+                b.Hall.events.Add(new NavigationEvent { triggerOnLook = true, direction = LookDirection.North, eventToTrigger = crow.PlayAnimation });
+                b.Seat.events.Add(new NavigationEvent { triggerOnLook = true, direction = LookDirection.East, eventToTrigger = eyes.AnimateEyes });
+            }).EnterFirstPerson();
+            Animator crowAnim = Get<Animator>(crow, "anim");
+
+            Cabin.Click(stinkbug);
+            EngineHost.RunSeconds(0.3f);
+            Assert.False(stinkbug.gameObject.activeSelf);
+            Assert.True(Get<GameObject>(drone, "anim").activeSelf);
+            Cabin.Press(KeyCode.RightArrow);
+            Assert.True(Get<Animator>(LeshyAnimationController.Instance, "eyesAnim").GetBool("animated"));
+            Cabin.Press(KeyCode.W);
+            Assert.False(Get<GameObject>(drone, "anim").activeSelf);
+            Assert.True(StoryEventsData.EventCompleted(StoryEvent.PhotoDroneSeenInCabin));
+            Cabin.Press(KeyCode.LeftArrow);
+            Assert.Equal("fly", crowAnim.CurrentStateName);
+            EngineHost.RunSeconds(1f);
+            Assert.True(crowAnim == null);
+
+            Transform candles = CandleHolder.Instance.transform;
+            Vector3 rest = candles.position;
+            Cabin.Obj("TableAnim").AddComponent<TableAnimationKeyframeEvents>().ThumpTableHeavy();
+            EngineHost.RunFrames(3);
+            Assert.NotEqual(rest, candles.position);
             AssertNoEngineErrors();
         }
     }

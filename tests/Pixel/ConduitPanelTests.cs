@@ -46,6 +46,7 @@ namespace Tests.Pixel
                         Set(slot, "basePowerValue", 1);
                         Set(slot, "conduitUI", ui);
                         Wire(slot);
+                        Get<GameObject>(slot, "pixelBorder").AddComponent<SpriteRenderer>();
                         slots.Add(slot);
                     }
                     List<ConduitPanelUICard> cards = new List<ConduitPanelUICard>();
@@ -127,10 +128,11 @@ namespace Tests.Pixel
             EngineHost.RunSeconds(0.3f);
             Place(cards[1], slots[2]);
             Place(cards[2], slots[3]);
-            Assert.True(slots[1].Powered, string.Join(",", slots.ConvertAll(x => x.Card == null ? "-" : x.Card.name)) + " " + string.Join(",", cards.ConvertAll(x => x.Slotted + "/" + x.Enabled + "/" + x.enabled + "/" + x.transform.localPosition)));
+            Assert.True(slots[1].Powered);
             Assert.Equal(3, slots[1].PowerValue);
             PixelWorldScene.Click(Get<GenericUIButton>(puzzle, "solveButton"));
             scene.RunUntil(() => panel.Solved && scene.Player.enabled);
+            EngineHost.RunFrame();
 
             Assert.False(ui.Active);
             Assert.False(Get<Collider2D>(bridge, "blockingCollider").enabled);

@@ -218,5 +218,38 @@ namespace Tests.Pixel
             Assert.True(Get<GameObject>(prospector, "defeatedBody").activeSelf);
             AssertNoEngineErrors();
         }
+
+        [Fact]
+        public void BeatenInspectorKnocksARiderOffTheBeltWithItsHead()
+        {
+            InspectorNPC inspector = null;
+            ConveyorBeltRider head = null;
+            PixelWorldScene scene = LoadFactory(s =>
+            {
+                Set(spawner, "timerDuration", 0.3f);
+                CardBattleNPC npc = PixelWorldScene.MakeVolume<CardBattleNPC>("InspectorBattle", x => x.gameObject.AddComponent<ObjectSaveState>());
+                inspector = new GameObject("Inspector").AddComponent<InspectorNPC>();
+                head = new GameObject("Head").AddComponent<ConveyorBeltRider>();
+                head.gameObject.AddComponent<SpriteRenderer>();
+                head.transform.SetParent(inspector.transform);
+                head.transform.position = new Vector3(1.5f, 1f);
+                Set(inspector, "headRider", head);
+                Set(inspector, "npcVolume", npc);
+                Set(inspector, "mover", mover);
+                Wire(inspector);
+                Get<Transform>(inspector, "headConveyorMarker").position = new Vector3(1.5f, 0f);
+            });
+            EngineHost.RunFrame();
+
+            inspector.Suicide();
+            Assert.Equal("die", Get<Animator>(inspector, "anim").CurrentStateName);
+            Assert.False(scene.Player.enabled);
+            scene.RunUntil(() => scene.Player.enabled, 600);
+            EngineHost.RunFrame();
+
+            Assert.Contains(head, mover.Riders);
+            Assert.Null(head.transform.parent);
+            AssertNoEngineErrors();
+        }
     }
 }

@@ -128,6 +128,11 @@ namespace Tests.Pixel
                 child.AddComponent<SpriteRenderer>();
                 child.AddComponent<BoxCollider2D>();
             }
+            if (type == typeof(GBC.PixelText))
+            {
+                // Pixel text is drawn by a UI canvas of its own.
+                child.AddComponent<Canvas>();
+            }
             Component added = child.AddComponent(type);
             Wire(added, depth - 1);
             return added;

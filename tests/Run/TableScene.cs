@@ -39,6 +39,10 @@ namespace Tests.Run
         public TradePeltsSequencer Trader;
         public BuildTotemSequencer Woodcarver;
         public DeckTrialSequencer Trial;
+        public DuplicateMergeSequencer Merge;
+        public SelectCardPairFromDeckSlot MergeSlot;
+        public SelectableCardArray PairArray;
+        public ConfirmStoneButton ConfirmStone;
         public Transform TrialCards;
         public List<SelectableItemSlot> PieceSlots = new List<SelectableItemSlot>();
         public List<SelectableItemSlot> InventorySlots = new List<SelectableItemSlot>();
@@ -195,6 +199,8 @@ namespace Tests.Run
             Set(Trial, "drawnCardsAnchor", Obj("DrawnCards", Trial.transform, new Vector3(0f, 0f, -2f)).transform);
             Set(Trial, "selectedTrialMarker", Obj("SelectedTrial", Trial.transform, new Vector3(-3f, 0f, 0f)).transform);
 
+            BuildDuplicateMerge();
+
             GameObject bowlObj = Obj("CurrencyBowl", null, new Vector3(0f, 0f, -10f));
             Bowl = bowlObj.AddComponent<CurrencyBowl>();
 
@@ -255,6 +261,63 @@ namespace Tests.Run
             Set(Woodcarver, "selectableCardPrefab", SelectableCardPrefab);
             Set(Woodcarver, "returnToInventoryInteractable", back.AddComponent<MainInputInteractable>());
             Set(Handler, "buildTotemSequencer", Woodcarver);
+        }
+
+        private void BuildDuplicateMerge()
+        {
+            UnityEngine.Resources.Register("Prefabs/Cards/SelectableCard", SelectableCardPrefab);
+            GameObject mask = Obj("MaskDoctor");
+            Set(mask.AddComponent<DoctorMask>(), "eyes", Obj("Eyes", mask.transform));
+            UnityEngine.Resources.Register("Prefabs/Opponents/Leshy/Masks/MaskDoctor", EngineHost.MakePrefab(mask));
+
+            GameObject pairObj = Obj("SelectableCardPair");
+            pairObj.AddComponent<BoxCollider>();
+            SelectableCardPair pair = pairObj.AddComponent<SelectableCardPair>();
+            Set(pair, "leftCard", MakeSelectableCard("LeftCard").GetComponent<SelectableCard>());
+            Set(pair, "rightCard", MakeSelectableCard("RightCard").GetComponent<SelectableCard>());
+            pair.LeftCard.transform.SetParent(pairObj.transform, false);
+            pair.RightCard.transform.SetParent(pairObj.transform, false);
+
+            GameObject mergeObj = Obj("DuplicateMerge", Handler.transform);
+            Merge = mergeObj.AddComponent<DuplicateMergeSequencer>();
+            CardPile pile = MakePile("MergePile", mergeObj.transform, new Vector3(3f, 0f, -1f));
+            Set(Merge, "pile", pile);
+            CardSingleChoicesSequencer choices = Obj("DuplicateChoices", mergeObj.transform).AddComponent<CardSingleChoicesSequencer>();
+            Set(choices, "deckPile", pile);
+            Set(choices, "selectableCardPrefab", SelectableCardPrefab);
+            Set(Merge, "cardChoiceSequencer", choices);
+            Set(Merge, "bloodParticles1", Child<ParticleSystem>("Blood1", mergeObj.transform));
+            Set(Merge, "bloodParticles2", Child<ParticleSystem>("Blood2", mergeObj.transform));
+            Set(Merge, "paperParticles", Child<ParticleSystem>("Paper", mergeObj.transform));
+            Set(Merge, "largeMushroom", Mushroom("LargeMushroom", mergeObj.transform));
+            Set(Merge, "mushrooms", new List<GameObject> { Mushroom("Mushroom0", mergeObj.transform), Mushroom("Mushroom1", mergeObj.transform) });
+            Set(Merge, "slotMushrooms", new List<GameObject> { Mushroom("SlotMushroom", mergeObj.transform) });
+            GameObject slotObj = Obj("MergeSlot", mergeObj.transform);
+            slotObj.AddComponent<BoxCollider>();
+            MergeSlot = slotObj.AddComponent<SelectCardPairFromDeckSlot>();
+            PairArray = Obj("PairArray", mergeObj.transform, new Vector3(0f, 0f, 2f)).AddComponent<SelectableCardArray>();
+            Set(PairArray, "selectableCardPrefab", EngineHost.MakePrefab(pairObj));
+            Set(MergeSlot, "cardSelector", PairArray);
+            Set(MergeSlot, "pile", pile);
+            Set(Merge, "selectionSlot", MergeSlot);
+            GameObject stone = Obj("ConfirmStone", mergeObj.transform);
+            stone.AddComponent<BoxCollider>();
+            ConfirmStone = stone.AddComponent<ConfirmStoneButton>();
+            Set(ConfirmStone, "anim", Child<Animator>("Model", stone.transform));
+            Set(Merge, "confirmStone", ConfirmStone);
+            Set(Handler, "duplicateMergeSequencer", Merge);
+        }
+
+        /// <summary>
+        /// Mushrooms stand in the scene from the start (their animator hides them), as the clean
+        /// up animates every one of them.
+        /// </summary>
+        private static GameObject Mushroom(string name, Transform parent)
+        {
+            GameObject mushroom = Obj(name, parent);
+            Child<Animator>("Model", mushroom.transform);
+            mushroom.AddComponent<BoxCollider>();
+            return mushroom;
         }
 
         private static SelectableItemSlot ItemSlot(string name, Transform parent, Vector3 pos)

@@ -55,6 +55,7 @@ namespace Tests.Start
                     ("Return", MenuAction.ReturnToStartMenu, null),
                     ("Options", MenuAction.Options, null),
                     ("Concede", MenuAction.Concede, null),
+                    ("Library", MenuAction.Library, null),
                 }, StartScene.Obj("Options", menuParent.transform, false));
                 Set(menu, "screenshake", threeD);
                 closeButton = StartScene.Obj("Close", menuParent.transform).AddComponent<GenericMainInputInteractable>();
@@ -193,6 +194,34 @@ namespace Tests.Start
 
             Assert.False(pause.Paused);
             Assert.True(turns.PlayerSurrendered);
+            AssertNoEngineErrors();
+        }
+
+        [Theory]
+        [InlineData(20, true)]
+        [InlineData(19, false)]
+        public void LibraryOpensTheCollectionAndLeavingWithAValidDeckTeachesDeckEditing(int deckSize, bool learned)
+        {
+            BuildPause();
+            GBC.SaveData.Data.deck.Cards.Clear();
+            for (int i = 0; i < deckSize; i++)
+            {
+                GBC.SaveData.Data.deck.AddCard(CardLoader.GetCardByName("Squirrel"));
+            }
+            Input.TapKey(KeyCode.Escape);
+            EngineHost.RunFrames(2);
+            GameObject library = Get<GameObject>(menu, "cardLibraryUI");
+
+            StartScene.Click(Get<System.Collections.Generic.List<MenuCard>>(menu, "cards")[3]);
+            StartScene.Click(Get<MenuSlot>(menu, "menuSlot"));
+            EngineHost.RunSeconds(1f);
+            Assert.True(library.activeSelf);
+
+            Input.TapKey(KeyCode.Backspace);
+            EngineHost.RunSeconds(1f);
+            Assert.False(library.activeSelf);
+            Assert.False(pause.Paused);
+            Assert.Equal(learned, ProgressionData.LearnedMechanic(MechanicsConcept.GBCModifyDeck));
             AssertNoEngineErrors();
         }
     }

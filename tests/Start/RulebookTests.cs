@@ -41,22 +41,7 @@ namespace Tests.Start
                     Set(ui, "controlsHint" + side, hint.AddComponent<Animator>());
                 }
 
-                GameObject obj = new GameObject("RuleBook");
-                book = obj.AddComponent<RuleBookController>();
-                rig = new GameObject("Rig");
-                rig.transform.SetParent(obj.transform);
-                rig.SetActive(false);
-                flipper = rig.AddComponent<RulebookPageFlipper>();
-                foreach (int i in new[] { 1, 2 })
-                {
-                    GameObject page = new GameObject("Page" + i);
-                    page.transform.SetParent(rig.transform);
-                    page.AddComponent<Animator>();
-                    Set(flipper, "page" + i, page.transform);
-                    Set(flipper, "pageLoader" + i, page.AddComponent<PageContentLoader>());
-                }
-                RuleBookInfo info = ScriptableObject.CreateInstance<RuleBookInfo>();
-                info.pageRanges = new List<PageRangeInfo>
+                book = BuildBook(AbilityMetaCategory.Part1Rulebook, new List<PageRangeInfo>
                 {
                     Range(PageRangeType.Abilities, Page<AbilityPage>(p =>
                     {
@@ -74,22 +59,49 @@ namespace Tests.Start
                         Fill(p);
                         Set(p, "iconRenderer2", p.gameObject.AddComponent<MeshRenderer>());
                     })),
-                };
-                Set(book, "abilityCategory", AbilityMetaCategory.Part1Rulebook);
-                Set(book, "rigParent", rig);
-                Set(book, "bookInfo", info);
-                Set(book, "flipper", flipper);
-                Set(book, "bookAnim", bookAnim = obj.AddComponent<Animator>());
+                });
+                flipper = book.GetComponentInChildren<RulebookPageFlipper>(true);
+                rig = flipper.gameObject;
+                bookAnim = book.GetComponent<Animator>();
             });
             EngineHost.RunFrame();
         }
 
-        private static PageRangeInfo Range(PageRangeType type, GameObject prefab)
+        /// <summary>
+        /// A rule book with its two flipping pages, holding the given page ranges of one category.
+        /// </summary>
+        internal static RuleBookController BuildBook(AbilityMetaCategory category, List<PageRangeInfo> ranges)
+        {
+            GameObject obj = new GameObject("RuleBook");
+            RuleBookController book = obj.AddComponent<RuleBookController>();
+            GameObject rig = new GameObject("Rig");
+            rig.transform.SetParent(obj.transform);
+            rig.SetActive(false);
+            RulebookPageFlipper flipper = rig.AddComponent<RulebookPageFlipper>();
+            foreach (int i in new[] { 1, 2 })
+            {
+                GameObject page = new GameObject("Page" + i);
+                page.transform.SetParent(rig.transform);
+                page.AddComponent<Animator>();
+                Set(flipper, "page" + i, page.transform);
+                Set(flipper, "pageLoader" + i, page.AddComponent<PageContentLoader>());
+            }
+            RuleBookInfo info = ScriptableObject.CreateInstance<RuleBookInfo>();
+            info.pageRanges = ranges;
+            Set(book, "abilityCategory", category);
+            Set(book, "rigParent", rig);
+            Set(book, "bookInfo", info);
+            Set(book, "flipper", flipper);
+            Set(book, "bookAnim", obj.AddComponent<Animator>());
+            return book;
+        }
+
+        internal static PageRangeInfo Range(PageRangeType type, GameObject prefab)
         {
             return new PageRangeInfo { type = type, rangePrefab = prefab, additivePrefabs = new List<AdditivePrefabInfo>() };
         }
 
-        private static GameObject Page<T>(System.Action<T> fill) where T : RuleBookPage
+        internal static GameObject Page<T>(System.Action<T> fill) where T : RuleBookPage
         {
             GameObject obj = new GameObject(typeof(T).Name);
             T page = obj.AddComponent<T>();
@@ -98,7 +110,7 @@ namespace Tests.Start
             return EngineHost.MakePrefab(obj);
         }
 
-        private static void Fill(RuleBookPage page)
+        internal static void Fill(RuleBookPage page)
         {
             GameObject icon = new GameObject("Icon");
             icon.transform.SetParent(page.transform);
@@ -107,7 +119,7 @@ namespace Tests.Start
             Set(page, "descriptionTextMesh", Mesh("Description", page.gameObject));
         }
 
-        private static TextMeshPro Mesh(string name, GameObject parent)
+        internal static TextMeshPro Mesh(string name, GameObject parent)
         {
             GameObject obj = new GameObject(name);
             obj.transform.SetParent(parent.transform);

@@ -39,38 +39,15 @@ namespace Tests.Start
                 rulebookInteractable = alt.AddComponent<GenericAltInputInteractable>();
                 Set(slot, "rulebookInteractable", rulebookInteractable);
 
-                GameObject bookObj = new GameObject("RuleBook");
-                book = bookObj.AddComponent<RuleBookController>();
-                GameObject rig = new GameObject("Rig");
-                rig.transform.SetParent(bookObj.transform);
-                RulebookPageFlipper flipper = rig.AddComponent<RulebookPageFlipper>();
-                foreach (int i in new[] { 1, 2 })
+                book = RulebookTests.BuildBook(AbilityMetaCategory.Part3Rulebook, new List<PageRangeInfo>
                 {
-                    GameObject page = new GameObject("Page" + i);
-                    page.transform.SetParent(rig.transform);
-                    page.AddComponent<Animator>();
-                    Set(flipper, "page" + i, page.transform);
-                    Set(flipper, "pageLoader" + i, page.AddComponent<PageContentLoader>());
-                }
-                GameObject itemPage = new GameObject("ItemPage");
-                ItemPage pageComponent = itemPage.AddComponent<ItemPage>();
-                Set(pageComponent, "iconRenderer", itemPage.AddComponent<SpriteRenderer>());
-                foreach (string field in new[] { "headerTextMesh", "nameTextMesh", "descriptionTextMesh" })
-                {
-                    GameObject text = new GameObject(field);
-                    text.transform.SetParent(itemPage.transform);
-                    Set(pageComponent, field, text.AddComponent<TMPro.TextMeshPro>());
-                }
-                RuleBookInfo info = ScriptableObject.CreateInstance<RuleBookInfo>();
-                info.pageRanges = new List<PageRangeInfo>
-                {
-                    new PageRangeInfo { type = PageRangeType.Items, rangePrefab = EngineHost.MakePrefab(itemPage), additivePrefabs = new List<AdditivePrefabInfo>() }
-                };
-                Set(book, "abilityCategory", AbilityMetaCategory.Part3Rulebook);
-                Set(book, "rigParent", rig);
-                Set(book, "bookInfo", info);
-                Set(book, "flipper", flipper);
-                Set(book, "bookAnim", bookObj.AddComponent<Animator>());
+                    RulebookTests.Range(PageRangeType.Items, RulebookTests.Page<ItemPage>(p =>
+                    {
+                        Set(p, "iconRenderer", p.gameObject.AddComponent<SpriteRenderer>());
+                        Set(p, "nameTextMesh", RulebookTests.Mesh("Name", p.gameObject));
+                        Set(p, "descriptionTextMesh", RulebookTests.Mesh("Description", p.gameObject));
+                    })),
+                });
 
                 GameFlowManager flow = new GameObject("GameFlow").AddComponent<GameFlowManager>();
                 flow.enabled = false;
