@@ -40,6 +40,8 @@ namespace Tests.Run
         public BuildTotemSequencer Woodcarver;
         public DeckTrialSequencer Trial;
         public DuplicateMergeSequencer Merge;
+        public RareCardChoicesSequencer RareChoices;
+        public Transform RareBox;
         public SelectCardPairFromDeckSlot MergeSlot;
         public SelectableCardArray PairArray;
         public ConfirmStoneButton ConfirmStone;
@@ -200,6 +202,14 @@ namespace Tests.Run
             Set(Trial, "selectedTrialMarker", Obj("SelectedTrial", Trial.transform, new Vector3(-3f, 0f, 0f)).transform);
 
             BuildDuplicateMerge();
+
+            RareChoices = AddChoices<RareCardChoicesSequencer>("rareCardChoiceSequencer");
+            Set(RareChoices, "choiceGenerator", RareChoices.gameObject.AddComponent<Part1RareChoiceGenerator>());
+            GamepadGridControl grid = RareChoices.gameObject.AddComponent<GamepadGridControl>();
+            grid.Rows.Add(new GamepadGridControl.Row());
+            Set(RareChoices, "gamepadGrid", grid);
+            RareBox = Prop("RareBox", RareChoices.transform).transform;
+            Set(RareChoices, "box", RareBox);
 
             GameObject bowlObj = Obj("CurrencyBowl", null, new Vector3(0f, 0f, -10f));
             Bowl = bowlObj.AddComponent<CurrencyBowl>();
