@@ -134,6 +134,8 @@ namespace DiskCardGame
 			yield return new WaitForSeconds(1.25f);
 			Singleton<PlayerMovementController>.Instance.Stop();
 			Singleton<PlayerMovementController>.Instance.enabled = false;
+			// The player glitches away below, so the wrap stops reading its position.
+			movementWrap.enabled = false;
 			yield return new WaitForSeconds(1f);
 			GlitchOutAssetEffect.GlitchSprite(Singleton<PlayerMovementController>.Instance.transform, true);
 			// Shake and audio track the cursor until the card is clicked. The coroutine never ends

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace DiskCardGame
@@ -25,6 +26,8 @@ namespace DiskCardGame
         private GenericMainInputInteractable closeButton;
 
         private PhotographerSnapshotManager snapshotManager;
+
+        private List<InteractableBase> buttons = new List<InteractableBase>();
 
         public bool CompletedInteraction { get; private set; }
 
@@ -56,6 +59,18 @@ namespace DiskCardGame
             {
                 this.CompletedInteraction = true;
             };
+            // The drone sequence keeps the cursor's interaction disabled while this screen is up,
+            // so the buttons are listed as exceptions until the screen is destroyed.
+            this.buttons = new List<InteractableBase> { this.boardButton, this.scalesButton, this.itemsButton, this.restoreButton, this.closeButton };
+            Singleton<InteractionCursor>.Instance.DisabledInteractionExceptions.AddRange(this.buttons);
+        }
+
+        private void OnDestroy()
+        {
+            if (Singleton<InteractionCursor>.Instance != null)
+            {
+                Singleton<InteractionCursor>.Instance.DisabledInteractionExceptions.RemoveAll((InteractableBase x) => this.buttons.Contains(x));
+            }
         }
 
         private void TakeSnapshot(PhotographerSnapshotManager.SnapshotSubject subject)

@@ -46,6 +46,11 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        // For the blank placeholder that missing art loads as.
+        private RenderTexture()
+        {
+        }
+
         public RenderTexture(int width, int height, int depth)
         {
             this.width = width;

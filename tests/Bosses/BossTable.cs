@@ -45,7 +45,7 @@ namespace Tests.Bosses
             {
                 t.Scene = s;
                 t.BuildPrefabs();
-                t.BuildUI();
+                BuildUI();
                 t.BuildLeshy();
                 t.BuildCandles();
                 t.BuildCameraEffects();
@@ -110,6 +110,34 @@ namespace Tests.Bosses
         {
             TextDisplayer text = Singleton<TextDisplayer>.Instance;
             return text != null && text.Displaying ? Get<UnityEngine.UI.Text>(text, "textMesh").text : "";
+        }
+
+        /// <summary>
+        /// Records each line the text box shows from now on, in order.
+        /// </summary>
+        public static List<string> RecordTexts()
+        {
+            List<string> lines = new List<string>();
+            GameObject recorder = null;
+            EngineHost.Build(() => recorder = new GameObject("TextRecorder"));
+            UnityEngine.Object.DontDestroyOnLoad(recorder);
+            recorder.AddComponent<TextRecorder>().StartCoroutine(Record());
+            return lines;
+
+            System.Collections.IEnumerator Record()
+            {
+                string last = "";
+                while (true)
+                {
+                    string now = ShownText();
+                    if (now != last && now != "")
+                    {
+                        lines.Add(now);
+                    }
+                    last = now;
+                    yield return null;
+                }
+            }
         }
 
         /// <summary>
@@ -229,7 +257,7 @@ namespace Tests.Bosses
         /// The UI with its screen effects (eyelids, glitch, colour); effects the battle scene
         /// already holds are kept.
         /// </summary>
-        private void BuildUI()
+        public static void BuildUI()
         {
             UIManager manager = UnityEngine.Object.FindObjectOfType<UIManager>();
             if (manager == null)
@@ -416,5 +444,12 @@ namespace Tests.Bosses
             BattleScene.SetField(CameraFx, "fog", Fog);
             BattleScene.SetField(CameraFx, "underwaterEffect", Obj("Underwater", fx.transform));
         }
+    }
+
+    /// <summary>
+    /// Runs the test's text recording coroutine.
+    /// </summary>
+    public class TextRecorder : MonoBehaviour
+    {
     }
 }

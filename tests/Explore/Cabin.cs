@@ -1,25 +1,27 @@
 using System;
 using System.Collections.Generic;
 using DiskCardGame;
+using Tests.Battle;
 using Tests.Run;
 using UnityEngine;
 
 namespace Tests.Explore
 {
     /// <summary>
-    /// The Part 1 cabin as its scene holds it: the table scene (Tests.Run.TableScene: map, flow,
-    /// battle table, host, candles) plus the player's first-person rig and a navigation grid: the
-    /// Seat [0,2] at the table, whose first event (facing north) returns to the board, the Hall
-    /// [1,2] east of it and the Corner [1,1] north of the hall. EnterFirstPerson() leaves the map
-    /// with a look-down press, as the player does.
+    /// A first-person room as its scene holds it: the player's rig and a navigation grid of the
+    /// Seat [0,2] at the table, the Hall [1,2] east of it and the Corner [1,1] north of the hall.
+    /// Build() makes the Part 1 cabin (Tests.Run.TableScene; the seat's first event, facing north,
+    /// returns to the board), Crypt() the crypt scene on the battle table.
     /// </summary>
     public class Cabin
     {
         public TableScene Scene;
+        public BattleScene Battle;
         public FirstPersonController Player;
         public NavigationGrid Grid;
         public NavigationZone3D Seat, Hall, Corner;
         public CabinManager Room;
+        public GrimoraGameFlowManager Crypt;
 
         public static Cabin Build(Action<Cabin> extra = null)
         {
@@ -27,10 +29,49 @@ namespace Tests.Explore
             SaveManager.SaveFile.NewPart1Run();
             RunState.Run.runIntroCompleted = true;
             Cabin c = new Cabin();
-            c.Scene = TableScene.Build(s =>
+            TableScene.Build(s =>
             {
                 c.Scene = s;
+                c.Battle = s.Battle;
                 c.BuildPlayer();
+                c.Room = UnityEngine.Object.FindObjectOfType<CabinManager>();
+                Set(c.Room, "hangingLightFlame", Child<Animator>("Flame", c.Room));
+                Set(c.Room, "puzzleWardrobe", Obj("Wardrobe", c.Room.transform));
+                Set(c.Room, "candlesPuzzle", Obj("WallCandles", c.Room.transform));
+                c.Seat.events.Add(new NavigationEvent { direction = LookDirection.North, eventToTrigger = c.Room.TryReturnToBoard });
+                extra?.Invoke(c);
+            });
+            return c;
+        }
+
+        /// <summary>
+        /// The crypt: its area manager and flow (candles, gravestone zone, one extra light) on the
+        /// battle table, loaded as the scene "finale_grimora".
+        /// </summary>
+        public static Cabin BuildCrypt(Action<Cabin> extra = null, string scene = "finale_grimora", Action<Cabin> flow = null)
+        {
+            Cabin c = new Cabin();
+            BattleScene.BuildScene(scene, s =>
+            {
+                c.Battle = s;
+                c.BuildPlayer();
+                CryptManager room = Obj("Crypt").AddComponent<CryptManager>();
+                foreach (string light in new[] { "handLight", "hangingLight", "hangingCardsLight" })
+                {
+                    Set(room, light, Child<Light>(light, room));
+                }
+                ScreenColorEffect color = Child<ScreenColorEffect>("Color", UnityEngine.Object.FindObjectOfType<ScreenEffectsLayer>());
+                Set(color, "colorRenderer", color.gameObject.AddComponent<SpriteRenderer>());
+                if (flow != null)
+                {
+                    flow(c);
+                    return;
+                }
+                c.Crypt = Obj("GameFlowManager").AddComponent<GrimoraGameFlowManager>();
+                Parts(c.Crypt, "gameTableCandlesParent", "gravestoneNavZone");
+                Child<Animator>("Candle", Get<GameObject>(c.Crypt, "gameTableCandlesParent").transform);
+                Set(c.Crypt, "mainEnvironmentLight", Child<Light>("Moon", c.Crypt));
+                Set(c.Crypt, "additionalEnvironmentLights", new List<Light> { Child<Light>("Lamp", c.Crypt) });
                 extra?.Invoke(c);
             });
             return c;
@@ -51,11 +92,21 @@ namespace Tests.Explore
         }
 
         /// <summary>
+        /// From the seat facing north, the up key returns to the table.
+        /// </summary>
+        public void ReturnToTable()
+        {
+            Player.LookAtDirection(LookDirection.North, true);
+            Input.TapKey(KeyCode.UpArrow);
+            TableScene.RunClickingThrough(() => Scene.Flow.CurrentGameState == GameState.Map && !Scene.Flow.Transitioning);
+        }
+
+        /// <summary>
         /// The line the text box shows.
         /// </summary>
         public static string Line
         {
-            get { return ((UnityEngine.UI.Text)typeof(TextDisplayer).GetField("textMesh", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(TextDisplayer.Instance)).text; }
+            get { return Get<UnityEngine.UI.Text>(TextDisplayer.Instance, "textMesh").text; }
         }
 
         public static void Click(Component target)
@@ -90,8 +141,8 @@ namespace Tests.Explore
             T component = obj.AddComponent<T>();
             if (component is CabinInteractable)
             {
-                TableScene.Set(component, "interactableFromZones", new List<NavigationZone> { zone });
-                TableScene.Set(component, "interactableFromDirections", new List<LookDirection> { facing });
+                Set(component, "interactableFromZones", new List<NavigationZone> { zone });
+                Set(component, "interactableFromDirections", new List<LookDirection> { facing });
             }
             return component;
         }
@@ -108,13 +159,16 @@ namespace Tests.Explore
         }
 
         /// <summary>
-        /// From the seat facing north, the up key returns to the table.
+        /// Sets each named field of the target to a new inactive child object.
         /// </summary>
-        public void ReturnToTable()
+        public static void Parts(Component target, params string[] fields)
         {
-            Player.LookAtDirection(LookDirection.North, true);
-            Input.TapKey(KeyCode.UpArrow);
-            TableScene.RunClickingThrough(() => Scene.Flow.CurrentGameState == GameState.Map && !Scene.Flow.Transitioning);
+            foreach (string field in fields)
+            {
+                GameObject part = Obj(field, target.transform);
+                part.SetActive(false);
+                Set(target, field, part);
+            }
         }
 
         public static GameObject Obj(string name, Transform parent = null)
@@ -127,24 +181,28 @@ namespace Tests.Explore
             return TableScene.Child<T>(name, parent.transform);
         }
 
+        private static void Set(object target, string field, object value)
+        {
+            BattleScene.SetField(target, field, value);
+        }
+
+        private static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+        }
+
         private void BuildPlayer()
         {
             GameObject player = Obj("FirstPersonController");
             Player = player.AddComponent<FirstPersonController>();
             Player.enabled = false;
-            TableScene.Set(player.AddComponent<FirstPersonItemHolder>(), "heldItemParent", Obj("HeldItem", player.transform).transform);
-            TableScene.Set(player.AddComponent<FirstPersonAnimationController>(), "pixelCamera", TableScene.Child<Camera>("PixelCamera", player.transform));
+            Set(player.AddComponent<FirstPersonItemHolder>(), "heldItemParent", Obj("HeldItem", player.transform).transform);
+            Set(player.AddComponent<FirstPersonAnimationController>(), "pixelCamera", TableScene.Child<Camera>("PixelCamera", player.transform));
             Grid = Obj("NavigationGrid").AddComponent<NavigationGrid>();
             Seat = Zone("Seat", 0, 2);
             Hall = Zone("Hall", 1, 2);
             Corner = Zone("Corner", 1, 1);
-            TableScene.Set(Player, "currentZone", Seat);
-
-            Room = UnityEngine.Object.FindObjectOfType<CabinManager>();
-            TableScene.Set(Room, "hangingLightFlame", Child<Animator>("Flame", Room));
-            TableScene.Set(Room, "puzzleWardrobe", Obj("Wardrobe", Room.transform));
-            TableScene.Set(Room, "candlesPuzzle", Obj("WallCandles", Room.transform));
-            Seat.events.Add(new NavigationEvent { direction = LookDirection.North, eventToTrigger = Room.TryReturnToBoard });
+            Set(Player, "currentZone", Seat);
         }
 
         private NavigationZone3D Zone(string name, int x, int y)

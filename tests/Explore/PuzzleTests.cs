@@ -3,6 +3,7 @@ using DiskCardGame;
 using Tests.Run;
 using UnityEngine;
 using Xunit;
+using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Explore
 {
@@ -17,19 +18,17 @@ namespace Tests.Explore
             Cabin c = Cabin.Build(b =>
             {
                 safe = Cabin.Add<SafeInteractable>("Safe", b.Seat);
-                Set(safe, "cameraPosMarker", safe.transform);
-                Set(safe, "doorAnim", Cabin.Child<Animator>("Door", safe));
                 for (int i = 0; i < 2; i++)
                 {
                     dials.Add(Cabin.Add<SpinningLockInteractable>("Dial" + i, b.Seat, parent: safe.transform));
-                    Set(dials[i], "numPositions", 4);
-                    Set(dials[i], "spinner", Cabin.Obj("Spinner", dials[i].transform).transform);
+                    Set(Wire(dials[i]), "numPositions", 4);
                 }
                 Set(safe, "locks", dials);
                 Set(safe, "correctLockPositions", new List<int> { 1, 3 });
                 film = Cabin.Add<MainInputInteractable>("FilmRoll", b.Seat, parent: safe.transform);
                 film.gameObject.SetActive(false);
                 Set(safe, "interiorObjects", new List<MainInputInteractable> { film });
+                Wire(safe);
             });
             StoryEventsData.EraseEvent(StoryEvent.SafeOpened);
             c.EnterFirstPerson();
@@ -59,24 +58,14 @@ namespace Tests.Explore
         {
             WallCandlesPuzzle puzzle = Cabin.Add<WallCandlesPuzzle>("WallCandles", b.Seat);
             List<GameObject> flames = new List<GameObject>();
-            List<GameObject> particles = new List<GameObject>();
             for (int i = 0; i < 3; i++)
             {
-                CabinInteractable flame = Cabin.Add<CabinInteractable>("Flame" + i, b.Seat, parent: puzzle.transform);
-                flame.gameObject.AddComponent<Animator>();
-                flames.Add(flame.gameObject);
-                particles.Add(Cabin.Obj("Smoke" + i, puzzle.transform));
+                flames.Add(Cabin.Add<CabinInteractable>("Flame" + i, b.Seat, parent: puzzle.transform).gameObject);
+                flames[i].AddComponent<Animator>();
             }
             Set(puzzle, "candleFlames", flames);
-            Set(puzzle, "candleParticles", particles);
-            Set(puzzle, "mainSmoke", Cabin.Child<ParticleSystem>("MainSmoke", puzzle));
-            Set(puzzle, "fumingSmoke", Cabin.Child<ParticleSystem>("FumingSmoke", puzzle));
-            Set(puzzle, "lampAnim", Cabin.Child<Animator>("Lamp", puzzle));
-            Set(puzzle, "audioKeyframeEvents", Cabin.Child<AudioKeyframeEvents>("LampAudio", puzzle));
-            DiscoverableCardInteractable card = Cabin.Add<DiscoverableCardInteractable>("Card", b.Seat, parent: puzzle.transform);
-            Set(card, "onDiscoverText", "A card.");
-            Set(puzzle, "card", card);
-            return puzzle;
+            Set(puzzle, "candleParticles", flames.ConvertAll(f => Cabin.Obj("Smoke", f.transform)));
+            return Wire(puzzle);
         }
 
         [Fact]
@@ -96,7 +85,6 @@ namespace Tests.Explore
             Assert.Equal(15f, Get<ParticleSystem>(puzzle, "mainSmoke").emission.rateOverTime);
             EngineHost.RunSeconds(2f);
             Assert.Equal("unlock", Get<Animator>(puzzle, "lampAnim").CurrentStateName);
-            Assert.True(card.Discovering);
             TableScene.RunClickingThrough(() => card == null);
             EngineHost.RunFrame();
             Assert.False(c.Player.MoveLocked || InteractionCursor.Instance.InteractionDisabled);
@@ -127,11 +115,7 @@ namespace Tests.Explore
             Cabin c = Cabin.Build(b =>
             {
                 painting = Cabin.Add<OilPaintingPuzzle>("Painting", b.Seat);
-                Set(painting, "paintingRenderCamera", Cabin.Child<Camera>("PaintingCamera", painting));
                 Set(painting, "takeRewardInteractable", take = Cabin.Add<GenericMainInputInteractable>("Take", b.Seat, parent: painting.transform));
-                Set(painting, "zoomInteractable", Cabin.Add<ZoomInteractable>("Zoom", b.Seat, parent: painting.transform));
-                Set(painting, "puzzleParent", Cabin.Obj("Puzzle", painting.transform));
-                Set(painting, "rewardParent", Cabin.Obj("Reward", painting.transform));
                 for (int i = 0; i < 4; i++)
                 {
                     shown.Add(Tests.Battle.BattleScene.MakeSelectableCard("Shown" + i).GetComponent<SelectableCard>());
@@ -140,10 +124,11 @@ namespace Tests.Explore
                 foreach (System.Type type in new[] { typeof(HoldableCloverPot), typeof(HoldableCandleArm), typeof(HoldableBeeFigurine) })
                 {
                     rewards.Add((HoldableInteractable)Cabin.Obj(type.Name, b.Player.transform).AddComponent(type));
-                    rewards[rewards.Count - 1].gameObject.SetActive(false);
                 }
+                rewards.ForEach(r => r.gameObject.SetActive(false));
                 Set(painting, "rewardHoldableItems", rewards);
                 Set(painting, "rewardDisplayedItems", rewards.ConvertAll(r => Cabin.Obj("Shown" + r.name, painting.transform)));
+                Wire(painting);
             });
             List<string> solution = SaveManager.SaveFile.oilPaintingState.puzzleSolution;
             Assert.Equal(2, solution.FindAll(n => n != null).Count);

@@ -41,6 +41,7 @@ namespace Tests.Run
         public DeckTrialSequencer Trial;
         public DuplicateMergeSequencer Merge;
         public RareCardChoicesSequencer RareChoices;
+        public VictoryFeastSequencer Feast;
         public Transform RareBox;
         public SelectCardPairFromDeckSlot MergeSlot;
         public SelectableCardArray PairArray;
@@ -203,6 +204,13 @@ namespace Tests.Run
 
             BuildDuplicateMerge();
 
+            GameObject feastObj = Obj("VictoryFeast", Handler.transform);
+            Feast = feastObj.AddComponent<VictoryFeastSequencer>();
+            Set(Feast, "candleFlame", Child<Animator>("CandleFlame", feastObj.transform));
+            Set(Feast, "feastParent", Prop("Feast", feastObj.transform));
+            Set(Handler, "victoryFeastSequencer", Feast);
+            BuildCameraRig();
+
             RareChoices = AddChoices<RareCardChoicesSequencer>("rareCardChoiceSequencer");
             Set(RareChoices, "choiceGenerator", RareChoices.gameObject.AddComponent<Part1RareChoiceGenerator>());
             GamepadGridControl grid = RareChoices.gameObject.AddComponent<GamepadGridControl>();
@@ -271,6 +279,31 @@ namespace Tests.Run
             Set(Woodcarver, "selectableCardPrefab", SelectableCardPrefab);
             Set(Woodcarver, "returnToInventoryInteractable", back.AddComponent<MainInputInteractable>());
             Set(Handler, "buildTotemSequencer", Woodcarver);
+        }
+
+        /// <summary>
+        /// The player's video camera with its voice-over player.
+        /// </summary>
+        private static void BuildCameraRig()
+        {
+            if (UnityEngine.Object.FindObjectOfType<VideoCameraRig>() != null)
+            {
+                return;
+            }
+            GameObject obj = Obj("VideoCameraRig");
+            VideoCameraRig rig = obj.AddComponent<VideoCameraRig>();
+            Set(rig, "mainAnim", obj.AddComponent<Animator>());
+            GameObject voObj = Obj("VoiceOver", obj.transform);
+            VoiceOverPlayer vo = voObj.AddComponent<VoiceOverPlayer>();
+            Set(vo, "subtitlesParent", Obj("Subtitles", voObj.transform));
+            Set(vo, "subtitlesText", Child<TMPro.TextMeshProUGUI>("SubtitlesText", voObj.transform));
+            Set(rig, "voiceOverPlayer", vo);
+            foreach (string parent in new[] { "recordingParent", "footagePlayerParent", "logoScreenParent", "batteryChargedScreenParent", "newMemoryCardScreenParent", "batteryUI" })
+            {
+                Set(rig, parent, Obj(parent, obj.transform));
+            }
+            Set(rig, "footageMenu", Child<VideoFootageMenu>("FootageMenu", obj.transform));
+            Set(rig, "chapterSelectMenu", Child<ChapterSelectMenu>("ChapterSelect", obj.transform));
         }
 
         private void BuildDuplicateMerge()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -19,6 +20,7 @@ public abstract class EngineTest : IDisposable
         dataRoot = Path.Combine(Path.GetTempPath(), "cardgame-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataRoot);
         EngineHost.Reset();
+        DropStatics();
         Time.timeScale = 1f;
         SaveManager.savingDisabled = false;
         SaveManager.CreateNewSaveFile();
@@ -27,6 +29,7 @@ public abstract class EngineTest : IDisposable
     public virtual void Dispose()
     {
         EngineHost.Reset();
+        DropStatics();
         try
         {
             Directory.Delete(dataRoot, true);
@@ -34,6 +37,22 @@ public abstract class EngineTest : IDisposable
         catch (IOException)
         {
         }
+    }
+
+    /// <summary>
+    /// Drops what the program keeps in statics across scenes (options, translations, loaded data,
+    /// cached resources, the achievement handler, the corrupted-save flag), as a fresh start would.
+    /// </summary>
+    private static void DropStatics()
+    {
+        SetStatic(typeof(GameOptions), "optionsData", null);
+        Localization.Translations.Clear();
+        SetStatic(typeof(SaveManager), "loadedCorruptedSaveScene", false);
+        SetStatic(typeof(DiskCardGame.AchievementManager), "platformHandler", null);
+        SetStatic(typeof(DiskCardGame.ScriptableObjectLoader<DiskCardGame.CardInfo>), "allData", null);
+        SetStatic(typeof(DiskCardGame.ScriptableObjectLoader<DiskCardGame.AbilityInfo>), "allData", null);
+        SetStatic(typeof(DiskCardGame.ConceptProgressionTree), "tree", null);
+        ((IDictionary)FindField(typeof(ResourceBank), "cache").GetValue(null)).Clear();
     }
 
     /// <summary>

@@ -1,0 +1,35 @@
+using DiskCardGame;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests.Run
+{
+    public class VictoryFeastTests : RunTest
+    {
+        private readonly ITestOutputHelper output;
+
+        public VictoryFeastTests(ITestOutputHelper output)
+        {
+            this.output = output;
+            MapTravelTests.StartPostTutorialRun();
+        }
+
+        [Fact]
+        public void AWonRunResumesAtTheFeastWhichSavesTheWinAndGoesToTheSanctum()
+        {
+            StoryEventsData.SetEventCompleted(StoryEvent.FMVClips1);
+            TableScene scene = TableScene.Build();
+            scene.StartNode(new VictoryFeastNodeData());
+
+            bool loaded = TableScene.RunClickingThrough(() => SceneManager.GetActiveScene().name == "Part1_Sanctum", 6000);
+            foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
+
+            Assert.True(loaded);
+            SaveManager.LoadFromFile();
+            Assert.True(RunState.Run.completed);
+            AssertNoEngineErrors();
+        }
+    }
+}
