@@ -290,18 +290,21 @@ namespace DiskCardGame
             }
 
             /// <summary>
-            /// Waits until the player clicks the offered hand.
+            /// Waits until the player clicks the offered hand. The hand can be clicked even while
+            /// the cursor's interaction is disabled, as it is at the end of the goodbye.
             /// </summary>
             public IEnumerator WaitForHandshake()
             {
                 bool shook = false;
                 this.hand.SetEnabled(true);
+                Singleton<InteractionCursor>.Instance.DisabledInteractionExceptions.Add(this.hand);
                 this.hand.CursorSelectEnded = delegate(MainInputInteractable i)
                 {
                     shook = true;
                 };
                 yield return new WaitUntil(() => shook);
                 this.hand.CursorSelectEnded = null;
+                Singleton<InteractionCursor>.Instance.DisabledInteractionExceptions.Remove(this.hand);
                 this.hand.SetEnabled(false);
             }
 

@@ -25,11 +25,12 @@ namespace DiskCardGame.CompositeRules
         }
 
         /// <summary>
-        /// Only possible in the canvas battle, whose sequencer runs the rule editor.
+        /// Only possible in the canvas battle, whose sequencer runs the rule editor, and while the
+        /// table has room for another rule painting.
         /// </summary>
         public override bool CanExecute()
         {
-            return Singleton<TurnManager>.Instance != null && Singleton<TurnManager>.Instance.SpecialSequencer is CanvasBattleSequencer;
+            return Singleton<TurnManager>.Instance != null && Singleton<TurnManager>.Instance.SpecialSequencer is CanvasBattleSequencer && !Singleton<RulePaintingManager>.Instance.CreatedMaxRules;
         }
 
         public override IEnumerator Execute(PlayableCard card)

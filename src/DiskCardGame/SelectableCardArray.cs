@@ -54,6 +54,8 @@ namespace DiskCardGame
                     cardSelectedCallback(c);
                 }
             });
+            // The caller locked the view while the cards were laid out; looking away cancels.
+            Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;
             yield return new WaitUntil(cancelCondition);
             yield return this.CleanUpCards(pile);
             if (cancelledCallback != null)

@@ -50,7 +50,7 @@ namespace Tests.Bosses
                 t.BuildCandles();
                 t.BuildCameraEffects();
                 t.BuildRoom();
-                t.BuildVideoCamera();
+                BuildVideoCamera();
                 extra?.Invoke(t);
             });
             return t;
@@ -351,7 +351,7 @@ namespace Tests.Bosses
         /// <summary>
         /// The player's video camera, whose animations a demo's end plays.
         /// </summary>
-        private void BuildVideoCamera()
+        public static void BuildVideoCamera()
         {
             if (UnityEngine.Object.FindObjectOfType<VideoCameraRig>() != null)
             {
@@ -414,7 +414,12 @@ namespace Tests.Bosses
                 GameObject cabin = Obj("Cabin");
                 CabinManager manager = cabin.AddComponent<CabinManager>();
                 BattleScene.SetField(manager, "handLight", Child<Light>("HandLight", cabin.transform));
-                BattleScene.SetField(manager, "hangingLight", Child<Light>("HangingLight", cabin.transform));
+                Light hangingLight = Child<Light>("HangingLight", cabin.transform);
+                hangingLight.gameObject.AddComponent<FlickerLight>();
+                BattleScene.SetField(manager, "hangingLight", hangingLight);
+                BattleScene.SetField(manager, "hangingLightFlame", Child<Animator>("HangingLightFlame", cabin.transform));
+                BattleScene.SetField(manager, "puzzleWardrobe", Obj("Wardrobe", cabin.transform));
+                BattleScene.SetField(manager, "candlesPuzzle", Obj("CandlesPuzzle", cabin.transform));
                 BattleScene.SetField(manager, "hangingCardsLight", Child<Light>("HangingCardsLight", cabin.transform));
                 BattleScene.SetField(manager, "westWall", Obj("WestWall", cabin.transform));
             }

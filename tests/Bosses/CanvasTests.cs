@@ -74,19 +74,28 @@ namespace Tests.Bosses
             Press("rightLowerArrowButton");
             Assert.Equal("MAKE A NEW RULE", Shown("effectText"));
             Confirm();
-            for (int i = 0; i < 10; i++) { EngineHost.RunFrames(30); System.Console.WriteLine("DEBUG rules " + Rules.NumRules + " face " + table.FaceCollider.GetComponent<GenericMainInputInteractable>() + " disabled " + Scene.Cursor.InteractionDisabled + " locked " + Scene.Hand.PlayingLocked + " phase " + Scene.Turns.PlayerPhase + " canInit " + Scene.Turns.PlayerCanInitiateCombat + " text " + BossTable.ShownText() + " paintings " + Object.FindObjectsOfType<RulePainting>().Length); }
-            BossTable.Until(() => Scene.PlayerCanAct);
-
-            Assert.Equal(1, Rules.NumRules);
+            BossTable.Until(() => Rules.NumRules == 1);
             Assert.Equal(Trigger.Upkeep, Rules.Rules[0].trigger);
             Assert.IsType<MakeNewRuleEffect>(Rules.Rules[0].effect);
             Assert.NotNull(Rules.Rules[0].painting.GetComponent<RulePainting>());
 
-            Scene.RingBell();
+            // The handler hears the same upkeep after the new rule is in, so the rule makes the
+            // player write a second one at once.
             MakeRule(2);
-            BossTable.Until(() => Scene.Turns.IsPlayerDrawPhase);
+            BossTable.Until(() => Scene.PlayerCanAct);
             Assert.Equal(2, Rules.NumRules);
             Assert.Equal(Trigger.OtherCardResolve, Rules.Rules[1].trigger);
+            Assert.Equal(2, Object.FindObjectsOfType<RulePainting>().Length);
+
+            // The next upkeep runs the first rule again; its third painting fills the table, so
+            // the third rule (on upkeep too) asks for no fourth.
+            Scene.RingBell();
+            MakeRule(1);
+            BossTable.Until(() => Rules.NumRules == 3);
+            EngineHost.RunSeconds(2f);
+            Assert.False(table.Arrows["rightUpperArrowButton"].gameObject.activeSelf);
+            Assert.Equal(3, Rules.NumRules);
+            Assert.Equal(3, Object.FindObjectsOfType<RulePainting>().Length);
             AssertNoEngineErrors();
         }
 
@@ -109,12 +118,12 @@ namespace Tests.Bosses
         public void PhaseTwoAddsARuleClearsTheBoardAndSetsABrokenBotOppositeEachPlayerCard()
         {
             Start(true);
-            MakeRule(1);
+            MakeRule(4);
             BossTable.Until(() => Scene.PlayerCanAct);
             Scene.PutCard("Thickbot", Scene.PlayerSlots[0]);
             Scene.PutCard("Thickbot", Scene.PlayerSlots[3]);
-            Scene.Run(Singleton<LifeManager>.Instance.ShowDamageSequence(5, 5, false), 60);
-            MakeRule(4);
+            Scene.Turns.StartCoroutine(Singleton<LifeManager>.Instance.ShowDamageSequence(5, 5, false));
+            MakeRule(3);
             BossTable.Until(() => Scene.Turns.Opponent.NumLives == 1 && Scene.Turns.IsPlayerDrawPhase);
 
             Assert.Equal(2, Rules.NumRules);

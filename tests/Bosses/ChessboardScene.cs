@@ -28,6 +28,8 @@ namespace Tests.Bosses
         public CameraEffects CameraFx;
         public GameObject Fog;
         public GameObject FogPlane;
+        public HighlightedInteractable GrimoraHand;
+        public GameObject Terminal;
 
         /// <summary>
         /// Square (x, y); north is -y, east is +x.
@@ -75,6 +77,7 @@ namespace Tests.Bosses
 
         private void BuildRoom()
         {
+            BossTable.BuildUI();
             GameObject crypt = Obj("Crypt");
             CryptManager manager = crypt.AddComponent<CryptManager>();
             Set(manager, "handLight", Child<Light>("HandLight", crypt.transform));
@@ -102,6 +105,42 @@ namespace Tests.Bosses
             Set(figure, "hand", hand.AddComponent<HighlightedInteractable>());
 
             Obj("SpecialNodeHandler").AddComponent<SpecialNodeHandler>();
+            GrimoraHand = hand.GetComponent<HighlightedInteractable>();
+            BuildEnding();
+        }
+
+        /// <summary>
+        /// What a lost chessboard battle glitches away or shows: the crypt's gravestone cards,
+        /// the rule book, the deletion window and the terminal text the chapter ends on.
+        /// </summary>
+        private void BuildEnding()
+        {
+            GameObject card = Obj("GravestoneCard");
+            card.AddComponent<BoxCollider>();
+            card.AddComponent<PlayableCard>();
+            GameObject animObj = Obj("Anim", card.transform);
+            animObj.AddComponent<Animator>();
+            GravestoneCardAnimationController anim = animObj.AddComponent<GravestoneCardAnimationController>();
+            GameObject face = Obj("Gravestone", animObj.transform);
+            Set(anim, "cardRenderer", face.AddComponent<MeshRenderer>());
+            Set(anim, "statsLater", face.AddComponent<GravestoneRenderStatsLayer>());
+            Set(anim, "armAnim", Child<Animator>("Arm", animObj.transform));
+            Set(anim, "damageMarks", Child<MeshRenderer>("DamageMarks", animObj.transform));
+            Set(anim, "damageParticles", Child<ParticleSystem>("Damage", animObj.transform));
+            Set(anim, "deathParticles", Child<ParticleSystem>("DeathParticles", animObj.transform));
+            Set(anim, "fadeMaterial", new Material());
+            Set(Scene.Spawner, "playableCardPrefab", EngineHost.MakePrefab(card));
+
+            RuleBookController book = Tests.Pixel.SceneWiring.Wire(Obj("RuleBook").AddComponent<RuleBookController>());
+            Set(book, "bookInfo", new RuleBookInfo { pageRanges = new List<PageRangeInfo>() });
+            GameObject tableBook = Obj("TableRuleBook");
+            Set(tableBook.AddComponent<TableRuleBook>(), "anim", tableBook.AddComponent<Animator>());
+            Set(Tests.Pixel.SceneWiring.Wire(Obj("FinaleDeletionCanvas").AddComponent<FinaleDeletionWindowManager>()), "deleteTimingCurve", new AnimationCurve(new Keyframe(0f, 1f)));
+            Terminal = Obj("CommandLine", Object.FindObjectOfType<UIManager>().transform);
+            CommandLineTextDisplayer text = Terminal.AddComponent<CommandLineTextDisplayer>();
+            Set(text, "pixelTexts", new List<GBC.PixelText> { Tests.Pixel.SceneWiring.Wire(Child<GBC.PixelText>("Line", Terminal.transform)) });
+            Set(text, "playSegmentOnStart", Resources.Load<CommandLineTextSegment>("Data/CommandLineText/CommandLine_NewGame"));
+            Terminal.SetActive(false);
         }
 
         private void BuildBoard()

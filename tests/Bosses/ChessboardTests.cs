@@ -127,5 +127,27 @@ namespace Tests.Bosses
             Assert.Single(lines);
             AssertNoEngineErrors();
         }
+    
+        [Fact]
+        public void LosingAPieceBattleGlitchesTheTableAwayAndEndsTheChapter()
+        {
+            ChessboardScene board = Enter();
+            for (int i = 0; i < 4; i++)
+            {
+                Step(board, KeyCode.UpArrow);
+            }
+            BossTable.Until(() => board.Scene.Turns.Opponent != null && board.Scene.PlayerCanAct);
+            PlayableCard inHand = board.Scene.Hand.CardsInHand[0];
+            board.Scene.Run(Singleton<LifeManager>.Instance.ShowDamageSequence(5, 5, true));
+            BossTable.Until(() => board.GrimoraHand.CursorSelectEnded != null, 9000);
+
+            Assert.False(board.Scene.Turns.PlayerWon);
+            Assert.True(inHand == null);
+            Assert.Null(Object.FindObjectOfType<TableRuleBook>());
+            board.Scene.Click(board.GrimoraHand);
+            Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Part1_Cabin", 9000));
+            Assert.True(StoryEventsData.EventCompleted(StoryEvent.FinaleCryptCompleted));
+            AssertNoEngineErrors();
+        }
     }
 }

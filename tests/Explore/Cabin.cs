@@ -4,24 +4,23 @@ using DiskCardGame;
 using Tests.Battle;
 using Tests.Run;
 using UnityEngine;
+using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Explore
 {
     /// <summary>
-    /// A first-person room as its scene holds it: the player's rig and a navigation grid of the
-    /// Seat [0,2] at the table, the Hall [1,2] east of it and the Corner [1,1] north of the hall.
-    /// Build() makes the Part 1 cabin (Tests.Run.TableScene; the seat's first event, facing north,
-    /// returns to the board), Crypt() the crypt scene on the battle table.
+    /// A first-person room: the player's rig and a grid of the Seat [0,2] at the table, the Hall
+    /// [1,2] east of it and the Corner [1,1] north of the hall. Build() makes the Part 1 cabin
+    /// (Tests.Run.TableScene; the seat's event facing north returns to the board), BuildOnTable()
+    /// a scene on the battle table.
     /// </summary>
     public class Cabin
     {
         public TableScene Scene;
         public BattleScene Battle;
         public FirstPersonController Player;
-        public NavigationGrid Grid;
         public NavigationZone3D Seat, Hall, Corner;
         public CabinManager Room;
-        public GrimoraGameFlowManager Crypt;
 
         public static Cabin Build(Action<Cabin> extra = null)
         {
@@ -32,55 +31,30 @@ namespace Tests.Explore
             TableScene.Build(s =>
             {
                 c.Scene = s;
-                c.Battle = s.Battle;
-                c.BuildPlayer();
+                c.BuildPlayer(s.Battle);
                 c.Room = UnityEngine.Object.FindObjectOfType<CabinManager>();
                 Set(c.Room, "hangingLightFlame", Child<Animator>("Flame", c.Room));
-                Set(c.Room, "puzzleWardrobe", Obj("Wardrobe", c.Room.transform));
-                Set(c.Room, "candlesPuzzle", Obj("WallCandles", c.Room.transform));
+                Parts(c.Room, "puzzleWardrobe", "candlesPuzzle");
                 c.Seat.events.Add(new NavigationEvent { direction = LookDirection.North, eventToTrigger = c.Room.TryReturnToBoard });
                 extra?.Invoke(c);
             });
             return c;
         }
 
-        /// <summary>
-        /// The crypt: its area manager and flow (candles, gravestone zone, one extra light) on the
-        /// battle table, loaded as the scene "finale_grimora".
-        /// </summary>
-        public static Cabin BuildCrypt(Action<Cabin> extra = null, string scene = "finale_grimora", Action<Cabin> flow = null)
+        // A scene on the battle table (Tests.Battle.BattleScene) with the rig; setup adds its own objects.
+        public static Cabin BuildOnTable(string scene, Action<Cabin> setup)
         {
             Cabin c = new Cabin();
             BattleScene.BuildScene(scene, s =>
             {
-                c.Battle = s;
-                c.BuildPlayer();
-                CryptManager room = Obj("Crypt").AddComponent<CryptManager>();
-                foreach (string light in new[] { "handLight", "hangingLight", "hangingCardsLight" })
-                {
-                    Set(room, light, Child<Light>(light, room));
-                }
-                ScreenColorEffect color = Child<ScreenColorEffect>("Color", UnityEngine.Object.FindObjectOfType<ScreenEffectsLayer>());
-                Set(color, "colorRenderer", color.gameObject.AddComponent<SpriteRenderer>());
-                if (flow != null)
-                {
-                    flow(c);
-                    return;
-                }
-                c.Crypt = Obj("GameFlowManager").AddComponent<GrimoraGameFlowManager>();
-                Parts(c.Crypt, "gameTableCandlesParent", "gravestoneNavZone");
-                Child<Animator>("Candle", Get<GameObject>(c.Crypt, "gameTableCandlesParent").transform);
-                Set(c.Crypt, "mainEnvironmentLight", Child<Light>("Moon", c.Crypt));
-                Set(c.Crypt, "additionalEnvironmentLights", new List<Light> { Child<Light>("Lamp", c.Crypt) });
-                extra?.Invoke(c);
+                c.BuildPlayer(s);
+                Set(Child<ScreenColorEffect>("Color", UnityEngine.Object.FindObjectOfType<ScreenEffectsLayer>()), "colorRenderer", Obj("Overlay").AddComponent<SpriteRenderer>());
+                setup(c);
             });
             return c;
         }
 
-        /// <summary>
-        /// Waits for the map, presses the look-down key and runs until the player stands in first
-        /// person at the seat.
-        /// </summary>
+        // From the unrolled map, the look-down key stands the player up at the seat.
         public Cabin EnterFirstPerson()
         {
             ProgressionData.SetMechanicLearned(MechanicsConcept.FirstPersonNavigation);
@@ -91,9 +65,7 @@ namespace Tests.Explore
             return this;
         }
 
-        /// <summary>
-        /// From the seat facing north, the up key returns to the table.
-        /// </summary>
+        // From the seat facing north, the up key returns to the table.
         public void ReturnToTable()
         {
             Player.LookAtDirection(LookDirection.North, true);
@@ -101,18 +73,13 @@ namespace Tests.Explore
             TableScene.RunClickingThrough(() => Scene.Flow.CurrentGameState == GameState.Map && !Scene.Flow.Transitioning);
         }
 
-        /// <summary>
-        /// The line the text box shows.
-        /// </summary>
-        public static string Line
-        {
-            get { return Get<UnityEngine.UI.Text>(TextDisplayer.Instance, "textMesh").text; }
-        }
+        public static bool Done(StoryEvent e) => StoryEventsData.EventCompleted(e);
+
+        public static string Line => Get<UnityEngine.UI.Text>(TextDisplayer.Instance, "textMesh").text;
 
         public static void Click(Component target)
         {
-            Physics.PointerHit = target.GetComponent<Collider>();
-            EngineHost.RunFrame();
+            Hover(target);
             Input.TapKey(KeyCode.Mouse0);
             EngineHost.RunFrames(3);
         }
@@ -130,10 +97,7 @@ namespace Tests.Explore
             EngineHost.RunSeconds(seconds);
         }
 
-        /// <summary>
-        /// A clickable object of type T in a zone; a cabin interactable is usable from that zone
-        /// facing the direction given.
-        /// </summary>
+        // A clickable T in a zone; a cabin interactable is usable from there facing the direction.
         public static T Add<T>(string name, NavigationZone3D zone, LookDirection facing = LookDirection.North, Transform parent = null) where T : Component
         {
             GameObject obj = Obj(name, parent != null ? parent : zone.transform);
@@ -147,27 +111,17 @@ namespace Tests.Explore
             return component;
         }
 
-        /// <summary>
-        /// A shelf usable from the zone facing the direction given, holding an item of type T.
-        /// </summary>
         public static T ShelfItem<T>(string name, NavigationZone3D zone, LookDirection facing) where T : HoldableInteractable
         {
-            ShelfInteractable shelf = Add<ShelfInteractable>(name + "Shelf", zone, facing);
-            GameObject item = Obj(name, shelf.transform);
-            item.AddComponent<BoxCollider>();
-            return item.AddComponent<T>();
+            return Add<T>(name, zone, parent: Add<ShelfInteractable>(name + "Shelf", zone, facing).transform);
         }
 
-        /// <summary>
-        /// Sets each named field of the target to a new inactive child object.
-        /// </summary>
         public static void Parts(Component target, params string[] fields)
         {
             foreach (string field in fields)
             {
-                GameObject part = Obj(field, target.transform);
-                part.SetActive(false);
-                Set(target, field, part);
+                Set(target, field, Obj(field, target.transform));
+                Get<GameObject>(target, field).SetActive(false);
             }
         }
 
@@ -191,25 +145,26 @@ namespace Tests.Explore
             return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
         }
 
-        private void BuildPlayer()
+        private void BuildPlayer(BattleScene battle)
         {
+            Battle = battle;
             GameObject player = Obj("FirstPersonController");
             Player = player.AddComponent<FirstPersonController>();
             Player.enabled = false;
             Set(player.AddComponent<FirstPersonItemHolder>(), "heldItemParent", Obj("HeldItem", player.transform).transform);
-            Set(player.AddComponent<FirstPersonAnimationController>(), "pixelCamera", TableScene.Child<Camera>("PixelCamera", player.transform));
-            Grid = Obj("NavigationGrid").AddComponent<NavigationGrid>();
-            Seat = Zone("Seat", 0, 2);
-            Hall = Zone("Hall", 1, 2);
-            Corner = Zone("Corner", 1, 1);
+            Set(player.AddComponent<FirstPersonAnimationController>(), "pixelCamera", Child<Camera>("PixelCamera", Player));
+            NavigationGrid grid = Obj("NavigationGrid").AddComponent<NavigationGrid>();
+            Seat = Zone(grid, "Seat", 0, 2);
+            Hall = Zone(grid, "Hall", 1, 2);
+            Corner = Zone(grid, "Corner", 1, 1);
             Set(Player, "currentZone", Seat);
         }
 
-        private NavigationZone3D Zone(string name, int x, int y)
+        private static NavigationZone3D Zone(NavigationGrid grid, string name, int x, int y)
         {
             NavigationZone3D zone = Obj(name).AddComponent<NavigationZone3D>();
             zone.transform.position = new Vector3(x * 10f, 0f, (2 - y) * 10f);
-            Grid.zones[x, y] = zone;
+            grid.zones[x, y] = zone;
             return zone;
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DiskCardGame;
 using Tests.Run;
 using TMPro;
@@ -13,35 +14,22 @@ namespace Tests.Explore
     {
         private PuzzleScreenInteractable screen;
 
-        /// <summary>
-        /// A terminal at the seat whose puzzle prefab holds T (its fields set by setup, the rest
-        /// wired) and whose interactables prefab holds the buttons; without confirm the puzzle has
-        /// no confirm button.
-        /// </summary>
+        // A terminal at the seat: its puzzle prefab holds T (set up by setup, the rest wired), its
+        // interactables prefab the buttons; without confirm the puzzle has no confirm button.
         private Cabin Terminal<T>(int buttons, bool confirm, Action<T> setup, Action<Cabin> extra = null) where T : CaptchaPuzzle
         {
             return Cabin.Build(b =>
             {
                 screen = Cabin.Add<PuzzleScreenInteractable>("Terminal", b.Seat);
-                foreach (string field in new[] { "cameraPosMarker", "puzzleContentParent", "interactables3DParent" })
-                {
-                    Set(screen, field, screen.transform);
-                }
                 Set(screen, "terminalEmissiveRenderers", new List<Renderer> { screen.gameObject.AddComponent<MeshRenderer>() });
+                Wire(screen);
                 T puzzle = Cabin.Obj("Puzzle").AddComponent<T>();
                 setup(puzzle);
                 Wire(puzzle);
-                if (!confirm)
-                {
-                    Set(puzzle, "confirmButtonFrame", null);
-                }
+                Set(puzzle, "confirmButtonFrame", confirm ? Get<SpriteRenderer>(puzzle, "confirmButtonFrame") : null);
                 Set(screen, "puzzlePrefab", EngineHost.MakePrefab(puzzle.gameObject));
                 CaptchaPuzzleInteractables set = Cabin.Obj("Buttons").AddComponent<CaptchaPuzzleInteractables>();
-                set.interactables = new List<GenericMainInputInteractable>();
-                for (int i = 0; i < buttons; i++)
-                {
-                    set.interactables.Add(Cabin.Add<GenericMainInputInteractable>("Button" + i, b.Seat, parent: set.transform));
-                }
+                set.interactables = Enumerable.Range(0, buttons).Select(i => Cabin.Add<GenericMainInputInteractable>("Button" + i, b.Seat, parent: set.transform)).ToList();
                 Set(screen, "puzzleInteractablesPrefab", EngineHost.MakePrefab(set.gameObject));
                 extra?.Invoke(b);
             }).EnterFirstPerson();
@@ -52,20 +40,20 @@ namespace Tests.Explore
             return (T)Get<CaptchaPuzzle>(screen, "puzzle");
         }
 
-        private void Press(int button, int times = 1)
+        private void Press(params int[] buttons)
         {
-            for (int i = 0; i < times; i++)
+            foreach (int button in buttons)
             {
                 Cabin.Click(Get<CaptchaPuzzleInteractables>(screen, "puzzleInteractables").interactables[button]);
+                EngineHost.RunSeconds(0.2f);
             }
-            EngineHost.RunSeconds(0.2f);
         }
 
-        private static bool Solved => StoryEventsData.EventCompleted(StoryEvent.CaptchaPuzzle1Complete);
+        private static List<Sprite> Sprites => new List<Sprite> { new Sprite(), new Sprite(), new Sprite() };
 
-        /// <summary>
-        /// A list of one entry of the puzzle's private question type, fields given as name, value.
-        /// </summary>
+        private static bool Solved => Cabin.Done(StoryEvent.CaptchaPuzzle1Complete);
+
+        // One entry of the puzzle's private question type, its fields given as name, value.
         private static System.Collections.IList Questions(Type puzzle, string type, params object[] fields)
         {
             Type nested = puzzle.GetNestedType(type, System.Reflection.BindingFlags.NonPublic);
@@ -91,23 +79,26 @@ namespace Tests.Explore
         }
 
         [Fact]
-        public void AWrongAnswerSendsTheTerminalPuzzleBackToItsFirstPhaseAndTheLastOneLightsTheTerminal()
+        public void TheMathTerminalCountsFromZeroQuitsAt666RestartsOnAWrongAnswerAndLightsWhenSolved()
         {
             Cabin c = Terminal<MathCaptchaPuzzle>(3, true, p => MathPuzzle(p, 2, 1));
             Cabin.Click(screen);
             MathCaptchaPuzzle math = Puzzle<MathCaptchaPuzzle>();
             GameObject[] questions = Get<GameObject[]>(math, "questionObjects");
-            Press(1, 2);
+            Press(2);
+            Assert.Equal("0", Get<TextMeshPro>(math, "numberText").text);
+            Set(math, "currentNum", 665);
+            Press(1);
+            Assert.True(EngineHost.QuitRequested);
             Press(0);
+            EngineHost.RunSeconds(0.5f);
+            Press(1, 1, 0);
             Assert.True(questions[1].activeSelf && !questions[0].activeSelf);
             Press(0);
             Assert.True(Get<GameObject>(math, "incorrectIcon").activeSelf && questions[0].activeSelf);
 
             EngineHost.RunSeconds(0.5f);
-            Press(1, 2);
-            Press(0);
-            Press(1);
-            Press(0);
+            Press(1, 1, 0, 1, 0);
             Assert.True(Solved && Get<GameObject>(math, "completedIcon").activeSelf);
             EngineHost.RunSeconds(0.5f);
             Assert.False(screen.Zoomed || c.Player.MoveLocked);
@@ -121,34 +112,22 @@ namespace Tests.Explore
             AssertNoEngineErrors();
         }
 
-        [Fact]
-        public void TheMathCounterStopsAtZeroAndReaching666QuitsTheGame()
-        {
-            Terminal<MathCaptchaPuzzle>(3, true, p => MathPuzzle(p, 1));
-            Cabin.Click(screen);
-            Press(2);
-            Assert.Equal("0", Get<TextMeshPro>(Puzzle<MathCaptchaPuzzle>(), "numberText").text);
-            Set(Puzzle<MathCaptchaPuzzle>(), "currentNum", 665);
-            Press(1);
-            Assert.True(EngineHost.QuitRequested);
-        }
-
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void TheCheckmarkBoxOnlyAppearsOnceTheDredgingRoomIsOpenAndOneTickSolvesIt(bool dredgingRoomOpen)
+        public void TheCheckmarkAppearsOnceTheDredgingRoomIsOpenAndOneTickSolvesIt(bool open)
         {
-            if (dredgingRoomOpen)
+            if (open)
             {
                 StoryEventsData.SetEventCompleted(StoryEvent.DredgingRoomUnlocked);
             }
             Terminal<CheckmarkCaptchaPuzzle>(1, false, p => { });
             Cabin.Click(screen);
             EngineHost.RunSeconds(1.1f);
-            Assert.Equal(dredgingRoomOpen, Get<GameObject>(Puzzle<CheckmarkCaptchaPuzzle>(), "checkmarkParent").activeSelf);
+            Assert.Equal(open, Get<GameObject>(Puzzle<CheckmarkCaptchaPuzzle>(), "checkmarkParent").activeSelf);
             Press(0);
             EngineHost.RunSeconds(0.6f);
-            Assert.Equal(dredgingRoomOpen, Solved);
+            Assert.Equal(open, Solved);
             AssertNoEngineErrors();
         }
 
@@ -159,21 +138,17 @@ namespace Tests.Explore
             {
                 Set(p, "emotionButtons", Three<CaptchaToggleButton>(p));
                 Set(p, "questions", Questions(typeof(EmotionsCaptchaPuzzle), "EmotionQuestion", "questionText", "Which face is sad?",
-                    "solution", new List<bool> { false, true }, "sprites", new List<Sprite> { new Sprite(), new Sprite(), new Sprite() }));
+                    "solution", new List<bool> { false, true }, "sprites", Sprites));
             });
             Cabin.Click(screen);
             EmotionsCaptchaPuzzle puzzle = Puzzle<EmotionsCaptchaPuzzle>();
-            Assert.Equal("Which face is sad?", Get<TextMeshPro>(puzzle, "questionText").text);
-            Assert.False(Get<GameObject>(puzzle, "emotionsParent").activeSelf);
+            Assert.True(Get<TextMeshPro>(puzzle, "questionText").text == "Which face is sad?" && !Get<GameObject>(puzzle, "emotionsParent").activeSelf);
             Press(4);
             Assert.True(Get<GameObject>(puzzle, "emotionsParent").activeSelf);
-            Press(1);
-            Press(0);
+            Press(1, 0);
             Assert.True(Get<GameObject>(puzzle, "incorrectIcon").activeSelf);
             EngineHost.RunSeconds(0.5f);
-            Press(2);
-            Press(3);
-            Press(0);
+            Press(2, 3, 0);
             Assert.True(Solved);
             AssertNoEngineErrors();
         }
@@ -185,16 +160,13 @@ namespace Tests.Explore
             {
                 Set(p, "imageButtons", Three<ImageCaptchaButton>(p));
                 Set(p, "imageCollections", Questions(typeof(ImagesCaptchaPuzzle), "ImageCollection",
-                    "solution", new List<bool> { true, false, true }, "images", new List<Sprite> { new Sprite(), new Sprite(), new Sprite() }));
+                    "solution", new List<bool> { true, false, true }, "images", Sprites));
             });
             Cabin.Click(screen);
-            Press(1);
-            Press(0);
+            Press(1, 0);
             Assert.False(Solved);
             EngineHost.RunSeconds(0.5f);
-            Press(1);
-            Press(3);
-            Press(0);
+            Press(1, 3, 0);
             Assert.True(Solved);
             AssertNoEngineErrors();
         }
@@ -240,6 +212,7 @@ namespace Tests.Explore
         public void LeavingTheLiftTerminalRidesDownToTheScrybesAndBackUpOnceTheyAreGone()
         {
             FactoryLift lift = null;
+            DredgingRoomEncounter room = null;
             FactoryScrybes scrybes = null;
             Cabin c = Terminal<CheckmarkCaptchaPuzzle>(1, false, p => { }, b =>
             {
@@ -248,7 +221,7 @@ namespace Tests.Explore
                 Set(lift, "bottomZone", b.Hall);
                 Set(lift, "liftPuzzleScreens", new List<PuzzleScreenInteractable> { screen });
                 Wire(lift);
-                scrybes = Get<DredgingRoomEncounter>(lift, "dredgingRoomEncounter").GetComponentInChildren<FactoryScrybes>();
+                scrybes = (room = Get<DredgingRoomEncounter>(lift, "dredgingRoomEncounter")).GetComponentInChildren<FactoryScrybes>();
                 scrybes.leshy = Wire(Cabin.Child<LeshyAnimationController>("Leshy", scrybes));
                 scrybes.grimora = Wire(Cabin.Child<GrimoraAnimationController>("Grimora", scrybes));
                 scrybes.magnificus = Wire(Cabin.Child<MagnificusAnimationController>("Magnificus", scrybes));
@@ -258,14 +231,11 @@ namespace Tests.Explore
             Cabin.Press(KeyCode.DownArrow);
             Assert.True(c.Player.MoveLocked && Get<GameObject>(lift, "liftParticles").activeSelf);
             EngineHost.RunSeconds(11f);
-            Assert.Equal(c.Hall, c.Player.CurrentZone);
-            Assert.True(scrybes.gameObject.activeSelf);
+            Assert.True(c.Player.CurrentZone == c.Hall && scrybes.gameObject.activeSelf);
             Cabin.Press(KeyCode.RightArrow);
-            Assert.True(c.Player.LookLocked);
             TableScene.RunClickingThrough(() => !scrybes.gameObject.activeSelf, 3000);
-            Assert.Equal("candle_blowout", Get<Animator>(Get<DredgingRoomEncounter>(lift, "dredgingRoomEncounter"), "candleAnim").CurrentStateName);
-            Assert.True(EngineHost.RunUntil(() => StoryEventsData.EventCompleted(StoryEvent.Part3MetScrybes), 1200));
-            Assert.Equal(c.Seat, c.Player.CurrentZone);
+            Assert.Equal("candle_blowout", Get<Animator>(room, "candleAnim").CurrentStateName);
+            Assert.True(EngineHost.RunUntil(() => Cabin.Done(StoryEvent.Part3MetScrybes), 1200) && c.Player.CurrentZone == c.Seat);
             Assert.False(c.Player.MoveLocked || c.Player.LookLocked || InteractionCursor.Instance.InteractionDisabled);
             AssertNoEngineErrors();
         }

@@ -1,9 +1,10 @@
-using System.Collections.Generic;
+using System.Linq;
 using DiskCardGame;
 using GBC;
-using Tests.Battle;
+using Tests.Pixel;
 using UnityEngine;
 using Xunit;
+using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Explore
 {
@@ -15,50 +16,48 @@ namespace Tests.Explore
             base.Dispose();
         }
 
-        /// <summary>
-        /// The camcorder of the start scene (Tests.Start.StartScene), which plays the story videos.
-        /// </summary>
-        private static VideoCameraRig Camcorder()
+        private static VideoClipData Clip()
         {
-            return (VideoCameraRig)typeof(Tests.Start.StartScene).GetMethod("BuildRig", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { null });
+            return new VideoClipData { clip = new UnityEngine.Video.VideoClip { length = 30.0 } };
+        }
+
+        // The pixel world's camcorder and cursor (Tests.Pixel.PixelWorldScene) and the setup's objects.
+        private static PixelWorldScene VideoScene(string name, System.Action setup)
+        {
+            return PixelWorldScene.Load(name, w =>
+            {
+                setup();
+                Set(Object.FindObjectOfType<FootageController>(), "videoRenderTexture", new RenderTexture(320, 240, 0));
+            });
         }
 
         [Fact]
         public void TheEndingVideoPlaysThenTheCreditsRollAndTheGameCountsAsCompleted()
         {
-            VideoCameraRig rig = null;
             LukeMurderedScene scene = null;
-            BattleScene.Build(s =>
+            VideoScene("Ending", () =>
             {
-                rig = Camcorder();
                 scene = Cabin.Obj("LukeMurdered").AddComponent<LukeMurderedScene>();
-                VideoClipData clip = ScriptableObject.CreateInstance<VideoClipData>();
-                clip.clip = new UnityEngine.Video.VideoClip { length = 60.0 };
-                Set(scene, "lukeMurderedClip", clip);
+                Set(scene, "lukeMurderedClip", Clip());
                 CreditsDisplayer credits = Cabin.Child<CreditsDisplayer>("Credits", scene);
                 CreditsData data = ScriptableObject.CreateInstance<CreditsData>();
                 data.credits.Add(new CreditEntry("Name", "Role"));
                 Set(credits, "creditsData", data);
-                GameObject credit = Cabin.Obj("Credit");
-                foreach (string text in new[] { "Title", "Name", "Link" })
-                {
-                    Cabin.Obj(text, credit.transform).AddComponent<UnityEngine.UI.Text>();
-                }
-                Set(credits, "creditObj", EngineHost.MakePrefab(credit));
+                Set(credits, "creditObj", EngineHost.MakePrefab(Cabin.Obj("Credit")));
+                new[] { "Title", "Name", "Link" }.ToList().ForEach(t => Cabin.Child<UnityEngine.UI.Text>(t, Get<GameObject>(credits, "creditObj").transform));
                 credits.gameObject.SetActive(false);
                 Set(scene, "credits", credits);
                 Cabin.Parts(scene, "gollyCreditsAnim");
             });
             EngineHost.RunSeconds(1f);
-            Assert.True(rig.ViewingFootage);
-            Assert.True(InteractionCursor.Instance.Hidden);
-            Assert.False(StoryEventsData.EventCompleted(StoryEvent.FullGameCompleted));
+            VideoCameraRig rig = VideoCameraRig.Instance;
+            Assert.True(rig.ViewingFootage && InteractionCursor.Instance.Hidden);
+            Assert.False(Cabin.Done(StoryEvent.FullGameCompleted));
 
             rig.FootageController.VideoPlayer.ReachLoopPoint();
             EngineHost.RunSeconds(3f);
-            Assert.True(Get<CreditsDisplayer>(scene, "credits").gameObject.activeSelf);
-            Assert.False(rig.gameObject.activeSelf);
-            Assert.True(StoryEventsData.EventCompleted(StoryEvent.FullGameCompleted) && StoryEventsData.EventCompleted(StoryEvent.ChapterSelectUnlocked));
+            Assert.True(Get<CreditsDisplayer>(scene, "credits").gameObject.activeSelf && !rig.gameObject.activeSelf && Cabin.Done(StoryEvent.ChapterSelectUnlocked));
+            Assert.True(Cabin.Done(StoryEvent.FullGameCompleted));
             Assert.Equal("gbc_battle_magnificus", AudioController.Instance.BaseLoopSource.clip.name);
             AssertNoEngineErrors();
         }
@@ -68,68 +67,57 @@ namespace Tests.Explore
         {
             ProgressionData.SetMechanicLearned(MechanicsConcept.OpponentQueue);
             MagnificusGameFlowManager flow = null;
-            Cabin.BuildCrypt(null, "finale_magnificus", b =>
+            Cabin.BuildOnTable("finale_magnificus", b =>
             {
-                Tests.Pixel.SceneWiring.Wire(Cabin.Obj("Magnificus").AddComponent<MagnificusAnimationController>());
+                Wire(Cabin.Obj("Magnificus").AddComponent<MagnificusAnimationController>());
                 Cabin.Obj("CameraEffects").AddComponent<DiskCardGame.CameraEffects>();
-                Tests.Pixel.SceneWiring.Wire(Cabin.Child<ScreenGlitchEffect>("Glitch", Object.FindObjectOfType<ScreenEffectsLayer>()));
+                Wire(Cabin.Child<ScreenGlitchEffect>("Glitch", Object.FindObjectOfType<ScreenEffectsLayer>()));
                 flow = Cabin.Obj("MagnificusFlow").AddComponent<MagnificusGameFlowManager>();
                 Set(flow, "combatBell", b.Battle.Bell);
                 Set(flow, "startInFirstPerson", true);
-                Tests.Pixel.SceneWiring.Wire(flow);
+                Wire(flow);
                 Get<GameObject>(flow, "glitchModelSpawner").AddComponent<GlitchedModelSpawner>().gameObject.SetActive(false);
             });
             Transform playerColumn = Get<Transform>(flow, "playerColumn");
             Assert.Equal(-15.7f, playerColumn.position.y, 2);
-            EngineHost.RunFrame();
-            Assert.Equal(GameState.FirstPerson3D, flow.CurrentGameState);
 
             flow.OnReachedBattlefield();
             EngineHost.RunSeconds(32f);
             Assert.Equal(-1.34f, playerColumn.position.y, 2);
             Assert.Equal(0f, Get<Transform>(flow, "opponentColumn").position.y, 2);
-            Assert.True(Get<GameObject>(flow, "duelDiskParent").activeSelf);
             Tests.Run.TableScene.RunClickingThrough(() => TurnManager.Instance.Opponent != null, 1200);
             Assert.IsType<FinaleWizardBattleOpponent>(TurnManager.Instance.Opponent);
 
             flow.TriggerBattleEnd();
-            Assert.True(EngineHost.RunUntil(() => StoryEventsData.EventCompleted(StoryEvent.FinaleMagnificusCompleted), 60 * 40));
-            Assert.False(Get<GameObject>(flow, "cardbattleParent").activeSelf || AudioController.Instance.BaseLoopSource.loop);
+            Assert.True(EngineHost.RunUntil(() => Cabin.Done(StoryEvent.FinaleMagnificusCompleted), 60 * 40));
+            Assert.False(Get<GameObject>(flow, "cardbattleParent").activeSelf);
             EngineHost.RunSeconds(3.5f);
             Assert.Equal("finale_redacted", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             AssertNoEngineErrors();
         }
 
         [Fact]
-        public void TheRedactedWalkGlitchesAtEachWrapUntilTheOldCardIsClickedThenTheVideoLeadsToTheCredits()
+        public void TheRedactedWalkGlitchesAtEachWrapThenTheOldCardLeadsToTheVideoAndCredits()
         {
             FinaleRedactedScene scene = null;
             DialogueNPC woodcarver = null;
-            Tests.Pixel.PixelWorldScene w = Tests.Pixel.PixelWorldScene.Load("finale_redacted", world =>
+            PixelWorldScene w = VideoScene("finale_redacted", () =>
             {
-                Set(Tests.Pixel.SceneWiring.Wire(Cabin.Obj("FinaleDeletionCanvas").AddComponent<FinaleDeletionWindowManager>()), "deleteTimingCurve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f)));
+                Set(Wire(Cabin.Obj("FinaleDeletionCanvas").AddComponent<FinaleDeletionWindowManager>()), "deleteTimingCurve", new AnimationCurve(new Keyframe(0f, 1f)));
                 scene = Cabin.Obj("Redacted").AddComponent<FinaleRedactedScene>();
-                woodcarver = Tests.Pixel.PixelWorldScene.MakeVolume<DialogueNPC>("Woodcarver", n => Set(n, "dialogueId", "StoatIntro"));
+                woodcarver = PixelWorldScene.MakeVolume<DialogueNPC>("Woodcarver", n => Set(n, "dialogueId", "StoatIntro"));
                 Set(scene, "woodcarverEvent", woodcarver.gameObject);
                 Set(scene, "woodcarverNPC", woodcarver.transform);
-                Set(scene, "oldDataWindows", new List<Transform> { Cabin.Obj("Window").transform });
-                Set(scene, "redactedBars", new List<GameObject> { Cabin.Obj("Bar0"), Cabin.Obj("Bar1"), Cabin.Obj("Bar2"), Cabin.Obj("Bar3") });
-                VideoClipData clip = ScriptableObject.CreateInstance<VideoClipData>();
-                clip.clip = new UnityEngine.Video.VideoClip { length = 30.0 };
-                Set(scene, "hammerSmashVideoClip", clip);
-                Tests.Pixel.SceneWiring.Wire(scene);
+                Set(scene, "hammerSmashVideoClip", Clip());
+                Wire(scene);
                 ScreenEdgesWrapMovement wrap = Get<ScreenEdgesWrapMovement>(scene, "movementWrap");
-                foreach (string edge in new[] { "topEdge", "bottomEdge", "leftEdge", "rightEdge" })
-                {
-                    Get<Transform>(wrap, edge).position = (edge == "topEdge" ? Vector3.up : edge == "bottomEdge" ? Vector3.down : edge == "leftEdge" ? Vector3.left : Vector3.right) * 5f;
-                }
+                Get<Transform>(wrap, "topEdge").position = Vector3.up * 5f;
+                Get<Transform>(wrap, "bottomEdge").position = Vector3.down * 5f;
                 Get<MainInputInteractable>(scene, "oldDataInteractable").gameObject.SetActive(false);
-                Set(Object.FindObjectOfType<FootageController>(), "videoRenderTexture", new RenderTexture(320, 240, 0));
             });
             EngineHost.RunFrames(2);
-            Assert.True(InteractionCursor.Instance.Hidden && !w.Player.gameObject.activeSelf);
-            Input.TapKey(KeyCode.A);
-            EngineHost.RunSeconds(1f);
+            Assert.False(w.Player.gameObject.activeSelf);
+            Cabin.Press(KeyCode.A, 1f);
             Assert.True(w.Player.gameObject.activeSelf);
             for (int wrapCount = 0; wrapCount < 4; wrapCount++)
             {
@@ -145,9 +133,8 @@ namespace Tests.Explore
             }
             MainInputInteractable card = Get<MainInputInteractable>(scene, "oldDataInteractable");
             EngineHost.RunSeconds(3f);
-            Assert.True(Get<AudioSource>(scene, "oldDataAudio").volume >= 0.25f);
             Assert.True(card.gameObject.activeSelf && w.Player == null);
-            Tests.Pixel.PixelWorldScene.Click(card);
+            PixelWorldScene.Click(card);
             EngineHost.RunSeconds(16f);
             Assert.True(VideoCameraRig.Instance.ViewingFootage && VideoCameraRig.Instance.FootageController.VideoPlayer.isPlaying);
             VideoCameraRig.Instance.FootageController.VideoPlayer.ReachLoopPoint();

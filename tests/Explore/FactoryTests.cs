@@ -13,13 +13,9 @@ namespace Tests.Explore
             FactoryDoorframe frame = null;
             LoadPart3Scene(() =>
             {
-                FactoryManager factory = Object.FindObjectOfType<FactoryManager>();
-                Set(factory, "undeadOverheadColor", Color.gray);
+                Set(Object.FindObjectOfType<FactoryManager>(), "undeadOverheadColor", Color.gray);
                 frame = new GameObject("Doorframe").AddComponent<FactoryDoorframe>();
-                Set(frame, "openDoorStoryEvent", StoryEvent.FactoryShopRoomUnlocked);
-                Set(frame, "door", Child(frame.gameObject, "Door"));
-                Set(frame, "doorClosedLight", Child(frame.gameObject, "Closed").AddComponent<Light>());
-                Set(frame, "doorOpenLight", Child(frame.gameObject, "Open").AddComponent<Light>());
+                Set(Tests.Pixel.SceneWiring.Wire(frame), "openDoorStoryEvent", StoryEvent.FactoryShopRoomUnlocked);
             });
             Part3SaveData.Data.playerPos.worldId = "UndeadSouth";
             ProgressionData.SetMechanicLearned(MechanicsConcept.FirstPersonNavigation);
@@ -30,8 +26,7 @@ namespace Tests.Explore
             Assert.True(Get<GameObject>(frame, "door").activeSelf);
             StoryEventsData.SetEventCompleted(StoryEvent.FactoryShopRoomUnlocked);
             EngineHost.RunFrame();
-            Assert.False(Get<GameObject>(frame, "door").activeSelf);
-            Assert.True(Get<Light>(frame, "doorOpenLight").gameObject.activeSelf && !Get<Light>(frame, "doorClosedLight").gameObject.activeSelf);
+            Assert.True(!Get<GameObject>(frame, "door").activeSelf && Get<Light>(frame, "doorOpenLight").gameObject.activeSelf && !Get<Light>(frame, "doorClosedLight").gameObject.activeSelf);
             AssertNoEngineErrors();
         }
 

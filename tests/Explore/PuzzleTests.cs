@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using DiskCardGame;
+using TMPro;
 using Tests.Run;
 using UnityEngine;
 using Xunit;
@@ -13,17 +15,13 @@ namespace Tests.Explore
         public void TheSafeBangsUntilTheDialsShowItsCodeThenOpensOnItsContents()
         {
             SafeInteractable safe = null;
-            List<SpinningLockInteractable> dials = new List<SpinningLockInteractable>();
+            List<SpinningLockInteractable> dials = null;
             MainInputInteractable film = null;
             Cabin c = Cabin.Build(b =>
             {
                 safe = Cabin.Add<SafeInteractable>("Safe", b.Seat);
-                for (int i = 0; i < 2; i++)
-                {
-                    dials.Add(Cabin.Add<SpinningLockInteractable>("Dial" + i, b.Seat, parent: safe.transform));
-                    Set(Wire(dials[i]), "numPositions", 4);
-                }
-                Set(safe, "locks", dials);
+                Set(safe, "locks", dials = new[] { "A", "B" }.Select(n => Wire(Cabin.Add<SpinningLockInteractable>(n, b.Seat, parent: safe.transform))).ToList());
+                dials.ForEach(d => Set(d, "numPositions", 4));
                 Set(safe, "correctLockPositions", new List<int> { 1, 3 });
                 film = Cabin.Add<MainInputInteractable>("FilmRoll", b.Seat, parent: safe.transform);
                 film.gameObject.SetActive(false);
@@ -37,17 +35,12 @@ namespace Tests.Explore
 
             Cabin.Click(safe);
             Assert.Equal(CursorType.Rotate, Cabin.Hover(dials[0]));
-            Cabin.Click(dials[0]);
-            for (int i = 0; i < 3; i++)
-            {
-                Assert.False(StoryEventsData.EventCompleted(StoryEvent.SafeOpened));
-                Cabin.Click(dials[1]);
-            }
+            new[] { dials[0], dials[1], dials[1] }.ToList().ForEach(Cabin.Click);
+            Assert.False(Cabin.Done(StoryEvent.SafeOpened));
+            Cabin.Click(dials[1]);
             EngineHost.RunSeconds(0.3f);
             Assert.Equal(270f, Get<Transform>(dials[1], "spinner").localEulerAngles.z, 1);
-            Assert.Equal("open", door.CurrentStateName);
-            Assert.True(StoryEventsData.EventCompleted(StoryEvent.SafeOpened));
-            Assert.True(film.gameObject.activeSelf && !film.Enabled);
+            Assert.True(door.CurrentStateName == "open" && Cabin.Done(StoryEvent.SafeOpened) && film.gameObject.activeSelf && !film.Enabled);
             Assert.Equal(CursorType.Default, Cabin.Hover(dials[0]));
             EngineHost.RunSeconds(2f);
             Assert.True(film.Enabled);
@@ -74,12 +67,11 @@ namespace Tests.Explore
             SaveManager.SaveFile.wallCandlesProgress = 4;
             WallCandlesPuzzle puzzle = null;
             Cabin c = Cabin.Build(b => puzzle = WallCandles(b)).EnterFirstPerson();
-            List<GameObject> flames = Get<List<GameObject>>(puzzle, "candleFlames");
+            GameObject flame = Get<List<GameObject>>(puzzle, "candleFlames")[2];
             DiscoverableCardInteractable card = Get<DiscoverableCardInteractable>(puzzle, "card");
 
-            Cabin.Click(flames[2].GetComponent<CabinInteractable>());
-            Assert.Equal("candle_blowout", flames[2].GetComponent<Animator>().CurrentStateName);
-            Assert.Equal(5, SaveManager.SaveFile.wallCandlesProgress);
+            Cabin.Click(flame.GetComponent<CabinInteractable>());
+            Assert.True(flame.GetComponent<Animator>().CurrentStateName == "candle_blowout" && SaveManager.SaveFile.wallCandlesProgress == 5);
             Assert.True(c.Player.MoveLocked && InteractionCursor.Instance.InteractionDisabled);
             EngineHost.RunSeconds(2f);
             Assert.Equal(15f, Get<ParticleSystem>(puzzle, "mainSmoke").emission.rateOverTime);
@@ -87,7 +79,7 @@ namespace Tests.Explore
             Assert.Equal("unlock", Get<Animator>(puzzle, "lampAnim").CurrentStateName);
             TableScene.RunClickingThrough(() => card == null);
             EngineHost.RunFrame();
-            Assert.False(c.Player.MoveLocked || InteractionCursor.Instance.InteractionDisabled);
+            Assert.False(c.Player.MoveLocked || c.Player.LookLocked);
             AssertNoEngineErrors();
         }
 
@@ -121,43 +113,88 @@ namespace Tests.Explore
                     shown.Add(Tests.Battle.BattleScene.MakeSelectableCard("Shown" + i).GetComponent<SelectableCard>());
                 }
                 Set(painting, "solutionCards", shown);
-                foreach (System.Type type in new[] { typeof(HoldableCloverPot), typeof(HoldableCandleArm), typeof(HoldableBeeFigurine) })
-                {
-                    rewards.Add((HoldableInteractable)Cabin.Obj(type.Name, b.Player.transform).AddComponent(type));
-                }
+                rewards.AddRange(new[] { typeof(HoldableCloverPot), typeof(HoldableCandleArm), typeof(HoldableBeeFigurine) }.Select(t => (HoldableInteractable)Cabin.Obj(t.Name, b.Player.transform).AddComponent(t)));
                 rewards.ForEach(r => r.gameObject.SetActive(false));
                 Set(painting, "rewardHoldableItems", rewards);
                 Set(painting, "rewardDisplayedItems", rewards.ConvertAll(r => Cabin.Obj("Shown" + r.name, painting.transform)));
                 Wire(painting);
             });
             List<string> solution = SaveManager.SaveFile.oilPaintingState.puzzleSolution;
-            Assert.Equal(2, solution.FindAll(n => n != null).Count);
-            Assert.Contains("Squirrel", solution);
+            Assert.True(solution.Contains("Squirrel") && solution.Count(n => n != null) == 2);
             c.EnterFirstPerson();
             c.Player.LookAtDirection(LookDirection.South);
             EngineHost.RunFrames(2);
-            for (int i = 0; i < 4; i++)
-            {
-                Assert.Equal(solution[i] != null, shown[i].gameObject.activeSelf);
-            }
+            Assert.Equal(solution.ConvertAll(n => n != null), shown.ConvertAll(s => s.gameObject.activeSelf));
             Assert.False(take.gameObject.activeSelf);
 
             c.ReturnToTable();
-            for (int i = 0; i < 4; i++)
+            foreach (int i in Enumerable.Range(0, 4).Where(i => solution[i] != null))
             {
-                if (solution[i] != null)
-                {
-                    c.Scene.Battle.Run(BoardManager.Instance.CreateCardInSlot(CardLoader.GetCardByName(solution[i]), c.Scene.Battle.PlayerSlots[i]));
-                }
+                c.Battle.Run(BoardManager.Instance.CreateCardInSlot(CardLoader.GetCardByName(solution[i]), c.Battle.PlayerSlots[i]));
             }
-            Assert.True(SaveManager.SaveFile.oilPaintingState.puzzleSolved);
+            Assert.True(SaveManager.SaveFile.oilPaintingState.puzzleSolved && take.gameObject.activeSelf);
             Assert.True(ProgressionData.LearnedMechanic(MechanicsConcept.OilPaintingPuzzle));
-            Assert.True(take.gameObject.activeSelf);
             c.EnterFirstPerson();
             Cabin.Click(take);
             Assert.Equal(rewards[0], c.Player.ItemHolder.Holdable);
             Assert.True(SaveManager.SaveFile.oilPaintingState.rewardTaken);
             AssertNoEngineErrors();
         }
+    
+
+        [Fact]
+        public void TheKeyOpensTheWardrobeAndADrawerOpensAtFiveSliderDamage()
+        {
+            HoldableInteractable key = null;
+            WardrobePanelInteractable panel = null;
+            WardrobeDrawerInteractable drawer = null;
+            WardrobeSlider slider = null;
+            HighlightedInteractable bell = null;
+            WardrobeSliderInteractable up = null;
+            Cabin c = Cabin.Build(b =>
+            {
+                key = Cabin.ShelfItem<HoldableInteractable>("Key", b.Seat, LookDirection.North);
+                panel = Cabin.Add<WardrobePanelInteractable>("Panel", b.Seat);
+                drawer = Cabin.Add<WardrobeDrawerInteractable>("Drawer", b.Seat);
+                Set(panel, "key", key);
+                Set(panel, "topDrawers", new List<WardrobeDrawerInteractable> { drawer });
+                bell = Cabin.Add<HighlightedInteractable>("Bell", b.Seat, parent: drawer.transform);
+                Cabin.Child<Animator>("BellAnim", bell);
+                Set(drawer, "button", bell);
+                WardrobeSliderTrack track = Cabin.Add<WardrobeSliderTrack>("Track", b.Seat, parent: drawer.transform);
+                slider = Cabin.Add<WardrobeSlider>("Grizzly", b.Seat, parent: track.transform);
+                slider.CardInfo = CardLoader.GetCardByName("Grizzly");
+                Set(slider, "moveUpInteractable", up = Cabin.Add<WardrobeSliderInteractable>("Up", b.Seat, parent: slider.transform));
+                up.moveUp = true;
+                Set(up, "slider", slider);
+                Set(track, "sliders", new List<SliderPuzzleSlider> { null, null, null, slider });
+                Set(drawer, "sliderTracks", new List<SliderPuzzleTrack> { track });
+                new Component[] { panel, drawer, slider }.ToList().ForEach(x => Wire(x));
+            }).EnterFirstPerson();
+            TMP_Text damage = Get<TextMeshPro>(drawer, "damageText");
+
+            Cabin.Click(key);
+            Assert.Equal(CursorType.Place, Cabin.Hover(panel));
+            Cabin.Click(panel);
+            Assert.True(key == null && Cabin.Done(StoryEvent.WardrobePanelOpened) && !drawer.Enabled);
+            Assert.Equal("open", Get<Animator>(panel, "wardrobeAnim").CurrentStateName);
+            EngineHost.RunSeconds(5f);
+            Cabin.Click(drawer);
+            EngineHost.RunSeconds(0.3f);
+
+            Cabin.Click(bell);
+            EngineHost.RunSeconds(2f);
+            Assert.Equal("0<size=8>/5", damage.text);
+            Assert.False(Cabin.Done(StoryEvent.WardrobeDrawer1Opened));
+
+            Cabin.Click(up);
+            EngineHost.RunSeconds(0.3f);
+            Cabin.Click(bell);
+            Assert.True(Cabin.Done(StoryEvent.WardrobeDrawer1Opened));
+            EngineHost.RunSeconds(2f);
+            Assert.True(damage.text == "5<size=8>/5" && Get<Animator>(drawer, "anim").CurrentStateName == "unlock");
+            AssertNoEngineErrors();
+        }
+    
     }
 }

@@ -4,21 +4,145 @@ using DiskCardGame;
 using Tests.Run;
 using UnityEngine;
 using Xunit;
+using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Explore
 {
     public class WalkTests : RunTest
     {
         [Fact]
+        public void AFoundTalkingCardComesCloseIsReadAndJoinsTheDeck()
+        {
+            DiscoverableCardInteractable card = null;
+            Cabin c = Cabin.Build(b =>
+            {
+                card = Cabin.Add<DiscoverableTalkingCardInteractable>("CageCard", b.Seat);
+                Tests.Battle.BattleScene.MakeSelectableCard("Wolf").transform.SetParent(card.transform);
+                Set(card, "storyEvent", StoryEvent.CageCardDiscovered);
+                Set(card, "onDiscoverText", "A card lies in the cage.");
+                Set(card, "cardsToUnlock", new List<CardInfo> { CardLoader.GetCardByName("Wolf") });
+                Set(card, "rigDraws", Get<List<CardInfo>>(card, "cardsToUnlock"));
+            }).EnterFirstPerson();
+            int deckSize = RunState.Run.playerDeck.Cards.Count;
+
+            Cabin.Click(card);
+            Assert.True(card.Discovering && c.Player.MoveLocked && c.Player.LookLocked && InteractionCursor.Instance.InteractionDisabled);
+            Assert.True(card.transform.parent == ViewManager.Instance.CameraParent && Cabin.Done(StoryEvent.CageCardDiscovered));
+            Assert.True(RunState.Run.playerDeck.Cards.Count == deckSize + 1 && SaveManager.SaveFile.RiggedDraws.Contains("Wolf"));
+            EngineHost.RunSeconds(1.5f);
+            Assert.Equal("A CARD LIES IN THE CAGE.", Cabin.Line);
+
+            TableScene.RunClickingThrough(() => card == null);
+            Assert.False(c.Player.MoveLocked || c.Player.LookLocked || InteractionCursor.Instance.InteractionDisabled);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void TheWolfStatueOnlyJittersUntilTheCageIsBrokenThenItsSlotFreesTheDagger()
+        {
+            HoldableWolfStatue statue = null;
+            WolfStatueSlotInteractable slot = null;
+            DiscoverableDaggerInteractable dagger = null;
+            Cabin c = Cabin.Build(b =>
+            {
+                statue = Cabin.ShelfItem<HoldableWolfStatue>("WolfStatue", b.Seat, LookDirection.North);
+                slot = Cabin.Add<WolfStatueSlotInteractable>("StatueSlot", b.Seat);
+                dagger = Cabin.Add<DiscoverableDaggerInteractable>("Dagger", b.Seat);
+                Set(slot, "wolfStatue", statue);
+                Set(slot, "dagger", dagger);
+                Wire(slot);
+            }).EnterFirstPerson();
+
+            Cabin.Click(statue);
+            Assert.True(c.Player.ItemHolder.Holdable == null && statue.transform.localPosition != Vector3.zero);
+            EngineHost.RunSeconds(0.2f);
+            Assert.Equal(Vector3.zero, statue.transform.localPosition);
+
+            StoryEventsData.SetEventCompleted(StoryEvent.WolfCageBroken);
+            Cabin.Click(statue);
+            Assert.Equal(statue, c.Player.ItemHolder.Holdable);
+            Assert.Equal(CursorType.CannotGrab, Cabin.Hover(dagger));
+            Cabin.Click(slot);
+            Assert.True(Cabin.Done(StoryEvent.WolfStatuePlaced) && Get<Animator>(slot, "pulleysAnim").CurrentStateName == "unlock");
+            EngineHost.RunSeconds(2f);
+            Assert.False(dagger.Grabbable);
+            EngineHost.RunSeconds(0.6f);
+            Assert.True(statue == null && dagger.Grabbable);
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void TheGooBottleIntroducesItselfThenSpeaksOfTheLatestStepOnceThenRepeatsItsDefault()
+        {
+            GooBottleDialogueInteractable bottle = null;
+            Cabin.Build(b => bottle = Wire(Cabin.Add<GooBottleDialogueInteractable>("GooBottle", b.Seat))).EnterFirstPerson();
+
+            Assert.Equal(CursorType.Point, Cabin.Hover(bottle));
+            foreach (string line in new[] { "GooIntro", "GooDefault", "GooCageBroken", "GooDefault" })
+            {
+                if (line == "GooCageBroken")
+                {
+                    StoryEventsData.SetEventCompleted(StoryEvent.WolfCageBroken);
+                }
+                int played = DialogueEventsData.GetEventRepeatCount(line);
+                Cabin.Click(bottle);
+                Assert.True(Get<Animator>(bottle, "bottleAnim").GetBool("speaking"));
+                TableScene.RunClickingThrough(() => !TextDisplayer.Instance.PlayingEvent);
+                Assert.Equal(played + 1, DialogueEventsData.GetEventRepeatCount(line));
+            }
+            Assert.False(Get<Animator>(bottle, "bottleAnim").GetBool("speaking"));
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
+        public void AShelfItemIsPickedUpCarriedAndPlacedBack()
+        {
+            HoldableInteractable key = null;
+            Cabin c = Cabin.Build(b => key = Cabin.ShelfItem<HoldableInteractable>("Key", b.Seat, LookDirection.East)).EnterFirstPerson();
+            ShelfInteractable shelf = key.transform.parent.GetComponent<ShelfInteractable>();
+            Assert.Equal(key, shelf.CurrentHoldable);
+            Cabin.Press(KeyCode.RightArrow);
+            Assert.Equal(CursorType.Pickup, Cabin.Hover(key));
+            Cabin.Click(key);
+            Assert.True(c.Player.ItemHolder.Holdable == key && key.transform.parent.name == "HeldItem");
+            Assert.True(shelf.CurrentHoldable == null && shelf.Enabled);
+
+            Assert.Equal(CursorType.Place, Cabin.Hover(shelf));
+            Cabin.Click(shelf);
+            Assert.True(c.Player.ItemHolder.Holdable == null && key.transform.parent == shelf.transform);
+            AssertNoEngineErrors();
+        }
+
+        [Theory]
+        [InlineData(typeof(HoldableBeeFigurine), StoryEvent.BeeFigurineFound)]
+        [InlineData(typeof(HoldableCandleArm), StoryEvent.CandleArmFound)]
+        [InlineData(typeof(HoldableCloverPot), StoryEvent.CloverFound)]
+        public void APaintingRewardCarriedToTheTableIsRedeemed(System.Type type, StoryEvent found)
+        {
+            HoldableInteractable reward = null;
+            Cabin c = Cabin.Build(b => reward = (HoldableInteractable)typeof(Cabin).GetMethod("ShelfItem").MakeGenericMethod(type)
+                .Invoke(null, new object[] { "Reward", b.Seat, LookDirection.East })).EnterFirstPerson();
+            int lives = RunState.Run.playerLives;
+
+            Cabin.Press(KeyCode.RightArrow);
+            Cabin.Click(reward);
+            c.ReturnToTable();
+
+            Assert.True(Cabin.Done(found) && reward == null && c.Player.ItemHolder.Holdable == null);
+            Assert.Equal(found == StoryEvent.CandleArmFound ? 3 : 2, RunState.Run.maxPlayerLives);
+            Assert.Equal(found == StoryEvent.CandleArmFound ? lives + 1 : lives, RunState.Run.playerLives);
+            AssertNoEngineErrors();
+        }
+    
+
+        [Fact]
         public void LookingDownFromTheMapStandsThePlayerUpAndTheKeysTurnAndWalk()
         {
             Cabin c = Cabin.Build().EnterFirstPerson();
-            Assert.True(c.Player.enabled);
-            Assert.Equal(new Vector3(0f, 9.5f, 0f), c.Player.transform.position);
+            Assert.True(c.Player.enabled && c.Player.transform.position == new Vector3(0f, 9.5f, 0f));
 
             Cabin.Press(KeyCode.RightArrow);
-            Assert.Equal(LookDirection.East, c.Player.LookDirection);
-            Assert.Equal(90f, c.Player.transform.eulerAngles.y, 1);
+            Assert.True(c.Player.LookDirection == LookDirection.East && Mathf.Abs(90f - c.Player.transform.eulerAngles.y) < 0.1f);
             Cabin.Press(KeyCode.UpArrow);
             Assert.Equal(c.Hall, c.Player.CurrentZone);
             Cabin.Press(KeyCode.A);
@@ -30,37 +154,39 @@ namespace Tests.Explore
         [Fact]
         public void RoomsFlickerOnAsTheyAreEnteredAndZoneObjectsAndEventsFollowThePlayer()
         {
-            GameObject seatLamp = null, hallLamp = null, hallCurtain = null, cornerRug = null;
+            GameObject[] shown = null;
             Cabin c = Cabin.Build(b =>
             {
-                seatLamp = Cabin.Obj("SeatLamp");
-                hallLamp = Cabin.Obj("HallLamp");
-                hallCurtain = Cabin.Obj("HallCurtain");
-                cornerRug = Cabin.Obj("CornerRug");
-                NavigationRoom3D seatRoom = b.Seat.gameObject.AddComponent<NavigationRoom3D>();
-                seatRoom.zones = new List<NavigationZone3D> { b.Seat };
-                Set(seatRoom, "initialRoom", true);
-                Set(seatRoom, "objectsActive", new List<GameObject> { seatLamp });
-                NavigationRoom3D hallRoom = b.Hall.gameObject.AddComponent<NavigationRoom3D>();
-                hallRoom.zones = new List<NavigationZone3D> { b.Hall, b.Corner };
-                Set(hallRoom, "objectsActive", new List<GameObject> { hallLamp });
-                Set(hallRoom, "objectsInactive", new List<GameObject> { hallCurtain });
-                Set(Cabin.Add<SetActiveInNavZones>("Rug", b.Corner), "activeObject", cornerRug);
-                Set(b.Corner.GetComponentInChildren<SetActiveInNavZones>(), "navigationZones", new List<NavigationZone> { b.Corner });
+                shown = new[] { "SeatLamp", "HallLamp", "HallCurtain", "CornerRug" }.Select(n => Cabin.Obj(n)).ToArray();
+                Room(b.Seat, shown[0], null, b.Seat);
+                Room(b.Hall, shown[1], shown[2], b.Hall, b.Corner);
+                SetActiveInNavZones rug = Cabin.Add<SetActiveInNavZones>("Rug", b.Corner);
+                Set(rug, "activeObject", shown[3]);
+                Set(rug, "navigationZones", new List<NavigationZone> { b.Corner });
                 b.Corner.events.Add(new NavigationEvent { triggerOnEnter = true, forceLookInDirection = true, direction = LookDirection.West, eventToTrigger = () => { } });
             }).EnterFirstPerson();
-            Assert.Equal("TFTF", string.Concat(new[] { seatLamp, hallLamp, hallCurtain, cornerRug }.Select(o => o.activeSelf ? "T" : "F")));
-
+            System.Func<string> lit = () => string.Concat(shown.Select(o => o.activeSelf ? "T" : "F"));
+            Assert.Equal("TFTF", lit());
             Cabin.Press(KeyCode.D);
-            Assert.True(hallLamp.activeSelf != hallCurtain.activeSelf);
+            Assert.NotEqual(shown[1].activeSelf, shown[2].activeSelf);
             EngineHost.RunSeconds(1f);
-            Assert.True(!seatLamp.activeSelf && hallLamp.activeSelf && !hallCurtain.activeSelf);
+            Assert.Equal("FTFF", lit());
             Cabin.Press(KeyCode.W);
             Assert.Equal(LookDirection.West, c.Player.LookDirection);
-            Assert.True(cornerRug.activeSelf && hallLamp.activeSelf);
+            Assert.Equal("FTFT", lit());
             Cabin.Press(KeyCode.A);
-            Assert.False(cornerRug.activeSelf);
+            Assert.Equal("FTFF", lit());
             AssertNoEngineErrors();
+        }
+
+        // A room over the zones given; one without objects to hide is the room the player starts in.
+        private static void Room(NavigationZone3D at, GameObject active, GameObject inactive, params NavigationZone3D[] zones)
+        {
+            NavigationRoom3D room = at.gameObject.AddComponent<NavigationRoom3D>();
+            room.zones = zones.ToList();
+            Set(room, "initialRoom", inactive == null);
+            Set(room, "objectsActive", new List<GameObject> { active });
+            Set(room, "objectsInactive", new List<GameObject> { inactive }.FindAll(o => o != null));
         }
 
         [Fact]
@@ -71,10 +197,10 @@ namespace Tests.Explore
             Cabin c = Cabin.Build(b =>
             {
                 zoom = Cabin.Add<ZoomInteractable>("Desk", b.Seat);
-                Set(zoom, "cameraPosMarker", Cabin.Obj("Marker", zoom.transform).transform);
                 zoom.transform.position = new Vector3(3f, 4f, 5f);
                 drawer = Cabin.Add<MainInputInteractable>("Drawer", b.Seat, parent: zoom.transform);
                 Set(zoom, "enableWhenZoomed", new List<MainInputInteractable> { drawer });
+                Wire(zoom);
             }).EnterFirstPerson();
             drawer.SetEnabled(false);
 
@@ -85,10 +211,10 @@ namespace Tests.Explore
             Assert.Equal(new Vector3(3f, 4f, 5f), ViewManager.Instance.CameraParent.position);
 
             Cabin.Press(KeyCode.LeftArrow);
-            Assert.False(zoom.Zoomed || c.Player.MoveLocked || c.Player.LookLocked || drawer.Enabled);
-            Assert.Equal(LookDirection.West, c.Player.LookDirection);
+            Assert.False(zoom.Zoomed || c.Player.MoveLocked || c.Player.LookLocked || drawer.Enabled || c.Player.LookDirection != LookDirection.West);
             Assert.Equal(ViewManager.GetViewInfo(View.FirstPerson).camPosition, ViewManager.Instance.CameraParent.localPosition);
             AssertNoEngineErrors();
         }
+    
     }
 }

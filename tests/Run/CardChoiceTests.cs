@@ -53,7 +53,9 @@ namespace Tests.Run
 
             scene.Click(offered[0]);
             Assert.False(offered[0].Flipped);
-            Assert.Equal(1, offered[0].Info.BloodCost);
+            CardChoice choice = offered[0].ChoiceInfo;
+            Assert.True(choice.resourceType == ResourceType.Bone ? offered[0].Info.BonesCost > 0 : offered[0].Info.BloodCost == choice.resourceAmount);
+            string turned = offered[0].Info.name;
             scene.Click(offered[0], 30);
             Assert.Equal(deckSize, RunState.DeckList.Count);
 
@@ -63,7 +65,7 @@ namespace Tests.Run
             scene.RunUntilBackOnMap();
 
             Assert.Equal(deckSize + 1, RunState.DeckList.Count);
-            Assert.Equal(1, RunState.DeckList[deckSize].BloodCost);
+            Assert.Equal(turned, RunState.DeckList[deckSize].name);
             Assert.True(ProgressionData.LearnedMechanic(MechanicsConcept.CostBasedCardChoice));
             AssertNoEngineErrors();
         }

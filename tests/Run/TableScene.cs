@@ -42,6 +42,8 @@ namespace Tests.Run
         public DuplicateMergeSequencer Merge;
         public RareCardChoicesSequencer RareChoices;
         public VictoryFeastSequencer Feast;
+        public DeckReviewSequencer DeckReview;
+        public SelectableCardArray DeckReviewArray;
         public Transform RareBox;
         public SelectCardPairFromDeckSlot MergeSlot;
         public SelectableCardArray PairArray;
@@ -117,13 +119,17 @@ namespace Tests.Run
             path.AddComponent<PathSegment>();
             Child<MeshRenderer>("Line", path.transform);
             UnityEngine.Resources.Register("Prefabs/Map/PathSegment", path);
-            SelectableCardPrefab = EngineHost.MakePrefab(MakeSelectableCard("SelectableCard"));
+            selectableCardTemplate = null;
+            SelectableCardPrefab = SelectableCardTemplate();
             GameObject endPath = Obj("EndNodePath");
             endPath.AddComponent<MeshRenderer>();
             UnityEngine.Resources.Register("Prefabs/Map/EndNodePath", endPath);
         }
 
-        private void BuildRoom()
+        /// <summary>
+        /// The screen colour fade among the UI's screen effects (the battle scene's UI has none).
+        /// </summary>
+        public static void EnsureScreenColor()
         {
             ScreenEffectsLayer effects = UnityEngine.Object.FindObjectOfType<UIManager>().GetComponentInChildren<ScreenEffectsLayer>();
             if (effects.GetEffect<ScreenColorEffect>() == null)
@@ -131,6 +137,30 @@ namespace Tests.Run
                 ScreenColorEffect color = Child<ScreenColorEffect>("Color", effects.transform);
                 Set(color, "colorRenderer", color.gameObject.AddComponent<SpriteRenderer>());
             }
+        }
+
+        /// <summary>
+        /// The rule book the player opens and its copy lying on the table.
+        /// </summary>
+        public static void BuildRuleBook()
+        {
+            if (UnityEngine.Object.FindObjectOfType<RuleBookController>() != null)
+            {
+                return;
+            }
+            GameObject bookObj = Obj("RuleBookController");
+            RuleBookController book = bookObj.AddComponent<RuleBookController>();
+            Set(book, "rigParent", Obj("Rig", bookObj.transform));
+            Set(book, "bookAnim", Child<Animator>("Book", bookObj.transform));
+            RuleBookInfo info = ScriptableObject.CreateInstance<RuleBookInfo>();
+            info.pageRanges = new List<PageRangeInfo>();
+            Set(book, "bookInfo", info);
+            Set(Obj("TableRuleBook").AddComponent<TableRuleBook>(), "anim", Child<Animator>("Anim", bookObj.transform));
+        }
+
+        private void BuildRoom()
+        {
+            EnsureScreenColor();
 
             GameObject room = Obj("ExplorableArea");
             ExplorableAreaManager area = room.AddComponent<ExplorableAreaManager>();
@@ -142,14 +172,7 @@ namespace Tests.Run
             Set(tableFx, "table", Obj("Table").transform);
             Set(tableFx, "dustParticles", Child<ParticleSystem>("Dust", tableFx.transform));
 
-            GameObject bookObj = Obj("RuleBookController");
-            RuleBookController book = bookObj.AddComponent<RuleBookController>();
-            Set(book, "rigParent", Obj("Rig", bookObj.transform));
-            Set(book, "bookAnim", Child<Animator>("Book", bookObj.transform));
-            RuleBookInfo info = ScriptableObject.CreateInstance<RuleBookInfo>();
-            info.pageRanges = new List<PageRangeInfo>();
-            Set(book, "bookInfo", info);
-            Set(Obj("TableRuleBook").AddComponent<TableRuleBook>(), "anim", Child<Animator>("Anim", bookObj.transform));
+            BuildRuleBook();
         }
 
         private void BuildMap()
@@ -158,7 +181,8 @@ namespace Tests.Run
             Animator anim = mapObj.AddComponent<Animator>();
             Transform dynamic = Obj("DynamicElements", mapObj.transform).transform;
             Reader = mapObj.AddComponent<PaperMapDataReader>();
-            Set(Reader, "nodesParent", Obj("Nodes", dynamic).transform);
+            // Nodes and paths sit on the paper itself; only the scenery is a dynamic element.
+            Set(Reader, "nodesParent", Obj("Nodes", mapObj.transform).transform);
             Set(Reader, "sceneryParent", Obj("Scenery", dynamic).transform);
             Map = mapObj.AddComponent<PaperGameMap>();
             Set(Map, "scrollRenderer", Child<MeshRenderer>("Scroll", mapObj.transform));
@@ -210,6 +234,12 @@ namespace Tests.Run
             Set(Feast, "feastParent", Prop("Feast", feastObj.transform));
             Set(Handler, "victoryFeastSequencer", Feast);
             BuildCameraRig();
+
+            GameObject reviewObj = Obj("DeckReview", null, new Vector3(0f, 5f, 0f));
+            DeckReview = reviewObj.AddComponent<DeckReviewSequencer>();
+            DeckReviewArray = reviewObj.AddComponent<SelectableCardArray>();
+            Set(DeckReviewArray, "selectableCardPrefab", SelectableCardPrefab);
+            Set(DeckReview, "cardArray", DeckReviewArray);
 
             RareChoices = AddChoices<RareCardChoicesSequencer>("rareCardChoiceSequencer");
             Set(RareChoices, "choiceGenerator", RareChoices.gameObject.AddComponent<Part1RareChoiceGenerator>());
@@ -286,24 +316,27 @@ namespace Tests.Run
         /// </summary>
         private static void BuildCameraRig()
         {
-            if (UnityEngine.Object.FindObjectOfType<VideoCameraRig>() != null)
+            VideoCameraRig rig = UnityEngine.Object.FindObjectOfType<VideoCameraRig>();
+            if (rig == null)
             {
-                return;
+                GameObject obj = Obj("VideoCameraRig");
+                rig = obj.AddComponent<VideoCameraRig>();
+                Set(rig, "mainAnim", obj.AddComponent<Animator>());
+                foreach (string parent in new[] { "recordingParent", "footagePlayerParent", "logoScreenParent", "batteryChargedScreenParent", "newMemoryCardScreenParent", "batteryUI" })
+                {
+                    Set(rig, parent, Obj(parent, obj.transform));
+                }
+                Set(rig, "footageMenu", Child<VideoFootageMenu>("FootageMenu", obj.transform));
+                Set(rig, "chapterSelectMenu", Child<ChapterSelectMenu>("ChapterSelect", obj.transform));
             }
-            GameObject obj = Obj("VideoCameraRig");
-            VideoCameraRig rig = obj.AddComponent<VideoCameraRig>();
-            Set(rig, "mainAnim", obj.AddComponent<Animator>());
-            GameObject voObj = Obj("VoiceOver", obj.transform);
-            VoiceOverPlayer vo = voObj.AddComponent<VoiceOverPlayer>();
-            Set(vo, "subtitlesParent", Obj("Subtitles", voObj.transform));
-            Set(vo, "subtitlesText", Child<TMPro.TextMeshProUGUI>("SubtitlesText", voObj.transform));
-            Set(rig, "voiceOverPlayer", vo);
-            foreach (string parent in new[] { "recordingParent", "footagePlayerParent", "logoScreenParent", "batteryChargedScreenParent", "newMemoryCardScreenParent", "batteryUI" })
+            if (rig.VOPlayer == null)
             {
-                Set(rig, parent, Obj(parent, obj.transform));
+                GameObject voObj = Obj("VoiceOver", rig.transform);
+                VoiceOverPlayer vo = voObj.AddComponent<VoiceOverPlayer>();
+                Set(vo, "subtitlesParent", Obj("Subtitles", voObj.transform));
+                Set(vo, "subtitlesText", Child<TMPro.TextMeshProUGUI>("SubtitlesText", voObj.transform));
+                Set(rig, "voiceOverPlayer", vo);
             }
-            Set(rig, "footageMenu", Child<VideoFootageMenu>("FootageMenu", obj.transform));
-            Set(rig, "chapterSelectMenu", Child<ChapterSelectMenu>("ChapterSelect", obj.transform));
         }
 
         private void BuildDuplicateMerge()
@@ -436,6 +469,20 @@ namespace Tests.Run
         {
             EngineHost.RunFrame();
             return EngineHost.RunUntil(() => Flow.CurrentGameState == GameState.Map && !Flow.Transitioning && Map.FullyUnrolled, maxFrames);
+        }
+
+        private static GameObject selectableCardTemplate;
+
+        /// <summary>
+        /// A selectable card prefab as the table's sequencers use it (made once per engine reset).
+        /// </summary>
+        public static GameObject SelectableCardTemplate()
+        {
+            if (selectableCardTemplate == null)
+            {
+                selectableCardTemplate = EngineHost.MakePrefab(MakeSelectableCard("SelectableCard"));
+            }
+            return selectableCardTemplate;
         }
 
         private static CardPile MakePile(string name, Transform parent, Vector3 pos)

@@ -20,8 +20,8 @@ namespace Tests.Run
         public void AWonRunResumesAtTheFeastWhichSavesTheWinAndGoesToTheSanctum()
         {
             StoryEventsData.SetEventCompleted(StoryEvent.FMVClips1);
-            TableScene scene = TableScene.Build();
-            scene.StartNode(new VictoryFeastNodeData());
+            RunState.Run.completed = true;
+            TableScene.Build();
 
             bool loaded = TableScene.RunClickingThrough(() => SceneManager.GetActiveScene().name == "Part1_Sanctum", 6000);
             foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using DiskCardGame;
+using Tests.Battle;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests.Run
+{
+    public class SanctumTests : RunTest
+    {
+        private readonly ITestOutputHelper output;
+
+        public SanctumTests(ITestOutputHelper output)
+        {
+            this.output = output;
+            MapTravelTests.StartPostTutorialRun();
+            for (int i = 0; i < 3; i++)
+            {
+                SaveManager.SaveFile.pastRuns.Add(new RunState());
+            }
+        }
+
+        private static List<SelectableCard> ThrownCards(SanctumScene scene)
+        {
+            List<SelectableCard> cards = new List<SelectableCard>(scene.DeathCards.GetComponentsInChildren<SelectableCard>());
+            cards.RemoveAll(c => c == scene.DeathCard || c == scene.VictoryCard || !c.Enabled);
+            return cards;
+        }
+
+        [Fact]
+        public void AfterALostRunADeathCardIsMadeFromThreeDeckCardsNamedAndSaved()
+        {
+            BattleScene.SetDeck("Stoat", "Wolf", "Snapper", "WolfCub", "Hawk", "Adder");
+            int saved = SaveManager.SaveFile.deathCardMods.Count;
+            SanctumScene scene = SanctumScene.Build();
+
+            CardInfo cost = null, stats = null, sigils = null;
+            for (int pick = 0; pick < 3; pick++)
+            {
+                TableScene.RunClickingThrough(() => ThrownCards(scene).Count > 0 || EngineHost.Errors.Count > 0);
+                foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
+                SelectableCard card = ThrownCards(scene)[0];
+                if (pick == 0) cost = card.Info; else if (pick == 1) stats = card.Info; else sigils = card.Info;
+                Physics.PointerHit = card.GetComponent<Collider>();
+                EngineHost.RunFrame();
+                Input.TapKey(KeyCode.Mouse0);
+                EngineHost.RunFrames(4);
+                Physics.PointerHit = null;
+            }
+            // The name is typed once the card asks for it (typing earlier is cleared when it does).
+            for (int i = 0; i < 100 && RunState.Run.deathcardName != "Ada"; i++)
+            {
+                TableScene.RunClickingThrough(() => false, 20);
+                Input.TypeText("Ada\n");
+                EngineHost.RunFrames(2);
+            }
+            TableScene.RunClickingThrough(() => SaveManager.SaveFile.deathCardMods.Count > saved, 3000);
+            foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
+
+            CardModificationInfo mod = SaveManager.SaveFile.deathCardMods[saved];
+            Assert.Equal("Ada", mod.nameReplacement);
+            Assert.Equal(cost.BloodCost, mod.bloodCostAdjustment);
+            Assert.Equal(stats.Attack, mod.attackAdjustment);
+            Assert.Equal(stats.Health, mod.healthAdjustment);
+            Assert.Equal(sigils.Abilities, mod.abilities);
+            Assert.True(ProgressionData.LearnedMechanic(MechanicsConcept.DeathCardCreation));
+
+            bool loaded = TableScene.RunClickingThrough(() => SceneManager.GetActiveScene().name == "Part1_Cabin", 3000);
+            Assert.True(loaded);
+            AssertNoEngineErrors();
+        }
+    }
+}
