@@ -90,5 +90,19 @@ namespace Tests.Run
             names.Sort();
             return string.Join(",", names);
         }
+    
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Part3ChoicesAreThreeDifferentTechCardsGemifiedWhenTheNodeSaysSo(bool gemify)
+        {
+            Part3CardChoiceGenerator part3 = Make<Part3CardChoiceGenerator>();
+
+            List<CardChoice> choices = part3.GenerateChoices(new CardChoicesNodeData { gemifyChoices = gemify }, 7);
+
+            Assert.Equal(3, new HashSet<string>(choices.ConvertAll(c => c.CardInfo.name)).Count);
+            Assert.All(choices, c => Assert.Equal(CardTemple.Tech, c.CardInfo.temple));
+            Assert.All(choices, c => Assert.Equal(gemify, c.CardInfo.Mods.Exists(m => m.gemify)));
+        }
     }
 }

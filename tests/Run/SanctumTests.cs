@@ -50,12 +50,17 @@ namespace Tests.Run
                 Physics.PointerHit = null;
             }
             // The name is typed once the card asks for it (typing earlier is cleared when it does).
+            KeyboardInputHandler keyboard = Get<KeyboardInputHandler>(scene.DeathCards, "keyboardInput");
             for (int i = 0; i < 100 && RunState.Run.deathcardName != "Ada"; i++)
             {
                 TableScene.RunClickingThrough(() => false, 20);
-                Input.TypeText("Ada\n");
-                EngineHost.RunFrames(2);
+                if (keyboard.KeyboardInput == "")
+                {
+                    Input.TypeText("Ada");
+                }
+                EngineHost.RunFrames(5);
             }
+            Input.TypeText("\n");
             TableScene.RunClickingThrough(() => SaveManager.SaveFile.deathCardMods.Count > saved, 3000);
             foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
 
@@ -67,8 +72,10 @@ namespace Tests.Run
             Assert.Equal(sigils.Abilities, mod.abilities);
             Assert.True(ProgressionData.LearnedMechanic(MechanicsConcept.DeathCardCreation));
 
-            bool loaded = TableScene.RunClickingThrough(() => SceneManager.GetActiveScene().name == "Part1_Cabin", 3000);
+            // The photo ends the run; the fourth past run (even, film roll not found) sees the vision.
+            bool loaded = TableScene.RunClickingThrough(() => SceneManager.GetActiveScene().name == "Part1_Vision", 3000);
             Assert.True(loaded);
+            Assert.Equal(4, SaveManager.SaveFile.pastRuns.Count);
             AssertNoEngineErrors();
         }
     }
