@@ -27,6 +27,10 @@ namespace Tests.Run
                 t.Scene.BuildFirstPersonRig();
                 TableScene.EnsureScreenColor();
                 TableScene.BuildRuleBook();
+                ScreenEffectsLayer effects = Object.FindObjectOfType<UIManager>().GetComponentInChildren<ScreenEffectsLayer>();
+                CrackedLensEffect lens = Child<CrackedLensEffect>("CrackedLens", effects.transform);
+                TableScene.Set(lens, "lensOverlay", Obj("LensOverlay", lens.transform));
+                TableScene.Set(lens, "shutterAnim", lens.gameObject.AddComponent<Animator>());
                 s.BuildSanctum();
             });
             return s;

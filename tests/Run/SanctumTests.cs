@@ -78,5 +78,35 @@ namespace Tests.Run
             Assert.Equal(4, SaveManager.SaveFile.pastRuns.Count);
             AssertNoEngineErrors();
         }
+    
+
+        [Fact]
+        public void AfterAWonRunThePlayerPicksUpTheCameraAndInscribesTheVictoryCard()
+        {
+            RunState.Run.completed = true;
+            SanctumScene scene = SanctumScene.Build();
+            MainInputInteractable shelfCamera = Get<MainInputInteractable>(scene.Sanctum, "shelfCamera");
+            TableScene.RunClickingThrough(() => shelfCamera.gameObject.activeInHierarchy && !scene.Table.Scene.Text.Displaying, 3000);
+            EngineHost.RunSeconds(3.5f);
+            scene.Table.Scene.Click(shelfCamera);
+
+            KeyboardInputHandler keyboard = Get<KeyboardInputHandler>(scene.DeathCards, "keyboardInput");
+            TableScene.RunClickingThrough(() => scene.VictoryCard.gameObject.activeInHierarchy && scene.Table.Scene.Text.Displaying && keyboard.KeyboardInput == "", 3000);
+            foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
+            EngineHost.RunFrames(5);
+            Input.TypeText("Ada");
+            EngineHost.RunFrames(10);
+            Assert.StartsWith("Ada", scene.VictoryCard.Info.Mods[0].nameReplacement);
+            Input.TypeText("\n");
+
+            // The photo starts a new run; the won run is kept with its name and the vision is seen.
+            bool loaded = TableScene.RunClickingThrough(() => SceneManager.GetActiveScene().name == "Part1_Vision", 3000);
+            foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
+            Assert.True(loaded);
+            RunState won = SaveManager.SaveFile.pastRuns[3];
+            Assert.True(won.completed);
+            Assert.Equal("Ada", won.deathcardName);
+            AssertNoEngineErrors();
+        }
     }
 }
