@@ -4,7 +4,7 @@ namespace DiskCardGame
 {
     /// <summary>
     /// A sigil icon that opens the rule book at its sigil's page when inspected with the
-    /// alternate cursor.
+    /// alternate cursor. A main click on an activated sigil sets it off, as the pixel button does.
     /// </summary>
     public class AbilityIconInteractable : AlternateInputInteractable
     {
@@ -54,6 +54,24 @@ namespace DiskCardGame
             }
         }
 
+        /// <summary>
+        /// Only for a player's card on the board, in the player's main phase, with no slot or
+        /// sacrifice choice running and an empty trigger stack (the pixel button's conditions).
+        /// </summary>
+        private bool CanActivate
+        {
+            get
+            {
+                return this.assigned && this.card != null && !this.card.OpponentCard && this.card.OnBoard &&
+                    AbilitiesUtil.GetInfo(this.ability).activated &&
+                    Singleton<TurnManager>.Instance != null &&
+                    !Singleton<BoardManager>.Instance.ChoosingSacrifices &&
+                    !Singleton<BoardManager>.Instance.ChoosingSlot &&
+                    Singleton<TurnManager>.Instance.IsPlayerMainPhase &&
+                    Singleton<GlobalTriggerHandler>.Instance.StackSize == 0;
+            }
+        }
+
         public void SetFlipped(bool flipped)
         {
             Vector3 angles = base.transform.localEulerAngles;
@@ -65,6 +83,17 @@ namespace DiskCardGame
             if (this.assigned && Singleton<RuleBookController>.Instance != null)
             {
                 Singleton<RuleBookController>.Instance.OpenToAbilityPage(this.ability.ToString(), this.card, false);
+            }
+        }
+
+        /// <summary>
+        /// The cursor calls this each frame while the icon is hovered and interaction is allowed.
+        /// </summary>
+        public override void CursorStay()
+        {
+            if (InputButtons.GetButtonDown(Button.Select) && this.CanActivate)
+            {
+                CustomCoroutine.Instance.StartCoroutine(this.card.TriggerHandler.OnTrigger(Trigger.ActivatedAbility, this.ability));
             }
         }
 

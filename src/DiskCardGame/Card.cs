@@ -87,6 +87,12 @@ namespace DiskCardGame
             {
                 appearance.OnPreRenderCard();
             }
+            // The card's own icons lie over the drawn sigils, so the cursor finds the sigil there.
+            if (this.AbilityIcons != null)
+            {
+                this.AbilityIcons.UpdateAbilityIcons(this.Info, this.RenderInfo.temporaryMods, this as PlayableCard, this is PlayableCard ? ((PlayableCard)this).Status.hiddenAbilities : null);
+                this.UpdateInteractableIcons();
+            }
             if (this.StatsLayer != null)
             {
                 this.StatsLayer.RenderCard(this.RenderInfo);

@@ -460,9 +460,10 @@ namespace UnityEngine
                     DestroyNow(go);
                 }
             }
-            foreach (GameObject go in objects)
+            // What the teardown's OnDisable/OnDestroy made (a singleton reached again) goes too, components included.
+            foreach (GameObject go in objects.ToArray())
             {
-                go.isDestroyed = true;
+                MarkDestroyed(go);
             }
             objects.Clear();
             behaviours.Clear();

@@ -14,11 +14,6 @@ namespace Tests.Battle
         [InlineData("Coyote", "Bones", true)]
         public void ChoicePoolHoldsOnlyCardsTheProgressionTreeUnlocks(string card, string learned, bool offered)
         {
-            // The tree matches card nodes by object; drop caches an earlier test filled before
-            // the engine reset, so tree and card list load from the same Resources load.
-            ((System.Collections.IDictionary)typeof(ResourceBank).GetField("cache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-            SetStatic(typeof(ConceptProgressionTree), "tree", null);
-            ScriptableObjectLoader<CardInfo>.LoadData();
             if (learned == "Evolve")
             {
                 ProgressionData.SetAbilityLearned(Ability.Evolve);

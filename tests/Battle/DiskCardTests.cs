@@ -54,7 +54,9 @@ namespace Tests.Battle
                 }
                 Resources.Register("Prefabs/Cards/AnimatedPortraits/BountyHunterPortrait", portrait);
             });
-            ScriptableObjectLoader<CardInfo>.LoadData();
+            // The card data was loaded (new save) before the prefab existed: link it as loading the
+            // card's "animatedPortrait" path now would.
+            Set(ScriptableObjectLoader<CardInfo>.AllData.Find(c => c.name == "!BOUNTYHUNTER_BASE"), "animatedPortrait", Resources.Load<GameObject>("Prefabs/Cards/AnimatedPortraits/BountyHunterPortrait"));
             ProgressionData.SetMechanicLearned(MechanicsConcept.Part3Bounty);
             Part3SaveData.Data.bounty = 45;
             Part3SaveData.Data.battlesSinceBountyHunter = 5;

@@ -6,20 +6,6 @@ namespace Tests.Battle
 {
     public class PlayCardTests : EngineTest
     {
-        /// <summary>
-        /// Hint counters are static; earlier tests in the same run may have advanced them.
-        /// </summary>
-        public PlayCardTests()
-        {
-            foreach (System.Reflection.FieldInfo field in typeof(HintsHandler).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
-            {
-                if (field.GetValue(null) is HintsHandler.Hint hint)
-                {
-                    Set(hint, "playDialogueAttempts", 0);
-                }
-            }
-        }
-
         [Fact]
         public void BloodCardIsPlayedBySacrificingMarkedCardsThenPickingAnEmptySlot()
         {

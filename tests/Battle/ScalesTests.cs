@@ -55,23 +55,16 @@ namespace Tests.Battle
         public void DebugKeysCtrlShiftCDealOneDamageToTheOpponent(bool debugKeys, int damage)
         {
             ScriptDefines.DEBUG_KEYS_ENABLED = debugKeys;
-            try
-            {
-                BattleScene scene = BattleScene.Build();
-                scene.StartBattle();
-                Input.SetKey(KeyCode.LeftControl, true);
-                Input.SetKey(KeyCode.LeftShift, true);
-                EngineHost.RunFrame();
-                Input.TapKey(KeyCode.C);
-                EngineHost.RunSeconds(1f);
+            BattleScene scene = BattleScene.Build();
+            scene.StartBattle();
+            Input.SetKey(KeyCode.LeftControl, true);
+            Input.SetKey(KeyCode.LeftShift, true);
+            EngineHost.RunFrame();
+            Input.TapKey(KeyCode.C);
+            EngineHost.RunSeconds(1f);
 
-                Assert.Equal(damage, scene.Life.OpponentDamage);
-                AssertNoEngineErrors();
-            }
-            finally
-            {
-                ScriptDefines.DEBUG_KEYS_ENABLED = false;
-            }
+            Assert.Equal(damage, scene.Life.OpponentDamage);
+            AssertNoEngineErrors();
         }
     }
 }

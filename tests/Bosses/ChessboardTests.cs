@@ -6,12 +6,6 @@ namespace Tests.Bosses
 {
     public class ChessboardTests : EngineTest
     {
-        public override void Dispose()
-        {
-            FinaleDeletionWindowManager.instance = null;
-            base.Dispose();
-        }
-
         private static ChessboardScene Enter()
         {
             BossTable.LearnAllMechanics();

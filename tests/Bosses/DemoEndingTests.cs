@@ -8,13 +8,6 @@ namespace Tests.Bosses
 {
     public class DemoEndingTests : EngineTest
     {
-        public override void Dispose()
-        {
-            ScriptDefines.STEAM_DEMO = false;
-            ScriptDefines.BITSUMMIT_DEMO = false;
-            base.Dispose();
-        }
-
         [Theory]
         [InlineData(true, false, "Steam_Demo_Trailer")]
         [InlineData(false, true, "Demo_End")]

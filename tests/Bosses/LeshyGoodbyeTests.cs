@@ -18,8 +18,6 @@ namespace Tests.Bosses
         private static BossTable Start(out GameObject terminal)
         {
             GameObject commandLine = null;
-            // A deletion window kept by an earlier test's scene is gone with that engine.
-            FinaleDeletionWindowManager.instance = null;
             StoryEventsData.SetEventCompleted(StoryEvent.Part3Completed, false, false);
             BossTable.LearnAllMechanics();
             BattleScene.SetDeck(Enumerable.Repeat("Squirrel", 20).ToArray());

@@ -70,7 +70,6 @@ namespace Tests.Bosses
             Obj("HoloMapAreaManager").AddComponent<HoloMapAreaManager>();
             TableVisualEffectsManager effects = UnityEngine.Object.FindObjectOfType<TableVisualEffectsManager>();
             BattleScene.SetField(effects, "dustParticles", Child<ParticleSystem>("Dust", effects.transform));
-            typeof(ScriptableObjectLoader<HoloMapWorldData>).GetField("allData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             GameObject area = Obj("StartingArea_2_0");
             HoloMapArea holoArea = area.AddComponent<HoloMapArea>();
             BattleScene.SetField(holoArea, "mainColor", new Color(0f, 1f, 0f));

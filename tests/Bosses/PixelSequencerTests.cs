@@ -13,12 +13,6 @@ namespace Tests.Bosses
     /// </summary>
     public class PixelSequencerTests : EngineTest
     {
-        public override void Dispose()
-        {
-            PauseMenu.pausingDisabled = false;
-            base.Dispose();
-        }
-
         private static void RegisterPrefab<T>(string path) where T : Component
         {
             GameObject prefab = null;

@@ -7,12 +7,6 @@ namespace Tests.Bosses
 {
     public class ProspectorTests : EngineTest
     {
-        public override void Dispose()
-        {
-            ScriptDefines.SPECIAL_TRAILER_BUILD = false;
-            base.Dispose();
-        }
-
         private static BossTable Start(bool untilMainPhase = true, System.Action<BossTable> extra = null)
         {
             BossTable.LearnAllMechanics();

@@ -10,12 +10,6 @@ namespace Tests.Explore
 {
     public class EndingTests : EngineTest
     {
-        public override void Dispose()
-        {
-            PauseMenu.pausingDisabled = false;
-            base.Dispose();
-        }
-
         private static VideoClipData Clip()
         {
             return new VideoClipData { clip = new UnityEngine.Video.VideoClip { length = 30.0 } };

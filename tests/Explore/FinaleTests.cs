@@ -26,12 +26,6 @@ namespace Tests.Explore
             });
         }
 
-        public override void Dispose()
-        {
-            ScriptDefines.STEAM_DEMO = false;
-            base.Dispose();
-        }
-
         // A run whose Leshy battle is pending: the finale sequencer joins the flow.
         private static Cabin FinaleCabin()
         {

@@ -104,5 +104,36 @@ namespace Tests.Run
             Assert.All(scene.PieceSlots, s => Assert.IsType<TotemTopData>(s.Item.Data));
             AssertNoEngineErrors();
         }
+
+        /// <summary>
+        /// With the five beast tops owned (the scene's inventory widened to six) only a Squirrel
+        /// top is left, offered once its head has been discovered.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheSquirrelTopIsOfferedOnlyAfterTheSquirrelHeadIsDiscovered(bool discovered)
+        {
+            if (discovered)
+            {
+                StoryEventsData.SetEventCompleted(StoryEvent.SquirrelHeadDiscovered);
+            }
+            RunState.Run.totemTops.AddRange(new[] { Tribe.Bird, Tribe.Canine, Tribe.Hooved, Tribe.Insect, Tribe.Reptile });
+            ProgressionData.SetAbilityLearned(Ability.Sharp);
+            TableScene scene = TableScene.Build(s =>
+            {
+                for (int i = 4; i < 6; i++)
+                {
+                    s.InventorySlots.Add(TableScene.ItemSlot("InventorySlot" + i, s.Woodcarver.transform, new Vector3(-2f + i, 0f, -2f)));
+                }
+            });
+            scene.RunUntilBackOnMap();
+            scene.StartNode(new BuildTotemNodeData());
+            TableScene.RunClickingThrough(() => scene.PieceSlots.Exists(s => s.Enabled && s.Item != null));
+
+            EngineHost.RunSeconds(2f);
+            Assert.Equal(discovered, scene.PieceSlots.Exists(s => s.Item != null && s.Item.Data is TotemTopData top && top.prerequisites.tribe == Tribe.Squirrel));
+            AssertNoEngineErrors();
+        }
     }
 }

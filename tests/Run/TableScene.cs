@@ -121,6 +121,10 @@ namespace Tests.Run
             UnityEngine.Resources.Register("Prefabs/Map/PathSegment", path);
             selectableCardTemplate = null;
             SelectableCardPrefab = SelectableCardTemplate();
+            GameObject tree = Obj("Tree");
+            tree.AddComponent<MeshRenderer>();
+            tree.AddComponent<MapElement>();
+            UnityEngine.Resources.Register(SceneryData.PREFABS_ROOT + "Tree", EngineHost.MakePrefab(tree));
             GameObject endPath = Obj("EndNodePath");
             endPath.AddComponent<MeshRenderer>();
             UnityEngine.Resources.Register("Prefabs/Map/EndNodePath", endPath);
@@ -396,7 +400,7 @@ namespace Tests.Run
             return mushroom;
         }
 
-        private static SelectableItemSlot ItemSlot(string name, Transform parent, Vector3 pos)
+        internal static SelectableItemSlot ItemSlot(string name, Transform parent, Vector3 pos)
         {
             GameObject slot = Obj(name, parent, pos);
             slot.AddComponent<BoxCollider>();
@@ -485,7 +489,7 @@ namespace Tests.Run
             return selectableCardTemplate;
         }
 
-        private static CardPile MakePile(string name, Transform parent, Vector3 pos)
+        internal static CardPile MakePile(string name, Transform parent, Vector3 pos)
         {
             GameObject pileObj = Obj(name, parent, pos);
             BoxCollider collider = pileObj.AddComponent<BoxCollider>();

@@ -31,5 +31,35 @@ namespace Tests.Run
             Assert.True(RunState.Run.completed);
             AssertNoEngineErrors();
         }
+
+        [Fact]
+        public void TheFirstWonRunShowsTheFallenCamerasFootageBeforeTheFeastEnds()
+        {
+            RunState.Run.completed = true;
+            VideoCameraRig rig = null;
+            TableScene.Build(s =>
+            {
+                Set(s.Feast, "cameraFallingVideoClip", new VideoClipData { clip = new UnityEngine.Video.VideoClip { length = 5.0 } });
+                rig = Object.FindObjectOfType<VideoCameraRig>();
+                FootageController footage = Tests.Pixel.SceneWiring.Wire(TableScene.Child<FootageController>("Footage", rig.transform));
+                Set(footage, "videoRenderTexture", new RenderTexture(320, 240, 0));
+                Set(rig, "footageController", footage);
+                Tests.Pixel.SceneWiring.Wire(Get<VideoFootageMenu>(rig, "footageMenu"));
+            });
+            bool v = TableScene.RunClickingThrough(() => rig.ViewingFootage, 6000);
+            foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
+            output.WriteLine("DBG " + Get<object>(rig, "state") + " " + SceneManager.GetActiveScene().name);
+            Assert.True(v);
+            rig.FootageController.VideoPlayer.ReachLoopPoint();
+            // After the clip and the camera's logo, the footage menu is left through its prompt.
+            Assert.True(EngineHost.RunUntil(() => !rig.ViewingFootage, 600) && EngineHost.RunUntil(() => rig.ViewingFootage, 1200));
+            Get<VideoFootageMenu>(rig, "footageMenu").OnExitConfirmed();
+            EngineHost.RunSeconds(1f);
+            Assert.True(StoryEventsData.EventCompleted(StoryEvent.FMVClips1));
+
+            Assert.True(TableScene.RunClickingThrough(() => SceneManager.GetActiveScene().name == "Part1_Sanctum", 6000));
+            foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
+            AssertNoEngineErrors();
+        }
     }
 }

@@ -11,12 +11,6 @@ namespace Tests.Start
     /// </summary>
     public class CameraRigTests : EngineTest
     {
-        public CameraRigTests()
-        {
-            SetStatic(typeof(GameOptions), "optionsData", null);
-            StartScreenController.startedGame = false;
-        }
-
         private static bool Shown(Component c)
         {
             return c.gameObject.activeInHierarchy;

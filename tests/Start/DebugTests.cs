@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.Start
 {
-    public class DebugTests : FreshStateTest
+    public class DebugTests : EngineTest
     {
         private static GameObject Child(GameObject parent, string name)
         {
@@ -206,28 +206,21 @@ namespace Tests.Start
         [InlineData(false, KeyCode.Alpha1, true, true)]
         public void BackquoteWithANumberTogglesAUICameraWhenDebugKeysAreOn(bool debugKeys, KeyCode number, bool perspectiveOn, bool orthoOn)
         {
-            try
+            ScriptDefines.DEBUG_KEYS_ENABLED = debugKeys;
+            Camera perspective = Make<Camera>("PerspectiveUICam");
+            Camera ortho = Make<Camera>("OrthoUICam");
+            Make<DebugToggleUICams>(setup: d =>
             {
-                ScriptDefines.DEBUG_KEYS_ENABLED = debugKeys;
-                Camera perspective = Make<Camera>("PerspectiveUICam");
-                Camera ortho = Make<Camera>("OrthoUICam");
-                Make<DebugToggleUICams>(setup: d =>
-                {
-                    Set(d, "perspectiveUICam", perspective);
-                    Set(d, "orthoUICam", ortho);
-                });
-                Input.SetKey(KeyCode.BackQuote, true);
-                Input.TapKey(number);
+                Set(d, "perspectiveUICam", perspective);
+                Set(d, "orthoUICam", ortho);
+            });
+            Input.SetKey(KeyCode.BackQuote, true);
+            Input.TapKey(number);
 
-                EngineHost.RunFrames(2);
+            EngineHost.RunFrames(2);
 
-                Assert.Equal(perspectiveOn, perspective.enabled);
-                Assert.Equal(orthoOn, ortho.enabled);
-            }
-            finally
-            {
-                ScriptDefines.DEBUG_KEYS_ENABLED = false;
-            }
+            Assert.Equal(perspectiveOn, perspective.enabled);
+            Assert.Equal(orthoOn, ortho.enabled);
         }
     }
 }

@@ -15,11 +15,6 @@ namespace Tests.Start
         private TextDisplayer displayer;
         private UnityEngine.UI.Text text;
 
-        public DialogueTests()
-        {
-            SetStatic(typeof(GameOptions), "optionsData", null);
-        }
-
         private void BuildDisplayer()
         {
             EngineHost.Build(() =>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Start
 {
-    public class FinaleTests : FreshStateTest
+    public class FinaleTests : EngineTest
     {
         private static readonly string FAKE_PATH = (string)typeof(FinaleDeletionWindowManager).GetField("FAKE_FILE_PATH", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetRawConstantValue();
 

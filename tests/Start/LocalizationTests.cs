@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.Start
 {
-    public class LocalizationTests : FreshStateTest
+    public class LocalizationTests : EngineTest
     {
         private static void PlayIn(Language language)
         {

@@ -11,19 +11,11 @@ namespace Tests.Start
     /// </summary>
     public class OptionsTests : EngineTest
     {
-        public OptionsTests()
-        {
-            SetStatic(typeof(GameOptions), "optionsData", null);
-            StartScreenController.startedGame = false;
-            GammaCamera.instance = null;
-        }
-
         public override void Dispose()
         {
             Screen.resolutions = new[] { Res(1280, 720, 60), Res(1920, 1080, 60) };
             Screen.SetResolution(1920, 1080, true);
             QualitySettings.SetQualityLevel(2);
-            SetStatic(typeof(GameOptions), "optionsData", null);
             base.Dispose();
         }
 

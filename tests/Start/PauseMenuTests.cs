@@ -20,12 +20,6 @@ namespace Tests.Start
 
         private Camera orthographicCamera;
 
-        public PauseMenuTests()
-        {
-            SetStatic(typeof(GameOptions), "optionsData", null);
-            StartScreenController.startedGame = false;
-        }
-
         /// <summary>
         /// The pause menu of a pixel scene, or of a 3D scene with its orthographic UI camera.
         /// </summary>
@@ -70,13 +64,6 @@ namespace Tests.Start
                 Set(pause, "lastSavedTextShadow", StartScene.Text("LastSavedShadow", menuParent.transform));
             });
             EngineHost.RunFrame();
-        }
-
-        public override void Dispose()
-        {
-            PauseMenu.pausingDisabled = false;
-            FrameLoopManager.Instance.SetIterationDisabled(false);
-            base.Dispose();
         }
 
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Start
 {
-    public class PlatformTests : FreshStateTest
+    public class PlatformTests : EngineTest
     {
         [Fact]
         public void AStoryAchievementReachesTheStoreAndStatsAreAskedForOnceSignedIn()

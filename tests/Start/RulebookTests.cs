@@ -19,7 +19,6 @@ namespace Tests.Start
 
         public RulebookTests()
         {
-            SetStatic(typeof(GameOptions), "optionsData", null);
             ProgressionData.SetMechanicLearned(MechanicsConcept.Rulebook);
             EngineHost.Build(() =>
             {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Start
 {
-    public class SaveDataTests : FreshStateTest
+    public class SaveDataTests : EngineTest
     {
         [Fact]
         public void LearningIsRecordedOnceAndANewSaveKnowsFlying()

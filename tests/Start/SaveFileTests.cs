@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Start
 {
-    public class SaveFileTests : FreshStateTest
+    public class SaveFileTests : EngineTest
     {
         private static void ForgetLoadedSave()
         {

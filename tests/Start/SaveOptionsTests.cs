@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Start
 {
-    public class SaveOptionsTests : FreshStateTest
+    public class SaveOptionsTests : EngineTest
     {
         [Fact]
         public void OptionsStartAtTheirDefaultsAndComeBackFromPlayerPrefs()

@@ -9,13 +9,6 @@ namespace Tests.Start
     /// </summary>
     public class StartScreenTests : EngineTest
     {
-        public StartScreenTests()
-        {
-            SetStatic(typeof(GameOptions), "optionsData", null);
-            StartScreenController.startedGame = false;
-            StartScreenController.fromCredits = false;
-        }
-
         /// <summary>
         /// The start screen as it shows when the player comes back to it: no intro, the menu already there.
         /// </summary>

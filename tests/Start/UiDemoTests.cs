@@ -10,18 +10,6 @@ namespace Tests.Start
     /// </summary>
     public class UiDemoTests : EngineTest
     {
-        public UiDemoTests()
-        {
-            SetStatic(typeof(GameOptions), "optionsData", null);
-        }
-
-        public override void Dispose()
-        {
-            ScriptDefines.BITSUMMIT_DEMO = false;
-            SetStatic(typeof(GameOptions), "optionsData", null);
-            base.Dispose();
-        }
-
         [Fact]
         public void IdleCameraDriftsUntilAKeyReturnsToTheDemoStart()
         {

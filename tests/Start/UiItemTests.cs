@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using DiskCardGame;
 using Tests.Battle;
 using UnityEngine;
@@ -65,12 +64,6 @@ namespace Tests.Start
             Assert.True(battle.PlayerCanAct);
         }
 
-        private static void ResetHint(string field)
-        {
-            object hint = typeof(HintsHandler).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            hint.GetType().GetField("playDialogueAttempts", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, 0);
-        }
-
         [Fact]
         public void UsingTheItemInTheMainPhaseShieldsTheCardsAndUsesItUp()
         {
@@ -111,7 +104,6 @@ namespace Tests.Start
         [Fact]
         public void OutsideABattleInPart1TheItemGivesAHint()
         {
-            ResetHint("consumableOutsideOfBattleHint");
             Build();
 
             battle.Click(slot);

@@ -12,11 +12,6 @@ namespace Tests.Start
     /// </summary>
     public class UiLoadingTests : EngineTest
     {
-        public UiLoadingTests()
-        {
-            SetStatic(typeof(GameOptions), "optionsData", null);
-        }
-
         private static CommandLineTextDisplayer LoadIntro()
         {
             StartScene.RegisterScenes();

@@ -236,19 +236,12 @@ namespace Tests.Start
         {
             Cursor();
             ScriptDefines.DEBUG_KEYS_ENABLED = debugKeys;
-            try
-            {
-                Input.SetKey(KeyCode.BackQuote, true);
-                EngineHost.RunFrames(2);
-                Assert.Equal(shown, UnityEngine.Cursor.visible);
-                Input.SetKey(KeyCode.BackQuote, false);
-                EngineHost.RunFrames(2);
-                Assert.False(UnityEngine.Cursor.visible);
-            }
-            finally
-            {
-                ScriptDefines.DEBUG_KEYS_ENABLED = false;
-            }
+            Input.SetKey(KeyCode.BackQuote, true);
+            EngineHost.RunFrames(2);
+            Assert.Equal(shown, UnityEngine.Cursor.visible);
+            Input.SetKey(KeyCode.BackQuote, false);
+            EngineHost.RunFrames(2);
+            Assert.False(UnityEngine.Cursor.visible);
             AssertNoEngineErrors();
         }
     }

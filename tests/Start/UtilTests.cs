@@ -1,3 +1,4 @@
+using System.Reflection;
 using DiskCardGame;
 using UnityEngine;
 using UnityEngine.UI;
@@ -5,8 +6,17 @@ using Xunit;
 
 namespace Tests.Start
 {
-    public class UtilTests : FreshStateTest
+    public class UtilTests : EngineTest
     {
+        /// <summary>
+        /// Calls an engine message that only a renderer sends (OnWillRenderObject, OnGUI), as the
+        /// engine does when it draws the object.
+        /// </summary>
+        private static void SendRenderMessage(object component, string message)
+        {
+            component.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(component, null);
+        }
+
         [Fact]
         public void APooledMapElementIsReusedLastInFirstOut()
         {

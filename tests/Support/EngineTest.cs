@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using DiskCardGame;
 using UnityEngine;
 using Xunit;
 
@@ -41,18 +42,48 @@ public abstract class EngineTest : IDisposable
 
     /// <summary>
     /// Drops what the program keeps in statics across scenes (options, translations, loaded data,
-    /// cached resources, the achievement handler, the corrupted-save flag), as a fresh start would.
+    /// cached resources, the achievement handler, the corrupted-save flag, flags, counters and
+    /// key-repeat state), as a fresh start would. Engine objects held in statics die with the engine.
     /// </summary>
     private static void DropStatics()
     {
         SetStatic(typeof(GameOptions), "optionsData", null);
         Localization.Translations.Clear();
         SetStatic(typeof(SaveManager), "loadedCorruptedSaveScene", false);
-        SetStatic(typeof(DiskCardGame.AchievementManager), "platformHandler", null);
-        SetStatic(typeof(DiskCardGame.ScriptableObjectLoader<DiskCardGame.CardInfo>), "allData", null);
-        SetStatic(typeof(DiskCardGame.ScriptableObjectLoader<DiskCardGame.AbilityInfo>), "allData", null);
-        SetStatic(typeof(DiskCardGame.ConceptProgressionTree), "tree", null);
+        SetStatic(typeof(SaveManager), "lastSaveTime", 0f);
+        SetStatic(typeof(AchievementManager), "platformHandler", null);
+        foreach (Type data in new[] { typeof(CardInfo), typeof(AbilityInfo), typeof(BoonData), typeof(ItemData), typeof(HoloMapWorldData), typeof(CommandLineTextSegment) })
+        {
+            SetStatic(typeof(ScriptableObjectLoader<>).MakeGenericType(data), "allData", null);
+        }
+        SetStatic(typeof(ConceptProgressionTree), "tree", null);
+        SetStatic(typeof(DialogueDataUtil), "data", null);
+        SetStatic(typeof(StatIconInfo), "allIcons", null);
+        SetStatic(typeof(ItemsUtil), "allConsumables", null);
+        SetStatic(typeof(BuildACardInfo), "validAbilities", null);
+        SetStatic(typeof(GameColors), "instance", null);
+        SetStatic(typeof(RegionProgression), "instance", null);
         ((IDictionary)FindField(typeof(ResourceBank), "cache").GetValue(null)).Clear();
+        ((IList)FindField(typeof(CardRenderCamera), "renderQueue").GetValue(null)).Clear();
+        FinaleDeletionWindowManager.instance = null;
+        PauseMenu.pausingDisabled = false;
+        FrameLoopManager.Instance.SetIterationDisabled(false);
+        StartScreenController.startedGame = false;
+        StartScreenController.fromCredits = false;
+        ScriptDefines.BETA_BUILD = ScriptDefines.BITSUMMIT_DEMO = ScriptDefines.DEBUG_KEYS_ENABLED = ScriptDefines.SPECIAL_TRAILER_BUILD = ScriptDefines.STEAM_DEMO = false;
+        SetStatic(typeof(MapGenerator), "idTicker", 0);
+        SetStatic(typeof(AlternatingBloodDecal), "nextIndex", 0);
+        foreach (string repeat in new[] { "nextRepeatTimes", "repeatFrames", "repeatResults" })
+        {
+            ((IDictionary)FindField(typeof(InputButtons), repeat).GetValue(null)).Clear();
+        }
+        foreach (FieldInfo field in typeof(HintsHandler).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+        {
+            if (field.GetValue(null) is HintsHandler.Hint hint)
+            {
+                Set(hint, "playDialogueAttempts", 0);
+            }
+        }
     }
 
     /// <summary>
