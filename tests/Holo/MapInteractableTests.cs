@@ -267,15 +267,17 @@ namespace Tests.Holo
         [Fact]
         public void ShopDronesStayGroundedUntilTheirWorldIsReached()
         {
+            HoloMapShop shop = null;
             StartAreaWith((area, button) =>
             {
-                HoloMapShop shop = area.AddComponent<HoloMapShop>();
+                shop = area.AddComponent<HoloMapShop>();
                 Set(shop, "specialNodeDrones", new List<Transform> { Child(area, "Drone0").transform, Child(area, "Drone1").transform });
                 Set(shop, "specialNodeDronesGrounded", new List<Transform> { Child(area, "Grounded0").transform, Child(area, "Grounded1").transform });
                 Set(shop, "specialNodes", new List<Transform> { Child(area, "Node0").transform, Child(area, "Node1").transform });
-                Set(shop, "specialNodeWorlds", new List<HoloMapWorldData> { HoloMapDataLoader.GetWorldById("StartingArea"), HoloMapDataLoader.GetWorldById("NorthNeutralPath") });
                 Child(area, "Grounded0").SetActive(false);
             });
+            // The world data names its area prefabs, so it loads once this area is registered.
+            Set(shop, "specialNodeWorlds", new List<HoloMapWorldData> { HoloMapDataLoader.GetWorldById("StartingArea"), HoloMapDataLoader.GetWorldById("NorthNeutralPath") });
             LoadPart3Scene();
             Transform area = Areas.CurrentArea.transform;
 

@@ -9,10 +9,11 @@ namespace Tests.Run
     /// <summary>
     /// The Part 3 table's event machines under the special node handler (Tests.Holo.HoloTest gives
     /// the map, robot, text and flow): the overclock coils and slot, the recycle machine, the
-    /// trade array, the item slot and the side-deck drive with its vessel bot. Each test starts
-    /// from one event node in the start area.
+    /// trade array, the item slot, the disk drive with the vessel bot and the gems drone, and the
+    /// deck review's piles and vessel figurine. Each test starts from one event node in the start
+    /// area.
     /// </summary>
-    public class Part3Events : HoloTest
+    public abstract class Part3Events : HoloTest
     {
         protected SpecialNodeHandler Handler;
         protected CardPile DeckPile;
@@ -191,6 +192,23 @@ namespace Tests.Run
             Set(sideDeck, "emptyVessel", Vessel);
             Set(Handler, "modifySideDeckSequencer", sideDeck);
 
+            AttachGemSequencer gemify = Add<AttachGemSequencer>(obj, "AttachGem");
+            Set(gemify, "diskDrive", drive);
+            Set(gemify, "deckPile", DeckPile);
+            Set(gemify, "cardArray", CardArray);
+            Set(gemify, "selectedCardPositionMarker", Child(gemify.gameObject, "Position").transform);
+            Set(gemify, "selectedCardExamineMarker", Child(gemify.gameObject, "Examine").transform);
+            GameObject gemsDrone = Child(gemify.gameObject, "GemsDrone");
+            GemsModule module = gemsDrone.AddComponent<GemsModule>();
+            Set(module, "gemRenderers", new List<Renderer> { Add<MeshRenderer>(gemsDrone, "Green"), Add<MeshRenderer>(gemsDrone, "Orange"), Add<MeshRenderer>(gemsDrone, "Blue") });
+            Set(module, "defaultMat", new Material());
+            Set(module, "whiteEmissionMat", new Material());
+            Set(gemify, "gemsDrone", gemsDrone);
+            Set(gemify, "gemsModule", module);
+            Set(gemify, "droneAudio", gemsDrone.AddComponent<AudioSource>());
+            gemsDrone.SetActive(false);
+            Set(Handler, "attachGemSequencer", gemify);
+
             GameObject reviewObj = new GameObject("DeckReview");
             Part3DeckReviewSequencer review = reviewObj.AddComponent<Part3DeckReviewSequencer>();
             Set(review, "cardArray", CardArray);
@@ -339,6 +357,27 @@ namespace Tests.Run
             Click(side);
             Pick("EmptyVessel_GreenGem");
             Assert.Equal(new[] { 2, 4, 0 }, Part3SaveData.Data.deckGemsDistribution);
+            AssertNoEngineErrors();
+        }
+    }
+
+    public class DiskDriveModTests : Part3Events
+    {
+        [Fact]
+        public void LookingDownAtTheModEjectsTheCardAndAnotherIsPickedAndModded()
+        {
+            StartEvent(HoloMapNode.NodeDataType.AttachGem);
+            Pick("Sniper");
+            Assert.True(EngineHost.RunUntil(() => Face.GetComponent<GenericMainInputInteractable>() != null && Face.GetComponent<Collider>().enabled, 1200));
+            Input.SetKey(KeyCode.DownArrow, true);
+            EngineHost.RunFrames(3);
+            Input.SetKey(KeyCode.DownArrow, false);
+            Pick("Shieldbot");
+            ClickFace();
+            Assert.True(BackOnMap());
+
+            Assert.True(Part3SaveData.Data.deck.Cards.Find(c => c.name == "Shieldbot").Gemified);
+            Assert.False(Part3SaveData.Data.deck.Cards.Find(c => c.name == "Sniper").Gemified);
             AssertNoEngineErrors();
         }
     }

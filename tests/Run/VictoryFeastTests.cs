@@ -41,15 +41,12 @@ namespace Tests.Run
             {
                 Set(s.Feast, "cameraFallingVideoClip", new VideoClipData { clip = new UnityEngine.Video.VideoClip { length = 5.0 } });
                 rig = Object.FindObjectOfType<VideoCameraRig>();
-                FootageController footage = Tests.Pixel.SceneWiring.Wire(TableScene.Child<FootageController>("Footage", rig.transform));
-                Set(footage, "videoRenderTexture", new RenderTexture(320, 240, 0));
-                Set(rig, "footageController", footage);
+                // The camera's screen parts (battery, footage player and menu), as its prefab holds them.
+                Tests.Pixel.SceneWiring.Wire(rig);
+                Set(rig.FootageController, "videoRenderTexture", new RenderTexture(320, 240, 0));
                 Tests.Pixel.SceneWiring.Wire(Get<VideoFootageMenu>(rig, "footageMenu"));
             });
-            bool v = TableScene.RunClickingThrough(() => rig.ViewingFootage, 6000);
-            foreach (var e in EngineHost.Errors) output.WriteLine(e.ToString());
-            output.WriteLine("DBG " + Get<object>(rig, "state") + " " + SceneManager.GetActiveScene().name);
-            Assert.True(v);
+            Assert.True(TableScene.RunClickingThrough(() => rig.ViewingFootage, 6000));
             rig.FootageController.VideoPlayer.ReachLoopPoint();
             // After the clip and the camera's logo, the footage menu is left through its prompt.
             Assert.True(EngineHost.RunUntil(() => !rig.ViewingFootage, 600) && EngineHost.RunUntil(() => rig.ViewingFootage, 1200));
