@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Bosses
 {
-    public class LeshyFinaleTests : RunTest
+    public class LeshyFinaleTests : EngineTest
     {
         [Fact]
         public void BeatingLeshyBlacksOutTheCabinQueuesTheFeastAndSilencesTheGame()

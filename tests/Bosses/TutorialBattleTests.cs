@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Bosses
 {
-    public class TutorialBattleTests : RunTest
+    public class TutorialBattleTests : EngineTest
     {
         /// <summary>
         /// The first node of a tutorial run's authored map, started as arriving at it does.

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Bosses
 {
-    public class TutorialRunTests : RunTest
+    public class TutorialRunTests : EngineTest
     {
         [Fact]
         public void TheSecondTutorialRunIsDoneWhenItsLastCandleGoesOut()

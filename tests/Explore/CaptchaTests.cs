@@ -10,7 +10,7 @@ using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Explore
 {
-    public class CaptchaTests : RunTest
+    public class CaptchaTests : EngineTest
     {
         private PuzzleScreenInteractable screen;
 

@@ -7,7 +7,7 @@ using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Explore
 {
-    public class FinaleTests : RunTest
+    public class FinaleTests : EngineTest
     {
         private GrimoraGameFlowManager crypt;
 

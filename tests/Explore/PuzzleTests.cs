@@ -9,7 +9,7 @@ using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Explore
 {
-    public class PuzzleTests : RunTest
+    public class PuzzleTests : EngineTest
     {
         [Fact]
         public void TheSafeBangsUntilTheDialsShowItsCodeThenOpensOnItsContents()

@@ -8,7 +8,7 @@ using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Explore
 {
-    public class RoomTests : RunTest
+    public class RoomTests : EngineTest
     {
         [Fact]
         public void ACabinObjectShowsItsCursorOnlyFromItsZoneAndDirection()

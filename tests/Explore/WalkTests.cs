@@ -8,7 +8,7 @@ using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Explore
 {
-    public class WalkTests : RunTest
+    public class WalkTests : EngineTest
     {
         [Fact]
         public void AFoundTalkingCardComesCloseIsReadAndJoinsTheDeck()

@@ -5,7 +5,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class BonelordQuitTests : RunTest
+    public class BonelordQuitTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

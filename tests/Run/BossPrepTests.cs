@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class BossPrepTests : RunTest
+    public class BossPrepTests : EngineTest
     {
         /// <summary>
         /// No shipped region names a boss-prep encounter, so the region is given one here (a later

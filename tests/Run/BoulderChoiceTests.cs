@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class BoulderChoiceTests : RunTest
+    public class BoulderChoiceTests : EngineTest
     {
         public BoulderChoiceTests()
         {

@@ -6,7 +6,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class BuildTotemTests : RunTest
+    public class BuildTotemTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

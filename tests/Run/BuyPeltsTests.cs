@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class BuyPeltsTests : RunTest
+    public class BuyPeltsTests : EngineTest
     {
         public BuyPeltsTests()
         {

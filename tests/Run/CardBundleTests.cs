@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class CardBundleTests : RunTest
+    public class CardBundleTests : EngineTest
     {
         /// <summary>
         /// [debug] No node starts this sequencer; it is run here as the choice node would.

@@ -6,7 +6,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class CardChoiceTests : RunTest
+    public class CardChoiceTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

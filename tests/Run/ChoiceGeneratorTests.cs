@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class ChoiceGeneratorTests : RunTest
+    public class ChoiceGeneratorTests : EngineTest
     {
         private readonly Part1CardChoiceGenerator generator;
 

@@ -7,7 +7,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class DeckTrialTests : RunTest
+    public class DeckTrialTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

@@ -7,7 +7,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class DuplicateMergeTests : RunTest
+    public class DuplicateMergeTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

@@ -14,7 +14,7 @@ namespace Tests.Run
     /// the table, the table, on to the cabin, the door), whose events call the finale's steps; the
     /// giant arm's table holds the finale deck trial.
     /// </summary>
-    public class FinaleTests : RunTest
+    public class FinaleTests : EngineTest
     {
         private readonly ITestOutputHelper output;
         private Part1FinaleSceneSequencer finale;

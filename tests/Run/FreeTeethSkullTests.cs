@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class FreeTeethSkullTests : RunTest
+    public class FreeTeethSkullTests : EngineTest
     {
         [Fact]
         public void EachOfTheRunsSkullTeethIsShownAndAClickedToothBecomesATooth()

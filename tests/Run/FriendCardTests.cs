@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class FriendCardTests : RunTest
+    public class FriendCardTests : EngineTest
     {
         [Theory]
         [InlineData(5, 2)]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class ItemsTests : RunTest
+    public class ItemsTests : EngineTest
     {
         private static void ItemPrefab<T>(string name) where T : Item
         {

@@ -6,7 +6,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class LostBattleTests : RunTest
+    public class LostBattleTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

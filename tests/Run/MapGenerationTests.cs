@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class MapGenerationTests : RunTest
+    public class MapGenerationTests : EngineTest
     {
         public MapGenerationTests()
         {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class MapSliceTests : RunTest
+    public class MapSliceTests : EngineTest
     {
         public MapSliceTests()
         {

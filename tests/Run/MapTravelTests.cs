@@ -5,7 +5,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class MapTravelTests : RunTest
+    public class MapTravelTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class PastRunsTests : RunTest
+    public class PastRunsTests : EngineTest
     {
         [Fact]
         public void TheNewestRunsStandAsFigurinesAndEachWonRunShowsItsNamedVictoryCard()

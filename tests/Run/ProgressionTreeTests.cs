@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class ProgressionTreeTests : RunTest
+    public class ProgressionTreeTests : EngineTest
     {
         [Theory]
         [InlineData(MechanicsConcept.BuyingPelts, MechanicsConcept.DeathCardCreation)]

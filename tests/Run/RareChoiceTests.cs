@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class RareChoiceTests : RunTest
+    public class RareChoiceTests : EngineTest
     {
         public RareChoiceTests()
         {

@@ -5,7 +5,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class RegionChangeTests : RunTest
+    public class RegionChangeTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

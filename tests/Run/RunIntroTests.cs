@@ -5,7 +5,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class RunIntroTests : RunTest
+    public class RunIntroTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class RunStateTests : RunTest
+    public class RunStateTests : EngineTest
     {
         [Theory]
         [InlineData(false, false, 2, "Stoat_Talking,Wolf,Wolf,Snapper", "")]

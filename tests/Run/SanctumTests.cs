@@ -8,7 +8,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class SanctumTests : RunTest
+    public class SanctumTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class SideDeckTests : RunTest
+    public class SideDeckTests : EngineTest
     {
         private static List<string> SideDeck(BattleScene scene)
         {

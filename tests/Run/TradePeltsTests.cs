@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class TradePeltsTests : RunTest
+    public class TradePeltsTests : EngineTest
     {
         public TradePeltsTests()
         {

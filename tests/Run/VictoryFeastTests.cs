@@ -6,7 +6,7 @@ using Xunit.Abstractions;
 
 namespace Tests.Run
 {
-    public class VictoryFeastTests : RunTest
+    public class VictoryFeastTests : EngineTest
     {
         private readonly ITestOutputHelper output;
 

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class VisionSceneTests : RunTest
+    public class VisionSceneTests : EngineTest
     {
         [Fact]
         public void ThePaintingCameraZoomsOnTheFirstUnreachedStoryPointThenTheCabinLoads()
