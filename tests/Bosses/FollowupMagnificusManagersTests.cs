@@ -18,7 +18,7 @@ namespace Tests.Bosses
         /// The wizard's scene: the duel's own piles (duel disk latches and lit icons), combat phase
         /// manager and 400-life counters on the table, the wizard, his game flow, and a rule book.
         /// </summary>
-        private static MagnificusGameFlowManager DuelScene(BattleScene s)
+        internal static MagnificusGameFlowManager DuelScene(BattleScene s)
         {
             Object.DestroyImmediate(s.Turns.GetComponent<CombatPhaseManager3D>());
             s.Turns.gameObject.AddComponent<MagnificusCombatPhaseManager>();

@@ -109,7 +109,9 @@ namespace Tests.Start
             terminal.enabled = true;
             EngineHost.RunFrame();
 
-            Type("rm Inscryption_Data");
+            // The game's own folder is the other entry of the root listing.
+            Type("ls");
+            Type("rm " + FollowupTerminalCreditsTests.Output(terminal)[1] + "_Data");
 
             Assert.True(EngineHost.QuitRequested);
             AssertNoEngineErrors();
