@@ -592,6 +592,16 @@ namespace DiskCardGame
             return card.HasAbility(Ability.TripleBlood) ? 3 : 1;
         }
 
+        private int GetCurrentSacrificesValue()
+        {
+            int value = 0;
+            foreach (CardSlot sacrifice in this.currentSacrifices)
+            {
+                value += this.GetSacrificeValue(sacrifice.Card);
+            }
+            return value;
+        }
+
         /// <summary>
         /// Clicking a marked card unmarks it; a card that cannot be sacrificed only shakes.
         /// </summary>
@@ -616,12 +626,7 @@ namespace DiskCardGame
                 slot.Card.Anim.SetSacrificeHoverMarkerShown(false);
                 slot.Card.Anim.SetMarkedForSacrifice(true);
             }
-            int value = 0;
-            foreach (CardSlot sacrifice in this.currentSacrifices)
-            {
-                value += this.GetSacrificeValue(sacrifice.Card);
-            }
-            this.SetSacrificeMarkersValue(value);
+            this.SetSacrificeMarkersValue(this.GetCurrentSacrificesValue());
         }
 
         /// <summary>
@@ -631,11 +636,7 @@ namespace DiskCardGame
         private bool SacrificesMet(PlayableCard card, List<CardSlot> playerSlots)
         {
             this.currentSacrifices.RemoveAll((CardSlot x) => x.Card == null);
-            int value = 0;
-            foreach (CardSlot sacrifice in this.currentSacrifices)
-            {
-                value += this.GetSacrificeValue(sacrifice.Card);
-            }
+            int value = this.GetCurrentSacrificesValue();
             bool room = playerSlots.Exists((CardSlot x) => x.Card == null) || this.currentSacrifices.Exists((CardSlot x) => !x.Card.HasAbility(Ability.Sacrificial));
             return value >= card.Info.BloodCost && room;
         }

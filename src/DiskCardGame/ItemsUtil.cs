@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace DiskCardGame
 {
@@ -15,11 +14,7 @@ namespace DiskCardGame
 		{
 			get
 			{
-				if (ItemsUtil.allConsumables == null)
-				{
-					ItemsUtil.allConsumables = new List<ConsumableItemData>(Resources.LoadAll<ConsumableItemData>("Data/Items"));
-				}
-				return ItemsUtil.allConsumables;
+				return ScriptableObjectLoader<ConsumableItemData>.AllData;
 			}
 		}
 
@@ -30,7 +25,5 @@ namespace DiskCardGame
 		{
 			return ItemsUtil.AllConsumables.Find((ConsumableItemData x) => x.name == name);
 		}
-
-		private static List<ConsumableItemData> allConsumables;
 	}
 }

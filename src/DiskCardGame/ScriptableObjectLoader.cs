@@ -6,8 +6,9 @@ namespace DiskCardGame
 {
     /// <summary>
     /// Loads every T under its Resources folder (Data/Cards for CardInfo, Data/Abilities for
-    /// AbilityInfo, Data/Boons for BoonData, Data/Items for ItemData, Data/HoloMapWorlds for
-    /// HoloMapWorldData, Data/CommandLineText for CommandLineTextSegment). AllData loads on first
+    /// AbilityInfo, Data/Boons for BoonData, Data/Items for ItemData and ConsumableItemData,
+    /// Data/StatIcons for StatIconInfo, Data/HoloMapWorlds for HoloMapWorldData, Data/CommandLineText
+    /// for CommandLineTextSegment). AllData loads on first
     /// read; LoadData loads again.
     /// </summary>
     public class ScriptableObjectLoader<T> where T : UnityEngine.Object
@@ -47,6 +48,8 @@ namespace DiskCardGame
             { typeof(AbilityInfo), "Data/Abilities" },
             { typeof(BoonData), "Data/Boons" },
             { typeof(ItemData), "Data/Items" },
+            { typeof(ConsumableItemData), "Data/Items" },
+            { typeof(StatIconInfo), "Data/StatIcons" },
             { typeof(HoloMapWorldData), "Data/HoloMapWorlds" },
             { typeof(CommandLineTextSegment), "Data/CommandLineText" }
         };

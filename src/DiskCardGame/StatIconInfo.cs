@@ -10,10 +10,6 @@ namespace DiskCardGame
     [CreateAssetMenu(fileName = "StatIconInfo", menuName = "Cards/StatIconInfo", order = 3)]
     public class StatIconInfo : ScriptableObject
     {
-        private const string DATA_PATH = "Data/StatIcons";
-
-        private static List<StatIconInfo> allIcons;
-
         public SpecialStatIcon iconType;
 
         public bool appliesToAttack;
@@ -33,24 +29,12 @@ namespace DiskCardGame
 
         public Sprite pixelIconGraphic;
 
-        private static List<StatIconInfo> AllIcons
-        {
-            get
-            {
-                if (allIcons == null)
-                {
-                    allIcons = new List<StatIconInfo>(Resources.LoadAll<StatIconInfo>(DATA_PATH));
-                }
-                return allIcons;
-            }
-        }
-
         /// <summary>
         /// Returns null when no loaded icon data has this type.
         /// </summary>
         public static StatIconInfo GetIconInfo(SpecialStatIcon icon)
         {
-            return AllIcons.Find((StatIconInfo x) => x.iconType == icon);
+            return ScriptableObjectLoader<StatIconInfo>.AllData.Find((StatIconInfo x) => x.iconType == icon);
         }
 
         /// <summary>
@@ -59,7 +43,7 @@ namespace DiskCardGame
         /// </summary>
         public static StatIconInfo GetIconInfo(string iconName)
         {
-            return AllIcons.Find((StatIconInfo x) => x.iconType.ToString() == iconName);
+            return ScriptableObjectLoader<StatIconInfo>.AllData.Find((StatIconInfo x) => x.iconType.ToString() == iconName);
         }
 
         public static bool IconAppliesToAttack(SpecialStatIcon icon)

@@ -50,16 +50,6 @@ namespace Parse
             return objectId;
         }
 
-        internal static void Delete(string className, string objectId)
-        {
-            Dictionary<string, Dictionary<string, Dictionary<string, object>>> store = Load();
-            Dictionary<string, Dictionary<string, object>> objects;
-            if (store.TryGetValue(className, out objects) && objects.Remove(objectId))
-            {
-                Write(store);
-            }
-        }
-
         private static Dictionary<string, Dictionary<string, Dictionary<string, object>>> Load()
         {
             if (!File.Exists(FilePath))

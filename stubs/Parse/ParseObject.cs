@@ -1,6 +1,6 @@
 // Stand-in for Parse.ParseObject: a back-end object of a named class holding key/value fields.
-// SaveAsync writes it to the local store (LocalStore) and gives it an ObjectId; DeleteAsync removes
-// it. The tasks are already complete when returned; a failure comes back as a faulted task.
+// SaveAsync writes it to the local store (LocalStore) and gives it an ObjectId. The tasks are
+// already complete when returned; a failure comes back as a faulted task.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -72,15 +72,6 @@ namespace Parse
         public Task SaveAsync()
         {
             ObjectId = LocalStore.Save(className, ObjectId, fields);
-            return Task.CompletedTask;
-        }
-
-        public Task DeleteAsync()
-        {
-            if (ObjectId != null)
-            {
-                LocalStore.Delete(className, ObjectId);
-            }
             return Task.CompletedTask;
         }
     }

@@ -65,7 +65,7 @@ namespace Pixelplacement
                 Vector3 startValue = target.position;
                 return delegate(float t)
                 {
-                    target.position = Lerp(startValue, endValue, t);
+                    target.position = startValue + (endValue - startValue) * t;
                 };
             });
         }
@@ -77,7 +77,7 @@ namespace Pixelplacement
                 Vector3 startValue = target.localPosition;
                 return delegate(float t)
                 {
-                    target.localPosition = Lerp(startValue, endValue, t);
+                    target.localPosition = startValue + (endValue - startValue) * t;
                 };
             });
         }
@@ -89,7 +89,7 @@ namespace Pixelplacement
                 Vector2 startValue = target.anchoredPosition;
                 return delegate(float t)
                 {
-                    target.anchoredPosition = Lerp(startValue, endValue, t);
+                    target.anchoredPosition = startValue + (endValue - startValue) * t;
                 };
             });
         }
@@ -168,7 +168,7 @@ namespace Pixelplacement
                 Vector3 startValue = target.localScale;
                 return delegate(float t)
                 {
-                    target.localScale = Lerp(startValue, endValue, t);
+                    target.localScale = startValue + (endValue - startValue) * t;
                 };
             });
         }
@@ -197,7 +197,7 @@ namespace Pixelplacement
                 Color startValue = target.color;
                 return delegate(float t)
                 {
-                    target.color = Lerp(startValue, endValue, t);
+                    target.color = UnityEngine.Color.LerpUnclamped(startValue, endValue, t);
                 };
             });
         }
@@ -209,7 +209,7 @@ namespace Pixelplacement
                 Color startValue = target.color;
                 return delegate(float t)
                 {
-                    target.color = Lerp(startValue, endValue, t);
+                    target.color = UnityEngine.Color.LerpUnclamped(startValue, endValue, t);
                 };
             });
         }
@@ -221,7 +221,7 @@ namespace Pixelplacement
                 Color startValue = target.GetColor(propertyName);
                 return delegate(float t)
                 {
-                    target.SetColor(propertyName, Lerp(startValue, endValue, t));
+                    target.SetColor(propertyName, UnityEngine.Color.LerpUnclamped(startValue, endValue, t));
                 };
             });
         }
@@ -253,7 +253,7 @@ namespace Pixelplacement
                 Color startValue = propertyBlock.GetColor(propertyName);
                 return delegate(float t)
                 {
-                    propertyBlock.SetColor(propertyName, Lerp(startValue, endValue, t));
+                    propertyBlock.SetColor(propertyName, UnityEngine.Color.LerpUnclamped(startValue, endValue, t));
                     foreach (Renderer renderer in renderers)
                     {
                         if (renderer != null)
@@ -317,21 +317,6 @@ namespace Pixelplacement
         private static float NextShake()
         {
             return (float)(shakeRandom.NextDouble() * 2.0 - 1.0);
-        }
-
-        private static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-        {
-            return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        }
-
-        private static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-        {
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
-
-        private static Color Lerp(Color a, Color b, float t)
-        {
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
 
         // Spherical interpolation that also follows an ease curve past 0 or 1.

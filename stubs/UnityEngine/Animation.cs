@@ -3,28 +3,23 @@ namespace UnityEngine
 {
     public sealed class Animation : Behaviour
     {
-        // Host-facing: the clip last played (null for the default clip), and whether it is "playing".
+        // Host-facing: the clip last played (null for the default clip).
         public string LastPlayedClip { get; private set; }
-
-        public bool isPlaying { get; private set; }
 
         public bool Play()
         {
             LastPlayedClip = null;
-            isPlaying = true;
             return true;
         }
 
         public bool Play(string animation)
         {
             LastPlayedClip = animation;
-            isPlaying = true;
             return true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 }

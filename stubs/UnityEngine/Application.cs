@@ -11,8 +11,6 @@ namespace UnityEngine
 
         internal static bool quitRequested;
 
-        public static bool isEditor => false;
-
         public static bool runInBackground { get; set; }
 
         public static string version => "1.0";

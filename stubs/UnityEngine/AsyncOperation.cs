@@ -11,8 +11,6 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
 
-        public float progress => isDone ? 1f : (Time.frameCount > requestFrame ? 0.9f : 0f);
-
         public bool allowSceneActivation { get; set; } = true;
 
         // Called at the end of each frame; finishes the operation when it may.

@@ -146,19 +146,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            if (field.IsPublic)
-            {
-                return true;
-            }
-            foreach (object attribute in field.GetCustomAttributes(true))
-            {
-                string name = attribute.GetType().Name;
-                if (name == "SerializeField" || name == "SerializeReference" || name == "OdinSerializeAttribute")
-                {
-                    return true;
-                }
-            }
-            return false;
+            return field.IsPublic || field.IsDefined(typeof(SerializeField), true);
         }
 
         private static object CopyValue(object value, Dictionary<object, object> map, int depth)

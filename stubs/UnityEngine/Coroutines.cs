@@ -158,17 +158,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in running.ToArray())
-            {
-                if (co.owner == (object)owner && co.routine == routine)
-                {
-                    Stop(co);
-                }
-            }
-        }
-
         internal static void StopAll(MonoBehaviour owner)
         {
             if (running.Count == 0)

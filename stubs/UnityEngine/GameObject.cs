@@ -2,7 +2,6 @@
 // AddComponent and SetActive run Awake/OnEnable/OnDisable through the stand-in's frame loop.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -171,18 +170,11 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            foreach (Attribute attribute in componentType.GetCustomAttributes(true))
+            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                if (attribute.GetType().Name != "RequireComponent")
+                if (GetComponent(require.m_Type0) == null)
                 {
-                    continue;
-                }
-                foreach (FieldInfo field in attribute.GetType().GetFields())
-                {
-                    if (field.GetValue(attribute) is Type required && GetComponent(required) == null)
-                    {
-                        AddComponent(required);
-                    }
+                    AddComponent(require.m_Type0);
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);

@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         private Vector3[] points = new Vector3[0];
 
-        public int positionCount => points.Length;
-
         public void SetPositions(Vector3[] positions)
         {
             points = (Vector3[])positions.Clone();

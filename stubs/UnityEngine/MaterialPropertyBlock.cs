@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.MaterialPropertyBlock: a holder of per-renderer colour and float overrides.
+// Stand-in for UnityEngine.MaterialPropertyBlock: a holder of per-renderer colour overrides; float overrides
+// are dropped (nothing is drawn).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,7 +7,6 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public void SetColor(string name, Color value)
         {
@@ -20,25 +20,14 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value)
         {
-            floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return floats.TryGetValue(name, out float value) ? value : 0f;
         }
 
         internal void CopyFrom(MaterialPropertyBlock other)
         {
             colors.Clear();
-            floats.Clear();
             foreach (KeyValuePair<string, Color> pair in other.colors)
             {
                 colors[pair.Key] = pair.Value;
-            }
-            foreach (KeyValuePair<string, float> pair in other.floats)
-            {
-                floats[pair.Key] = pair.Value;
             }
         }
     }

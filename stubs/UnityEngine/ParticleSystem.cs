@@ -4,7 +4,7 @@ namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
     {
-        private MinMaxGradient startColor = new MinMaxGradient(Color.white);
+        private MinMaxGradient startColor;
         private float rateOverTime = 10f;
         private float rateOverTimeMultiplier = 1f;
         private Particle[] particles = new Particle[0];
@@ -13,18 +13,14 @@ namespace UnityEngine
 
         public EmissionModule emission => new EmissionModule(this);
 
-        public bool isPlaying { get; private set; }
-
         public int particleCount => particles.Length;
 
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public void Clear()
@@ -112,29 +108,13 @@ namespace UnityEngine
 
         public struct MinMaxGradient
         {
-            public MinMaxGradient(Color color)
-            {
-                this.color = color;
-                colorMin = color;
-                colorMax = color;
-            }
-
             public MinMaxGradient(Color min, Color max)
             {
-                color = max;
-                colorMin = min;
-                colorMax = max;
             }
-
-            public Color color { get; set; }
-
-            public Color colorMin { get; set; }
-
-            public Color colorMax { get; set; }
 
             public static implicit operator MinMaxGradient(Color color)
             {
-                return new MinMaxGradient(color);
+                return new MinMaxGradient();
             }
         }
     }

@@ -15,11 +15,6 @@ namespace UnityEngine
         public Transform transform => collider != null ? collider.transform : null;
 
         public Vector2 point { get; }
-
-        public static implicit operator bool(RaycastHit2D hit)
-        {
-            return hit.collider != null;
-        }
     }
 
     public static class Physics2D

@@ -11,8 +11,6 @@ namespace UnityEngine
         private sealed class Store
         {
             public Dictionary<string, string> strings = new Dictionary<string, string>();
-            public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
         }
 
         private static Store store;
@@ -39,45 +37,7 @@ namespace UnityEngine
 
         public static void SetString(string key, string value)
         {
-            Remove(key);
             Data.strings[key] = value;
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Data.ints.TryGetValue(key, out int value) ? value : defaultValue;
-        }
-
-        public static void SetInt(string key, int value)
-        {
-            Remove(key);
-            Data.ints[key] = value;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Data.floats.TryGetValue(key, out float value) ? value : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Remove(key);
-            Data.floats[key] = value;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Data.strings.ContainsKey(key) || Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            store = new Store();
         }
 
         public static void Save()
@@ -87,13 +47,6 @@ namespace UnityEngine
                 return;
             }
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data, Formatting.Indented));
-        }
-
-        private static void Remove(string key)
-        {
-            Data.strings.Remove(key);
-            Data.ints.Remove(key);
-            Data.floats.Remove(key);
         }
 
         // Forgets what was not saved; the next use reads the file again.

@@ -6,8 +6,7 @@ namespace UnityEngine
     {
         public enum Axis
         {
-            Horizontal = 0,
-            Vertical = 1
+            Horizontal = 0
         }
 
         public Vector2 anchoredPosition { get; set; }

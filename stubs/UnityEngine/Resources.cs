@@ -218,17 +218,20 @@ namespace UnityEngine
             TypeNameHandling = TypeNameHandling.Auto
         };
 
-        // Fills the fields the engine would serialize: public ones and those marked [SerializeField].
-        private sealed class FieldResolver : DefaultContractResolver
+        // Keeps the fields the engine would serialize: public ones and those marked [SerializeField] (not
+        // properties, readonly or [NonSerialized] fields). The save-file serializer uses it too.
+        internal class FieldResolver : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 List<MemberInfo> members = new List<MemberInfo>();
+                HashSet<string> names = new HashSet<string>();
                 for (Type t = objectType; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
                 {
                     foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!field.IsDefined(typeof(NonSerializedAttribute), false) && (field.IsPublic || field.IsDefined(typeof(SerializeField), true)))
+                        bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), true);
+                        if (serialized && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false) && names.Add(field.Name))
                         {
                             members.Add(field);
                         }
@@ -240,10 +243,6 @@ namespace UnityEngine
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 JsonProperty property = base.CreateProperty(member, memberSerialization);
-                if (member.Name.StartsWith("<") && member.Name.EndsWith(">k__BackingField"))
-                {
-                    property.PropertyName = member.Name.Substring(1, member.Name.IndexOf('>') - 1);
-                }
                 property.Readable = true;
                 property.Writable = true;
                 return property;

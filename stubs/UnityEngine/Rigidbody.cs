@@ -19,8 +19,6 @@ namespace UnityEngine
 
         public bool useGravity { get; set; } = true;
 
-        private bool sleeping;
-
         public void AddForce(Vector3 force)
         {
             AddForce(force, ForceMode.Force);
@@ -38,17 +36,10 @@ namespace UnityEngine
 
         public void Sleep()
         {
-            sleeping = true;
-        }
-
-        public bool IsSleeping()
-        {
-            return sleeping;
         }
 
         public void WakeUp()
         {
-            sleeping = false;
         }
     }
 }

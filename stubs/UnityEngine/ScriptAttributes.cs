@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's class attributes (CreateAssetMenu, RequireComponent, ExecuteInEditMode): markers
-// that record their arguments; the stand-in engine gives them no behaviour.
+// Stand-in for UnityEngine's class attributes (CreateAssetMenu, RequireComponent, ExecuteInEditMode): markers;
+// only RequireComponent has an effect (AddComponent adds the required component first).
 using System;
 
 namespace UnityEngine

@@ -1,14 +1,9 @@
-// Stand-in for UnityEngine.TextAsset: the text (and bytes) of a file under Resources/.
+// Stand-in for UnityEngine.TextAsset: the text of a file under Resources/.
 namespace UnityEngine
 {
     public class TextAsset : Object
     {
         private readonly byte[] data;
-
-        public TextAsset()
-            : this(string.Empty)
-        {
-        }
 
         public TextAsset(string text)
         {
@@ -21,7 +16,5 @@ namespace UnityEngine
         }
 
         public string text => System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-
-        public byte[] bytes => data;
     }
 }

@@ -60,15 +60,11 @@ namespace UnityEngine
 
         public Vector3 up => rotation * Vector3.up;
 
-        public Vector3 right => rotation * Vector3.right;
-
         public Transform parent
         {
             get => m_Parent;
             set => SetParent(value, true);
         }
-
-        public Transform root => m_Parent == null ? this : m_Parent.root;
 
         public int childCount => children.Count;
 
@@ -148,11 +144,6 @@ namespace UnityEngine
             Vector3 inParent = m_Parent == null ? position : m_Parent.InverseTransformPoint(position);
             Vector3 p = Quaternion.Inverse(m_LocalRotation) * (inParent - m_LocalPosition);
             return new Vector3(Divide(p.x, m_LocalScale.x), Divide(p.y, m_LocalScale.y), Divide(p.z, m_LocalScale.z));
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
         }
 
         public void LookAt(Vector3 worldPosition)

@@ -52,14 +52,12 @@ public abstract class EngineTest : IDisposable
         SetStatic(typeof(SaveManager), "loadedCorruptedSaveScene", false);
         SetStatic(typeof(SaveManager), "lastSaveTime", 0f);
         SetStatic(typeof(AchievementManager), "platformHandler", null);
-        foreach (Type data in new[] { typeof(CardInfo), typeof(AbilityInfo), typeof(BoonData), typeof(ItemData), typeof(HoloMapWorldData), typeof(CommandLineTextSegment) })
+        foreach (Type data in new[] { typeof(CardInfo), typeof(AbilityInfo), typeof(BoonData), typeof(ItemData), typeof(ConsumableItemData), typeof(StatIconInfo), typeof(HoloMapWorldData), typeof(CommandLineTextSegment) })
         {
             SetStatic(typeof(ScriptableObjectLoader<>).MakeGenericType(data), "allData", null);
         }
         SetStatic(typeof(ConceptProgressionTree), "tree", null);
         SetStatic(typeof(DialogueDataUtil), "data", null);
-        SetStatic(typeof(StatIconInfo), "allIcons", null);
-        SetStatic(typeof(ItemsUtil), "allConsumables", null);
         SetStatic(typeof(BuildACardInfo), "validAbilities", null);
         SetStatic(typeof(GameColors), "instance", null);
         SetStatic(typeof(RegionProgression), "instance", null);

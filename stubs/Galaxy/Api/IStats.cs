@@ -13,11 +13,6 @@ namespace Galaxy.Api
         public bool StatsAndAchievementsRequested { get; private set; }
 
         /// <summary>
-        /// Achievement keys set so far (stored or not), in the order they were set.
-        /// </summary>
-        public IReadOnlyList<string> SetAchievements => setAchievements;
-
-        /// <summary>
         /// Achievement keys that were set before the last StoreStatsAndAchievements call.
         /// </summary>
         public IReadOnlyList<string> StoredAchievements => storedAchievements;

@@ -5,8 +5,6 @@
 // polymorphic save data round-trips. Engine object references (UnityEngine.Object) are written as
 // null.
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -36,26 +34,9 @@ namespace Sirenix.Serialization
             return JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(bytes), settings);
         }
 
-        private sealed class SerializedFieldsResolver : DefaultContractResolver
+        // The engine's field rules (Resources.FieldResolver).
+        private sealed class SerializedFieldsResolver : Resources.FieldResolver
         {
-            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
-            {
-                List<MemberInfo> members = new List<MemberInfo>();
-                HashSet<string> names = new HashSet<string>();
-                for (Type type = objectType; type != null && type != typeof(object); type = type.BaseType)
-                {
-                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), true);
-                        if (serialized && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false) && names.Add(field.Name))
-                        {
-                            members.Add(field);
-                        }
-                    }
-                }
-                return members;
-            }
-
             // Types without a parameterless constructor are made uninitialised, as the engine's
             // serializer does, then filled from the data.
             protected override JsonObjectContract CreateObjectContract(Type objectType)
@@ -67,14 +48,6 @@ namespace Sirenix.Serialization
                     contract.DefaultCreatorNonPublic = false;
                 }
                 return contract;
-            }
-
-            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
-            {
-                JsonProperty property = base.CreateProperty(member, memberSerialization);
-                property.Readable = true;
-                property.Writable = true;
-                return property;
             }
         }
 
