@@ -310,19 +310,10 @@ namespace Tests.Battle
 
         public static void SetField(object target, string field, object value)
         {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
+            Tests.Pixel.EngineTestAccess.Set(target, field, value);
         }
 
-        private static GameObject Obj(string name, Transform parent = null, Vector3 localPos = default(Vector3))
+        public static GameObject Obj(string name, Transform parent = null, Vector3 localPos = default(Vector3))
         {
             GameObject go = new GameObject(name);
             if (parent != null)
@@ -333,7 +324,7 @@ namespace Tests.Battle
             return go;
         }
 
-        private static T Child<T>(string name, Transform parent, Vector3 localPos = default(Vector3)) where T : Component
+        public static T Child<T>(string name, Transform parent, Vector3 localPos = default(Vector3)) where T : Component
         {
             return Obj(name, parent, localPos).AddComponent<T>();
         }
@@ -374,9 +365,12 @@ namespace Tests.Battle
             animObj.AddComponent<Animator>();
             PaperCardAnimationController anim = animObj.AddComponent<PaperCardAnimationController>();
             MeshRenderer cardBase = Child<MeshRenderer>("CardBase", animObj.transform);
+            cardBase.sharedMaterials = new Material[] { new Material(), new Material() };
             PaperRenderStatsLayer layer = cardBase.gameObject.AddComponent<PaperRenderStatsLayer>();
-            SetField(layer, "bendableCardRenderer", Child<SkinnedMeshRenderer>("CardBase_Bendable", cardBase.transform));
-            SetField(anim, "cardRenderer", cardBase);
+            SkinnedMeshRenderer bendable = Child<SkinnedMeshRenderer>("CardBase_Bendable", cardBase.transform);
+            bendable.sharedMaterials = new Material[] { new Material(), new Material() };
+            SetField(layer, "bendableCardRenderer", bendable);
+            SetCardMarkers(anim, cardBase);
             SetField(selectable, "animationParent", animObj.transform);
             SetField(selectable, "dustParticles", Child<ParticleSystem>("Dust", card.transform));
             return card;
@@ -396,17 +390,9 @@ namespace Tests.Battle
             SetField(player.AddComponent<FirstPersonAnimationController>(), "pixelCamera", Views.GetComponent<ViewManager>() != null ? Get<Camera>(Views, "pixelCamera") : null);
         }
 
-        private static T Get<T>(object target, string field)
+        public static T Get<T>(object target, string field)
         {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    return (T)f.GetValue(target);
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
+            return Tests.Pixel.EngineTestAccess.Get<T>(target, field);
         }
 
         private static GameObject MakeCard(string name)
@@ -420,6 +406,16 @@ namespace Tests.Battle
             MeshRenderer cardBase = Child<MeshRenderer>("CardBase", animObj.transform);
             PaperRenderStatsLayer layer = cardBase.gameObject.AddComponent<PaperRenderStatsLayer>();
             SetField(layer, "bendableCardRenderer", Child<SkinnedMeshRenderer>("CardBase_Bendable", cardBase.transform));
+            SetCardMarkers(anim, cardBase);
+            return card;
+        }
+
+        /// <summary>
+        /// A paper card's renderer, markers and particles, as its animation controller holds them.
+        /// </summary>
+        private static void SetCardMarkers(PaperCardAnimationController anim, MeshRenderer cardBase)
+        {
+            GameObject animObj = anim.gameObject;
             SetField(anim, "cardRenderer", cardBase);
             SetField(anim, "sacrificeMarker", Obj("SacrificeMarker", animObj.transform));
             SetField(anim, "sacrificeHoverMarker", Obj("SacrificeHoverMarker", animObj.transform));
@@ -429,7 +425,6 @@ namespace Tests.Battle
             SetField(anim, "dustParticles", Obj("DustParticles", animObj.transform));
             SetField(anim, "bloodCostParticles", Obj("BloodCostParticles", animObj.transform));
             SetField(anim, "fishHookMarker", Child<MeshRenderer>("FishHookMarker", animObj.transform));
-            return card;
         }
 
         private void BuildCamera()
@@ -739,11 +734,8 @@ namespace Tests.Battle
             {
                 Piles = pilesObj.AddComponent<Part1CardDrawPiles>();
             }
-            GameObject cardBack = Obj("CardBack");
-            cardBack.AddComponent<Animator>();
-            cardBack.AddComponent<MeshRenderer>();
-            GameObject cardBackPrefab = EngineHost.MakePrefab(cardBack);
-            Pile = MakePile("Pile", pilesObj.transform, new Vector3(4f, 0f, -1.5f), cardBackPrefab);
+            Pile = MakePile("Pile", pilesObj.transform, new Vector3(4f, 0f, -1.5f));
+            GameObject cardBackPrefab = Get<GameObject>(Pile, "cardbackPrefab");
             SidePile = MakePile("SidePile", pilesObj.transform, new Vector3(5.5f, 0f, -1.5f), cardBackPrefab);
             SetField(Piles, "pile", Pile);
             SetField(Piles, "sidePile", SidePile);
@@ -756,8 +748,18 @@ namespace Tests.Battle
             }
         }
 
-        private static CardPile MakePile(string name, Transform parent, Vector3 pos, GameObject cardBackPrefab)
+        /// <summary>
+        /// A card pile; without a card back prefab it makes its own.
+        /// </summary>
+        public static CardPile MakePile(string name, Transform parent, Vector3 pos, GameObject cardBackPrefab = null)
         {
+            if (cardBackPrefab == null)
+            {
+                GameObject cardBack = Obj("CardBack");
+                cardBack.AddComponent<Animator>();
+                cardBack.AddComponent<MeshRenderer>();
+                cardBackPrefab = EngineHost.MakePrefab(cardBack);
+            }
             GameObject pileObj = Obj(name, parent, pos);
             BoxCollider collider = pileObj.AddComponent<BoxCollider>();
             CardPile pile = pileObj.AddComponent<CardPile>();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DiskCardGame;
 using Tests.Battle;
 using UnityEngine;
+using static Tests.Battle.BattleScene;
 
 namespace Tests.Bosses
 {
@@ -154,34 +155,6 @@ namespace Tests.Bosses
             }
         }
 
-        private static T Get<T>(object target, string field)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    return (T)f.GetValue(target);
-                }
-            }
-            return default(T);
-        }
-
-        public static GameObject Obj(string name, Transform parent = null)
-        {
-            GameObject go = new GameObject(name);
-            if (parent != null)
-            {
-                go.transform.SetParent(parent, false);
-            }
-            return go;
-        }
-
-        private static T Child<T>(string name, Transform parent) where T : Component
-        {
-            return Obj(name, parent).AddComponent<T>();
-        }
-
         private void BuildPrefabs()
         {
             GameObject skull = Obj("BossSkull");
@@ -230,27 +203,6 @@ namespace Tests.Bosses
             BattleScene.SetField(maskOrbiter, "rotator", rotator);
             Resources.Register("Prefabs/Environment/TableEffects/MaskOrbiter", EngineHost.MakePrefab(orbiter));
             Resources.Register("Prefabs/Cards/SelectableCard", EngineHost.MakePrefab(MakeSelectableCard("SelectableCard")));
-        }
-
-        private static GameObject MakeSelectableCard(string name)
-        {
-            GameObject card = Obj(name);
-            card.AddComponent<BoxCollider>();
-            SelectableCard selectable = card.AddComponent<SelectableCard>();
-            GameObject animObj = Obj("Anim", card.transform);
-            BattleScene.SetField(selectable, "animationParent", animObj.transform);
-            animObj.AddComponent<Animator>();
-            PaperCardAnimationController anim = animObj.AddComponent<PaperCardAnimationController>();
-            BattleScene.SetField(anim, "cardRenderer", Child<MeshRenderer>("CardBase", animObj.transform));
-            BattleScene.SetField(anim, "sacrificeMarker", Obj("SacrificeMarker", animObj.transform));
-            BattleScene.SetField(anim, "sacrificeHoverMarker", Obj("SacrificeHoverMarker", animObj.transform));
-            BattleScene.SetField(anim, "damageParticles", Child<ParticleSystem>("DamageParticles", animObj.transform));
-            BattleScene.SetField(anim, "deathParticles", Obj("DeathParticles", animObj.transform));
-            BattleScene.SetField(anim, "damageMarks", Child<MeshRenderer>("DamageMarks", animObj.transform));
-            BattleScene.SetField(anim, "dustParticles", Obj("DustParticles", animObj.transform));
-            BattleScene.SetField(anim, "bloodCostParticles", Obj("BloodCostParticles", animObj.transform));
-            BattleScene.SetField(anim, "fishHookMarker", Child<MeshRenderer>("FishHookMarker", animObj.transform));
-            return card;
         }
 
         /// <summary>

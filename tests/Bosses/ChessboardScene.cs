@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using DiskCardGame;
 using Tests.Battle;
 using UnityEngine;
+using static Tests.Battle.BattleScene;
 
 namespace Tests.Bosses
 {
@@ -53,21 +54,6 @@ namespace Tests.Bosses
                 c.BuildFlow();
             });
             return c;
-        }
-
-        private static GameObject Obj(string name, Transform parent = null)
-        {
-            GameObject go = new GameObject(name);
-            if (parent != null)
-            {
-                go.transform.SetParent(parent, false);
-            }
-            return go;
-        }
-
-        private static T Child<T>(string name, Transform parent) where T : Component
-        {
-            return Obj(name, parent).AddComponent<T>();
         }
 
         private static void Set(object target, string field, object value)

@@ -30,20 +30,20 @@ namespace Tests.Bosses
             Wire(s.Piles);
             Object.DestroyImmediate(s.Life);
             List<Mesh> digits = Enumerable.Range(0, 10).Select(i => new Mesh { name = i.ToString() }).ToList();
-            s.Life = BossTable.Obj("MagnificusLifeManager").AddComponent<MagnificusLifeManager>();
+            s.Life = BattleScene.Obj("MagnificusLifeManager").AddComponent<MagnificusLifeManager>();
             foreach (string counter in new[] { "playerLifeCounter", "opponentLifeCounter" })
             {
-                LifeTotalCounter3D made = BossTable.Obj(counter, s.Life.transform).AddComponent<LifeTotalCounter3D>();
-                Set(made, "numerals", Enumerable.Range(0, 3).Select(i => BossTable.Obj("Numeral" + i, made.transform).AddComponent<MeshFilter>()).ToList());
+                LifeTotalCounter3D made = BattleScene.Obj(counter, s.Life.transform).AddComponent<LifeTotalCounter3D>();
+                Set(made, "numerals", Enumerable.Range(0, 3).Select(i => BattleScene.Obj("Numeral" + i, made.transform).AddComponent<MeshFilter>()).ToList());
                 Set(made, "numeralMeshes", digits);
                 Set(s.Life, counter, made);
             }
 
-            Wire(BossTable.Obj("Magnificus").AddComponent<MagnificusAnimationController>());
-            BossTable.Obj("CameraEffects").AddComponent<DiskCardGame.CameraEffects>();
-            Wire(BossTable.Obj("Glitch", Object.FindObjectOfType<ScreenEffectsLayer>().transform).AddComponent<ScreenGlitchEffect>());
+            Wire(BattleScene.Obj("Magnificus").AddComponent<MagnificusAnimationController>());
+            BattleScene.Obj("CameraEffects").AddComponent<DiskCardGame.CameraEffects>();
+            Wire(BattleScene.Obj("Glitch", Object.FindObjectOfType<ScreenEffectsLayer>().transform).AddComponent<ScreenGlitchEffect>());
             RulebookTests.BuildBook(AbilityMetaCategory.MagnificusRulebook, new List<PageRangeInfo>());
-            MagnificusGameFlowManager flow = BossTable.Obj("MagnificusFlow").AddComponent<MagnificusGameFlowManager>();
+            MagnificusGameFlowManager flow = BattleScene.Obj("MagnificusFlow").AddComponent<MagnificusGameFlowManager>();
             Set(flow, "combatBell", s.Bell);
             Set(flow, "startInFirstPerson", true);
             Wire(flow);

@@ -20,7 +20,7 @@ namespace Tests.Bosses
             return BattleScene.BuildScene("finale_magnificus", s =>
             {
                 Object.DestroyImmediate(s.Life);
-                GameObject lifeObj = BossTable.Obj("MagnificusLifeManager");
+                GameObject lifeObj = BattleScene.Obj("MagnificusLifeManager");
                 List<Mesh> digits = new List<Mesh>();
                 for (int i = 0; i < 10; i++)
                 {
@@ -35,11 +35,11 @@ namespace Tests.Bosses
 
         private static LifeTotalCounter3D Counter(string name, Transform parent, List<Mesh> digits)
         {
-            GameObject obj = BossTable.Obj(name, parent);
+            GameObject obj = BattleScene.Obj(name, parent);
             List<MeshFilter> numerals = new List<MeshFilter>();
             for (int i = 0; i < 3; i++)
             {
-                numerals.Add(BossTable.Obj("Numeral" + i, obj.transform).AddComponent<MeshFilter>());
+                numerals.Add(BattleScene.Obj("Numeral" + i, obj.transform).AddComponent<MeshFilter>());
             }
             LifeTotalCounter3D counter = obj.AddComponent<LifeTotalCounter3D>();
             BattleScene.SetField(counter, "numerals", numerals);
@@ -92,19 +92,19 @@ namespace Tests.Bosses
         /// </summary>
         private static void AddPortraits(BattleScene s)
         {
-            GameObject card = BossTable.Obj("WizardCard");
+            GameObject card = BattleScene.Obj("WizardCard");
             card.AddComponent<BoxCollider>();
             card.AddComponent<PlayableCard>();
-            GameObject animObj = BossTable.Obj("Anim", card.transform);
+            GameObject animObj = BattleScene.Obj("Anim", card.transform);
             WizardCardAnimationController cardAnim = animObj.AddComponent<WizardCardAnimationController>();
             BattleScene.SetField(cardAnim, "anim", animObj.AddComponent<Animator>());
-            BattleScene.SetField(cardAnim, "cardRenderer", BossTable.Obj("CardBase", animObj.transform).AddComponent<MeshRenderer>());
+            BattleScene.SetField(cardAnim, "cardRenderer", BattleScene.Obj("CardBase", animObj.transform).AddComponent<MeshRenderer>());
             BattleScene.SetField(s.Spawner, "playableCardPrefab", EngineHost.MakePrefab(card));
 
-            GameObject portrait = BossTable.Obj("Wizard3DPortrait_Automaton");
+            GameObject portrait = BattleScene.Obj("Wizard3DPortrait_Automaton");
             WizardBattle3DPortrait portraitComponent = portrait.AddComponent<WizardBattle3DPortrait>();
-            BattleScene.SetField(portraitComponent, "anim", BossTable.Obj("Model", portrait.transform).AddComponent<Animator>());
-            BattleScene.SetField(portraitComponent, "dustParticles", BossTable.Obj("Dust", portrait.transform).AddComponent<ParticleSystem>());
+            BattleScene.SetField(portraitComponent, "anim", BattleScene.Obj("Model", portrait.transform).AddComponent<Animator>());
+            BattleScene.SetField(portraitComponent, "dustParticles", BattleScene.Obj("Dust", portrait.transform).AddComponent<ParticleSystem>());
             UnityEngine.Resources.Register("Prefabs/FinaleMagnificus/Wizard3DPortrait_Automaton", EngineHost.MakePrefab(portrait));
 
             List<Mesh> digits = new List<Mesh>();
@@ -112,7 +112,7 @@ namespace Tests.Bosses
             {
                 digits.Add(new Mesh { name = i.ToString() });
             }
-            WizardPortraitSlotManager manager = BossTable.Obj("PortraitSlots").AddComponent<WizardPortraitSlotManager>();
+            WizardPortraitSlotManager manager = BattleScene.Obj("PortraitSlots").AddComponent<WizardPortraitSlotManager>();
             BattleScene.SetField(manager, "playerSlots", s.PlayerSlots.ConvertAll(x => PortraitSlot(x, digits)));
             BattleScene.SetField(manager, "opponentSlots", s.OpponentSlots.ConvertAll(x => PortraitSlot(x, digits)));
             BattleScene.SetField(manager, "slotBorderRenderers", new List<Renderer>());
@@ -120,25 +120,25 @@ namespace Tests.Bosses
 
         private static WizardBattlePortraitSlot PortraitSlot(CardSlot cardSlot, List<Mesh> digits)
         {
-            GameObject obj = BossTable.Obj("PortraitSlot" + cardSlot.name);
+            GameObject obj = BattleScene.Obj("PortraitSlot" + cardSlot.name);
             WizardBattlePortraitSlot slot = obj.AddComponent<WizardBattlePortraitSlot>();
             BattleScene.SetField(slot, "cardSlot", cardSlot);
-            BattleScene.SetField(slot, "queueCardParent", BossTable.Obj("QueueCard", obj.transform).transform);
-            GameObject stats = BossTable.Obj("Stats", obj.transform);
+            BattleScene.SetField(slot, "queueCardParent", BattleScene.Obj("QueueCard", obj.transform).transform);
+            GameObject stats = BattleScene.Obj("Stats", obj.transform);
             BattleScene.SetField(slot, "statsPanelParent", stats.transform);
-            GameObject icon = BossTable.Obj("AbilityIcon", stats.transform);
+            GameObject icon = BattleScene.Obj("AbilityIcon", stats.transform);
             icon.AddComponent<BoxCollider>();
             BattleScene.SetField(slot, "abilityIconInteractable", icon.AddComponent<GenericAltInputInteractable>());
             BattleScene.SetField(slot, "abilityMeshFilter", icon.AddComponent<MeshFilter>());
-            BattleScene.SetField(slot, "attackMeshFilter", BossTable.Obj("Attack", BossTable.Obj("AttackParent", stats.transform).transform).AddComponent<MeshFilter>());
-            BattleScene.SetField(slot, "healthMeshFilter", BossTable.Obj("Health", BossTable.Obj("HealthParent", stats.transform).transform).AddComponent<MeshFilter>());
+            BattleScene.SetField(slot, "attackMeshFilter", BattleScene.Obj("Attack", BattleScene.Obj("AttackParent", stats.transform).transform).AddComponent<MeshFilter>());
+            BattleScene.SetField(slot, "healthMeshFilter", BattleScene.Obj("Health", BattleScene.Obj("HealthParent", stats.transform).transform).AddComponent<MeshFilter>());
             BattleScene.SetField(slot, "statPanelShadows", new List<Renderer>());
             BattleScene.SetField(slot, "numberMeshes", digits);
-            GameObject glow = BossTable.Obj("Glow", obj.transform);
+            GameObject glow = BattleScene.Obj("Glow", obj.transform);
             BattleScene.SetField(slot, "glowSlotParent", glow.transform);
             BattleScene.SetField(slot, "glowSlotParticles", glow.AddComponent<ParticleSystem>());
-            BattleScene.SetField(slot, "glowQuadRenderer", BossTable.Obj("Quad", glow.transform).AddComponent<MeshRenderer>());
-            BattleScene.SetField(slot, "glowEdgeRenderers", new List<Renderer> { BossTable.Obj("Edge", glow.transform).AddComponent<MeshRenderer>() });
+            BattleScene.SetField(slot, "glowQuadRenderer", BattleScene.Obj("Quad", glow.transform).AddComponent<MeshRenderer>());
+            BattleScene.SetField(slot, "glowEdgeRenderers", new List<Renderer> { BattleScene.Obj("Edge", glow.transform).AddComponent<MeshRenderer>() });
             return slot;
         }
 
@@ -174,7 +174,7 @@ namespace Tests.Bosses
     {
         private static GameObject Obj(string name, GameObject parent)
         {
-            return BossTable.Obj(name, parent == null ? null : parent.transform);
+            return BattleScene.Obj(name, parent == null ? null : parent.transform);
         }
 
         private static UpDownScreenButtons UpDown(GameObject parent, string name, int max)

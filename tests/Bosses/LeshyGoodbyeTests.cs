@@ -23,16 +23,16 @@ namespace Tests.Bosses
             BattleScene.SetDeck(Enumerable.Repeat("Squirrel", 20).ToArray());
             BossTable table = BossTable.Build(t =>
             {
-                RuleBookController book = Wire(BossTable.Obj("RuleBook").AddComponent<RuleBookController>());
+                RuleBookController book = Wire(BattleScene.Obj("RuleBook").AddComponent<RuleBookController>());
                 Set(book, "bookInfo", new RuleBookInfo { pageRanges = new List<PageRangeInfo>() });
-                GameObject tableBook = BossTable.Obj("TableRuleBook");
+                GameObject tableBook = BattleScene.Obj("TableRuleBook");
                 Set(tableBook.AddComponent<TableRuleBook>(), "anim", tableBook.AddComponent<Animator>());
-                commandLine = BossTable.Obj("CommandLine", Object.FindObjectOfType<UIManager>().transform);
+                commandLine = BattleScene.Obj("CommandLine", Object.FindObjectOfType<UIManager>().transform);
                 CommandLineTextDisplayer text = commandLine.AddComponent<CommandLineTextDisplayer>();
-                Set(text, "pixelTexts", new List<GBC.PixelText> { Wire(BossTable.Obj("Line", commandLine.transform).AddComponent<GBC.PixelText>()) });
+                Set(text, "pixelTexts", new List<GBC.PixelText> { Wire(BattleScene.Obj("Line", commandLine.transform).AddComponent<GBC.PixelText>()) });
                 Set(text, "playSegmentOnStart", Resources.Load<CommandLineTextSegment>("Data/CommandLineText/CommandLine_NewGame"));
                 commandLine.SetActive(false);
-                BossTable.Obj("ArmModel", t.Leshy.LeftArm.transform).AddComponent<MeshRenderer>();
+                BattleScene.Obj("ArmModel", t.Leshy.LeftArm.transform).AddComponent<MeshRenderer>();
             });
             terminal = commandLine;
             CardBattleNodeData node = (CardBattleNodeData)ResourceBank.Get<PredefinedNodes>("Data/AuthoredMapData/LeshyGoodbyeNodes").nodeRows[0][0];

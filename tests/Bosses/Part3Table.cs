@@ -4,6 +4,7 @@ using DiskCardGame;
 using TMPro;
 using Tests.Battle;
 using UnityEngine;
+using static Tests.Battle.BattleScene;
 
 namespace Tests.Bosses
 {
@@ -40,21 +41,6 @@ namespace Tests.Bosses
                 extra?.Invoke(t);
             });
             return t;
-        }
-
-        private static GameObject Obj(string name, Transform parent = null)
-        {
-            GameObject go = new GameObject(name);
-            if (parent != null)
-            {
-                go.transform.SetParent(parent, false);
-            }
-            return go;
-        }
-
-        private static T Child<T>(string name, Transform parent) where T : Component
-        {
-            return Obj(name, parent).AddComponent<T>();
         }
 
         private void BuildRoom()
@@ -192,11 +178,6 @@ namespace Tests.Bosses
             BattleScene.SetField(displayer, "bottomHalfColoredSprites", new List<SpriteRenderer> { Child<SpriteRenderer>("Bottom", parent) });
             BattleScene.SetField(displayer, "painting", Obj("Painting", parent).transform);
             return displayer;
-        }
-
-        private static T Get<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
         }
 
         private void BuildDamageRace()

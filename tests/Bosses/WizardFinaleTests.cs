@@ -61,9 +61,9 @@ namespace Tests.Bosses
                 camera = t.CameraFx.gameObject.AddComponent<Camera>();
                 camera.cullingMask &= ~(1 << LayerMask.NameToLayer(WizardEyeEffect.EYE_LAYER_NAME));
                 BattleScene.SetField(t.CameraFx, "chromaticAberrationVolume", t.CameraFx.gameObject.AddComponent<PostProcessVolume>());
-                WizardEyeEffect eye = BossTable.Obj("WizardEye", Object.FindObjectOfType<ScreenEffectsLayer>().transform).AddComponent<WizardEyeEffect>();
-                sprites = BossTable.Obj("Sprites", eye.transform);
-                BossTable.Obj("Sprite", sprites.transform).AddComponent<SpriteRenderer>();
+                WizardEyeEffect eye = BattleScene.Obj("WizardEye", Object.FindObjectOfType<ScreenEffectsLayer>().transform).AddComponent<WizardEyeEffect>();
+                sprites = BattleScene.Obj("Sprites", eye.transform);
+                BattleScene.Obj("Sprite", sprites.transform).AddComponent<SpriteRenderer>();
                 sprites.SetActive(false);
                 audio = eye.gameObject.AddComponent<AudioSource>();
                 BattleScene.SetField(eye, "spritesParent", sprites);

@@ -4,6 +4,7 @@ using DiskCardGame;
 using Tests.Battle;
 using Tests.Run;
 using UnityEngine;
+using static Tests.Battle.BattleScene;
 using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Explore
@@ -125,24 +126,14 @@ namespace Tests.Explore
             }
         }
 
-        public static GameObject Obj(string name, Transform parent = null)
-        {
-            return TableScene.Obj(name, parent);
-        }
-
         public static T Child<T>(string name, Component parent) where T : Component
         {
-            return TableScene.Child<T>(name, parent.transform);
+            return BattleScene.Child<T>(name, parent.transform);
         }
 
         private static void Set(object target, string field, object value)
         {
             BattleScene.SetField(target, field, value);
-        }
-
-        private static T Get<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
         }
 
         private void BuildPlayer(BattleScene battle)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DiskCardGame;
+using Tests.Battle;
 using Tests.Run;
 using TMPro;
 using UnityEngine;
@@ -23,12 +24,12 @@ namespace Tests.Explore
                 screen = Cabin.Add<PuzzleScreenInteractable>("Terminal", b.Seat);
                 Set(screen, "terminalEmissiveRenderers", new List<Renderer> { screen.gameObject.AddComponent<MeshRenderer>() });
                 Wire(screen);
-                T puzzle = Cabin.Obj("Puzzle").AddComponent<T>();
+                T puzzle = BattleScene.Obj("Puzzle").AddComponent<T>();
                 setup(puzzle);
                 Wire(puzzle);
                 Set(puzzle, "confirmButtonFrame", confirm ? Get<SpriteRenderer>(puzzle, "confirmButtonFrame") : null);
                 Set(screen, "puzzlePrefab", EngineHost.MakePrefab(puzzle.gameObject));
-                CaptchaPuzzleInteractables set = Cabin.Obj("Buttons").AddComponent<CaptchaPuzzleInteractables>();
+                CaptchaPuzzleInteractables set = BattleScene.Obj("Buttons").AddComponent<CaptchaPuzzleInteractables>();
                 set.interactables = Enumerable.Range(0, buttons).Select(i => Cabin.Add<GenericMainInputInteractable>("Button" + i, b.Seat, parent: set.transform)).ToList();
                 Set(screen, "puzzleInteractablesPrefab", EngineHost.MakePrefab(set.gameObject));
                 extra?.Invoke(b);
@@ -74,7 +75,7 @@ namespace Tests.Explore
 
         private static void MathPuzzle(MathCaptchaPuzzle p, params int[] solutions)
         {
-            Set(p, "questionObjects", Array.ConvertAll(solutions, n => Cabin.Obj("Question" + n, p.transform)));
+            Set(p, "questionObjects", Array.ConvertAll(solutions, n => BattleScene.Obj("Question" + n, p.transform)));
             Set(p, "solutions", solutions);
         }
 
@@ -177,7 +178,7 @@ namespace Tests.Explore
             Terminal<Object3DCaptchaPuzzle>(7, false, p =>
             {
                 Set(p, "iconRenderers", Three<MeshRenderer>(p).ToArray());
-                Set(p, "questions", Questions(typeof(Object3DCaptchaPuzzle), "ObjectQuestion", "object3D", Cabin.Obj("Cube", p.transform),
+                Set(p, "questions", Questions(typeof(Object3DCaptchaPuzzle), "ObjectQuestion", "object3D", BattleScene.Obj("Cube", p.transform),
                     "icons", new Texture[] { new Texture2D(), new Texture2D(), new Texture2D() }, "correctIconIndex", 2));
             });
             Cabin.Click(screen);

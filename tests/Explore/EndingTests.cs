@@ -1,5 +1,6 @@
 using System.Linq;
 using DiskCardGame;
+using Tests.Battle;
 using GBC;
 using Tests.Pixel;
 using UnityEngine;
@@ -31,13 +32,13 @@ namespace Tests.Explore
             LukeMurderedScene scene = null;
             VideoScene("Ending", () =>
             {
-                scene = Cabin.Obj("LukeMurdered").AddComponent<LukeMurderedScene>();
+                scene = BattleScene.Obj("LukeMurdered").AddComponent<LukeMurderedScene>();
                 Set(scene, "lukeMurderedClip", Clip());
                 CreditsDisplayer credits = Cabin.Child<CreditsDisplayer>("Credits", scene);
                 CreditsData data = ScriptableObject.CreateInstance<CreditsData>();
                 data.credits.Add(new CreditEntry("Name", "Role"));
                 Set(credits, "creditsData", data);
-                Set(credits, "creditObj", EngineHost.MakePrefab(Cabin.Obj("Credit")));
+                Set(credits, "creditObj", EngineHost.MakePrefab(BattleScene.Obj("Credit")));
                 new[] { "Title", "Name", "Link" }.ToList().ForEach(t => Cabin.Child<UnityEngine.UI.Text>(t, Get<GameObject>(credits, "creditObj").transform));
                 credits.gameObject.SetActive(false);
                 Set(scene, "credits", credits);
@@ -63,10 +64,10 @@ namespace Tests.Explore
             MagnificusGameFlowManager flow = null;
             Cabin.BuildOnTable("finale_magnificus", b =>
             {
-                Wire(Cabin.Obj("Magnificus").AddComponent<MagnificusAnimationController>());
-                Cabin.Obj("CameraEffects").AddComponent<DiskCardGame.CameraEffects>();
+                Wire(BattleScene.Obj("Magnificus").AddComponent<MagnificusAnimationController>());
+                BattleScene.Obj("CameraEffects").AddComponent<DiskCardGame.CameraEffects>();
                 Wire(Cabin.Child<ScreenGlitchEffect>("Glitch", Object.FindObjectOfType<ScreenEffectsLayer>()));
-                flow = Cabin.Obj("MagnificusFlow").AddComponent<MagnificusGameFlowManager>();
+                flow = BattleScene.Obj("MagnificusFlow").AddComponent<MagnificusGameFlowManager>();
                 Set(flow, "combatBell", b.Battle.Bell);
                 Set(flow, "startInFirstPerson", true);
                 Wire(flow);
@@ -97,8 +98,8 @@ namespace Tests.Explore
             DialogueNPC woodcarver = null;
             PixelWorldScene w = VideoScene("finale_redacted", () =>
             {
-                Set(Wire(Cabin.Obj("FinaleDeletionCanvas").AddComponent<FinaleDeletionWindowManager>()), "deleteTimingCurve", new AnimationCurve(new Keyframe(0f, 1f)));
-                scene = Cabin.Obj("Redacted").AddComponent<FinaleRedactedScene>();
+                Set(Wire(BattleScene.Obj("FinaleDeletionCanvas").AddComponent<FinaleDeletionWindowManager>()), "deleteTimingCurve", new AnimationCurve(new Keyframe(0f, 1f)));
+                scene = BattleScene.Obj("Redacted").AddComponent<FinaleRedactedScene>();
                 woodcarver = PixelWorldScene.MakeVolume<DialogueNPC>("Woodcarver", n => Set(n, "dialogueId", "StoatIntro"));
                 Set(scene, "woodcarverEvent", woodcarver.gameObject);
                 Set(scene, "woodcarverNPC", woodcarver.transform);

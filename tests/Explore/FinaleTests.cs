@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DiskCardGame;
+using Tests.Battle;
 using Tests.Run;
 using UnityEngine;
 using Xunit;
@@ -16,8 +17,8 @@ namespace Tests.Explore
         {
             return Cabin.BuildOnTable("finale_grimora", c =>
             {
-                Wire(Cabin.Obj("Crypt").AddComponent<CryptManager>());
-                crypt = Cabin.Obj("GameFlowManager").AddComponent<GrimoraGameFlowManager>();
+                Wire(BattleScene.Obj("Crypt").AddComponent<CryptManager>());
+                crypt = BattleScene.Obj("GameFlowManager").AddComponent<GrimoraGameFlowManager>();
                 Cabin.Parts(crypt, "gameTableCandlesParent", "gravestoneNavZone");
                 Cabin.Child<Animator>("Candle", Get<GameObject>(crypt, "gameTableCandlesParent").transform);
                 Set(crypt, "additionalEnvironmentLights", new List<Light> { Cabin.Child<Light>("Lamp", crypt) });
@@ -114,13 +115,13 @@ namespace Tests.Explore
             GameObject terminal = null;
             Crypt(b =>
             {
-                GrimoraAnimationController grimora = Cabin.Obj("Grimora").AddComponent<GrimoraAnimationController>();
+                GrimoraAnimationController grimora = BattleScene.Obj("Grimora").AddComponent<GrimoraAnimationController>();
                 Set(grimora, "hand", hand = Cabin.Add<MainInputInteractable>("Hand", b.Seat, parent: grimora.transform));
                 Wire(grimora);
-                Set(Wire(Cabin.Obj("FinaleDeletionCanvas").AddComponent<FinaleDeletionWindowManager>()), "deleteTimingCurve", new AnimationCurve(new Keyframe(0f, 1f)));
-                RuleBookController book = Wire(Cabin.Obj("RuleBook").AddComponent<RuleBookController>());
+                Set(Wire(BattleScene.Obj("FinaleDeletionCanvas").AddComponent<FinaleDeletionWindowManager>()), "deleteTimingCurve", new AnimationCurve(new Keyframe(0f, 1f)));
+                RuleBookController book = Wire(BattleScene.Obj("RuleBook").AddComponent<RuleBookController>());
                 Set(book, "bookInfo", new RuleBookInfo { pageRanges = new List<PageRangeInfo>() });
-                terminal = Cabin.Obj("CommandLine", UIManager.Instance.transform);
+                terminal = BattleScene.Obj("CommandLine", UIManager.Instance.transform);
                 CommandLineTextDisplayer commandLine = terminal.AddComponent<CommandLineTextDisplayer>();
                 Set(commandLine, "pixelTexts", new List<GBC.PixelText> { Wire(Cabin.Child<GBC.PixelText>("Line", terminal.transform)) });
                 Set(commandLine, "playSegmentOnStart", Resources.Load<CommandLineTextSegment>("Data/CommandLineText/CommandLine_NewGame"));

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DiskCardGame;
+using Tests.Battle;
 using TMPro;
 using Tests.Run;
 using UnityEngine;
@@ -57,7 +58,7 @@ namespace Tests.Explore
                 flames[i].AddComponent<Animator>();
             }
             Set(puzzle, "candleFlames", flames);
-            Set(puzzle, "candleParticles", flames.ConvertAll(f => Cabin.Obj("Smoke", f.transform)));
+            Set(puzzle, "candleParticles", flames.ConvertAll(f => BattleScene.Obj("Smoke", f.transform)));
             return Wire(puzzle);
         }
 
@@ -113,10 +114,10 @@ namespace Tests.Explore
                     shown.Add(Tests.Battle.BattleScene.MakeSelectableCard("Shown" + i).GetComponent<SelectableCard>());
                 }
                 Set(painting, "solutionCards", shown);
-                rewards.AddRange(new[] { typeof(HoldableCloverPot), typeof(HoldableCandleArm), typeof(HoldableBeeFigurine) }.Select(t => (HoldableInteractable)Cabin.Obj(t.Name, b.Player.transform).AddComponent(t)));
+                rewards.AddRange(new[] { typeof(HoldableCloverPot), typeof(HoldableCandleArm), typeof(HoldableBeeFigurine) }.Select(t => (HoldableInteractable)BattleScene.Obj(t.Name, b.Player.transform).AddComponent(t)));
                 rewards.ForEach(r => r.gameObject.SetActive(false));
                 Set(painting, "rewardHoldableItems", rewards);
-                Set(painting, "rewardDisplayedItems", rewards.ConvertAll(r => Cabin.Obj("Shown" + r.name, painting.transform)));
+                Set(painting, "rewardDisplayedItems", rewards.ConvertAll(r => BattleScene.Obj("Shown" + r.name, painting.transform)));
                 Wire(painting);
             });
             List<string> solution = SaveManager.SaveFile.oilPaintingState.puzzleSolution;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DiskCardGame;
+using Tests.Battle;
 using Tests.Run;
 using UnityEngine;
 using Xunit;
@@ -38,7 +39,7 @@ namespace Tests.Explore
             MeshRenderer lid = null;
             Cabin c = Cabin.Build(b =>
             {
-                lid = Cabin.Obj("Lid").AddComponent<MeshRenderer>();
+                lid = BattleScene.Obj("Lid").AddComponent<MeshRenderer>();
                 lid.sharedMaterials = new[] { new Material(), new Material() };
                 lid.sharedMaterials[1].EnableKeyword("_EMISSION");
                 chest = Chest(b, lid);
@@ -109,7 +110,7 @@ namespace Tests.Explore
             Assert.True(crowAnim == null);
 
             Vector3 rest = CandleHolder.Instance.transform.position;
-            Cabin.Obj("TableAnim").AddComponent<TableAnimationKeyframeEvents>().ThumpTableHeavy();
+            BattleScene.Obj("TableAnim").AddComponent<TableAnimationKeyframeEvents>().ThumpTableHeavy();
             EngineHost.RunFrames(3);
             Assert.NotEqual(rest, CandleHolder.Instance.transform.position);
             AssertNoEngineErrors();
@@ -170,7 +171,7 @@ namespace Tests.Explore
         {
             CameraEffects shaker = Make<CameraEffects>("CameraEffects");
             FirstPersonAnimationController player = Make<FirstPersonAnimationController>("Player", p => Set(p, "pixelCamera", Cabin.Child<Camera>("PixelCamera", p)));
-            Resources.Register("Prefabs/FirstPersonAnimations/Stab", EngineHost.MakePrefab(Cabin.Obj("Stab")).AddComponent<FirstPersonAnimatorObject>().gameObject);
+            Resources.Register("Prefabs/FirstPersonAnimations/Stab", EngineHost.MakePrefab(BattleScene.Obj("Stab")).AddComponent<FirstPersonAnimatorObject>().gameObject);
             List<int> keyframes = new List<int>();
 
             GameObject stab = player.PlayOneShotAnimation("Stab", keyframes.Add);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DiskCardGame;
+using Tests.Battle;
 using Tests.Run;
 using UnityEngine;
 using Xunit;
@@ -157,7 +158,7 @@ namespace Tests.Explore
             GameObject[] shown = null;
             Cabin c = Cabin.Build(b =>
             {
-                shown = new[] { "SeatLamp", "HallLamp", "HallCurtain", "CornerRug" }.Select(n => Cabin.Obj(n)).ToArray();
+                shown = new[] { "SeatLamp", "HallLamp", "HallCurtain", "CornerRug" }.Select(n => BattleScene.Obj(n)).ToArray();
                 Room(b.Seat, shown[0], null, b.Seat);
                 Room(b.Hall, shown[1], shown[2], b.Hall, b.Corner);
                 SetActiveInNavZones rug = Cabin.Add<SetActiveInNavZones>("Rug", b.Corner);

@@ -29,7 +29,7 @@ namespace Tests.Holo
         {
             GameObject obj = new GameObject("SpecialNodeHandler");
             handler = obj.AddComponent<SpecialNodeHandler>();
-            CardPile deckPile = MakePile(obj);
+            CardPile deckPile = Tests.Battle.BattleScene.MakePile("DeckPile", obj.transform, Vector3.zero);
             cardArray = Child(obj, "CardArray").AddComponent<SelectableCardArray>();
             Set(cardArray, "selectableCardPrefab", MakeCardPrefab());
 
@@ -225,22 +225,6 @@ namespace Tests.Holo
             Set(sequencer, "cardArray", obj.transform.parent.Find("CardArray").GetComponent<SelectableCardArray>());
             Set(sequencer, "selectedCardPositionMarker", Child(obj, "SelectedCardPosition").transform);
             Set(sequencer, "selectedCardExamineMarker", Child(obj, "SelectedCardExamine").transform);
-        }
-
-        private static CardPile MakePile(GameObject parent)
-        {
-            GameObject pileObj = Child(parent, "DeckPile");
-            BoxCollider collider = pileObj.AddComponent<BoxCollider>();
-            CardPile pile = pileObj.AddComponent<CardPile>();
-            GameObject cardBack = new GameObject("CardBack");
-            cardBack.AddComponent<Animator>();
-            cardBack.AddComponent<MeshRenderer>();
-            Set(pile, "cardbackPrefab", EngineHost.MakePrefab(cardBack));
-            Set(pile, "shadow", Child(pileObj, "Shadow"));
-            Set(pile, "drawSoundEvent", new AudioKeyframeEvents.KeyframeEvent { id = "draw", soundId = "card_draw" });
-            Set(pile, "tapSoundEvent", new AudioKeyframeEvents.KeyframeEvent { id = "tap", soundId = "card_tap" });
-            Set(pile, "drawCollider", collider);
-            return pile;
         }
 
         private static GameObject MakeCardPrefab()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DiskCardGame;
+using Tests.Battle;
 using UnityEngine;
 using Xunit;
 
@@ -18,9 +19,9 @@ namespace Tests.Run
             SelectableCardArray bundle = null;
             TableScene scene = TableScene.Build(s =>
             {
-                bundles = TableScene.Child<CardBundleChoicesSequencer>("Bundles", null);
+                bundles = BattleScene.Child<CardBundleChoicesSequencer>("Bundles", null);
                 Set(bundles, "deckPile", s.DeckPile);
-                bundle = TableScene.Child<SelectableCardArray>("Bundle", bundles.transform);
+                bundle = BattleScene.Child<SelectableCardArray>("Bundle", bundles.transform);
                 Set(bundle, "selectableCardPrefab", s.SelectableCardPrefab);
                 Set(bundles, "bundles", new List<SelectableCardArray> { bundle });
             });

@@ -31,7 +31,7 @@ namespace Tests.Run
 
         private static NavigationZone3D Zone(string name, NavigationGrid grid, int y, System.Action onEnter)
         {
-            NavigationZone3D zone = TableScene.Obj(name, null, new Vector3(0f, 0f, -10f * y)).AddComponent<NavigationZone3D>();
+            NavigationZone3D zone = BattleScene.Obj(name, null, new Vector3(0f, 0f, -10f * y)).AddComponent<NavigationZone3D>();
             zone.events.Add(new NavigationEvent { triggerOnEnter = true, eventToTrigger = onEnter });
             if (y >= 0)
             {
@@ -49,14 +49,14 @@ namespace Tests.Run
                 TableScene.BuildRuleBook();
                 player = Object.FindObjectOfType<FirstPersonController>();
                 player.enabled = true;
-                GameObject obj = TableScene.Obj("Finale");
-                FinaleDeckTrialSequencer trial = TableScene.Child<FinaleDeckTrialSequencer>("DeckTrial", obj.transform);
-                TableScene.Set(trial, "deckPile", TableScene.MakePile("DeckPile", trial.transform, new Vector3(4f, 0f, -1f)));
+                GameObject obj = BattleScene.Obj("Finale");
+                FinaleDeckTrialSequencer trial = BattleScene.Child<FinaleDeckTrialSequencer>("DeckTrial", obj.transform);
+                TableScene.Set(trial, "deckPile", BattleScene.MakePile("DeckPile", trial.transform, new Vector3(4f, 0f, -1f)));
                 TableScene.Set(trial, "selectableCardPrefab", TableScene.SelectableCardTemplate());
-                trialCards = TableScene.Obj("TrialCards", trial.transform).transform;
+                trialCards = BattleScene.Obj("TrialCards", trial.transform).transform;
                 TableScene.Set(trial, "trialCardsAnchor", trialCards);
-                TableScene.Set(trial, "drawnCardsAnchor", TableScene.Obj("Drawn", trial.transform, new Vector3(0f, 0f, -2f)).transform);
-                TableScene.Set(trial, "selectedTrialMarker", TableScene.Obj("Selected", trial.transform).transform);
+                TableScene.Set(trial, "drawnCardsAnchor", BattleScene.Obj("Drawn", trial.transform, new Vector3(0f, 0f, -2f)).transform);
+                TableScene.Set(trial, "selectedTrialMarker", BattleScene.Obj("Selected", trial.transform).transform);
                 // Each round takes its three trials out of the list, so the scene holds six.
                 List<DeckTrialSequencer.Trial> trials = new List<DeckTrialSequencer.Trial>();
                 for (int i = 0; i < 6; i++)
@@ -69,21 +69,21 @@ namespace Tests.Run
                 TableScene.Set(finale, "deckTrialSequencer", trial);
                 foreach (string light in new[] { "cabinLight", "caveLight", "firstPersonLight" })
                 {
-                    TableScene.Set(finale, light, TableScene.Child<Light>(light, obj.transform));
+                    TableScene.Set(finale, light, BattleScene.Child<Light>(light, obj.transform));
                 }
-                TableScene.Set(finale, "cabinDoorLights", TableScene.Obj("DoorLights", obj.transform));
-                TableScene.Set(finale, "moonAnim", TableScene.Child<Animator>("Moon", obj.transform));
-                TableScene.Set(finale, "fireflyParticles", TableScene.Child<ParticleSystem>("Fireflies", obj.transform));
-                TableScene.Set(finale, "rockArch", TableScene.Child<Animator>("RockArch", obj.transform).gameObject);
-                GameObject arm = TableScene.Obj("GiantArm", obj.transform);
-                TableScene.Child<Animator>("Model", arm.transform);
+                TableScene.Set(finale, "cabinDoorLights", BattleScene.Obj("DoorLights", obj.transform));
+                TableScene.Set(finale, "moonAnim", BattleScene.Child<Animator>("Moon", obj.transform));
+                TableScene.Set(finale, "fireflyParticles", BattleScene.Child<ParticleSystem>("Fireflies", obj.transform));
+                TableScene.Set(finale, "rockArch", BattleScene.Child<Animator>("RockArch", obj.transform).gameObject);
+                GameObject arm = BattleScene.Obj("GiantArm", obj.transform);
+                BattleScene.Child<Animator>("Model", arm.transform);
                 TableScene.Set(finale, "giantArm", arm);
-                TableScene.Set(finale, "lightOverTableMarker", TableScene.Obj("OverTable", obj.transform).transform);
-                head = TableScene.Obj("GiantHead", obj.transform);
+                TableScene.Set(finale, "lightOverTableMarker", BattleScene.Obj("OverTable", obj.transform).transform);
+                head = BattleScene.Obj("GiantHead", obj.transform);
                 head.SetActive(false);
                 TableScene.Set(finale, "giantHead", head);
 
-                NavigationGrid grid = TableScene.Obj("NavigationGrid").AddComponent<NavigationGrid>();
+                NavigationGrid grid = BattleScene.Obj("NavigationGrid").AddComponent<NavigationGrid>();
                 grid.zones = new NavigationZone[1, 5];
                 Set(player, "currentZone", Zone("Clearing", grid, 4, finale.DropRockArch));
                 TableScene.Set(finale, "preTableZone", Zone("BeforeTable", grid, 3, finale.ShowArm));

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DiskCardGame;
+using Tests.Battle;
 using UnityEngine;
 using Xunit;
 
@@ -11,7 +12,7 @@ namespace Tests.Run
         {
             GameObject item = new GameObject(name);
             item.AddComponent<T>();
-            TableScene.Child<Animator>("Model", item.transform);
+            BattleScene.Child<Animator>("Model", item.transform);
             UnityEngine.Resources.Register("Prefabs/Items/" + name, EngineHost.MakePrefab(item));
         }
 
@@ -31,7 +32,7 @@ namespace Tests.Run
                 ItemPrefab<ShieldGeneratorItem>("ShieldGenerator");
                 for (int i = 0; i < 3; i++)
                 {
-                    slots.Add(TableScene.Child<ConsumableItemSlot>("Slot" + i, m.transform));
+                    slots.Add(BattleScene.Child<ConsumableItemSlot>("Slot" + i, m.transform));
                 }
                 Set(m, "consumableSlots", slots);
             });

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DiskCardGame;
+using Tests.Battle;
 using Tests.Holo;
 using UnityEngine;
 using Xunit;
@@ -90,7 +91,7 @@ namespace Tests.Run
         {
             GameObject obj = new GameObject("SpecialNodeHandler");
             Handler = obj.AddComponent<SpecialNodeHandler>();
-            DeckPile = TableScene.MakePile("DeckPile", obj.transform, new Vector3(4f, 0f, -1f));
+            DeckPile = BattleScene.MakePile("DeckPile", obj.transform, new Vector3(4f, 0f, -1f));
             CardPrefab = MakeCardPrefab();
             CardArray = Add<SelectableCardArray>(obj, "CardArray");
             Set(CardArray, "selectableCardPrefab", CardPrefab);
@@ -212,8 +213,8 @@ namespace Tests.Run
             GameObject reviewObj = new GameObject("DeckReview");
             Part3DeckReviewSequencer review = reviewObj.AddComponent<Part3DeckReviewSequencer>();
             Set(review, "cardArray", CardArray);
-            Set(review, "mainDeckPile", TableScene.MakePile("MainPile", reviewObj.transform, new Vector3(-1f, 0f, 0f)));
-            Set(review, "sideDeckPile", TableScene.MakePile("SidePile", reviewObj.transform, new Vector3(1f, 0f, 0f)));
+            Set(review, "mainDeckPile", BattleScene.MakePile("MainPile", reviewObj.transform, new Vector3(-1f, 0f, 0f)));
+            Set(review, "sideDeckPile", BattleScene.MakePile("SidePile", reviewObj.transform, new Vector3(1f, 0f, 0f)));
             Set(review, "mainDeckInteractable", Clickable<GenericMainInputInteractable>(reviewObj, "MainDeck"));
             Set(review, "sideDeckInteractable", Clickable<GenericMainInputInteractable>(reviewObj, "SideDeck"));
             Figurine = Child(reviewObj, "VesselFigurine");

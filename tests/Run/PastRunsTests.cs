@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DiskCardGame;
+using Tests.Battle;
 using UnityEngine;
 using Xunit;
 
@@ -27,11 +28,11 @@ namespace Tests.Run
             {
                 for (int i = 0; i < 3; i++)
                 {
-                    CompositeFigurine figurine = TableScene.Child<CompositeFigurine>("Figurine" + i, null);
+                    CompositeFigurine figurine = BattleScene.Child<CompositeFigurine>("Figurine" + i, null);
                     Set(figurine, "figurines", data);
                     foreach (string part in new[] { "head", "arms", "body" })
                     {
-                        Set(figurine, part + "Renderer", TableScene.Child<MeshRenderer>(part, figurine.transform));
+                        Set(figurine, part + "Renderer", BattleScene.Child<MeshRenderer>(part, figurine.transform));
                         Set(figurine, part + "Filter", figurine.transform.Find(part).gameObject.AddComponent<MeshFilter>());
                     }
                     figurines.Add(figurine);
@@ -39,8 +40,8 @@ namespace Tests.Run
                     card.SetActive(false);
                     cards.Add(card.GetComponent<SelectableCard>());
                 }
-                Set(TableScene.Obj("Figurines").AddComponent<PastFigurinesDisplay>(), "figurines", figurines);
-                Set(TableScene.Obj("VictoryCards").AddComponent<PastVictoryDeathcards>(), "victoryDeathcards", cards);
+                Set(BattleScene.Obj("Figurines").AddComponent<PastFigurinesDisplay>(), "figurines", figurines);
+                Set(BattleScene.Obj("VictoryCards").AddComponent<PastVictoryDeathcards>(), "victoryDeathcards", cards);
             });
             EngineHost.RunFrame();
 

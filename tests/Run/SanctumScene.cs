@@ -3,6 +3,7 @@ using DiskCardGame;
 using Tests.Battle;
 using Tests.Bosses;
 using UnityEngine;
+using static Tests.Battle.BattleScene;
 
 namespace Tests.Run
 {
@@ -34,16 +35,6 @@ namespace Tests.Run
                 s.BuildSanctum();
             });
             return s;
-        }
-
-        private static GameObject Obj(string name, Transform parent = null, Vector3 pos = default(Vector3))
-        {
-            return TableScene.Obj(name, parent, pos);
-        }
-
-        private static T Child<T>(string name, Transform parent) where T : Component
-        {
-            return Obj(name, parent).AddComponent<T>();
         }
 
         private SelectableCard HeldCard(string name, Transform parent)

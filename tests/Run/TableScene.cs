@@ -4,6 +4,7 @@ using DiskCardGame;
 using Tests.Battle;
 using Tests.Bosses;
 using UnityEngine;
+using static Tests.Battle.BattleScene;
 
 namespace Tests.Run
 {
@@ -79,22 +80,6 @@ namespace Tests.Run
         public MapNode NodeAt(int gridY, int gridX)
         {
             return Nodes.nodes.Find(n => n.Data.gridY == gridY && n.Data.gridX == gridX);
-        }
-
-        internal static GameObject Obj(string name, Transform parent = null, Vector3 localPos = default(Vector3))
-        {
-            GameObject go = new GameObject(name);
-            if (parent != null)
-            {
-                go.transform.SetParent(parent, false);
-            }
-            go.transform.localPosition = localPos;
-            return go;
-        }
-
-        internal static T Child<T>(string name, Transform parent, Vector3 localPos = default(Vector3)) where T : Component
-        {
-            return Obj(name, parent, localPos).AddComponent<T>();
         }
 
         internal static void Set(object target, string field, object value)
@@ -487,49 +472,6 @@ namespace Tests.Run
                 selectableCardTemplate = EngineHost.MakePrefab(MakeSelectableCard("SelectableCard"));
             }
             return selectableCardTemplate;
-        }
-
-        internal static CardPile MakePile(string name, Transform parent, Vector3 pos)
-        {
-            GameObject pileObj = Obj(name, parent, pos);
-            BoxCollider collider = pileObj.AddComponent<BoxCollider>();
-            CardPile pile = pileObj.AddComponent<CardPile>();
-            GameObject cardBack = Obj("CardBack");
-            cardBack.AddComponent<Animator>();
-            cardBack.AddComponent<MeshRenderer>();
-            Set(pile, "cardbackPrefab", EngineHost.MakePrefab(cardBack));
-            Set(pile, "shadow", Obj("Shadow", pileObj.transform));
-            Set(pile, "drawSoundEvent", new AudioKeyframeEvents.KeyframeEvent { id = "draw", soundId = "card_draw" });
-            Set(pile, "tapSoundEvent", new AudioKeyframeEvents.KeyframeEvent { id = "tap", soundId = "card_tap" });
-            Set(pile, "drawCollider", collider);
-            return pile;
-        }
-
-        private static GameObject MakeSelectableCard(string name)
-        {
-            GameObject card = Obj(name);
-            card.AddComponent<BoxCollider>();
-            SelectableCard selectable = card.AddComponent<SelectableCard>();
-            GameObject animObj = Obj("Anim", card.transform);
-            animObj.AddComponent<Animator>();
-            PaperCardAnimationController anim = animObj.AddComponent<PaperCardAnimationController>();
-            MeshRenderer cardBase = Child<MeshRenderer>("CardBase", animObj.transform);
-            cardBase.sharedMaterials = new Material[] { new Material(), new Material() };
-            PaperRenderStatsLayer layer = cardBase.gameObject.AddComponent<PaperRenderStatsLayer>();
-            SkinnedMeshRenderer bendable = Child<SkinnedMeshRenderer>("CardBase_Bendable", cardBase.transform);
-            bendable.sharedMaterials = new Material[] { new Material(), new Material() };
-            Set(layer, "bendableCardRenderer", bendable);
-            Set(anim, "cardRenderer", cardBase);
-            Set(anim, "sacrificeMarker", Obj("SacrificeMarker", animObj.transform));
-            Set(anim, "sacrificeHoverMarker", Obj("SacrificeHoverMarker", animObj.transform));
-            Set(anim, "damageParticles", Child<ParticleSystem>("DamageParticles", animObj.transform));
-            Set(anim, "deathParticles", Obj("DeathParticles", animObj.transform));
-            Set(anim, "damageMarks", Child<MeshRenderer>("DamageMarks", animObj.transform));
-            Set(anim, "dustParticles", Obj("DustParticles", animObj.transform));
-            Set(anim, "bloodCostParticles", Obj("BloodCostParticles", animObj.transform));
-            Set(anim, "fishHookMarker", Child<MeshRenderer>("FishHookMarker", animObj.transform));
-            Set(selectable, "animationParent", animObj.transform);
-            return card;
         }
     }
 }
