@@ -20,11 +20,8 @@ namespace GBC
 		public void SetRoom(Vector2 roomPosition, string roomId)
 		{
 			base.transform.position = new Vector3(roomPosition.x, roomPosition.y, base.transform.position.z);
-			if (this.GetTempleSaveData() != null)
-			{
-				this.GetTempleSaveData().cameraPosition = roomPosition;
-				this.GetTempleSaveData().roomId = roomId;
-			}
+			this.GetTempleSaveData().cameraPosition = roomPosition;
+			this.GetTempleSaveData().roomId = roomId;
 		}
 
 		private TempleSaveData GetTempleSaveData()

@@ -130,6 +130,7 @@ namespace Tests.Pixel
         {
             PixelWorldScene scene = PixelWorldScene.Load("GBC_Temple_Wizard", s =>
             {
+                s.CameraController.positionSaveData = CameraController.PositionSaveData.Wizard;
                 PedestalUI ui = MakeWheels<PedestalUI>("PedestalUI");
                 got(ui);
                 ObjectSaveState wizard = new GameObject("Wizard").AddComponent<ObjectSaveState>();
@@ -158,6 +159,7 @@ namespace Tests.Pixel
             Door stairs = null;
             PixelWorldScene scene = PixelWorldScene.Load("GBC_Temple_Wizard", s =>
             {
+                s.CameraController.positionSaveData = CameraController.PositionSaveData.Wizard;
                 PedestalUI ui = MakeWheels<PedestalUI>("PedestalUI");
                 CardBattleNPC npc = PixelWorldScene.MakeVolume<CardBattleNPC>("GreenWizard", x =>
                 {

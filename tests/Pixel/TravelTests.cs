@@ -229,6 +229,7 @@ namespace Tests.Pixel
             HoleVolume hole = null;
             PixelWorldScene scene = PixelWorldScene.Load("GBC_Temple", s =>
             {
+                s.CameraController.positionSaveData = CameraController.PositionSaveData.Undead;
                 Transform room = new GameObject("Below").transform;
                 stairs = PixelWorldScene.MakeVolume<StaircaseVolume>("Stairs", false);
                 Set(stairs, "destinationRoom", room);
