@@ -102,13 +102,13 @@ public class PauseMenu : MonoBehaviour
 		MenuController.PlayMenuCrunchSound(true);
 		this.Shake();
 		this.pauseCursor.transform.localScale = UnityEngine.Vector2.one * 0.5f;
-		// The trailing true (unscaled time) keeps the tween running at timeScale 0.
-		Tween.LocalScale(this.pauseCursor.transform, UnityEngine.Vector2.one, 0.2f, 0f, Tween.EaseBounce, Tween.LoopType.None, null, null, true);
+		// The trailing false keeps the tween running at timeScale 0.
+		Tween.LocalScale(this.pauseCursor.transform, UnityEngine.Vector2.one, 0.2f, 0f, Tween.EaseBounce, Tween.LoopType.None, null, null, false);
 		Color color = this.screenLines.color;
 		color.a = this.defaultScreenLineAlpha;
 		// Alpha is set to 0 first and then faded up to the default value.
 		this.screenLines.color = new Color(color.r, color.g, color.b, 0f);
-		Tween.Color(this.screenLines, color, 0.15f, 0f, Tween.EaseIn, Tween.LoopType.None, null, null, true);
+		Tween.Color(this.screenLines, color, 0.15f, 0f, Tween.EaseIn, Tween.LoopType.None, null, null, false);
 	}
 
 	private IEnumerator UnPauseSequence()

@@ -83,7 +83,7 @@ namespace DiskCardGame
             {
                 return;
             }
-            Tween.Shake(base.transform, this.defaultLocalPosition, new Vector3(intensity, intensity, 0f), duration, 0f, Tween.LoopType.None, null, null, true);
+            Tween.Shake(base.transform, this.defaultLocalPosition, new Vector3(intensity, intensity, 0f), duration, 0f, Tween.LoopType.None, null, null, false);
         }
 
         public void StopShake()

@@ -96,11 +96,11 @@ public class CardChoicesSequencer : ManagedBehaviour {
         ResetLocalRotations();
         Vector3 originalCardPos = card.transform.position;
         Vector3 originalCardRot = card.transform.eulerAngles;
-        Tween.Position(card.transform, CardExaminePosition, 0.1f, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
-        Tween.Rotation(card.transform, CardExamineEulers, 0.1f, 0.05f, Tween.EaseInOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
+        Tween.Position(card.transform, CardExaminePosition, 0.1f, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, obeyTimescale: true);
+        Tween.Rotation(card.transform, CardExamineEulers, 0.1f, 0.05f, Tween.EaseInOut, Tween.LoopType.None, null, null, obeyTimescale: true);
         yield return Singleton<TextDisplayer>.Instance.ShowUntilInput(message);
-        Tween.Position(card.transform, originalCardPos, 0.1f, 0.05f, Tween.EaseOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
-        Tween.Rotation(card.transform, originalCardRot, 0.1f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
+        Tween.Position(card.transform, originalCardPos, 0.1f, 0.05f, Tween.EaseOut, Tween.LoopType.None, null, null, obeyTimescale: true);
+        Tween.Rotation(card.transform, originalCardRot, 0.1f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, obeyTimescale: true);
         // Matches the return tweens: 0.1s duration plus the 0.05s delay, so the riffle plays once
         // the card is back.
         yield return new WaitForSeconds(0.15f);

@@ -58,8 +58,8 @@ public class CompositeTotemPiece : Item
 	{
 		// Fades in over 0.35s, then from 0.5s fades back to black over 0.35s. The pulse ends at
 		// 0.85s.
-		Tween.ShaderColor(emissiveRenderer.material, "_EmissionColor", EmissionColor, 0.35f, 0f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
-		Tween.ShaderColor(emissiveRenderer.material, "_EmissionColor", Color.black, 0.35f, 0.5f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
+		Tween.ShaderColor(emissiveRenderer.material, "_EmissionColor", EmissionColor, 0.35f, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
+		Tween.ShaderColor(emissiveRenderer.material, "_EmissionColor", Color.black, 0.35f, 0.5f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
 	}
 
 	public void SetEmitting(bool emitting, bool immediate = false)
@@ -69,7 +69,7 @@ public class CompositeTotemPiece : Item
 		if (this.emitting != emitting)
 		{
 			this.emitting = emitting;
-			Tween.ShaderColor(emissiveRenderer.material, "_EmissionColor", emitting ? EmissionColor : Color.black, immediate ? 0f : 0.35f, 0f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
+			Tween.ShaderColor(emissiveRenderer.material, "_EmissionColor", emitting ? EmissionColor : Color.black, immediate ? 0f : 0.35f, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
 		}
 	}
 

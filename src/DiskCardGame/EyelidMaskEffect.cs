@@ -26,7 +26,7 @@ namespace DiskCardGame
             }
             else
             {
-                Tween.ShaderFloat(material, INTENSITY_PROPERTY, intensity, transitionDuration, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, false);
+                Tween.ShaderFloat(material, INTENSITY_PROPERTY, intensity, transitionDuration, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
             }
         }
 

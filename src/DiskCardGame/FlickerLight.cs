@@ -36,7 +36,7 @@ namespace DiskCardGame
 			NormalizedIntensity = Random.value;
 			float end = baseIntensity + NormalizedIntensity * intensityChange;
 			// Unscaled time keeps the flicker going when timeScale is zero.
-			Tween.LightIntensity(GetComponent<Light>(), end, 0.2f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
+			Tween.LightIntensity(GetComponent<Light>(), end, 0.2f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, obeyTimescale: false);
 		}
 	}
 }

@@ -75,7 +75,7 @@ namespace DiskCardGame
             t.transform.parent = null;
             // Disabled straight away, so a second click cannot count the same tooth twice.
             t.GetComponent<MainInputInteractable>().SetEnabled(enabled: false);
-            Tween.Position(t, t.position + new Vector3(0.5f, 0.25f, -0.25f), 0.25f, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
+            Tween.Position(t, t.position + new Vector3(0.5f, 0.25f, -0.25f), 0.25f, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, obeyTimescale: false);
             // t.position is read now, not after the first tween. From start P the tooth goes to
             // P+(0.5,0.25,-0.25) and then to P+(-3,-0.5,-0.5), starting at 0.25s when the first
             // tween ends.
@@ -86,7 +86,7 @@ namespace DiskCardGame
                 RunState.Run.currency++;
                 AudioController.Instance.PlaySound3D("metal_drop", MixerGroup.ExplorationSFX, t.position, 0.6f, 0f, new AudioParams.Pitch(0.7f), null, new AudioParams.Randomization(true));
                 UnityEngine.Object.Destroy(t.gameObject);
-            }, useUnscaledTime: true);
+            }, obeyTimescale: false);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace DiskCardGame
         /// </summary>
         protected override void Shake()
         {
-            Tween.Shake(base.transform, this.defaultPosition, new Vector3(0.02f, 0.02f, 0f), 0.2f, 0f, Tween.LoopType.None, null, null, true);
+            Tween.Shake(base.transform, this.defaultPosition, new Vector3(0.02f, 0.02f, 0f), 0.2f, 0f, Tween.LoopType.None, null, null, false);
         }
     }
 }

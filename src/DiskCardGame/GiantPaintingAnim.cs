@@ -54,8 +54,8 @@ namespace DiskCardGame
 			// destination.
 			Vector3 destination = base.transform.position;
 			base.transform.position += Vector3.up * 50f;
-			Tween.Position(base.transform, destination, 5f, 0f, Tween.EaseOutStrong, Tween.LoopType.None, null, null, useUnscaledTime: false);
-			Tween.Shake(frame.transform, Vector3.zero, Vector3.one * 0.1f, 5f, 0f, Tween.LoopType.None, null, null, useUnscaledTime: false);
+			Tween.Position(base.transform, destination, 5f, 0f, Tween.EaseOutStrong, Tween.LoopType.None, null, null, obeyTimescale: true);
+			Tween.Shake(frame.transform, Vector3.zero, Vector3.one * 0.1f, 5f, 0f, Tween.LoopType.None, null, null, obeyTimescale: true);
 		}
 
 		public void PaintBlackStreak(int index)
@@ -66,7 +66,7 @@ namespace DiskCardGame
 			// the streak fades in to its authored colour.
 			Color color = spriteRenderer.color;
 			spriteRenderer.color = new Color(color.r, color.g, color.b, 0f);
-			Tween.Color(spriteRenderer, color, 0.5f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, useUnscaledTime: false);
+			Tween.Color(spriteRenderer, color, 0.5f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, obeyTimescale: true);
 			SmallFrameShake();
 		}
 
@@ -86,8 +86,8 @@ namespace DiskCardGame
 				star.transform.localScale = Vector3.zero;
 				Tween.LocalScale(star.transform, destinationScale, 0.25f, num * 0.05f, Tween.EaseOut, Tween.LoopType.None, null, delegate
 				{
-					Tween.LocalScale(star.transform, destinationScale * 0.75f, 1f, 0f, Tween.EaseInOut, Tween.LoopType.PingPong, null, null, useUnscaledTime: false);
-				}, useUnscaledTime: false);
+					Tween.LocalScale(star.transform, destinationScale * 0.75f, 1f, 0f, Tween.EaseInOut, Tween.LoopType.PingPong, null, null, obeyTimescale: true);
+				}, obeyTimescale: true);
 				num++;
 			}
 		}
@@ -102,7 +102,7 @@ namespace DiskCardGame
 			moon.enabled = true;
 			Vector3 destination = moon.transform.position;
 			moon.transform.position += Vector3.up * 6f;
-			Tween.Position(moon.transform, destination, 14f, 0f, Tween.EaseOutStrong, Tween.LoopType.None, null, null, useUnscaledTime: false);
+			Tween.Position(moon.transform, destination, 14f, 0f, Tween.EaseOutStrong, Tween.LoopType.None, null, null, obeyTimescale: true);
 			foreach (Renderer moonGlowRenderer in moonGlowRenderers)
 			{
 				moonGlowRenderer.gameObject.SetActive(value: true);
@@ -110,7 +110,7 @@ namespace DiskCardGame
 				// change does not touch other users of the shared material.
 				Color color = moonGlowRenderer.material.color;
 				moonGlowRenderer.material.color = new Color(color.r, color.g, color.b, 0f);
-				Tween.ShaderColor(moonGlowRenderer.material, "_Color", color, 14f, 0f, Tween.EaseOutStrong, Tween.LoopType.None, null, null, useUnscaledTime: false);
+				Tween.ShaderColor(moonGlowRenderer.material, "_Color", color, 14f, 0f, Tween.EaseOutStrong, Tween.LoopType.None, null, null, obeyTimescale: true);
 			}
 			dustParticles.SetActive(value: true);
 		}
@@ -134,7 +134,7 @@ namespace DiskCardGame
 
 		private void SmallFrameShake()
 		{
-			Tween.Shake(frame.transform, Vector3.zero, Vector3.one * 0.06f, 1f, 0f, Tween.LoopType.None, null, null, useUnscaledTime: false);
+			Tween.Shake(frame.transform, Vector3.zero, Vector3.one * 0.06f, 1f, 0f, Tween.LoopType.None, null, null, obeyTimescale: true);
 		}
 	}
 }

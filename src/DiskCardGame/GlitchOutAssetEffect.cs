@@ -27,7 +27,7 @@ namespace DiskCardGame
             List<Renderer> renderers = new List<Renderer>(model.GetComponentsInChildren<Renderer>());
             List<Material[]> originalMaterials = renderers.ConvertAll((Renderer x) => x.sharedMaterials);
             SwitchModelToGlitchMaterial(model, false);
-            Tween.Shake(model, model.localPosition, Vector3.one * 0.05f, GLITCH_TIME, 0f, Tween.LoopType.None, null, null, false);
+            Tween.Shake(model, model.localPosition, Vector3.one * 0.05f, GLITCH_TIME, 0f, Tween.LoopType.None, null, null, true);
             CustomCoroutine.WaitThenExecute(GLITCH_TIME, delegate
             {
                 if (model == null)

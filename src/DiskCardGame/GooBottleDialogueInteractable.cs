@@ -132,11 +132,11 @@ namespace DiskCardGame
         private void Jump(float height, float duration)
         {
             AudioController.Instance.PlaySound3D("glass_object_short#4", MixerGroup.ExplorationSFX, base.transform.position, 0.25f);
-            Tween.Position(bottleAnim.transform, originalBottlePos + Vector3.up * height, duration, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
-            Tween.Position(bottleAnim.transform, originalBottlePos, duration, duration, Tween.EaseIn, Tween.LoopType.None, null, null, useUnscaledTime: true);
+            Tween.Position(bottleAnim.transform, originalBottlePos + Vector3.up * height, duration, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, obeyTimescale: false);
+            Tween.Position(bottleAnim.transform, originalBottlePos, duration, duration, Tween.EaseIn, Tween.LoopType.None, null, null, obeyTimescale: false);
             AudioController.Instance.PlaySound3D("glass_object_hit#1", MixerGroup.ExplorationSFX, base.transform.position, 0.25f);
-            Tween.Position(bottleAnim.transform, originalBottlePos + Vector3.up * height * 0.5f, duration * 0.5f, duration * 2f, Tween.EaseOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
-            Tween.Position(bottleAnim.transform, originalBottlePos, duration * 0.5f, duration * 2.5f, Tween.EaseIn, Tween.LoopType.None, null, null, useUnscaledTime: true);
+            Tween.Position(bottleAnim.transform, originalBottlePos + Vector3.up * height * 0.5f, duration * 0.5f, duration * 2f, Tween.EaseOut, Tween.LoopType.None, null, null, obeyTimescale: false);
+            Tween.Position(bottleAnim.transform, originalBottlePos, duration * 0.5f, duration * 2.5f, Tween.EaseIn, Tween.LoopType.None, null, null, obeyTimescale: false);
         }
     }
 }

@@ -99,11 +99,11 @@ namespace DiskCardGame
                 }
                 else if (spriteRenderer != null)
                 {
-                    Tween.Color(spriteRenderer, color, transitionTime, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, false);
+                    Tween.Color(spriteRenderer, color, transitionTime, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
                 }
                 else
                 {
-                    Tween.ShaderColor(renderer.material, "_Color", color, transitionTime, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, false);
+                    Tween.ShaderColor(renderer.material, "_Color", color, transitionTime, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
                 }
             }
         }

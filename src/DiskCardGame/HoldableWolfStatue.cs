@@ -31,10 +31,10 @@ namespace DiskCardGame
             // Offset is up to 0.02 in x and z and 0.01 up, and it returns after 0.05s. Tilt is
             // below one degree per axis. The return tweens assume a rest pose of zero local
             // position and DEFAULT_ROTATION.
-            Tween.LocalPosition(base.transform, new Vector3(Random.value * 0.02f, 0.01f, Random.value * 0.02f), JITTER_DURATION, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
-            Tween.LocalPosition(base.transform, Vector3.zero, JITTER_DURATION, JITTER_DURATION, Tween.EaseInOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
-            Tween.LocalRotation(base.transform, DEFAULT_ROTATION + Random.onUnitSphere, JITTER_DURATION, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
-            Tween.LocalRotation(base.transform, DEFAULT_ROTATION, JITTER_DURATION, JITTER_DURATION, Tween.EaseInOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
+            Tween.LocalPosition(base.transform, new Vector3(Random.value * 0.02f, 0.01f, Random.value * 0.02f), JITTER_DURATION, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, obeyTimescale: false);
+            Tween.LocalPosition(base.transform, Vector3.zero, JITTER_DURATION, JITTER_DURATION, Tween.EaseInOut, Tween.LoopType.None, null, null, obeyTimescale: false);
+            Tween.LocalRotation(base.transform, DEFAULT_ROTATION + Random.onUnitSphere, JITTER_DURATION, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, obeyTimescale: false);
+            Tween.LocalRotation(base.transform, DEFAULT_ROTATION, JITTER_DURATION, JITTER_DURATION, Tween.EaseInOut, Tween.LoopType.None, null, null, obeyTimescale: false);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace DiskCardGame
             }
             else
             {
-                Tween.Color(this.eyeMask, color, transitionDuration, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, false);
+                Tween.Color(this.eyeMask, color, transitionDuration, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
             }
         }
     }

@@ -213,7 +213,7 @@ namespace DiskCardGame
                     Tween.Position(SelectedCard.transform, menuSlot.transform.position, 0.2f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, delegate ()
                     {
                         OnCardReachedSlot(SelectedCard);
-                    }, true);
+                    }, false);
                 }
             }
         }

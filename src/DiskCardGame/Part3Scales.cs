@@ -55,7 +55,7 @@ public class Part3Scales : Scales3D
 		// Pitch falls 0.05 per point of weight, e.g. weight 4 plays at 0.8.
 		AudioController.Instance.PlaySound3D("scale_tick_light", MixerGroup.TableObjectsSFX, rotator.position, 1f, 0f, new AudioParams.Pitch(1f + (float)weight * -0.05f));
 		AudioController.Instance.PlaySound3D("robo_scale_tick", MixerGroup.TableObjectsSFX, rotator.position, 1f, 0f, new AudioParams.Pitch(1f + (float)weight * -0.05f));
-		Tween.LocalRotation(rotator, Quaternion.Euler(num, 0f, rotator.localEulerAngles.z), time, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
+		Tween.LocalRotation(rotator, Quaternion.Euler(num, 0f, rotator.localEulerAngles.z), time, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, obeyTimescale: true);
 		screenPointer.transform.localPosition = new Vector3((float)(-weight) * 0.985f, screenPointer.transform.localPosition.y, screenPointer.transform.localPosition.y);
 		if (weight > 0)
 		{
@@ -74,8 +74,8 @@ public class Part3Scales : Scales3D
 		// glow scale 0.2..0.6 (weight 0 gives 0.4 on both sides).
 		float num2 = (5f - (float)weight) / 5f;
 		float num3 = (5f + (float)weight) / 5f;
-		Tween.LocalScale(playerSideGlow.transform, Vector3.one * Mathf.Lerp(0.2f, 0.6f, num2 * 0.5f), time, 0f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
-		Tween.LocalScale(opponentSideGlow.transform, Vector3.one * Mathf.Lerp(0.2f, 0.6f, num3 * 0.5f), time, 0f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
+		Tween.LocalScale(playerSideGlow.transform, Vector3.one * Mathf.Lerp(0.2f, 0.6f, num2 * 0.5f), time, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
+		Tween.LocalScale(opponentSideGlow.transform, Vector3.one * Mathf.Lerp(0.2f, 0.6f, num3 * 0.5f), time, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
 		UpdateDishGlowAlpha();
 	}
 
@@ -141,8 +141,8 @@ public class Part3Scales : Scales3D
 		}
 		else
 		{
-			Tween.Color(playerSideGlow, color2, 0.3f, 0f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
-			Tween.Color(opponentSideGlow, color3, 0.3f, 0f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
+			Tween.Color(playerSideGlow, color2, 0.3f, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
+			Tween.Color(opponentSideGlow, color3, 0.3f, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
 		}
 	}
 

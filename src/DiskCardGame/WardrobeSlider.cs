@@ -40,8 +40,8 @@ namespace DiskCardGame
 		{
 			// Tilts 2.5 degrees to a random side and then snaps back to the resting rotation of
 			// (0, -90, 0). Unscaled time keeps this running when the game is paused.
-			Tween.Rotate(base.transform, new Vector3(0f, 0f, 2.5f * CustomRandom.Sign()), Space.World, 0.05f, 0f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
-			Tween.Rotation(base.transform, new Vector3(0f, -90f, 0f), 0.05f, 0.05f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
+			Tween.Rotate(base.transform, new Vector3(0f, 0f, 2.5f * CustomRandom.Sign()), Space.World, 0.05f, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: false);
+			Tween.Rotation(base.transform, new Vector3(0f, -90f, 0f), 0.05f, 0.05f, null, Tween.LoopType.None, null, null, obeyTimescale: false);
 		}
 
 		/// <summary>
@@ -51,15 +51,15 @@ namespace DiskCardGame
 		public override void AttackAnimation()
 		{
 			mesh.transform.localPosition = Vector3.zero;
-			Tween.LocalPosition(mesh, new Vector3(0f, -0.025f, 0f), 0.1f, 0f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
-			Tween.LocalPosition(mesh, new Vector3(0f, 0.025f, 0f), 0.05f, 0.1f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
-			Tween.LocalPosition(mesh, Vector3.zero, 0.1f, 0.15f, null, Tween.LoopType.None, null, null, useUnscaledTime: true);
+			Tween.LocalPosition(mesh, new Vector3(0f, -0.025f, 0f), 0.1f, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: false);
+			Tween.LocalPosition(mesh, new Vector3(0f, 0.025f, 0f), 0.05f, 0.1f, null, Tween.LoopType.None, null, null, obeyTimescale: false);
+			Tween.LocalPosition(mesh, Vector3.zero, 0.1f, 0.15f, null, Tween.LoopType.None, null, null, obeyTimescale: false);
 		}
 
 		public void ToggleEmission(bool emissionOn, bool immediate = false)
 		{
 			// An immediate toggle runs a zero-length tween instead of the 0.1s fade.
-			Tween.ShaderColor(mesh.GetComponent<Renderer>().material, "_EmissionColor", emissionOn ? emissionColor : Color.black, immediate ? 0f : 0.1f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, useUnscaledTime: true);
+			Tween.ShaderColor(mesh.GetComponent<Renderer>().material, "_EmissionColor", emissionOn ? emissionColor : Color.black, immediate ? 0f : 0.1f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, obeyTimescale: false);
 		}
 	}
 }

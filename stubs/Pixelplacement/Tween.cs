@@ -2,8 +2,8 @@
 // cameras. Each call returns the TweenBase that TweenEngine runs on the frame loop: it waits its
 // delay, moves the value from where it is then to the end value over its duration (shaped by the
 // ease curve), sets the end value and calls completeCallback. A newer tween of the same property on
-// the same target stops the older one when it begins. With useUnscaledTime the tween follows
-// Time.unscaledTime, else Time.time.
+// the same target stops the older one when it begins. With obeyTimescale (the default) the tween
+// follows Time.time, else Time.unscaledTime, so it keeps running at timeScale 0.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -58,9 +58,9 @@ namespace Pixelplacement
             TweenEngine.End(targetInstanceID, true);
         }
 
-        public static TweenBase Position(Transform target, Vector3 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase Position(Transform target, Vector3 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "Position", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "Position", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Vector3 startValue = target.position;
                 return delegate(float t)
@@ -70,9 +70,9 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase LocalPosition(Transform target, Vector3 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase LocalPosition(Transform target, Vector3 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "LocalPosition", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "LocalPosition", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Vector3 startValue = target.localPosition;
                 return delegate(float t)
@@ -82,9 +82,9 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase AnchoredPosition(RectTransform target, Vector2 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase AnchoredPosition(RectTransform target, Vector2 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "AnchoredPosition", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "AnchoredPosition", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Vector2 startValue = target.anchoredPosition;
                 return delegate(float t)
@@ -94,14 +94,14 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase Rotation(Transform target, Vector3 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase Rotation(Transform target, Vector3 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Rotation(target, Quaternion.Euler(endValue), duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime);
+            return Rotation(target, Quaternion.Euler(endValue), duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale);
         }
 
-        public static TweenBase Rotation(Transform target, Quaternion endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase Rotation(Transform target, Quaternion endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "Rotation", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "Rotation", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Quaternion startValue = target.rotation;
                 return delegate(float t)
@@ -111,14 +111,14 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase LocalRotation(Transform target, Vector3 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase LocalRotation(Transform target, Vector3 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return LocalRotation(target, Quaternion.Euler(endValue), duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime);
+            return LocalRotation(target, Quaternion.Euler(endValue), duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale);
         }
 
-        public static TweenBase LocalRotation(Transform target, Quaternion endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase LocalRotation(Transform target, Quaternion endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "LocalRotation", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "LocalRotation", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Quaternion startValue = target.localRotation;
                 return delegate(float t)
@@ -132,9 +132,9 @@ namespace Pixelplacement
         /// Turns the target by amount (Euler degrees, so 360 is a full turn) about the world axes or
         /// its own.
         /// </summary>
-        public static TweenBase Rotate(Transform target, Vector3 amount, Space space, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase Rotate(Transform target, Vector3 amount, Space space, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "Rotate", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "Rotate", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Quaternion startValue = target.rotation;
                 return delegate(float t)
@@ -148,9 +148,9 @@ namespace Pixelplacement
         /// <summary>
         /// Turns the target to face targetPosition.
         /// </summary>
-        public static TweenBase LookAt(Transform target, Vector3 targetPosition, Vector3 up, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase LookAt(Transform target, Vector3 targetPosition, Vector3 up, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "Rotation", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "Rotation", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Quaternion startValue = target.rotation;
                 Quaternion endValue = Quaternion.LookRotation(targetPosition - target.position, up);
@@ -161,9 +161,9 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase LocalScale(Transform target, Vector3 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase LocalScale(Transform target, Vector3 endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "LocalScale", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "LocalScale", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Vector3 startValue = target.localScale;
                 return delegate(float t)
@@ -177,9 +177,9 @@ namespace Pixelplacement
         /// Moves the local position randomly around initialPosition, up to intensity on each axis,
         /// fading out over the duration, and leaves it at initialPosition.
         /// </summary>
-        public static TweenBase Shake(Transform target, Vector3 initialPosition, Vector3 intensity, float duration, float delay = 0f, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase Shake(Transform target, Vector3 initialPosition, Vector3 intensity, float duration, float delay = 0f, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "Shake", duration, delay, null, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "Shake", duration, delay, null, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 return delegate(float t)
                 {
@@ -190,9 +190,9 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase Color(SpriteRenderer target, Color endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase Color(SpriteRenderer target, Color endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "Color", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "Color", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Color startValue = target.color;
                 return delegate(float t)
@@ -202,9 +202,9 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase Color(Light target, Color endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase Color(Light target, Color endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "Color", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "Color", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Color startValue = target.color;
                 return delegate(float t)
@@ -214,9 +214,9 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase ShaderColor(Material target, string propertyName, Color endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase ShaderColor(Material target, string propertyName, Color endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "ShaderColor " + propertyName, duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "ShaderColor " + propertyName, duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 Color startValue = target.GetColor(propertyName);
                 return delegate(float t)
@@ -226,9 +226,9 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase ShaderFloat(Material target, string propertyName, float endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase ShaderFloat(Material target, string propertyName, float endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "ShaderFloat " + propertyName, duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "ShaderFloat " + propertyName, duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 float startValue = target.GetFloat(propertyName);
                 return delegate(float t)
@@ -242,9 +242,9 @@ namespace Pixelplacement
         /// Tweens a colour in the property block and sets the block on every renderer. The start
         /// value is the block's colour as the first renderer holds it.
         /// </summary>
-        public static TweenBase ShaderColorPropertyBlock(List<Renderer> renderers, MaterialPropertyBlock propertyBlock, string propertyName, Color endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase ShaderColorPropertyBlock(List<Renderer> renderers, MaterialPropertyBlock propertyBlock, string propertyName, Color endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(null, RuntimeHelpers.GetHashCode(renderers), "ShaderColorPropertyBlock " + propertyName, duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(null, RuntimeHelpers.GetHashCode(renderers), "ShaderColorPropertyBlock " + propertyName, duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 if (renderers.Count > 0)
                 {
@@ -265,9 +265,9 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase LightRange(Light target, float endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase LightRange(Light target, float endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "LightRange", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "LightRange", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 float startValue = target.range;
                 return delegate(float t)
@@ -277,9 +277,9 @@ namespace Pixelplacement
             });
         }
 
-        public static TweenBase LightIntensity(Light target, float endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool useUnscaledTime = false)
+        public static TweenBase LightIntensity(Light target, float endValue, float duration, float delay, AnimationCurve easeCurve = null, LoopType loop = LoopType.None, Action startCallback = null, Action completeCallback = null, bool obeyTimescale = true)
         {
-            return Run(target, "LightIntensity", duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, delegate
+            return Run(target, "LightIntensity", duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, delegate
             {
                 float startValue = target.intensity;
                 return delegate(float t)
@@ -304,14 +304,14 @@ namespace Pixelplacement
             });
         }
 
-        private static TweenBase Run(UnityEngine.Object target, string kind, float duration, float delay, AnimationCurve easeCurve, LoopType loop, Action startCallback, Action completeCallback, bool useUnscaledTime, Func<Action<float>> begin)
+        private static TweenBase Run(UnityEngine.Object target, string kind, float duration, float delay, AnimationCurve easeCurve, LoopType loop, Action startCallback, Action completeCallback, bool obeyTimescale, Func<Action<float>> begin)
         {
-            return Run(target, target.GetInstanceID(), kind, duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, begin);
+            return Run(target, target.GetInstanceID(), kind, duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, begin);
         }
 
-        private static TweenBase Run(UnityEngine.Object target, int targetInstanceID, string kind, float duration, float delay, AnimationCurve easeCurve, LoopType loop, Action startCallback, Action completeCallback, bool useUnscaledTime, Func<Action<float>> begin)
+        private static TweenBase Run(UnityEngine.Object target, int targetInstanceID, string kind, float duration, float delay, AnimationCurve easeCurve, LoopType loop, Action startCallback, Action completeCallback, bool obeyTimescale, Func<Action<float>> begin)
         {
-            return TweenEngine.Run(new TweenBase(target, targetInstanceID, kind, duration, delay, easeCurve, loop, startCallback, completeCallback, useUnscaledTime, begin));
+            return TweenEngine.Run(new TweenBase(target, targetInstanceID, kind, duration, delay, easeCurve, loop, startCallback, completeCallback, obeyTimescale, begin));
         }
 
         private static float NextShake()

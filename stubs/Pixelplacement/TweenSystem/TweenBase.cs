@@ -24,7 +24,7 @@ namespace Pixelplacement.TweenSystem
 
         private readonly Action completeCallback;
 
-        private readonly bool useUnscaledTime;
+        private readonly bool obeyTimescale;
 
         // Reads the start value when the delay is over and returns the setter for an eased
         // percentage (0 is the start value, 1 the end value).
@@ -34,7 +34,7 @@ namespace Pixelplacement.TweenSystem
 
         private Action<float> apply;
 
-        internal TweenBase(UnityEngine.Object target, int targetInstanceID, string kind, float duration, float delay, AnimationCurve easeCurve, Tween.LoopType loop, Action startCallback, Action completeCallback, bool useUnscaledTime, Func<Action<float>> begin)
+        internal TweenBase(UnityEngine.Object target, int targetInstanceID, string kind, float duration, float delay, AnimationCurve easeCurve, Tween.LoopType loop, Action startCallback, Action completeCallback, bool obeyTimescale, Func<Action<float>> begin)
         {
             this.target = target;
             hasTarget = !ReferenceEquals(target, null);
@@ -46,7 +46,7 @@ namespace Pixelplacement.TweenSystem
             this.loop = loop;
             this.startCallback = startCallback;
             this.completeCallback = completeCallback;
-            this.useUnscaledTime = useUnscaledTime;
+            this.obeyTimescale = obeyTimescale;
             this.begin = begin;
             startTime = Now;
         }
@@ -61,7 +61,7 @@ namespace Pixelplacement.TweenSystem
 
         internal bool Finished { get; private set; }
 
-        private float Now => useUnscaledTime ? Time.unscaledTime : Time.time;
+        private float Now => obeyTimescale ? Time.time : Time.unscaledTime;
 
         /// <summary>
         /// Ends the tween where it is, without its complete callback.
