@@ -7,18 +7,6 @@ namespace Tests.Battle
 {
     public class TotemOpponentTests : EngineTest
     {
-        private static GameObject Piece(string name)
-        {
-            GameObject piece = new GameObject(name);
-            GameObject icon = new GameObject("Icon");
-            icon.transform.SetParent(piece.transform);
-            icon.AddComponent<MeshRenderer>();
-            icon.AddComponent<BoxCollider>();
-            icon.AddComponent<AbilityIconInteractable>();
-            Set(piece.AddComponent<CompositeTotemPiece>(), "emissiveRenderer", icon.GetComponent<MeshRenderer>());
-            return piece;
-        }
-
         [Fact]
         public void TotemInscribesItsSigilOnQueuedCardsOfItsTribeAndTurnsTheTableRed()
         {
@@ -38,8 +26,8 @@ namespace Tests.Battle
                 effect.SetActive(false);
                 Set(opponentTotem, "effects", new List<GameObject> { effect });
                 Resources.Register("Prefabs/Items/CompositeTotem_Opponent", totem);
-                Resources.Register("Prefabs/Items/TotemPieces/TotemTop_" + Tribe.Canine, EngineHost.MakePrefab(Piece("TotemTop")));
-                Resources.Register("Prefabs/Items/TotemPieces/TotemBottom_CardGainAbility", EngineHost.MakePrefab(Piece("TotemBottom")));
+                Resources.Register("Prefabs/Items/TotemPieces/TotemTop_" + Tribe.Canine, EngineHost.MakePrefab(Tests.Sigils.TotemTests.Piece("TotemTop")));
+                Resources.Register("Prefabs/Items/TotemPieces/TotemBottom_CardGainAbility", EngineHost.MakePrefab(Tests.Sigils.TotemTests.Piece("TotemBottom")));
                 Set(Object.FindObjectOfType<TableVisualEffectsManager>(), "dustParticles", new GameObject("Dust").AddComponent<ParticleSystem>());
                 CabinManager cabin = new GameObject("Cabin").AddComponent<CabinManager>();
                 hanging = new GameObject("HangingLight").AddComponent<Light>();

@@ -13,19 +13,6 @@ namespace Tests.Bosses
     /// </summary>
     public class PixelSequencerTests : EngineTest
     {
-        private static void RegisterPrefab<T>(string path) where T : Component
-        {
-            GameObject prefab = null;
-            EngineHost.Build(() =>
-            {
-                prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-                prefab.AddComponent<Animator>();
-                SceneWiring.Wire(prefab.AddComponent<T>());
-                EngineHost.MakePrefab(prefab);
-            });
-            Resources.Register(path, prefab);
-        }
-
         private static PixelBattle Begin(string sequencer, string deckCard = "Angler_Fish_Good", Opponent.Type type = Opponent.Type.Default)
         {
             PixelBattleScene scene = PixelBattleScene.Register();
@@ -101,7 +88,7 @@ namespace Tests.Bosses
         [Fact]
         public void GrimoraStartsWithABonehoundAddsBansheeAndSarcophagusAndRaisesHerDeadTwoTurnsLater()
         {
-            RegisterPrefab<QuillUIAnimation>("Prefabs/GBCUI/OpponentSpecific/QuillUIAnim");
+            PixelBossTests.RegisterPrefab<QuillUIAnimation>("Prefabs/GBCUI/OpponentSpecific/QuillUIAnim");
             PixelBattle battle = Begin("GrimoraBattleSequencer");
             battle.RunUntil(() => battle.Scene.Bell.Pressable);
             Assert.Equal("-,Bonehound,-,-", Names(battle.Scene.OpponentSlots));
@@ -127,7 +114,7 @@ namespace Tests.Bosses
         [Fact]
         public void MagnificusBleachesDrawnCardsPaintsOneSigilOnEachAndSetsATripleMox()
         {
-            RegisterPrefab<BrushUIAnimation>("Prefabs/GBCUI/OpponentSpecific/BrushUIAnim");
+            PixelBossTests.RegisterPrefab<BrushUIAnimation>("Prefabs/GBCUI/OpponentSpecific/BrushUIAnim");
             List<string> paints = new List<string> { "GemsDraw", "DropRubyOnDeath", "DrawRabbits", "Sharp", "BuffGems" };
             foreach (string ability in paints)
             {
@@ -161,7 +148,7 @@ namespace Tests.Bosses
         [Fact]
         public void FromTheSecondTurnTheConveyorMovesEveryCardOneSlotAroundTheBoard()
         {
-            RegisterPrefab<SpriteRenderer>("Prefabs/GBCUI/OpponentSpecific/ScannerUIAnim");
+            PixelBossTests.RegisterPrefab<SpriteRenderer>("Prefabs/GBCUI/OpponentSpecific/ScannerUIAnim");
             PixelBattle battle = Begin("P03BattleSequencer");
             SceneWiring.Wire(new GameObject("ConveyorAnim").AddComponent<P03BossConveyorAnim>());
             battle.RunUntil(() => battle.Scene.Bell.Pressable);
@@ -182,7 +169,7 @@ namespace Tests.Bosses
         [Fact]
         public void ThreePlayerCardsDyingInCombatGiveLeshysDeathcardItsCostStatsAndSigils()
         {
-            RegisterPrefab<SpriteRenderer>("Prefabs/GBCUI/OpponentSpecific/CameraUIAnimation");
+            PixelBossTests.RegisterPrefab<SpriteRenderer>("Prefabs/GBCUI/OpponentSpecific/CameraUIAnimation");
             GameObject overlay = new GameObject("PixelDeathcardOverlay");
             new GameObject("Portrait").AddComponent<SpriteRenderer>().transform.SetParent(overlay.transform);
             Resources.Register("Prefabs/GBCCardBattle/PixelDeathcardOverlay", overlay);

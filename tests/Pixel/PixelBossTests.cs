@@ -12,7 +12,7 @@ namespace Tests.Pixel
     /// </summary>
     public class PixelBossTests : EngineTest
     {
-        private static void RegisterPrefab<T>(string path) where T : Component
+        internal static void RegisterPrefab<T>(string path) where T : Component
         {
             GameObject prefab = null;
             EngineHost.Build(() =>

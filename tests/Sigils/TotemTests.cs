@@ -48,7 +48,7 @@ namespace Tests.Sigils
             });
         }
 
-        private static GameObject Piece(string name)
+        internal static GameObject Piece(string name)
         {
             GameObject piece = new GameObject(name);
             GameObject icon = new GameObject("Icon");
