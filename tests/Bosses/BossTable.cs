@@ -159,15 +159,9 @@ namespace Tests.Bosses
         {
             GameObject skull = Obj("BossSkull");
             BossSkull bossSkull = skull.AddComponent<BossSkull>();
-            List<Animator> flames = new List<Animator>();
-            List<GameObject> smoke = new List<GameObject>();
-            for (int i = 0; i < 3; i++)
-            {
-                flames.Add(Child<Animator>("Flame" + i, skull.transform));
-                GameObject s = Obj("Smoke" + i, skull.transform);
-                s.SetActive(false);
-                smoke.Add(s);
-            }
+            List<Animator> flames;
+            List<GameObject> smoke;
+            AddCandleFlames(skull.transform, out flames, out smoke);
             BattleScene.SetField(bossSkull, "anim", skull.AddComponent<Animator>());
             BattleScene.SetField(bossSkull, "candleFlames", flames);
             BattleScene.SetField(bossSkull, "candleSmoke", smoke);
@@ -281,19 +275,29 @@ namespace Tests.Bosses
             return arm;
         }
 
+        /// <summary>
+        /// Three candle flames, each with its hidden smoke, as the boss skull and the candle holder hold them.
+        /// </summary>
+        private static void AddCandleFlames(Transform parent, out List<Animator> flames, out List<GameObject> smoke)
+        {
+            flames = new List<Animator>();
+            smoke = new List<GameObject>();
+            for (int i = 0; i < 3; i++)
+            {
+                flames.Add(Child<Animator>("Flame" + i, parent));
+                GameObject s = Obj("Smoke" + i, parent);
+                s.SetActive(false);
+                smoke.Add(s);
+            }
+        }
+
         private void BuildCandles()
         {
             GameObject holder = Obj("CandleHolder");
             Candles = holder.AddComponent<CandleHolder>();
-            List<Animator> flames = new List<Animator>();
-            List<GameObject> smoke = new List<GameObject>();
-            for (int i = 0; i < 3; i++)
-            {
-                flames.Add(Child<Animator>("Flame" + i, holder.transform));
-                GameObject s = Obj("Smoke" + i, holder.transform);
-                s.SetActive(false);
-                smoke.Add(s);
-            }
+            List<Animator> flames;
+            List<GameObject> smoke;
+            AddCandleFlames(holder.transform, out flames, out smoke);
             BattleScene.SetField(Candles, "anim", holder.AddComponent<Animator>());
             BattleScene.SetField(Candles, "flames", flames);
             BattleScene.SetField(Candles, "smoke", smoke);
