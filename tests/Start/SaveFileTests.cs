@@ -14,10 +14,12 @@ namespace Tests.Start
             SetStatic(typeof(SaveManager), "saveFile", null);
         }
 
-        [Fact]
-        public void AnEmptiedSaveFileShowsTheCorruptedSaveMessageOnlyOnce()
+        [Theory]
+        [InlineData("")]
+        [InlineData("not a save file")]
+        public void ADamagedSaveFileShowsTheCorruptedSaveMessageOnlyOnce(string contents)
         {
-            File.WriteAllText(SaveManager.SaveFilePath, "");
+            File.WriteAllText(SaveManager.SaveFilePath, contents);
             ForgetLoadedSave();
 
             Assert.Null(SaveManager.SaveFile);

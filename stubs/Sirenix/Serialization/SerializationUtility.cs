@@ -29,9 +29,18 @@ namespace Sirenix.Serialization
             return Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(value, settings));
         }
 
+        // Data that doesn't parse is logged and gives back the type's default.
         public static T DeserializeValue<T>(byte[] bytes, DataFormat format)
         {
-            return JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(bytes), settings);
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(bytes), settings);
+            }
+            catch (JsonException exception)
+            {
+                Debug.LogError(exception.Message);
+                return default(T);
+            }
         }
 
         // The engine's field rules (Resources.FieldResolver).
