@@ -48,5 +48,34 @@ namespace Tests.Bosses
             Assert.Null(Object.FindObjectOfType<BossSkull>());
             AssertNoEngineErrors();
         }
+
+        [Fact]
+        public void TheAnglerFoughtFromItsMapNodeGoesThroughItsSecondPhaseToARecordedWin()
+        {
+            BossTable.LearnAllMechanics();
+            BattleScene.SetDeck("Squirrel", "Squirrel", "Squirrel", "Squirrel", "Squirrel");
+            BossTable table = BossTable.Build();
+            BattleScene scene = table.Scene;
+            RunState.Run.NextRegion();
+            BossBattleNodeData node = (BossBattleNodeData)RunState.Run.map.EndNode;
+            Assert.Equal(Opponent.Type.AnglerBoss, node.bossType);
+            scene.StartBattle(node, false);
+            BossTable.Until(() => scene.PlayerCanAct);
+
+            scene.PutCard("Grizzly", scene.PlayerSlots[0]);
+            scene.RingBell();
+            BossTable.Until(() => scene.Turns.Opponent.NumLives == 1 && scene.Turns.IsPlayerDrawPhase);
+            scene.DrawFrom(scene.Pile);
+            BossTable.Until(() => scene.PlayerCanAct);
+
+            scene.PutCard("Grizzly", scene.PlayerSlots[1]);
+            scene.PutCard("Grizzly", scene.PlayerSlots[2]);
+            scene.PutCard("Grizzly", scene.PlayerSlots[3]);
+            table.PassTurnsUntil(() => scene.Turns.GameEnded);
+
+            Assert.True(scene.Turns.PlayerWon);
+            Assert.True(StoryEventsData.EventCompleted(StoryEvent.AnglerDefeated));
+            AssertNoEngineErrors();
+        }
     }
 }
