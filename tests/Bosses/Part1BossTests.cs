@@ -7,12 +7,12 @@ namespace Tests.Bosses
 {
     public class Part1BossTests : EngineTest
     {
-        private BossTable StartProspector()
+        private BossTable StartBoss(System.Func<CardBattleNodeData> node)
         {
             BossTable.LearnAllMechanics();
             BattleScene.SetDeck("Squirrel", "Squirrel", "Squirrel", "Squirrel", "Squirrel");
             BossTable table = BossTable.Build();
-            table.Scene.StartBattle(BossTable.BossNode(Opponent.Type.ProspectorBoss), false);
+            table.Scene.StartBattle(node(), false);
             BossTable.Until(() => table.Scene.PlayerCanAct);
             return table;
         }
@@ -20,7 +20,7 @@ namespace Tests.Bosses
         [Fact]
         public void ProspectorSnuffsACandleLosesALifeToPhaseTwoAndRefillsLivesWhenBeaten()
         {
-            BossTable table = StartProspector();
+            BossTable table = StartBoss(() => BossTable.BossNode(Opponent.Type.ProspectorBoss));
             BattleScene scene = table.Scene;
 
             Assert.Equal(1, RunState.Run.playerLives);
@@ -52,15 +52,14 @@ namespace Tests.Bosses
         [Fact]
         public void TheAnglerFoughtFromItsMapNodeGoesThroughItsSecondPhaseToARecordedWin()
         {
-            BossTable.LearnAllMechanics();
-            BattleScene.SetDeck("Squirrel", "Squirrel", "Squirrel", "Squirrel", "Squirrel");
-            BossTable table = BossTable.Build();
+            BossTable table = StartBoss(() =>
+            {
+                RunState.Run.NextRegion();
+                BossBattleNodeData node = (BossBattleNodeData)RunState.Run.map.EndNode;
+                Assert.Equal(Opponent.Type.AnglerBoss, node.bossType);
+                return node;
+            });
             BattleScene scene = table.Scene;
-            RunState.Run.NextRegion();
-            BossBattleNodeData node = (BossBattleNodeData)RunState.Run.map.EndNode;
-            Assert.Equal(Opponent.Type.AnglerBoss, node.bossType);
-            scene.StartBattle(node, false);
-            BossTable.Until(() => scene.PlayerCanAct);
 
             scene.PutCard("Grizzly", scene.PlayerSlots[0]);
             scene.RingBell();
