@@ -53,6 +53,8 @@ namespace DiskCardGame
                 // Attack is read once, so buff changes during this card's strikes don't alter its
                 // damage.
                 int attack = attackingSlot.card.GetAttack(board);
+                if (attack <= 0)
+                    continue;
 
                 // Get targets for the card
                 List<BoardState.SlotState> targets = GetTargets(board, attackingSlot);

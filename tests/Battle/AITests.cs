@@ -61,6 +61,18 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void ASimulatedCardWithNoAttackDoesNotAttack()
+        {
+            BoardState board = BoardState.GenerateEmptyBoardState();
+            Place(board, true, 1, Card("Squirrel"));
+            BoardState.CardState defender = Place(board, false, 1, Card("Stoat", Ability.DeathShield));
+
+            BoardStateSimulator.SimulateCombatPhase(board, true);
+
+            Assert.False(defender.status.lostShield);
+        }
+
+        [Fact]
         public void SharpHitsBackAndAnExplosionDealsTenToNeighboursAndTheOpposingCard()
         {
             BoardState board = BoardState.GenerateEmptyBoardState();
