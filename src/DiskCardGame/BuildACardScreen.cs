@@ -203,7 +203,7 @@ namespace DiskCardGame
 				// arrow also needs a non-negative budget.
 				leftArrow.gameObject.SetActive(stage > BuildACardScreen.Stage.Empty && stage > BuildACardScreen.Stage.Cost);
 				rightArrow.gameObject.SetActive(stage > BuildACardScreen.Stage.Empty && stage < BuildACardScreen.Stage.Confirm);
-				confirmButton.gameObject.SetActive(true);
+				confirmButton.gameObject.SetActive(stage == BuildACardScreen.Stage.Confirm);
 				if (stage == BuildACardScreen.Stage.Abilities)
 				{
 					rightArrow.gameObject.SetActive(StatPointsValid());

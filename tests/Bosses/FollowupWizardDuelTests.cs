@@ -200,7 +200,9 @@ namespace Tests.Bosses
             BattleScene.SetField(screen, "anim", screenObj.AddComponent<Animator>());
             foreach (string arrow in new[] { "leftArrow", "rightArrow" })
             {
-                HighlightedInteractable arrowButton = Obj(arrow, screenObj).AddComponent<HighlightedInteractable>();
+                GameObject arrowObj = Obj(arrow, screenObj);
+                arrowObj.AddComponent<BoxCollider>();
+                HighlightedInteractable arrowButton = arrowObj.AddComponent<HighlightedInteractable>();
                 BattleScene.SetField(arrowButton, "highlightRenderers", new List<Renderer>());
                 BattleScene.SetField(screen, arrow, arrowButton);
             }
@@ -270,8 +272,16 @@ namespace Tests.Bosses
 
             new BossTable { Scene = scene }.DamageOpponent();
             BuildACardScreen screen = null;
-            BossTable.Until(() => (screen = Object.FindObjectOfType<BuildACardScreen>()) != null && Get<GenericMainInputInteractable>(screen, "confirmButton").gameObject.activeInHierarchy);
-            scene.Click(Get<GenericMainInputInteractable>(screen, "confirmButton"));
+            BossTable.Until(() => (screen = Object.FindObjectOfType<BuildACardScreen>()) != null && Get<HighlightedInteractable>(screen, "rightArrow").gameObject.activeInHierarchy);
+            HighlightedInteractable right = Get<HighlightedInteractable>(screen, "rightArrow");
+            for (int stage = 1; stage < 6; stage++)
+            {
+                BossTable.Until(() => right.gameObject.activeInHierarchy);
+                scene.Click(right);
+            }
+            GenericMainInputInteractable confirm = Get<GenericMainInputInteractable>(screen, "confirmButton");
+            BossTable.Until(() => confirm.gameObject.activeInHierarchy);
+            scene.Click(confirm);
             TelegrapherBossOpponent boss = (TelegrapherBossOpponent)scene.Turns.Opponent;
             BossTable.Until(() => !string.IsNullOrEmpty(Get<string>(boss, "sentCardId")));
             string sent = Get<string>(boss, "sentCardId");

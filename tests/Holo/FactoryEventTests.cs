@@ -343,6 +343,7 @@ namespace Tests.Holo
             AdvanceDialogue();
             HighlightedInteractable right = Get<HighlightedInteractable>(screen, "rightArrow");
             Assert.True(EngineHost.RunUntil(() => right.gameObject.activeSelf, 1200));
+            Assert.False(Get<GenericMainInputInteractable>(screen, "confirmButton").gameObject.activeSelf);
             TMPro.TextMeshPro sp = Get<TMPro.TextMeshPro>(screen, "statPointsText");
             Assert.Equal("3 SP", sp.text);
 
