@@ -31,13 +31,13 @@ namespace DiskCardGame
 
         public override bool RespondsToUpkeep(bool playerUpkeep)
         {
-            return playerUpkeep && rules.Exists(x => x.trigger == Trigger.Upkeep);
+            return playerUpkeep;
         }
 
         public override IEnumerator OnUpkeep(bool playerUpkeep)
         {
-            // The counter resets only here, and this only runs when some rule uses Upkeep.
-            // Otherwise it resets only when a loop is broken.
+            // The counter resets here at every player upkeep.
+            // It also resets when a loop is broken.
             triggersThisTurn = 0;
             yield return this.ExecuteRulesWithTrigger(Trigger.Upkeep);
         }
