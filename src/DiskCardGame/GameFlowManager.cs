@@ -130,6 +130,7 @@ namespace DiskCardGame
 			}
 			if (RunState.CurrentMapRegion.fogEnabled)
 			{
+				Singleton<TableVisualEffectsManager>.Instance.SetFogPlaneShown(true);
 				Singleton<CameraEffects>.Instance.TweenFogAlpha(RunState.CurrentMapRegion.fogAlpha, 1f);
 			}
 		}
