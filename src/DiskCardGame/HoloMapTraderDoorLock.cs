@@ -31,6 +31,10 @@ namespace DiskCardGame
 
 			CustomCoroutine.WaitThenExecute(1f, () =>
 			{
+				if (this == null)
+				{
+					return;
+				}
 				AudioController.Instance.PlaySound3D("factory_drawbridge", MixerGroup.TableObjectsSFX, this.transform.position + Vector3.left * 2f);
 
 				// The delayed callback may run after this object has been destroyed.
