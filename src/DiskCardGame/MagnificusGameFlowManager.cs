@@ -207,7 +207,7 @@ namespace DiskCardGame
 			yield return new WaitForSeconds(0.1f);
 			// combat bell easing to position
 			combatBell.gameObject.SetActive(true);
-			combatBell.SetBesideBoard(false, true);
+			combatBell.SetBesideBoard(true, false);
 
 			// start battle
 			var encounterData = new EncounterData();
