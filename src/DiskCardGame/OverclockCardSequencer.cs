@@ -119,6 +119,7 @@ namespace DiskCardGame
 			this.gamepadGrid.enabled = true;
 			this.selectionSlot.SetShown(true, false);
 			this.selectionSlot.ShowState(HighlightedInteractable.State.Interactable, false, 0.15f);
+			this.selectionSlot.SetEnabled(true);
 			Singleton<ViewManager>.Instance.SwitchToView(View.CardMergeSlots, false, true);
 			// The card is null when the picker closes without a choice; the slot is then left
 			// interactable for another try.

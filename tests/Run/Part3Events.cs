@@ -228,11 +228,22 @@ namespace Tests.Run
 
     public class OverclockTests : Part3Events
     {
-        [Fact]
-        public void TheOverclockedCardGainsOneAttackAndPermaDeathInTheSavedDeck()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheOverclockedCardGainsOneAttackAndPermaDeathInTheSavedDeck(bool pickerClosedEmptyFirst)
         {
             StartEvent(HoloMapNode.NodeDataType.OverclockCard);
             Assert.True(EngineHost.RunUntil(() => Slot.CursorSelectStarted != null, 1200));
+            if (pickerClosedEmptyFirst)
+            {
+                // Looking back at the slots closes the picker with no card chosen.
+                ProgressionData.SetMechanicLearned(MechanicsConcept.CardMerging);
+                Click(Slot);
+                Assert.True(EngineHost.RunUntil(() => CardArray.GetComponentsInChildren<SelectableCard>().Length > 0, 1200));
+                ViewManager.Instance.SwitchToView(View.CardMergeSlots);
+                Assert.True(EngineHost.RunUntil(() => CardArray.GetComponentsInChildren<SelectableCard>().Length == 0, 1200));
+            }
             Click(Slot);
             Pick("Sniper");
             Assert.True(EngineHost.RunUntil(() => P03.CurrentFace == P03AnimationController.Face.OverclockIcon, 1200));
