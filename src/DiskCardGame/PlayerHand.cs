@@ -212,7 +212,7 @@ public class PlayerHand : Singleton<PlayerHand>
 
 	protected virtual IEnumerator CleanUpCard(PlayableCard card)
 	{
-		Object.Destroy(card);
+		Object.Destroy(card.gameObject);
 		yield break;
 	}
 
