@@ -283,7 +283,7 @@ namespace DiskCardGame
                 continuePressed = false;
                 while (!continuePressed)
                 {
-                    yield return new WaitForFixedUpdate();
+                    yield return null;
                 }
 
                 Clear();
