@@ -272,6 +272,8 @@ namespace GBC
 
             // Row 0 holds the slots and row 1 holds only unslotted cards, so the grid needs at
             // least two rows.
+            grid.Rows[0].interactables.Clear();
+            grid.Rows[1].interactables.Clear();
             slots.ForEach(x => grid.Rows[0].interactables.Add(x));
             foreach (var card in cards)
             {
