@@ -62,7 +62,7 @@ public class EpitaphPiece : SlottableUIElement
             // instead.
             if (text2.Length > 19)
             {
-                text2 = data.descriptionLine2Short;
+                text2 = Localization.Translate(data.descriptionLine2Short);
             }
             text = text + "\n" + text2;
         }
