@@ -246,6 +246,9 @@ namespace GBC
                 case 2:
                     text = "ALL OF IT";
                     break;
+                case 3:
+                    text = "ARE YOU SURE";
+                    break;
             }
             this.resetSaveText.SetText(Localization.Translate(text), false);
         }

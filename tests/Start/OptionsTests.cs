@@ -142,7 +142,7 @@ namespace Tests.Start
             {
                 StartScene.Click(scene.ResetSaveButton);
             }
-            Assert.Equal("RESET SAVE DATA", scene.ResetSaveText.Text);
+            Assert.Equal("ARE YOU SURE", scene.ResetSaveText.Text);
             EngineHost.RunSeconds(0.5f);
             Assert.Equal("Part3_Cabin", SaveManager.SaveFile.currentScene);
             Assert.Same(scene, StartScene.Current);
