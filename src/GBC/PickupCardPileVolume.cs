@@ -113,6 +113,8 @@ namespace GBC
             {
                 StoryEventsData.SetEventCompleted(onPickupStoryEvent);
             }
+
+            Singleton<PlayerMovementController>.Instance.SetEnabled(true);
         }
 
         private void FillUpStockCards()

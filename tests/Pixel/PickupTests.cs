@@ -125,6 +125,7 @@ namespace Tests.Pixel
                 Assert.Contains("The cards were added to your collection.", scene.Messages);
             }
             Assert.Equal(choice != 0, pile.GetComponent<Collider2D>().enabled);
+            Assert.True(scene.Player.enabled);
             AssertNoEngineErrors();
         }
     }
