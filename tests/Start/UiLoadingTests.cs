@@ -111,7 +111,7 @@ namespace Tests.Start
 
             // The game's own folder is the other entry of the root listing.
             Type("ls");
-            Type("rm " + FollowupTerminalCreditsTests.Output(terminal)[1] + "_Data");
+            Type("rm " + TerminalCreditsTests.Output(terminal)[1] + "_Data");
 
             Assert.True(EngineHost.QuitRequested);
             AssertNoEngineErrors();

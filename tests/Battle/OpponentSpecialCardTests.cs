@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Battle
 {
-    public class FollowupBattleTests : EngineTest
+    public class OpponentSpecialCardTests : EngineTest
     {
         [Fact]
         public void AgainstLeshysLastLifeEmptyPilesGiveTheMoonOneMoreAttackInsteadOfStarvation()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Battle
 {
-    public class FollowupCardPoolTests : EngineTest
+    public class CardPoolTests : EngineTest
     {
         [Theory]
         [InlineData(true, false, false)]

@@ -7,7 +7,7 @@ using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Pixel
 {
-    public class FollowupPoweredElevatorTests : EngineTest
+    public class PoweredElevatorTests : EngineTest
     {
         /// <summary>
         /// A tech temple room with a conduit panel and the elevator it powers; the elevator's hole

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Run
 {
-    public class FollowupHammerTests : EngineTest
+    public class HammerTests : EngineTest
     {
         /// <summary>
         /// The Part 3 table's hammer slot, holding the hammer's data, the hammer item prefab, its

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Battle
 {
-    public class FollowupAIVariantTests : EngineTest
+    public class AIVariantTests : EngineTest
     {
         /// <summary>
         /// The opponent spawned for an encounter looks its AI up by the encounter's aiId, and that

@@ -10,7 +10,7 @@ using static Tests.Pixel.SceneWiring;
 
 namespace Tests.Bosses
 {
-    public class FollowupMagnificusManagersTests : EngineTest
+    public class MagnificusManagersTests : EngineTest
     {
         private static readonly string[] Phase1 = { "JuniorSage", "JuniorSage", "JuniorSage", "JuniorSage", "MoxEmerald", "MoxEmerald", "MoxEmerald", "MoxEmerald", "MoxEmerald", "MoxRuby", "MoxRuby", "MoxRuby", "MoxRuby", "MoxRuby", "OrangeMage", "OrangeMage", "PracticeMage", "RubyGolem", "RubyGolem" };
 

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Bosses
 {
-    public class FollowupWizardDuelTests : EngineTest
+    public class WizardDuelTests : EngineTest
     {
         /// <summary>
         /// The duel table of the wizard's scene: the life manager with its two stone counters
@@ -84,7 +84,7 @@ namespace Tests.Bosses
 
 namespace Tests.Bosses
 {
-    public class FollowupWizardPortraitTests : EngineTest
+    public class WizardPortraitTests : EngineTest
     {
         /// <summary>
         /// A portrait slot beside each card slot, its manager, the wizard card prefab (its
@@ -170,7 +170,7 @@ namespace Tests.Bosses
 
 namespace Tests.Bosses
 {
-    public class FollowupTelegrapherTests : EngineTest
+    public class TelegrapherSendCardTests : EngineTest
     {
         private static GameObject Obj(string name, GameObject parent)
         {

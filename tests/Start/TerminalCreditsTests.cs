@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Start
 {
-    public class FollowupTerminalCreditsTests : EngineTest
+    public class TerminalCreditsTests : EngineTest
     {
         internal static List<string> Output(CommandLineInterface terminal)
         {

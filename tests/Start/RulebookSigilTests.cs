@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Start
 {
-    public class FollowupRulebookSigilTests : EngineTest
+    public class RulebookSigilTests : EngineTest
     {
         /// <summary>
         /// The paper card prefab gets the sigil icons that lie over its face (one group for one

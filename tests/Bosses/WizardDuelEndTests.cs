@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Bosses
 {
-    public class FollowupWizardDuelEndTests : EngineTest
+    public class WizardDuelEndTests : EngineTest
     {
         /// <summary>
         /// A wolf of the given power in a lane the wizard leaves open, then the bell.
@@ -25,7 +25,7 @@ namespace Tests.Bosses
             MagnificusGameFlowManager flow = null;
             BattleScene scene = Cabin.BuildOnTable("finale_magnificus", c =>
             {
-                flow = FollowupMagnificusManagersTests.DuelScene(c.Battle);
+                flow = MagnificusManagersTests.DuelScene(c.Battle);
                 Set(c.Battle.Piles, "pilesView", View.WizardBattlePiles);
                 // The battle's managers sit under the scene's card battle parent.
                 c.Battle.Turns.transform.parent = Get<GameObject>(flow, "cardbattleParent").transform;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Sigils
 {
-    public class FollowupActivationTests : EngineTest
+    public class ActivationTests : EngineTest
     {
         /// <summary>
         /// The disk card gets the sigil icons that lie over its face: one group for one sigil.

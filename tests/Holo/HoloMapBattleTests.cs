@@ -12,7 +12,7 @@ namespace Tests.Holo
     /// camera, cursor, text box, UI, items manager and P03, so the table's own copies of these are
     /// dropped and P03's face screen gets the table's screen buttons.
     /// </summary>
-    public class FollowupPart3Battle : HoloTest
+    public class HoloMapBattleTests : HoloTest
     {
         private BattleScene table;
 
