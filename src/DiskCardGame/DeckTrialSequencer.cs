@@ -117,10 +117,10 @@ namespace DiskCardGame
 			while (numIter < this.NumIterations)
 			{
 				SelectableCard selectedTrialCard = null;
-				this.selectableCards = this.SpawnCards(3, this.trialCardsAnchor, Vector3.zero, 1.5f);
-				this.trialChoices = this.ChooseTrials(3, randomSeed);
+				this.selectableCards = this.SpawnCards(NUM_TRIAL_CHOICES, this.trialCardsAnchor, Vector3.zero, 1.5f);
+				this.trialChoices = this.ChooseTrials(NUM_TRIAL_CHOICES, randomSeed);
 				randomSeed += 1000;
-				for (int i = 0; i < 3; i++)
+				for (int i = 0; i < NUM_TRIAL_CHOICES; i++)
 				{
 					this.PlaceSelectableCard(this.selectableCards[i], this.SPAWNED_CARD_OFFSET);
 					this.selectableCards[i].Initialize(this.trialChoices[i].cardTexture, delegate(SelectableCard c)
@@ -168,34 +168,34 @@ namespace DiskCardGame
 				Tween.Position(selectedTrialCard.transform, this.selectedTrialMarker.position, 0.3f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
 				yield return new WaitForSeconds(1f);
 				yield return TextDisplayer.Instance.ShowUntilInput(string.Format("\"[c:bSG]" + Localization.Translate("Let the Trial of {0} begin.") + "[c:]\"", trial.GetTypeStringLocalized()), -2.5f, 0.5f, Emotion.Neutral, TextDisplayer.LetterAnimation.Jitter, DialogueEvent.Speaker.Single, null, true);
-				bool flag = false;
+				bool trialPassed = false;
 				if (this.TrialIsAutoPassed(trial.type))
 				{
-					flag = true;
+					trialPassed = true;
 					yield return this.OnTrialAutoPassed(trial.type);
 				}
 				else
 				{
-					List<CardInfo> list = this.ChooseCardsFromDeck(trial.type, randomSeed);
-					List<SelectableCard> list2 = this.SpawnCards(list.Count, this.drawnCardsAnchor, Vector3.zero, 1.5f);
-					for (int j = 0; j < list2.Count; j++)
+					List<CardInfo> drawnCardInfos = this.ChooseCardsFromDeck(trial.type, randomSeed);
+					List<SelectableCard> drawnCards = this.SpawnCards(drawnCardInfos.Count, this.drawnCardsAnchor, Vector3.zero, 1.5f);
+					for (int j = 0; j < drawnCards.Count; j++)
 					{
 						this.deckPile.Draw();
 						yield return new WaitForSeconds(0.25f);
-						SelectableCard component = list2[j];
-						component.Initialize(list[j], null, null, false, null);
-						component.gameObject.SetActive(true);
-						component.SetEnabled(false);
-						component.SetInteractionEnabled(false);
+						SelectableCard drawnCard = drawnCards[j];
+						drawnCard.Initialize(drawnCardInfos[j], null, null, false, null);
+						drawnCard.gameObject.SetActive(true);
+						drawnCard.SetEnabled(false);
+						drawnCard.SetInteractionEnabled(false);
 						// Saves the resting spot, shifts the card 2 units back and lays it flat,
 						// then tweens it back so it slides in.
-						Vector3 position = component.transform.position;
-						Transform transform = component.transform;
-						transform.position += Vector3.back * 2f;
-						component.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
-						Tween.Position(component.transform, position, 0.2f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
+						Vector3 position = drawnCard.transform.position;
+						Transform drawnCardTransform = drawnCard.transform;
+						drawnCardTransform.position += Vector3.back * 2f;
+						drawnCard.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
+						Tween.Position(drawnCard.transform, position, 0.2f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
 						yield return new WaitForSeconds(0.35f);
-						SpecialCardBehaviour[] components = component.GetComponents<SpecialCardBehaviour>();
+						SpecialCardBehaviour[] components = drawnCard.GetComponents<SpecialCardBehaviour>();
 						for (int k = 0; k < components.Length; k++)
 						{
 							yield return components[k].OnSelectedForDeckTrial();
@@ -204,7 +204,7 @@ namespace DiskCardGame
 					}
 					// The commentary needs exactly three drawn cards. With a smaller deck it is
 					// skipped and the pass check runs straight away.
-					if (list2.Count == 3)
+					if (drawnCards.Count == NUM_DRAWN_CARDS)
 					{
 						if (trial.type != Trial.Type.Kin)
 						{
@@ -213,14 +213,14 @@ namespace DiskCardGame
 							if (trial.type != Trial.Type.The_Finned && trial.type != Trial.Type.Rarity && trial.type != Trial.Type.The_Swift && trial.type != Trial.Type.Skins && trial.type != Trial.Type.The_Winged && trial.type != Trial.Type.The_Ring)
 							{
 								string format = Localization.Translate("{0} from the {1}... {2} from the {3}... {4} from the {5}...");
-								object[] array = new object[6];
-								array[0] = this.GetValueOfCardForTrial(trial.type, list2[0].Info);
-								array[1] = list2[0].Info.DisplayedNameLocalized;
-								array[2] = this.GetValueOfCardForTrial(trial.type, list2[1].Info);
-								array[3] = list2[1].Info.DisplayedNameLocalized;
-								array[4] = this.GetValueOfCardForTrial(trial.type, list2[2].Info);
-								array[5] = list2[2].Info.DisplayedNameLocalized;
-								yield return TextDisplayer.Instance.ShowUntilInput(string.Format(format, array), -2.5f, 0.5f, Emotion.Neutral, TextDisplayer.LetterAnimation.Jitter, DialogueEvent.Speaker.Single, null, true);
+								object[] formatArgs = new object[6];
+								formatArgs[0] = this.GetValueOfCardForTrial(trial.type, drawnCards[0].Info);
+								formatArgs[1] = drawnCards[0].Info.DisplayedNameLocalized;
+								formatArgs[2] = this.GetValueOfCardForTrial(trial.type, drawnCards[1].Info);
+								formatArgs[3] = drawnCards[1].Info.DisplayedNameLocalized;
+								formatArgs[4] = this.GetValueOfCardForTrial(trial.type, drawnCards[2].Info);
+								formatArgs[5] = drawnCards[2].Info.DisplayedNameLocalized;
+								yield return TextDisplayer.Instance.ShowUntilInput(string.Format(format, formatArgs), -2.5f, 0.5f, Emotion.Neutral, TextDisplayer.LetterAnimation.Jitter, DialogueEvent.Speaker.Single, null, true);
 							}
 							else
 							{
@@ -266,7 +266,7 @@ namespace DiskCardGame
 									cardTypeStr = "card with the [c:bR]Airborne[c:] sigil";
 								}
 								// Names the first drawn card that scores above zero.
-								SelectableCard matchCard = list2.Find((SelectableCard x) => this.GetValueOfCardForTrial(trial.type, x.Info) > 0);
+								SelectableCard matchCard = drawnCards.Find((SelectableCard x) => this.GetValueOfCardForTrial(trial.type, x.Info) > 0);
 								if (matchCard != null)
 								{
 									if (trial.type == Trial.Type.The_Ring)
@@ -286,11 +286,11 @@ namespace DiskCardGame
 						}
 						else
 						{
-							yield return TextDisplayer.Instance.ShowUntilInput(string.Format(Localization.Translate("Hmm... {0}, {1}, and {2}..."), list2[0].Info.DisplayedNameLocalized, list2[1].Info.DisplayedNameLocalized, list2[2].Info.DisplayedNameLocalized), -2.5f, 0.5f, Emotion.Neutral, TextDisplayer.LetterAnimation.Jitter, DialogueEvent.Speaker.Single, null, true);
+							yield return TextDisplayer.Instance.ShowUntilInput(string.Format(Localization.Translate("Hmm... {0}, {1}, and {2}..."), drawnCards[0].Info.DisplayedNameLocalized, drawnCards[1].Info.DisplayedNameLocalized, drawnCards[2].Info.DisplayedNameLocalized), -2.5f, 0.5f, Emotion.Neutral, TextDisplayer.LetterAnimation.Jitter, DialogueEvent.Speaker.Single, null, true);
 						}
 					}
-					flag = this.TrialIsPassed(trial, list);
-					if (flag)
+					trialPassed = this.TrialIsPassed(trial, drawnCardInfos);
+					if (trialPassed)
 					{
 						yield return TextDisplayer.Instance.PlayDialogueEvent(this.TrialPassedDialogueId, TextDisplayer.MessageAdvanceMode.Input, TextDisplayer.EventIntersectMode.Wait, null, null);
 					}
@@ -300,15 +300,15 @@ namespace DiskCardGame
 					}
 					// Drawn cards were only taken from a copy of the deck, so here they just
 					// return to the pile on screen.
-					foreach (SelectableCard item in list2)
+					foreach (SelectableCard drawnCard in drawnCards)
 					{
-						this.deckPile.MoveCardToPile(item, true, 0f, 0.7f);
-						this.deckPile.AddToPile(item.transform);
+						this.deckPile.MoveCardToPile(drawnCard, true, 0f, 0.7f);
+						this.deckPile.AddToPile(drawnCard.transform);
 						yield return new WaitForSeconds(0.1f);
 					}
 				}
 				this.FlyOffCard(selectedTrialCard);
-				if (flag)
+				if (trialPassed)
 				{
 					SelectableCard selectedRewardCard = null;
 					if (this.IsTutorial)
@@ -317,15 +317,15 @@ namespace DiskCardGame
 					}
 					// Rewards depend only on this seed, so a given seed always yields the same
 					// three choices.
-					List<CardInfo> list4 = this.GenerateRewardChoices(randomSeed);
-					this.selectableCards = this.SpawnCards(3, this.trialCardsAnchor, Vector3.zero, 1.5f);
+					List<CardInfo> rewardChoices = this.GenerateRewardChoices(randomSeed);
+					this.selectableCards = this.SpawnCards(NUM_REWARD_CHOICES, this.trialCardsAnchor, Vector3.zero, 1.5f);
 					AudioController.Instance.PlaySound2D("trial_cave_intro#2", MixerGroup.TableObjectsSFX, 0.65f, 0f, null, null, null, null, false);
 					for (int i = 0; i < this.selectableCards.Count; i++)
 					{
 						this.PlaceSelectableCard(this.selectableCards[i], this.SPAWNED_CARD_OFFSET);
-						SelectableCard obj = this.selectableCards[i];
-						CardInfo cardInfo = list4[i];
-						obj.Initialize(cardInfo, delegate(SelectableCard c)
+						SelectableCard rewardChoice = this.selectableCards[i];
+						CardInfo cardInfo = rewardChoices[i];
+						rewardChoice.Initialize(cardInfo, delegate(SelectableCard c)
 						{
 							selectedRewardCard = c;
 						}, new Action<SelectableCard>(this.OnRewardCardFlipped), true, new Action<SelectableCard>(this.OnCardInspected));
@@ -338,9 +338,9 @@ namespace DiskCardGame
 					{
 						yield return TextDisplayer.Instance.PlayDialogueEvent(this.TrialRewardsDialogueId, TextDisplayer.MessageAdvanceMode.Input, TextDisplayer.EventIntersectMode.Wait, null, null);
 					}
-					foreach (SelectableCard selectableCard3 in this.selectableCards)
+					foreach (SelectableCard rewardChoice in this.selectableCards)
 					{
-						selectableCard3.SetEnabled(true);
+						rewardChoice.SetEnabled(true);
 					}
 					TableRuleBook.Instance.SetOnBoard(true);
 					if (!this.FixedView)
@@ -355,10 +355,10 @@ namespace DiskCardGame
 					}
 					RuleBookController.Instance.SetShown(false, true);
 					TableRuleBook.Instance.SetOnBoard(false);
-					foreach (SelectableCard selectableCard4 in this.selectableCards)
+					foreach (SelectableCard rewardChoice in this.selectableCards)
 					{
-						selectableCard4.SetEnabled(false);
-						selectableCard4.SetInteractionEnabled(false);
+						rewardChoice.SetEnabled(false);
+						rewardChoice.SetInteractionEnabled(false);
 					}
 					foreach (SelectableCard card in this.selectableCards)
 					{
@@ -464,7 +464,7 @@ namespace DiskCardGame
 		protected virtual List<CardInfo> GenerateRewardChoices(int randomSeed)
 		{
 			List<CardInfo> unlockedCards = CardLoader.GetUnlockedCards(CardMetaCategory.ChoiceNode, CardTemple.Nature);
-			return CardLoader.GetDistinctCardsFromPool(randomSeed, 3, unlockedCards, true, false);
+			return CardLoader.GetDistinctCardsFromPool(randomSeed, NUM_REWARD_CHOICES, unlockedCards, true, false);
 		}
 
 		protected virtual void ReturnToMap()
@@ -480,16 +480,16 @@ namespace DiskCardGame
 		{
 			// Works on a copy so the removals never touch the serialized trials list. Bones trials
 			// are dropped until Bones is learned, and Kin trials until BuildingTotems is learned.
-			List<DeckTrialSequencer.Trial> list = new List<DeckTrialSequencer.Trial>(this.trials);
+			List<DeckTrialSequencer.Trial> validTrials = new List<DeckTrialSequencer.Trial>(this.trials);
 			if (!ProgressionData.LearnedMechanic(MechanicsConcept.Bones))
 			{
-				list.RemoveAll((DeckTrialSequencer.Trial x) => x.type == DeckTrialSequencer.Trial.Type.Bones);
+				validTrials.RemoveAll((DeckTrialSequencer.Trial x) => x.type == DeckTrialSequencer.Trial.Type.Bones);
 			}
 			if (!ProgressionData.LearnedMechanic(MechanicsConcept.BuildingTotems))
 			{
-				list.RemoveAll((DeckTrialSequencer.Trial x) => x.type == DeckTrialSequencer.Trial.Type.Kin);
+				validTrials.RemoveAll((DeckTrialSequencer.Trial x) => x.type == DeckTrialSequencer.Trial.Type.Kin);
 			}
-			return list;
+			return validTrials;
 		}
 
 		protected virtual bool TrialIsAutoPassed(DeckTrialSequencer.Trial.Type type)
@@ -508,7 +508,7 @@ namespace DiskCardGame
 		/// </summary>
 		private List<DeckTrialSequencer.Trial> ChooseTrials(int numTrials, int randomSeed)
 		{
-			List<DeckTrialSequencer.Trial> list = new List<DeckTrialSequencer.Trial>();
+			List<DeckTrialSequencer.Trial> chosenTrials = new List<DeckTrialSequencer.Trial>();
 			List<DeckTrialSequencer.Trial> validTrials = this.GetValidTrials();
 			for (int i = 0; i < numTrials; i++)
 			{
@@ -516,10 +516,10 @@ namespace DiskCardGame
 				{
 					DeckTrialSequencer.Trial item = validTrials[SeededRandom.Range(0, validTrials.Count, randomSeed++)];
 					validTrials.Remove(item);
-					list.Add(item);
+					chosenTrials.Add(item);
 				}
 			}
-			return list;
+			return chosenTrials;
 		}
 
 		private void FlyOffCard(SelectableCard card)
@@ -531,14 +531,14 @@ namespace DiskCardGame
 
 		private List<CardInfo> ChooseCardsFromDeck(DeckTrialSequencer.Trial.Type trialType, int randomSeed)
 		{
-			List<CardInfo> list = new List<CardInfo>();
-			List<CardInfo> list2 = new List<CardInfo>(RunState.DeckList);
+			List<CardInfo> drawnCards = new List<CardInfo>();
+			List<CardInfo> deckCards = new List<CardInfo>(RunState.DeckList);
 			// Sorted by descending trial value so index 0 always holds the best remaining card.
 			// Removing picks from a sorted list keeps that true for later draws.
-			list2.Sort((CardInfo a, CardInfo b) => this.GetValueOfCardForTrial(trialType, b) - this.GetValueOfCardForTrial(trialType, a));
+			deckCards.Sort((CardInfo a, CardInfo b) => this.GetValueOfCardForTrial(trialType, b) - this.GetValueOfCardForTrial(trialType, a));
 			// Decks with fewer than three cards draw fewer; an empty deck draws none.
-			int num = Mathf.Min(3, list2.Count);
-			for (int i = 0; i < num; i++)
+			int numToDraw = Mathf.Min(NUM_DRAWN_CARDS, deckCards.Count);
+			for (int i = 0; i < numToDraw; i++)
 			{
 				CardInfo item;
 				// A SeededRandom.Value above 0.85 takes the top-valued card, so about 15% of draws
@@ -546,28 +546,28 @@ namespace DiskCardGame
 				// consumes one or two seed values.
 				if (SeededRandom.Value(randomSeed++) > 0.85f)
 				{
-					item = list2[0];
+					item = deckCards[0];
 				}
 				else
 				{
-					item = list2[SeededRandom.Range(0, list2.Count, randomSeed++)];
+					item = deckCards[SeededRandom.Range(0, deckCards.Count, randomSeed++)];
 				}
 				// For The_Ring, the first draw is replaced by a card with SatisfiesRingTrial
 				// whenever the deck holds one, so such a card is always among those drawn.
 				if (i == 0 && trialType == DeckTrialSequencer.Trial.Type.The_Ring)
 				{
-					CardInfo cardInfo = list2.Find((CardInfo x) => x.HasTrait(Trait.SatisfiesRingTrial));
-					if (cardInfo != null)
+					CardInfo ringCard = deckCards.Find((CardInfo x) => x.HasTrait(Trait.SatisfiesRingTrial));
+					if (ringCard != null)
 					{
-						item = cardInfo;
+						item = ringCard;
 					}
 				}
 				// Removing the pick keeps one card from being drawn twice. List.Remove takes out
 				// only the first equal entry.
-				list2.Remove(item);
-				list.Add(item);
+				deckCards.Remove(item);
+				drawnCards.Add(item);
 			}
-			return list;
+			return drawnCards;
 		}
 
 		private int GetValueOfCardForTrial(DeckTrialSequencer.Trial.Type trialType, CardInfo card)
