@@ -87,8 +87,8 @@ namespace DiskCardGame
 				// the player in the source area.
 				SaveManager.SaveToFile(true);
 				PlayerMarker.Instance.Show();
-				Vector2 vector = CustomMath.DirectionToVector(queuedMoveDirection);
-				PlayerMarker.Instance.TurnToFacePoint(PlayerMarker.Instance.transform.position + new Vector3(vector.x, 0f, vector.y), 0f);
+				Vector2 faceDirection = CustomMath.DirectionToVector(queuedMoveDirection);
+				PlayerMarker.Instance.TurnToFacePoint(PlayerMarker.Instance.transform.position + new Vector3(faceDirection.x, 0f, faceDirection.y), 0f);
 				yield return new WaitForSeconds(0.75f);
 				MoveAreas(queuedMoveFromArea, queuedMoveDirection, 0);
 				queuedMoveFromArea = null;
@@ -139,24 +139,24 @@ namespace DiskCardGame
 			}
 			Part3SaveData.Data.playerPos.gridX = movementGridCoords[0];
 			Part3SaveData.Data.playerPos.gridY = movementGridCoords[1];
-			Vector3 vector;
+			Vector3 slideAmount;
 			// A non-zero verticalMovement slides along Y instead of the move direction.
 			if (verticalMovement == 0)
 			{
-				vector = (Vector3)CustomMath.DirectionToVector(direction);
-				vector = new Vector3(vector.x, 0f, vector.y);
+				slideAmount = (Vector3)CustomMath.DirectionToVector(direction);
+				slideAmount = new Vector3(slideAmount.x, 0f, slideAmount.y);
 			}
 			else
 			{
-				vector = new Vector3(0f, (float)verticalMovement, 0f);
+				slideAmount = new Vector3(0f, (float)verticalMovement, 0f);
 			}
-			base.StartCoroutine(MoveAreasSequence(movementGridCoords[0], movementGridCoords[1], fromArea, direction, vector));
+			base.StartCoroutine(MoveAreasSequence(movementGridCoords[0], movementGridCoords[1], fromArea, direction, slideAmount));
 		}
 
 		public void SpawnBloodstain(bool onEnterArea = true)
 		{
-			GameObject gameObject = ResourceBank.Get<GameObject>("Prefabs/Map/HoloMapInteractables/HoloMapBloodstain");
-			bloodstainObject = Object.Instantiate<GameObject>(gameObject, CurrentArea.transform);
+			GameObject bloodstainPrefab = ResourceBank.Get<GameObject>("Prefabs/Map/HoloMapInteractables/HoloMapBloodstain");
+			bloodstainObject = Object.Instantiate<GameObject>(bloodstainPrefab, CurrentArea.transform);
 			bloodstainObject.transform.localPosition = BLOODSTAIN_POS;
 			// Added to the node list so node-wide calls include it.
 			Singleton<MapNodeManager>.Instance.nodes.Add(bloodstainObject.GetComponent<MapNode>());
@@ -249,27 +249,27 @@ namespace DiskCardGame
 		private HoloMapArea SpawnArea(int gridX, int gridY)
 		{
 			HoloMapWorldData.AreaData areaData = GetAreaData(gridX, gridY);
-			HoloMapArea component = Object.Instantiate<GameObject>(areaData.prefab).GetComponent<HoloMapArea>();
+			HoloMapArea spawnedArea = Object.Instantiate<GameObject>(areaData.prefab).GetComponent<HoloMapArea>();
 			// The grid is set before OnAreaActive because SaveData builds its id from it.
-			component.GridX = gridX;
-			component.GridY = gridY;
-			component.OnAreaActive();
-			component.transform.parent = base.transform;
-			component.transform.localPosition = Vector3.zero;
-			component.transform.localScale = Vector3.one;
-			HoloGameMap.Instance.ScreenCamera.SpawnScreenPrefab(component.ScreenPrefab);
+			spawnedArea.GridX = gridX;
+			spawnedArea.GridY = gridY;
+			spawnedArea.OnAreaActive();
+			spawnedArea.transform.parent = base.transform;
+			spawnedArea.transform.localPosition = Vector3.zero;
+			spawnedArea.transform.localScale = Vector3.one;
+			HoloGameMap.Instance.ScreenCamera.SpawnScreenPrefab(spawnedArea.ScreenPrefab);
 			// Loops restart only when the config changes, so areas sharing a config keep playing
 			// without a seam.
-			if (component.AudioConfig != currentAudioConfig)
+			if (spawnedArea.AudioConfig != currentAudioConfig)
 			{
-				PlayAmbientAudio(component.AudioConfig, 0f);
-				currentAudioConfig = component.AudioConfig;
+				PlayAmbientAudio(spawnedArea.AudioConfig, 0f);
+				currentAudioConfig = spawnedArea.AudioConfig;
 			}
 			// Assigned before TrySpawnBloodstainOnEnter, which reads CurrentArea.
-			CurrentArea = component;
+			CurrentArea = spawnedArea;
 			HoloGameMap.Instance.UpdateColors(false);
 			TrySpawnBloodstainOnEnter();
-			return component;
+			return spawnedArea;
 		}
 
 		/// <summary>
@@ -364,27 +364,27 @@ namespace DiskCardGame
 		/// </summary>
 		private int[] GetMovementGridCoords(int currentX, int currentY, LookDirection direction)
 		{
-			int num = currentX;
-			int num2 = currentY;
+			int newX = currentX;
+			int newY = currentY;
 			switch (direction)
 			{
 			case LookDirection.North:
-				num2--;
+				newY--;
 				break;
 			case LookDirection.East:
-				num++;
+				newX++;
 				break;
 			case LookDirection.South:
-				num2++;
+				newY++;
 				break;
 			case LookDirection.West:
-				num--;
+				newX--;
 				break;
 			}
 			return new int[]
 			{
-				num,
-				num2
+				newX,
+				newY
 			};
 		}
 
