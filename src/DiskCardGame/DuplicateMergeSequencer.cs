@@ -45,11 +45,11 @@ namespace DiskCardGame
 			Singleton<ViewManager>.Instance.SwitchToView(View.Default, false, false);
 			yield return new WaitForSeconds(0.2f);
 			AudioController.Instance.PlaySound3D("mushrooms_small_appear", MixerGroup.TableObjectsSFX, this.largeMushroom.transform.position, 1f, 0f, null, null, null, null, false);
-			foreach (GameObject gameObject in this.mushrooms)
+			foreach (GameObject mushroom in this.mushrooms)
 			{
-				gameObject.SetActive(true);
+				mushroom.SetActive(true);
 				yield return new WaitForSeconds(0.05f);
-				gameObject.GetComponent<Collider>().enabled = true;
+				mushroom.GetComponent<Collider>().enabled = true;
 			}
 			if (!ProgressionData.LearnedMechanic(MechanicsConcept.DuplicateMerge))
 			{
@@ -80,17 +80,17 @@ namespace DiskCardGame
 				}, false);
 				this.largeMushroom.SetActive(true);
 				yield return new WaitForSeconds(0.5f);
-				foreach (GameObject gameObject2 in this.slotMushrooms)
+				foreach (GameObject slotMushroom in this.slotMushrooms)
 				{
-					gameObject2.SetActive(true);
+					slotMushroom.SetActive(true);
 					yield return new WaitForSeconds(0.05f);
-					gameObject2.GetComponent<Collider>().enabled = true;
+					slotMushroom.GetComponent<Collider>().enabled = true;
 				}
 				this.selectionSlot.RevealAndEnable();
 				// Clear delegates before subscribing, so that handlers from earlier visits do not
 				// stack.
 				this.selectionSlot.ClearDelegates();
-				this.selectionSlot.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(this.selectionSlot.CursorSelectStarted, new Action<MainInputInteractable>(this.OnSlotSelected));
+				this.selectionSlot.CursorSelectStarted += new Action<MainInputInteractable>(this.OnSlotSelected);
 				// The stone is entered only from OnSelectionEnded once the slot holds a card.
 				yield return this.confirmStone.WaitUntilConfirmation();
 				this.selectionSlot.ClearDelegates();
@@ -136,22 +136,22 @@ namespace DiskCardGame
 		/// </summary>
 		private List<CardChoice> GetDuplicateCardChoices()
 		{
-			List<CardInfo> list = new List<CardInfo>(RunState.DeckList);
-			list.RemoveAll((CardInfo x) => x.onePerDeck);
-			List<CardChoice> list2 = new List<CardChoice>();
+			List<CardInfo> deckCards = new List<CardInfo>(RunState.DeckList);
+			deckCards.RemoveAll((CardInfo x) => x.onePerDeck);
+			List<CardChoice> choices = new List<CardChoice>();
 			int currentRandomSeed = SaveManager.SaveFile.GetCurrentRandomSeed();
-			while (list.Count > 0 && list2.Count < 3)
+			while (deckCards.Count > 0 && choices.Count < 3)
 			{
 				// The seed is incremented per draw, so the picks are reproducible from the save
 				// seed; for example, seeds s, s+1 and s+2 are used for three picks.
-				CardInfo cardInfo = list[SeededRandom.Range(0, list.Count, currentRandomSeed++)];
-				list2.Add(new CardChoice
+				CardInfo cardInfo = deckCards[SeededRandom.Range(0, deckCards.Count, currentRandomSeed++)];
+				choices.Add(new CardChoice
 				{
 					CardInfo = CardLoader.GetCardByName(cardInfo.name)
 				});
-				list.Remove(cardInfo);
+				deckCards.Remove(cardInfo);
 			}
-			return list2;
+			return choices;
 		}
 
 		private IEnumerator CombinePair(SelectableCardPair pair)
@@ -208,12 +208,12 @@ namespace DiskCardGame
 
 		private SelectableCard SpawnMergedCard(CardInfo info, Vector3 position, Vector3 eulers)
 		{
-			SelectableCard component = UnityEngine.Object.Instantiate<GameObject>(ResourceBank.Get<GameObject>("Prefabs/Cards/SelectableCard")).GetComponent<SelectableCard>();
-			component.transform.position = position;
-			component.transform.eulerAngles = eulers;
-			component.SetInfo(info);
-			component.SetInteractionEnabled(false);
-			return component;
+			SelectableCard card = UnityEngine.Object.Instantiate<GameObject>(ResourceBank.Get<GameObject>("Prefabs/Cards/SelectableCard")).GetComponent<SelectableCard>();
+			card.transform.position = position;
+			card.transform.eulerAngles = eulers;
+			card.SetInfo(info);
+			card.SetInteractionEnabled(false);
+			return card;
 		}
 
 		/// <summary>
@@ -229,10 +229,10 @@ namespace DiskCardGame
 			{
 				while (enumerator.MoveNext())
 				{
-					CardModificationInfo cardModificationInfo = enumerator.Current;
-					if (cardModificationInfo != null && cardModificationInfo.fromCardMerge)
+					CardModificationInfo card1Mod = enumerator.Current;
+					if (card1Mod != null && card1Mod.fromCardMerge)
 					{
-						count += cardModificationInfo.abilities.Count;
+						count += card1Mod.abilities.Count;
 					}
 				}
 			}
@@ -240,22 +240,22 @@ namespace DiskCardGame
 			{
 				while (enumerator.MoveNext())
 				{
-					CardModificationInfo cardModificationInfo2 = enumerator.Current;
-					if (cardModificationInfo2.fromCardMerge)
+					CardModificationInfo card2Mod = enumerator.Current;
+					if (card2Mod.fromCardMerge)
 					{
 						duplicateMod.fromCardMerge = true;
 					}
-					using (List<Ability>.Enumerator enumerator2 = cardModificationInfo2.abilities.GetEnumerator())
+					using (List<Ability>.Enumerator enumerator2 = card2Mod.abilities.GetEnumerator())
 					{
 						while (enumerator2.MoveNext())
 						{
-							Ability item = enumerator2.Current;
+							Ability ability = enumerator2.Current;
 							// Combined card-merge abilities stay below four. For example, if card1
 							// has 3 and card2 brings 2, only the first of card2's abilities is
 							// added.
-							if (duplicateMod.abilities.Count + count < 4)
+							if (duplicateMod.abilities.Count + count < MAX_CARDMERGE_ABILITIES_ON_CARD)
 							{
-								duplicateMod.abilities.Add(item);
+								duplicateMod.abilities.Add(ability);
 							}
 						}
 					}
@@ -276,10 +276,10 @@ namespace DiskCardGame
 			Singleton<ViewManager>.Instance.SwitchToView(View.Default, false, true);
 			this.confirmStone.Exit();
 			AudioController.Instance.PlaySound3D("mushroom_large_disappear", MixerGroup.TableObjectsSFX, this.largeMushroom.transform.position, 1f, 0f, null, null, null, null, false);
-			foreach (GameObject gameObject in this.slotMushrooms)
+			foreach (GameObject slotMushroom in this.slotMushrooms)
 			{
-				gameObject.GetComponent<Collider>().enabled = false;
-				gameObject.GetComponentInChildren<Animator>().Play("mushroom_shrink", 0, 0f);
+				slotMushroom.GetComponent<Collider>().enabled = false;
+				slotMushroom.GetComponentInChildren<Animator>().Play("mushroom_shrink", 0, 0f);
 				yield return new WaitForSeconds(0.05f);
 			}
 			this.largeMushroom.GetComponentInChildren<Animator>().Play("exit", 0, 0f);
@@ -288,10 +288,10 @@ namespace DiskCardGame
 				this.largeMushroom.SetActive(false);
 			}, false);
 			AudioController.Instance.PlaySound3D("mushrooms_small_disappear", MixerGroup.TableObjectsSFX, this.largeMushroom.transform.position, 1f, 0f, null, null, null, null, false);
-			foreach (GameObject gameObject2 in this.mushrooms)
+			foreach (GameObject mushroom in this.mushrooms)
 			{
-				gameObject2.GetComponent<Collider>().enabled = false;
-				gameObject2.GetComponentInChildren<Animator>().Play("mushroom_shrink", 0, 0f);
+				mushroom.GetComponent<Collider>().enabled = false;
+				mushroom.GetComponentInChildren<Animator>().Play("mushroom_shrink", 0, 0f);
 				yield return new WaitForSeconds(0.05f);
 			}
 			yield return this.pile.DestroyCards(0.5f);
@@ -319,9 +319,9 @@ namespace DiskCardGame
 			this.selectionSlot.SetEnabled(false);
 			this.selectionSlot.ShowState(HighlightedInteractable.State.NonInteractable, false, 0.15f);
 			this.confirmStone.Exit();
-			List<CardInfo> list = this.GetValidDuplicateCards();
-			list = list.OrderBy((CardInfo c) => c.name).ToList<CardInfo>();
-			(slot as SelectCardFromDeckSlot).SelectFromCards(list, new Action(this.OnSelectionEnded), false);
+			List<CardInfo> validCards = this.GetValidDuplicateCards();
+			validCards = validCards.OrderBy((CardInfo c) => c.name).ToList<CardInfo>();
+			(slot as SelectCardFromDeckSlot).SelectFromCards(validCards, new Action(this.OnSelectionEnded), false);
 		}
 
 		private void OnSelectionEnded()
@@ -343,15 +343,15 @@ namespace DiskCardGame
 		/// </summary>
 		private List<CardInfo> GetValidDuplicateCards()
 		{
-			List<CardInfo> list = new List<CardInfo>();
+			List<CardInfo> validCards = new List<CardInfo>();
 			foreach (CardInfo card in RunState.DeckList)
 			{
-				if (!card.name.Contains("DEATHCARD") && RunState.DeckList.FindAll((CardInfo x) => x.name == card.name).Count > 1 && list.FindAll((CardInfo x) => x.name == card.name).Count < 2)
+				if (!card.name.Contains("DEATHCARD") && RunState.DeckList.FindAll((CardInfo x) => x.name == card.name).Count > 1 && validCards.FindAll((CardInfo x) => x.name == card.name).Count < 2)
 				{
-					list.Add(card);
+					validCards.Add(card);
 				}
 			}
-			return list;
+			return validCards;
 		}
 
 		private void OnDoctorDialogueLine(DialogueEvent.Line line)
