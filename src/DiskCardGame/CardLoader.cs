@@ -35,8 +35,8 @@ public class CardLoader : ScriptableObjectLoader<CardInfo>
 	{
 		// A card must match the category and temple and be unlocked in the concept tree. Then
 		// onePerDeck cards already in the deck are removed.
-		List<CardInfo> list = ScriptableObjectLoader<CardInfo>.AllData.FindAll((CardInfo x) => x.metaCategories.Contains(category) && x.temple == temple && ConceptProgressionTree.Tree.CardUnlocked(x, false));
-		return RemoveDeckSingletonsIfInDeck(list);
+		List<CardInfo> matchingCards = ScriptableObjectLoader<CardInfo>.AllData.FindAll((CardInfo x) => x.metaCategories.Contains(category) && x.temple == temple && ConceptProgressionTree.Tree.CardUnlocked(x, false));
+		return RemoveDeckSingletonsIfInDeck(matchingCards);
 	}
 
 	public static List<CardInfo> GetPixelCards()
@@ -67,59 +67,59 @@ public class CardLoader : ScriptableObjectLoader<CardInfo>
 
 	public static CardInfo GetRandomRareCard(CardTemple temple)
 	{
-		List<CardInfo> list = ScriptableObjectLoader<CardInfo>.AllData.FindAll((CardInfo x) => x.metaCategories.Contains(CardMetaCategory.Rare) && x.temple == temple);
-		return Clone(list[UnityEngine.Random.Range(0, list.Count)]);
+		List<CardInfo> rareCards = ScriptableObjectLoader<CardInfo>.AllData.FindAll((CardInfo x) => x.metaCategories.Contains(CardMetaCategory.Rare) && x.temple == temple);
+		return Clone(rareCards[UnityEngine.Random.Range(0, rareCards.Count)]);
 	}
 
 	public static CardInfo GetRandomChoosableCardWithCost(int randomSeed, int bloodCost)
 	{
-		List<CardInfo> list = GetUnlockedCards(CardMetaCategory.ChoiceNode, CardTemple.Nature).FindAll((CardInfo x) => x.BloodCost == bloodCost);
+		List<CardInfo> cardsWithCost = GetUnlockedCards(CardMetaCategory.ChoiceNode, CardTemple.Nature).FindAll((CardInfo x) => x.BloodCost == bloodCost);
 		// Returns null when no unlocked choice card has this blood cost, so callers must handle
 		// null.
-		if (list.Count == 0)
+		if (cardsWithCost.Count == 0)
 		{
 			return null;
 		}
-		return Clone(list[SeededRandom.Range(0, list.Count, randomSeed)]);
+		return Clone(cardsWithCost[SeededRandom.Range(0, cardsWithCost.Count, randomSeed)]);
 	}
 
 	public static CardInfo GetRandomChoosableCardOfTribe(int randomSeed, Tribe tribe)
 	{
-		List<CardInfo> list = GetUnlockedCards(CardMetaCategory.ChoiceNode, CardTemple.Nature).FindAll((CardInfo x) => x.IsOfTribe(tribe));
-		if (list.Count == 0)
+		List<CardInfo> tribeCards = GetUnlockedCards(CardMetaCategory.ChoiceNode, CardTemple.Nature).FindAll((CardInfo x) => x.IsOfTribe(tribe));
+		if (tribeCards.Count == 0)
 		{
 			return null;
 		}
-		return Clone(list[SeededRandom.Range(0, list.Count, randomSeed)]);
+		return Clone(tribeCards[SeededRandom.Range(0, tribeCards.Count, randomSeed)]);
 	}
 
 	public static CardInfo GetRandomChoosableBonesCard(int randomSeed)
 	{
-		List<CardInfo> list = GetUnlockedCards(CardMetaCategory.ChoiceNode, CardTemple.Nature).FindAll((CardInfo x) => x.BonesCost > 0);
-		if (list.Count == 0)
+		List<CardInfo> bonesCards = GetUnlockedCards(CardMetaCategory.ChoiceNode, CardTemple.Nature).FindAll((CardInfo x) => x.BonesCost > 0);
+		if (bonesCards.Count == 0)
 		{
 			return null;
 		}
-		return Clone(list[SeededRandom.Range(0, list.Count, randomSeed)]);
+		return Clone(bonesCards[SeededRandom.Range(0, bonesCards.Count, randomSeed)]);
 	}
 
 	public static CardInfo GetRandomChoosableCard(int randomSeed, CardTemple temple = CardTemple.Nature)
 	{
-		List<CardInfo> list = GetUnlockedCards(CardMetaCategory.ChoiceNode, temple);
+		List<CardInfo> choosableCards = GetUnlockedCards(CardMetaCategory.ChoiceNode, temple);
 		// There is no null fallback, so the temple must have at least one unlocked choice card.
-		return Clone(list[SeededRandom.Range(0, list.Count, randomSeed)]);
+		return Clone(choosableCards[SeededRandom.Range(0, choosableCards.Count, randomSeed)]);
 	}
 
 	public static CardInfo GetCardByName(string name)
 	{
-		return Clone(ScriptableObjectLoader<CardInfo>.AllData.Find((CardInfo x) => ((Object)x).name == name));
+		return Clone(ScriptableObjectLoader<CardInfo>.AllData.Find((CardInfo x) => x.name == name));
 	}
 
 	public static List<CardInfo> GetDistinctCardsFromPool(int randomSeed, int numCards, List<CardInfo> cardPool, bool withRandomLearnedAbility = false, bool opponentUsableAbility = false)
 	{
-		List<CardInfo> list = new List<CardInfo>();
+		List<CardInfo> chosenCards = new List<CardInfo>();
 		// Stops early when the pool runs out, so the result can hold fewer than numCards.
-		while (list.Count < numCards && cardPool.Count > 0)
+		while (chosenCards.Count < numCards && cardPool.Count > 0)
 		{
 			// The seed is bumped on every draw so each pick differs while the same start seed
 			// repeats the whole sequence.
@@ -151,19 +151,19 @@ public class CardLoader : ScriptableObjectLoader<CardInfo>
 				}
 				cardInfo.Mods.Add(randomAbilityModForCard);
 			}
-			list.Add(cardInfo);
+			chosenCards.Add(cardInfo);
 			// Taking the card out of the caller's pool keeps picks distinct. It also consumes that
 			// list.
 			cardPool.Remove(item);
 		}
-		return list;
+		return chosenCards;
 	}
 
 	public static CardModificationInfo GetRandomAbilityModForCard(int randomSeed, CardInfo card, bool opponentUsableOnly = false)
 	{
 		CardModificationInfo cardModificationInfo = new CardModificationInfo();
-		Ability item = AbilitiesUtil.GetRandomAbility(randomSeed, true, opponentUsableOnly, 0, 5, AbilityMetaCategory.Part1Modular);
-		cardModificationInfo.abilities.Add(item);
+		Ability ability = AbilitiesUtil.GetRandomAbility(randomSeed, true, opponentUsableOnly, 0, 5, AbilityMetaCategory.Part1Modular);
+		cardModificationInfo.abilities.Add(ability);
 		cardModificationInfo.fromCardMerge = true;
 		return cardModificationInfo;
 	}
@@ -171,7 +171,7 @@ public class CardLoader : ScriptableObjectLoader<CardInfo>
 	private static List<CardInfo> RemoveDeckSingletonsIfInDeck(List<CardInfo> cards)
 	{
 		// Matches by asset name, so any copy of a onePerDeck card already in the deck excludes it.
-		cards.RemoveAll((CardInfo x) => x.onePerDeck && RunState.DeckList.Exists((CardInfo y) => ((Object)y).name == ((Object)x).name));
+		cards.RemoveAll((CardInfo x) => x.onePerDeck && RunState.DeckList.Exists((CardInfo y) => y.name == x.name));
 		return cards;
 	}
 
