@@ -102,11 +102,10 @@ namespace DiskCardGame
 				// completion handler is added after that wait, so a second click is needed to
 				// finish. This handler stays attached until ClearDelegates.
 				bool clickedPile = false;
-				CardPile cardPile = this.purchasedPile;
-				cardPile.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(cardPile.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable k)
+				this.purchasedPile.CursorSelectEnded += delegate(MainInputInteractable k)
 				{
 					clickedPile = true;
-				}));
+				};
 				yield return new WaitUntil(() => clickedPile);
 				Singleton<ViewManager>.Instance.SwitchToView(View.BossCloseup, false, false);
 				yield return new WaitForSeconds(0.1f);
@@ -114,11 +113,10 @@ namespace DiskCardGame
 				Singleton<ViewManager>.Instance.SwitchToView(View.TradingTopDown, false, false);
 				yield return new WaitForSeconds(0.3f);
 			}
-			CardPile cardPile2 = this.purchasedPile;
-			cardPile2.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(cardPile2.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable l)
+			this.purchasedPile.CursorSelectEnded += delegate(MainInputInteractable l)
 			{
 				tradingCompleted = true;
-			}));
+			};
 			yield return new WaitUntil(() => tradingCompleted);
 			Singleton<ViewManager>.Instance.SwitchToView(View.TradingTopDown, false, true);
 			this.DisableWeightInteraction();
@@ -196,35 +194,35 @@ namespace DiskCardGame
 		/// </summary>
 		private void CreatePelt(int index, int price, float tweenDelay = 0f)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.selectableCardPrefab, base.transform);
-			SelectableCard component = gameObject.GetComponent<SelectableCard>();
-			component.gameObject.SetActive(true);
+			GameObject peltObject = UnityEngine.Object.Instantiate<GameObject>(this.selectableCardPrefab, base.transform);
+			SelectableCard pelt = peltObject.GetComponent<SelectableCard>();
+			pelt.gameObject.SetActive(true);
 			CardInfo cardByName = CardLoader.GetCardByName(CardLoader.PeltNames[index]);
-			component.SetInfo(cardByName);
+			pelt.SetInfo(cardByName);
 			// No pricetag is added when the price is zero or less.
 			if (price > 0)
 			{
-				this.AddPricetagToCard(component, price, tweenDelay);
+				this.AddPricetagToCard(pelt, price, tweenDelay);
 			}
-			Vector3 vector = this.PELT_CARDS_ANCHOR + this.PELT_SPACING * (float)index;
-			gameObject.transform.localPosition = vector + Vector3.forward * 3f;
-			Tween.LocalPosition(gameObject.transform, vector, 0.2f, tweenDelay, Tween.EaseOut, Tween.LoopType.None, null, null, true);
+			Vector3 targetPosition = this.PELT_CARDS_ANCHOR + this.PELT_SPACING * (float)index;
+			peltObject.transform.localPosition = targetPosition + Vector3.forward * 3f;
+			Tween.LocalPosition(peltObject.transform, targetPosition, 0.2f, tweenDelay, Tween.EaseOut, Tween.LoopType.None, null, null, true);
 			// Random tilt between -2 and +2 degrees.
-			Tween.Rotate(gameObject.transform, new Vector3(0f, 0f, -2f + UnityEngine.Random.value * 4f), Space.Self, 0.25f, tweenDelay, Tween.EaseOut, Tween.LoopType.None, null, null, true);
-			CustomCoroutine.WaitThenExecute(tweenDelay, new Action(component.Anim.PlayRiffleSound), false);
-			component.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(component.CursorSelectStarted, new Action<MainInputInteractable>(delegate(MainInputInteractable c)
+			Tween.Rotate(peltObject.transform, new Vector3(0f, 0f, -2f + UnityEngine.Random.value * 4f), Space.Self, 0.25f, tweenDelay, Tween.EaseOut, Tween.LoopType.None, null, null, true);
+			CustomCoroutine.WaitThenExecute(tweenDelay, new Action(pelt.Anim.PlayRiffleSound), false);
+			pelt.CursorSelectStarted += delegate(MainInputInteractable c)
 			{
 				this.TryBuyPelt(c as SelectableCard);
-			}));
-			component.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(component.CursorEntered, new Action<MainInputInteractable>(delegate(MainInputInteractable c)
+			};
+			pelt.CursorEntered += delegate(MainInputInteractable c)
 			{
 				this.ShowWeightsHighlighted(price);
-			}));
-			component.CursorExited = (Action<MainInputInteractable>)Delegate.Combine(component.CursorExited, new Action<MainInputInteractable>(delegate(MainInputInteractable c)
+			};
+			pelt.CursorExited += delegate(MainInputInteractable c)
 			{
 				this.StopWeightsHighlighted();
-			}));
-			this.peltsForSale[index] = component;
+			};
+			this.peltsForSale[index] = pelt;
 		}
 
 		/// <summary>
@@ -233,13 +231,13 @@ namespace DiskCardGame
 		/// </summary>
 		private void AddPricetagToCard(SelectableCard card, int priceIndex, float tweenDelay)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.pricetagPrefab);
-			gameObject.transform.SetParent(card.transform);
-			gameObject.transform.localPosition = new Vector3(-0.4f + UnityEngine.Random.value * 0.1f, 0.95f, -0.03f);
-			gameObject.transform.localEulerAngles = new Vector3(-90f, -90f, 90f);
-			gameObject.name = "pricetag";
-			gameObject.GetComponentInChildren<Renderer>().material.mainTexture = this.pricetagTextures[priceIndex];
-			Tween.LocalRotation(gameObject.transform, new Vector3(-80f + UnityEngine.Random.value * -20f, -90f, 90f), 0.25f, tweenDelay, Tween.EaseOut, Tween.LoopType.None, null, null, true);
+			GameObject pricetag = UnityEngine.Object.Instantiate<GameObject>(this.pricetagPrefab);
+			pricetag.transform.SetParent(card.transform);
+			pricetag.transform.localPosition = new Vector3(-0.4f + UnityEngine.Random.value * 0.1f, 0.95f, -0.03f);
+			pricetag.transform.localEulerAngles = new Vector3(-90f, -90f, 90f);
+			pricetag.name = "pricetag";
+			pricetag.GetComponentInChildren<Renderer>().material.mainTexture = this.pricetagTextures[priceIndex];
+			Tween.LocalRotation(pricetag.transform, new Vector3(-80f + UnityEngine.Random.value * -20f, -90f, 90f), 0.25f, tweenDelay, Tween.EaseOut, Tween.LoopType.None, null, null, true);
 		}
 
 		private void GainPelt(SelectableCard pelt)
@@ -250,13 +248,13 @@ namespace DiskCardGame
 			this.purchasedPelts.Add(pelt);
 			this.CreatePelt(index, this.PeltPrices[index], 0.25f);
 			// Found by the name AddPricetagToCard gives it. Unpriced cards have no tag.
-			Transform transform = pelt.transform.Find("pricetag");
-			if (transform != null)
+			Transform pricetag = pelt.transform.Find("pricetag");
+			if (pricetag != null)
 			{
-				transform.parent = null;
-				Tween.Position(transform, transform.position + Vector3.forward + Vector3.up * 2f, 0.2f, 0f, Tween.EaseIn, Tween.LoopType.None, null, null, true);
-				Tween.Rotate(transform, new Vector3(45f, 0f, 0f), Space.World, 0.2f, 0f, Tween.EaseIn, Tween.LoopType.None, null, null, true);
-				UnityEngine.Object.Destroy(transform.gameObject, 0.4f);
+				pricetag.parent = null;
+				Tween.Position(pricetag, pricetag.position + Vector3.forward + Vector3.up * 2f, 0.2f, 0f, Tween.EaseIn, Tween.LoopType.None, null, null, true);
+				Tween.Rotate(pricetag, new Vector3(45f, 0f, 0f), Space.World, 0.2f, 0f, Tween.EaseIn, Tween.LoopType.None, null, null, true);
+				UnityEngine.Object.Destroy(pricetag.gameObject, 0.4f);
 			}
 			pelt.SetEnabled(false);
 			pelt.Anim.PlayRiffleSound();
@@ -275,10 +273,10 @@ namespace DiskCardGame
 			{
 				// Teeth are taken from the bowl before currency is reduced. Both use the same
 				// price, so bowl and currency stay equal.
-				List<Rigidbody> list = Singleton<CurrencyBowl>.Instance.TakeWeights(price);
-				foreach (Rigidbody token in list)
+				List<Rigidbody> paidWeights = Singleton<CurrencyBowl>.Instance.TakeWeights(price);
+				foreach (Rigidbody token in paidWeights)
 				{
-					float delay = (float)list.IndexOf(token) * 0.05f;
+					float delay = (float)paidWeights.IndexOf(token) * 0.05f;
 					Tween.Position(token.transform, token.transform.position + Vector3.up * 0.5f, 0.075f, delay, Tween.EaseIn, Tween.LoopType.None, null, null, true);
 					Tween.Position(token.transform, new Vector3(0f, 5.5f, 4f), 0.3f, 0.125f + delay, Tween.EaseOut, Tween.LoopType.None, null, null, true);
 					UnityEngine.Object.Destroy(token.gameObject, 0.5f);
@@ -304,10 +302,10 @@ namespace DiskCardGame
 			{
 				GenericMainInputInteractable genericMainInputInteractable = rigidbody.gameObject.AddComponent<GenericMainInputInteractable>();
 				genericMainInputInteractable.SetCursorType(CursorType.Point);
-				genericMainInputInteractable.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(genericMainInputInteractable.CursorSelectStarted, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+				genericMainInputInteractable.CursorSelectStarted += delegate(MainInputInteractable i)
 				{
 					this.OrganizeWeights();
-				}));
+				};
 			}
 		}
 
