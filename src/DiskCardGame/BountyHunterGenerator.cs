@@ -23,55 +23,55 @@ namespace DiskCardGame
 
 		public static List<List<CardInfo>> TryAddBountyHunterToTurnPlan(List<List<CardInfo>> turnPlan)
 		{
-			int num = SaveManager.SaveFile.GetCurrentRandomSeed();
+			int randomSeed = SaveManager.SaveFile.GetCurrentRandomSeed();
 			int bounty = Part3SaveData.Data.bounty;
 			// The chance is 0.4 per battle since the last hunter: 40% after one, certain from
 			// three on. The seed advances with each roll, so every roll differs but repeats for
 			// the same save seed.
-			if (ProgressionData.LearnedMechanic(MechanicsConcept.Part3Bounty) && Part3SaveData.Data.BountyTier >= 1 && SeededRandom.Value(num++) < Part3SaveData.Data.battlesSinceBountyHunter * BOUNTY_HUNTER_PROBABILITY)
+			if (ProgressionData.LearnedMechanic(MechanicsConcept.Part3Bounty) && Part3SaveData.Data.BountyTier >= 1 && SeededRandom.Value(randomSeed++) < Part3SaveData.Data.battlesSinceBountyHunter * BOUNTY_HUNTER_PROBABILITY)
 			{
-				int num2;
-				CardModificationInfo cardModificationInfo;
-				List<CardModificationInfo> list = Part3SaveData.Data.bountyHunterMods.FindAll((CardModificationInfo x) => x.bountyHunterInfo.tier == Part3SaveData.Data.BountyTier);
+				int turnIndex;
+				CardModificationInfo hunterMod;
+				List<CardModificationInfo> savedHunters = Part3SaveData.Data.bountyHunterMods.FindAll((CardModificationInfo x) => x.bountyHunterInfo.tier == Part3SaveData.Data.BountyTier);
 				// Reuse chance is 0.33 per saved hunter of this tier: 33% with one, 99% with
 				// three.
-				if (list.Count > 0 && SeededRandom.Value(num++) < list.Count * 0.33f)
+				if (savedHunters.Count > 0 && SeededRandom.Value(randomSeed++) < savedHunters.Count * 0.33f)
 				{
-					cardModificationInfo = list[SeededRandom.Range(0, list.Count, num++)];
-					num2 = cardModificationInfo.energyCostAdjustment;
+					hunterMod = savedHunters[SeededRandom.Range(0, savedHunters.Count, randomSeed++)];
+					turnIndex = hunterMod.energyCostAdjustment;
 				}
 				else
 				{
 					// Subtracting 1 gives a zero-based turn index.
-					num2 = SeededRandom.Range(3, 6, num++) - 1;
-					cardModificationInfo = GenerateMod(num2, bounty);
+					turnIndex = SeededRandom.Range(MIN_SPAWN_TURN, 6, randomSeed++) - 1;
+					hunterMod = GenerateMod(turnIndex, bounty);
 				}
-				num2 = Mathf.Clamp(num2, 0, turnPlan.Count - 1);
-				CardInfo cardInfo = null;
+				turnIndex = Mathf.Clamp(turnIndex, 0, turnPlan.Count - 1);
+				CardInfo cardToReplace = null;
 				// Searches from the chosen turn down to turn 1 and never places a hunter on turn
 				// 0.
-				while (cardInfo == null && num2 > 0)
+				while (cardToReplace == null && turnIndex > 0)
 				{
 					if (turnPlan.Count > 0)
 					{
 						// Looks for a card weaker than a hunter built for this turn would be.
-						cardInfo = turnPlan[num2].Find((CardInfo x) => x.PowerLevel < GetStatPoints(num2, bounty));
+						cardToReplace = turnPlan[turnIndex].Find((CardInfo x) => x.PowerLevel < GetStatPoints(turnIndex, bounty));
 					}
-					if (cardInfo == null)
+					if (cardToReplace == null)
 					{
-						num2--;
+						turnIndex--;
 					}
 				}
 				// If nothing was replaced, the counter is neither reset nor increased, so the next
 				// battle rolls at the same odds.
-				if (cardInfo != null)
+				if (cardToReplace != null)
 				{
-					turnPlan[num2].Remove(cardInfo);
-					turnPlan[num2].Add(GenerateCardInfo(cardModificationInfo));
+					turnPlan[turnIndex].Remove(cardToReplace);
+					turnPlan[turnIndex].Add(GenerateCardInfo(hunterMod));
 					// Reused hunters are already saved; only new ones are added.
-					if (!Part3SaveData.Data.bountyHunterMods.Contains(cardModificationInfo))
+					if (!Part3SaveData.Data.bountyHunterMods.Contains(hunterMod))
 					{
-						Part3SaveData.Data.bountyHunterMods.Add(cardModificationInfo);
+						Part3SaveData.Data.bountyHunterMods.Add(hunterMod);
 					}
 					Part3SaveData.Data.battlesSinceBountyHunter = 0;
 				}
@@ -110,22 +110,22 @@ namespace DiskCardGame
 
 		private static string GenerateName()
 		{
-			string obj = Localization.Translate(NAMES[Random.Range(0, NAMES.Length)]);
-			string text = Localization.Translate(NAMES[Random.Range(0, NAMES.Length)]);
+			string firstName = Localization.Translate(NAMES[Random.Range(0, NAMES.Length)]);
+			string lastName = Localization.Translate(NAMES[Random.Range(0, NAMES.Length)]);
 			// When both names total 10 characters or fewer, the second gets a prefix or a suffix
 			// at even odds.
-			if (obj.Length + text.Length <= 10)
+			if (firstName.Length + lastName.Length <= 10)
 			{
 				if (CustomRandom.Bool())
 				{
-					text = $"{Localization.Translate(NAME_PREFIXES[Random.Range(0, NAME_PREFIXES.Length)])}{text}";
+					lastName = $"{Localization.Translate(NAME_PREFIXES[Random.Range(0, NAME_PREFIXES.Length)])}{lastName}";
 				}
 				else
 				{
-					text = $"{text}{Localization.Translate(NAME_SUFFIXES[Random.Range(0, NAME_SUFFIXES.Length)])}";
+					lastName = $"{lastName}{Localization.Translate(NAME_SUFFIXES[Random.Range(0, NAME_SUFFIXES.Length)])}";
 				}
 			}
-			return $"{obj} {text}";
+			return $"{firstName} {lastName}";
 		}
 
 		private static int GetStatPoints(int turnNumber, int bounty)
