@@ -70,9 +70,9 @@ public class CardDisplayer3D : CardDisplayer
 	{
 		if (renderInfo != null && renderInfo.baseInfo != null)
 		{
-			bool flag = playableCard != null && playableCard.OpponentCard && playableCard.HasModFromTotem();
-			bool flag2 = renderInfo.baseInfo.HasModFromCardMerge();
-			return renderInfo.forceEmissivePortrait || flag || flag2;
+			bool hasOpponentTotemMod = playableCard != null && playableCard.OpponentCard && playableCard.HasModFromTotem();
+			bool hasCardMergeMod = renderInfo.baseInfo.HasModFromCardMerge();
+			return renderInfo.forceEmissivePortrait || hasOpponentTotemMod || hasCardMergeMod;
 		}
 		return false;
 	}
@@ -122,10 +122,10 @@ public class CardDisplayer3D : CardDisplayer
 		// Reapplied on every call so a dynamic portrait follows the current mods.
 		if (portraitPrefab != null)
 		{
-			DynamicCardPortrait component = instantiatedPortraitObj.GetComponent<DynamicCardPortrait>();
-			if (component != null)
+			DynamicCardPortrait dynamicPortrait = instantiatedPortraitObj.GetComponent<DynamicCardPortrait>();
+			if (dynamicPortrait != null)
 			{
-				component.ApplyCardInfo(renderInfo.baseInfo);
+				dynamicPortrait.ApplyCardInfo(renderInfo.baseInfo);
 			}
 		}
 		UpdateTribeIcon(renderInfo.baseInfo);
@@ -140,9 +140,9 @@ public class CardDisplayer3D : CardDisplayer
 		{
 			return;
 		}
-		SequentialText component = ((Component)nameText).GetComponent<SequentialText>();
+		SequentialText sequentialText = nameText.GetComponent<SequentialText>();
 		// The name is not overwritten while SequentialText is playing a message.
-		if (!(component != null) || !component.PlayingMessage)
+		if (!(sequentialText != null) || !sequentialText.PlayingMessage)
 		{
 			if (nameText != null)
 			{
@@ -153,12 +153,12 @@ public class CardDisplayer3D : CardDisplayer
 
 	protected override void SetAttackHidden(bool hidden)
 	{
-		((Component)attackText).GetComponent<Renderer>().enabled = !hidden;
+		attackText.GetComponent<Renderer>().enabled = !hidden;
 	}
 
 	protected override void SetHealthHidden(bool hidden)
 	{
-		((Component)healthText).GetComponent<Renderer>().enabled = !hidden;
+		healthText.GetComponent<Renderer>().enabled = !hidden;
 	}
 
 	protected override void SetStatsText(int attack, int health, int minShownHealth = 0)
@@ -196,7 +196,7 @@ public class CardDisplayer3D : CardDisplayer
 	{
 		// Looks up "<portrait sprite name>_emission" under PortraitPath. A portrait named X
 		// resolves to "Art/Cards/Portraits/X_emission" by default.
-		string path = ((Object)mainPortrait).name + "_emission";
+		string path = mainPortrait.name + "_emission";
 		return ResourceBank.Get<Sprite>(PortraitPath + path);
 	}
 
@@ -214,11 +214,11 @@ public class CardDisplayer3D : CardDisplayer
 			{
 				continue;
 			}
-			foreach (SpriteRenderer tribeIconRenderer2 in tribeIconRenderers)
+			foreach (SpriteRenderer tribeIconRenderer in tribeIconRenderers)
 			{
-				if (!(tribeIconRenderer2.sprite != null))
+				if (!(tribeIconRenderer.sprite != null))
 				{
-					tribeIconRenderer2.sprite = ResourceBank.Get<Sprite>("Art/Cards/TribeIcons/tribeicon_" + ((Tribe)i).ToString().ToLowerInvariant());
+					tribeIconRenderer.sprite = ResourceBank.Get<Sprite>("Art/Cards/TribeIcons/tribeicon_" + ((Tribe)i).ToString().ToLowerInvariant());
 					break;
 				}
 			}
@@ -315,7 +315,7 @@ public class CardDisplayer3D : CardDisplayer
 	private void SetHealthAndAttackIconsActive(bool attackIconActive, bool healthIconActive)
 	{
 		StatIcons.UpdateIconsActive(attackIconActive, healthIconActive);
-		((Component)attackText).gameObject.SetActive(!attackIconActive);
-		((Component)healthText).gameObject.SetActive(!healthIconActive);
+		attackText.gameObject.SetActive(!attackIconActive);
+		healthText.gameObject.SetActive(!healthIconActive);
 	}
 }
