@@ -55,9 +55,9 @@ namespace DiskCardGame
             get
             {
                 this.LinkSlots();
-                List<CardSlot> list = new List<CardSlot>(this.playerSlots);
-                list.AddRange(this.opponentSlots);
-                return list;
+                List<CardSlot> allSlots = new List<CardSlot>(this.playerSlots);
+                allSlots.AddRange(this.opponentSlots);
+                return allSlots;
             }
         }
 
@@ -103,15 +103,15 @@ namespace DiskCardGame
         {
             get
             {
-                List<PlayableCard> list = new List<PlayableCard>();
+                List<PlayableCard> cardsOnBoard = new List<PlayableCard>();
                 foreach (CardSlot slot in this.AllSlots)
                 {
                     if (slot.Card != null)
                     {
-                        list.Add(slot.Card);
+                        cardsOnBoard.Add(slot.Card);
                     }
                 }
-                return list;
+                return cardsOnBoard;
             }
         }
 
@@ -201,18 +201,18 @@ namespace DiskCardGame
         /// </summary>
         public List<CardSlot> GetAdjacentSlots(CardSlot slot)
         {
-            List<CardSlot> list = new List<CardSlot>();
+            List<CardSlot> adjacentSlots = new List<CardSlot>();
             CardSlot left = this.GetAdjacent(slot, true);
             if (left != null)
             {
-                list.Add(left);
+                adjacentSlots.Add(left);
             }
             CardSlot right = this.GetAdjacent(slot, false);
             if (right != null)
             {
-                list.Add(right);
+                adjacentSlots.Add(right);
             }
-            return list;
+            return adjacentSlots;
         }
 
         /// <summary>
@@ -304,8 +304,8 @@ namespace DiskCardGame
             };
             foreach (CardSlot slot in validSlots)
             {
-                slot.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(slot.CursorEntered, hoverEnter);
-                slot.CursorExited = (Action<MainInputInteractable>)Delegate.Combine(slot.CursorExited, hoverExit);
+                slot.CursorEntered += hoverEnter;
+                slot.CursorExited += hoverExit;
             }
             this.slotSelectedCallback = delegate(CardSlot slot)
             {
@@ -315,8 +315,8 @@ namespace DiskCardGame
             this.slotSelectedCallback = null;
             foreach (CardSlot slot in validSlots)
             {
-                slot.CursorEntered = (Action<MainInputInteractable>)Delegate.Remove(slot.CursorEntered, hoverEnter);
-                slot.CursorExited = (Action<MainInputInteractable>)Delegate.Remove(slot.CursorExited, hoverExit);
+                slot.CursorEntered -= hoverEnter;
+                slot.CursorExited -= hoverExit;
             }
             List<CardSlot> sacrifices = new List<CardSlot>(this.currentSacrifices);
             if (this.cancelledPlacementWithInput)
@@ -409,7 +409,7 @@ namespace DiskCardGame
             };
             foreach (CardSlot slot in allTargets)
             {
-                slot.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(slot.CursorEntered, hoverEnter);
+                slot.CursorEntered += hoverEnter;
             }
             CardSlot chosenSlot = null;
             this.slotSelectedCallback = delegate(CardSlot slot)
@@ -427,7 +427,7 @@ namespace DiskCardGame
             this.slotSelectedCallback = null;
             foreach (CardSlot slot in allTargets)
             {
-                slot.CursorEntered = (Action<MainInputInteractable>)Delegate.Remove(slot.CursorEntered, hoverEnter);
+                slot.CursorEntered -= hoverEnter;
             }
             this.ShowSlotStates(allTargets, new List<CardSlot>(), CursorType.Default);
             if (chosenSlot != null && targetSelectedCallback != null)
