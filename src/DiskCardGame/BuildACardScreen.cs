@@ -42,17 +42,15 @@ namespace DiskCardGame
 		{
 			// Preview base only; the mod is passed separately to DisplayCard.
 			baseCardInfo = CardLoader.GetCardByName("!BUILDACARD_BASE");
-			HighlightedInteractable highlightedInteractable = leftArrow;
 			// Subscribed once in Start, so repeated Initialize calls do not stack handlers.
-			highlightedInteractable.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(highlightedInteractable.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+			leftArrow.CursorSelectEnded += delegate(MainInputInteractable i)
 			{
 				OnLeftArrowPressed();
-			}));
-			HighlightedInteractable highlightedInteractable2 = rightArrow;
-			highlightedInteractable2.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(highlightedInteractable2.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+			};
+			rightArrow.CursorSelectEnded += delegate(MainInputInteractable i)
 			{
 				OnRightArrowPressed();
-			}));
+			};
 			energyButtons.ValueChanged += new Action<int>(OnEnergyValueChanged);
 			attackButtons.ValueChanged += new Action<int>(OnAttackValueChanged);
 			healthButtons.ValueChanged += new Action<int>(OnHealthValueChanged);
@@ -76,22 +74,19 @@ namespace DiskCardGame
 					OnNameButtonChanged(x);
 				};
 			});
-			GenericMainInputInteractable genericMainInputInteractable = confirmButton;
-			genericMainInputInteractable.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(genericMainInputInteractable.CursorEntered, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+			confirmButton.CursorEntered += delegate(MainInputInteractable i)
 			{
 				AudioController.Instance.PlaySound3D("holomap_node_mouseover", MixerGroup.TableObjectsSFX, confirmButton.transform.parent.position, 0.2f, 0f, null, null, null, null, false);
 				SetConfirmButtonColor(confirmHighlightColor);
-			}));
-			GenericMainInputInteractable genericMainInputInteractable2 = confirmButton;
-			genericMainInputInteractable2.CursorExited = (Action<MainInputInteractable>)Delegate.Combine(genericMainInputInteractable2.CursorExited, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+			};
+			confirmButton.CursorExited += delegate(MainInputInteractable i)
 			{
 				SetConfirmButtonColor(statPointsPositiveColor);
-			}));
-			GenericMainInputInteractable genericMainInputInteractable3 = confirmButton;
-			genericMainInputInteractable3.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(genericMainInputInteractable3.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+			};
+			confirmButton.CursorSelectEnded += delegate(MainInputInteractable i)
 			{
 				Confirm();
-			}));
+			};
 		}
 
 		public void Enter()
