@@ -91,17 +91,17 @@ namespace DiskCardGame
 			// empty before this call.
 			this.sidePile.Draw();
 			yield return this.DrawFromSidePile();
-			List<CardInfo> list = new List<CardInfo>
+			List<CardInfo> startingCards = new List<CardInfo>
 			{
 				Singleton<PlayerHand>.Instance.CardsInHand[0].Info
 			};
 			if (fixedHand != null)
 			{
-				list.AddRange(fixedHand.FindAll((CardInfo x) => x != null));
+				startingCards.AddRange(fixedHand.FindAll((CardInfo x) => x != null));
 			}
 			// Only cards still in the deck are drawn, so the hand can hold fewer than four
 			// main-deck cards.
-			List<CardInfo> fairHand = this.Deck.GetFairHand(4, false, list);
+			List<CardInfo> fairHand = this.Deck.GetFairHand(4, false, startingCards);
 			foreach (CardInfo cardInfo in fairHand)
 			{
 				if (this.Deck.HasCard(cardInfo))
@@ -132,18 +132,18 @@ namespace DiskCardGame
 			if (this.Deck.CardsInDeck > 0)
 			{
 				this.pile.CanDrawFromPile = true;
-				this.pile.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(this.pile.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+				this.pile.CursorSelectEnded += delegate(MainInputInteractable i)
 				{
 					selectedPile = this.pile;
-				}));
+				};
 			}
 			if (this.SideDeck.CardsInDeck > 0)
 			{
 				this.sidePile.CanDrawFromPile = true;
-				this.sidePile.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(this.sidePile.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+				this.sidePile.CursorSelectEnded += delegate(MainInputInteractable i)
 				{
 					selectedPile = this.sidePile;
-				}));
+				};
 			}
 			// The DoubleDraw animation plays only before the second draw.
 			if (numDrawnThisPhase == 1 && Singleton<BoonsHandler>.Instance.HasBoonOfType(BoonData.Type.DoubleDraw))
@@ -222,15 +222,15 @@ namespace DiskCardGame
 			// The side pile always gets the hint; the main pile gets it only while it has cards.
 			if (this.Deck.CardsInDeck > 0)
 			{
-				this.pile.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(this.pile.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+				this.pile.CursorSelectEnded += delegate(MainInputInteractable i)
 				{
 					HintsHandler.OnClickCardPilesDuringTurn();
-				}));
+				};
 			}
-			this.sidePile.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(this.sidePile.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+			this.sidePile.CursorSelectEnded += delegate(MainInputInteractable i)
 			{
 				HintsHandler.OnClickCardPilesDuringTurn();
-			}));
+			};
 		}
 
 		[SerializeField]
