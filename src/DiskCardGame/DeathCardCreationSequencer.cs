@@ -296,10 +296,10 @@ namespace DiskCardGame
 
                 // Appended to any existing handler. The first card clicked sets selectedCard,
                 // which ends the wait below.
-                card.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(card.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable c)
+                card.CursorSelectEnded += delegate(MainInputInteractable c)
                 {
                     selectedCard = (SelectableCard)c;
-                }));
+                };
                 
                 Transform marker = cardPositionMarkers[i];
                 // Up to 0.2 units of random offset in x and z, and up to 5 degrees of tilt, so the
