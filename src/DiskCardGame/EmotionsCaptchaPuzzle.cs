@@ -48,11 +48,11 @@ namespace DiskCardGame
                 {
                     EmotionButton.OnCursorExit(this.defaultColor);
                 };
-                interactables[i].CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(interactables[i].CursorSelectStarted, new Action<MainInputInteractable>(delegate (MainInputInteractable m)
+                interactables[i].CursorSelectStarted += delegate (MainInputInteractable m)
                 {
                     EmotionButton.OnPressed();
                     PlayInteractSound();
-                }));
+                };
 
                 this.nonFullscreenInteractables.Add(interactables[i]);
             }
