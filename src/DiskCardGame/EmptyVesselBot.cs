@@ -14,22 +14,22 @@ namespace DiskCardGame
 		{
 			// Delegate.Combine adds to any handlers already attached instead of replacing them;
 			// Start runs once, so each handler is added a single time.
-			this.iconButton.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(this.iconButton.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+			this.iconButton.CursorSelectEnded += delegate(MainInputInteractable i)
 			{
 				this.OnIconPressed();
-			}));
-			this.leftArrowButton.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(this.leftArrowButton.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+			};
+			this.leftArrowButton.CursorSelectEnded += delegate(MainInputInteractable i)
 			{
 				this.OnLeftArrowPressed();
-			}));
-			this.rightArrowButton.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(this.rightArrowButton.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+			};
+			this.rightArrowButton.CursorSelectEnded += delegate(MainInputInteractable i)
 			{
 				this.OnRightArrowPressed();
-			}));
-			this.inspectIconInteractable.AlternateSelectStarted = (Action<AlternateInputInteractable>)Delegate.Combine(this.inspectIconInteractable.AlternateSelectStarted, new Action<AlternateInputInteractable>(delegate(AlternateInputInteractable i)
+			};
+			this.inspectIconInteractable.AlternateSelectStarted += delegate(AlternateInputInteractable i)
 			{
 				this.OnIconInspected();
-			}));
+			};
 			this.iconButton.HighlightCursorType = CursorType.Point;
 			this.leftArrowButton.HighlightCursorType = CursorType.Point;
 			this.rightArrowButton.HighlightCursorType = CursorType.Point;
