@@ -17,30 +17,30 @@ namespace DiskCardGame
 		/// </summary>
 		public GameObject PlayOneShotAnimation(string prefabName, Action<int> keyframesCallback = null)
 		{
-			GameObject gameObject = SpawnFirstPersonAnimation(prefabName, keyframesCallback);
-			UnityEngine.Object.Destroy(gameObject, 5f);
-			return gameObject;
+			GameObject animationObject = SpawnFirstPersonAnimation(prefabName, keyframesCallback);
+			UnityEngine.Object.Destroy(animationObject, DESTROY_ANIM_TIME);
+			return animationObject;
 		}
 
 		public GameObject SpawnFirstPersonAnimation(string prefabName, Action<int> keyframesCallback = null)
 		{
 			// Pinned to the pixel camera at zero local offset and rotation, so it moves with the
 			// view.
-			GameObject gameObject = UnityEngine.Object.Instantiate(ResourceBank.Get<GameObject>("Prefabs/FirstPersonAnimations/" + prefabName));
-			gameObject.transform.SetParent(pixelCamera.transform);
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localRotation = Quaternion.identity;
+			GameObject animationObject = UnityEngine.Object.Instantiate(ResourceBank.Get<GameObject>("Prefabs/FirstPersonAnimations/" + prefabName));
+			animationObject.transform.SetParent(pixelCamera.transform);
+			animationObject.transform.localPosition = Vector3.zero;
+			animationObject.transform.localRotation = Quaternion.identity;
 			if (keyframesCallback != null)
 			{
-				FirstPersonAnimatorObject componentInChildren = gameObject.GetComponentInChildren<FirstPersonAnimatorObject>();
-				if (componentInChildren != null)
+				FirstPersonAnimatorObject animatorObject = animationObject.GetComponentInChildren<FirstPersonAnimatorObject>();
+				if (animatorObject != null)
 				{
 					// Adds to any existing handlers. Only the first FirstPersonAnimatorObject
 					// found gets it, and it is dropped if there is none.
-					componentInChildren.KeyframeCallback = (Action<int>)Delegate.Combine(componentInChildren.KeyframeCallback, keyframesCallback);
+					animatorObject.KeyframeCallback += keyframesCallback;
 				}
 			}
-			return gameObject;
+			return animationObject;
 		}
 	}
 }
