@@ -57,14 +57,14 @@ namespace DiskCardGame
             {
                 // Each clone goes under its template's parent, so it keeps the template's
                 // placement.
-                GameObject gameObject = UnityEngine.Object.Instantiate(teethObjects[i].gameObject, teethObjects[i].transform.parent);
-                gameObject.SetActive(true);
-                GenericMainInputInteractable component = gameObject.GetComponent<GenericMainInputInteractable>();
-                component.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(component.CursorSelectStarted, new Action<MainInputInteractable>(delegate(MainInputInteractable m)
+                GameObject tooth = UnityEngine.Object.Instantiate(teethObjects[i].gameObject, teethObjects[i].transform.parent);
+                tooth.SetActive(true);
+                GenericMainInputInteractable toothInteractable = tooth.GetComponent<GenericMainInputInteractable>();
+                toothInteractable.CursorSelectStarted += delegate(MainInputInteractable m)
                 {
                     OnToothClicked(m.transform);
-                }));
-                spawnedTeeth.Add(component);
+                };
+                spawnedTeeth.Add(toothInteractable);
             }
         }
 
