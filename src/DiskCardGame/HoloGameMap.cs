@@ -169,13 +169,12 @@ namespace DiskCardGame
 		public void SubscribeToFullscreenInteractable(Action action)
 		{
 			this.fullScreenInteractable.gameObject.SetActive(true);
-			GenericMainInputInteractable genericMainInputInteractable = this.fullScreenInteractable;
 			// Each call adds another handler and none are removed here. Only
 			// DisableFullscreenInteractable clears them all.
-			genericMainInputInteractable.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(genericMainInputInteractable.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+			this.fullScreenInteractable.CursorSelectEnded += delegate(MainInputInteractable i)
 			{
 				action();
-			}));
+			};
 		}
 
 		public void DisableFullscreenInteractable()
@@ -425,9 +424,9 @@ namespace DiskCardGame
 						holoMapNode.SetDefaultColor(mainColor);
 						Color halfFadedMainColor = mainColor;
 						halfFadedMainColor.a = 0.5f;
-						foreach (Renderer renderer2 in holoMapNode.GetComponentsInChildren<Renderer>())
+						foreach (Renderer nodeRenderer in holoMapNode.GetComponentsInChildren<Renderer>())
 						{
-							this.SetNodeColor(renderer2, mainColor, lightColor, halfFadedMainColor);
+							this.SetNodeColor(nodeRenderer, mainColor, lightColor, halfFadedMainColor);
 						}
 					}
 				}
