@@ -75,13 +75,13 @@ public class CompositeTotemPiece : Item
 
 	public void SetIconInteractable(bool interactable)
 	{
-		((Component)emissiveRenderer).GetComponent<AbilityIconInteractable>().SetEnabled(interactable);
+		emissiveRenderer.GetComponent<AbilityIconInteractable>().SetEnabled(interactable);
 	}
 
 	private void SetIcon(Ability ability)
 	{
 		Texture mainTexture = AbilitiesUtil.LoadAbilityIcon(ability.ToString());
 		emissiveRenderer.material.mainTexture = mainTexture;
-		((Component)emissiveRenderer).GetComponent<AbilityIconInteractable>().AssignAbility(ability, null, null);
+		emissiveRenderer.GetComponent<AbilityIconInteractable>().AssignAbility(ability, null, null);
 	}
 }
