@@ -147,7 +147,7 @@ public class ConsumableItemSlot : ItemSlot
 
 	protected virtual void CompleteItemActivation()
 	{
-		((Component)this).GetComponent<Collider>().enabled = false;
+		GetComponent<Collider>().enabled = false;
 		Singleton<ItemsManager>.Instance.RemoveItemFromSaveData((Consumable.Data).name);
 		DestroyItem();
 	}
