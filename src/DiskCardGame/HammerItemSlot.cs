@@ -18,7 +18,7 @@ public class HammerItemSlot : ConsumableItemSlot
 		SetEnabled(enabled: false);
 		Consumable.PlayExitAnimation();
 		// Destroyed after 0.5s so the exit animation can play.
-		Destroy(((Component)Consumable).gameObject, 0.5f);
+		Destroy(Consumable.gameObject, 0.5f);
 	}
 
 	/// <summary>
