@@ -233,8 +233,8 @@ namespace DiskCardGame
 
 		public void OnAreaActive()
 		{
-			List<MapNode> list = new List<MapNode>(GetComponentsInChildren<HoloMapNode>());
-			Singleton<MapNodeManager>.Instance.nodes = list;
+			List<MapNode> areaNodes = new List<MapNode>(GetComponentsInChildren<HoloMapNode>());
+			Singleton<MapNodeManager>.Instance.nodes = areaNodes;
 			// Hide every node first, then drop completed ones from the manager. Completed nodes
 			// stay hidden because OnAreaEnabled only reveals nodes still in the list.
 			SetNodesHidden(true, true);
@@ -368,36 +368,36 @@ namespace DiskCardGame
 		private void SpawnSceneryShadows()
 		{
 			MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
-			Renderer[] componentsInChildren = SceneryParent.GetComponentsInChildren<Renderer>();
+			Renderer[] sceneryRenderers = SceneryParent.GetComponentsInChildren<Renderer>();
 			// The renderer array is taken before cloning, so the clones parented below are not
 			// themselves shadowed.
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			for (int i = 0; i < sceneryRenderers.Length; i++)
 			{
-				if (componentsInChildren[i].tag != "HoloMapNoShadow" && componentsInChildren[i].tag != "HoloMapFixedNoShadow")
+				if (sceneryRenderers[i].tag != "HoloMapNoShadow" && sceneryRenderers[i].tag != "HoloMapFixedNoShadow")
 				{
-					GameObject gameObject = Object.Instantiate<GameObject>(componentsInChildren[i].gameObject);
-					Renderer component = gameObject.GetComponent<Renderer>();
-					component.sharedMaterial = sceneryShadowMat;
+					GameObject shadow = Object.Instantiate<GameObject>(sceneryRenderers[i].gameObject);
+					Renderer shadowRenderer = shadow.GetComponent<Renderer>();
+					shadowRenderer.sharedMaterial = sceneryShadowMat;
 					// The clone loses its own sine motion and only follows the original it is
 					// parented to.
-					SineWaveMovement component2 = gameObject.GetComponent<SineWaveMovement>();
-					if (component2 != null)
+					SineWaveMovement sineMovement = shadow.GetComponent<SineWaveMovement>();
+					if (sineMovement != null)
 					{
-						Object.Destroy(component2);
+						Object.Destroy(sineMovement);
 					}
-					gameObject.transform.parent = componentsInChildren[i].transform;
+					shadow.transform.parent = sceneryRenderers[i].transform;
 					// Re-parenting keeps world scale, so local scale is reset to match the
 					// original.
-					gameObject.transform.localScale = Vector3.one;
+					shadow.transform.localScale = Vector3.one;
 					// Pushed outward from the area origin by 1.5% of its offset and 0.025 down.
 					// Example: a renderer 4 units out moves 0.06 further out, and its alpha is 16
 					// * 0.001 = 0.016.
-					gameObject.transform.position = componentsInChildren[i].transform.position + (componentsInChildren[i].transform.position - base.transform.position) * 0.015f + Vector3.down * 0.025f;
-					gameObject.transform.rotation = componentsInChildren[i].transform.rotation;
-					gameObject.tag = "HoloMapFixedColor";
-					float num = (componentsInChildren[i].transform.position - base.transform.position).sqrMagnitude * 0.001f;
-					materialPropertyBlock.SetFloat("_Alpha", num);
-					component.SetPropertyBlock(materialPropertyBlock);
+					shadow.transform.position = sceneryRenderers[i].transform.position + (sceneryRenderers[i].transform.position - base.transform.position) * 0.015f + Vector3.down * 0.025f;
+					shadow.transform.rotation = sceneryRenderers[i].transform.rotation;
+					shadow.tag = "HoloMapFixedColor";
+					float alpha = (sceneryRenderers[i].transform.position - base.transform.position).sqrMagnitude * 0.001f;
+					materialPropertyBlock.SetFloat("_Alpha", alpha);
+					shadowRenderer.SetPropertyBlock(materialPropertyBlock);
 				}
 			}
 		}
