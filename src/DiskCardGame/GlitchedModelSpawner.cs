@@ -64,34 +64,34 @@ namespace DiskCardGame
 		private void SpawnModel(float prewarmedCompletion = 0f)
 		{
 			spawnCounter++;
-			GameObject gameObject;
+			GameObject spawnTemplate;
 			if (spawnCounter == uniqueSpawnFrequency && uniqueSpawnIndex < uniqueSpawnObjects.Count)
 			{
 				spawnCounter = 0;
-				gameObject = uniqueSpawnObjects[uniqueSpawnIndex];
+				spawnTemplate = uniqueSpawnObjects[uniqueSpawnIndex];
 				uniqueSpawnIndex++;
 			}
 			else
 			{
-				gameObject = commonSpawnObjects[Random.Range(0, commonSpawnObjects.Count)];
+				spawnTemplate = commonSpawnObjects[Random.Range(0, commonSpawnObjects.Count)];
 			}
 			// A null list entry spawns nothing, but the spawn counter has already advanced.
-			if (!(gameObject != null))
+			if (!(spawnTemplate != null))
 			{
 				return;
 			}
-			GameObject gameObject2 = Object.Instantiate(gameObject, base.transform);
-			gameObject2.SetActive(value: true);
-			Vector3 localPosition = (gameObject2.transform.localPosition = base.transform.InverseTransformPoint(GetRandomSpawnPos()));
+			GameObject model = Object.Instantiate(spawnTemplate, base.transform);
+			model.SetActive(value: true);
+			Vector3 localPosition = (model.transform.localPosition = base.transform.InverseTransformPoint(GetRandomSpawnPos()));
 			// The fall distance is picked uniformly between minFallDist and maxFallDist.
-			float num = minFallDist + (maxFallDist - minFallDist) * Random.value;
-			gameObject2.transform.localPosition = localPosition + Vector3.down * num * prewarmedCompletion;
-			Tween.LocalPosition(gameObject2.transform, localPosition + Vector3.down * num, 10f - 10f * prewarmedCompletion, 0f, Tween.EaseLinear, Tween.LoopType.None, null, delegate
+			float fallDist = minFallDist + (maxFallDist - minFallDist) * Random.value;
+			model.transform.localPosition = localPosition + Vector3.down * fallDist * prewarmedCompletion;
+			Tween.LocalPosition(model.transform, localPosition + Vector3.down * fallDist, 10f - 10f * prewarmedCompletion, 0f, Tween.EaseLinear, Tween.LoopType.None, null, delegate
 			{
-				GlitchOutAssetEffect.GlitchModel(gameObject2.transform, false, true);
+				GlitchOutAssetEffect.GlitchModel(model.transform, false, true);
 			});
-			gameObject2.transform.rotation = Random.rotation;
-			Tween.Rotate(gameObject2.transform, Random.onUnitSphere * 50f, Space.World, 20f, 0f);
+			model.transform.rotation = Random.rotation;
+			Tween.Rotate(model.transform, Random.onUnitSphere * 50f, Space.World, 20f, 0f);
 		}
 
 		/// <summary>
@@ -101,11 +101,11 @@ namespace DiskCardGame
 		private Vector3 GetRandomSpawnPos()
 		{
 			int index = Random.Range(0, spawnAreaMarkers.Count - 1);
-			float num = Random.value;
+			float segmentFraction = Random.value;
 			Vector3 position = spawnAreaMarkers[index].position;
-			Vector3 position2 = spawnAreaMarkers[index + 1].position;
-			Vector3 normalized = (position2 - position).normalized;
-			return spawnAreaMarkers[index].position + normalized * Vector3.Distance(position2, position) * num;
+			Vector3 nextPosition = spawnAreaMarkers[index + 1].position;
+			Vector3 normalized = (nextPosition - position).normalized;
+			return spawnAreaMarkers[index].position + normalized * Vector3.Distance(nextPosition, position) * segmentFraction;
 		}
 
 		private void OnDrawGizmos()
