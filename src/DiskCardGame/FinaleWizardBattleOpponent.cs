@@ -43,8 +43,8 @@ namespace DiskCardGame
 			// phase's pool, and an even one gets an empty turn.
 			if (NumTurnsTaken % 2 == 1)
 			{
-				List<List<string>> list = phase2 ? turnTemplatesPhase2 : turnTemplates;
-				TurnPlan.Add(TemplateToTurn(list[Random.Range(0, list.Count)]));
+				List<List<string>> templates = phase2 ? turnTemplatesPhase2 : turnTemplates;
+				TurnPlan.Add(TemplateToTurn(templates[Random.Range(0, templates.Count)]));
 				return;
 			}
 			TurnPlan.Add(new List<CardInfo>());
@@ -52,33 +52,33 @@ namespace DiskCardGame
 
 		private List<CardInfo> TemplateToTurn(List<string> turnTemplate)
 		{
-			List<CardInfo> list = new List<CardInfo>();
-			foreach (string text in turnTemplate)
+			List<CardInfo> turn = new List<CardInfo>();
+			foreach (string cardName in turnTemplate)
 			{
 				// Each GEM_ID entry becomes one of three Mox cards, each with about a one-in-three
 				// chance.
-				if (text == GEM_ID)
+				if (cardName == GEM_ID)
 				{
-					float num = Random.value;
-					if (num > 0.66f)
+					float roll = Random.value;
+					if (roll > 0.66f)
 					{
-						list.Add(CardLoader.GetCardByName("MoxEmerald"));
+						turn.Add(CardLoader.GetCardByName("MoxEmerald"));
 					}
-					else if (num > 0.33f)
+					else if (roll > 0.33f)
 					{
-						list.Add(CardLoader.GetCardByName("MoxRuby"));
+						turn.Add(CardLoader.GetCardByName("MoxRuby"));
 					}
 					else
 					{
-						list.Add(CardLoader.GetCardByName("MoxSapphire"));
+						turn.Add(CardLoader.GetCardByName("MoxSapphire"));
 					}
 				}
 				else
 				{
-					list.Add(CardLoader.GetCardByName(text));
+					turn.Add(CardLoader.GetCardByName(cardName));
 				}
 			}
-			return list;
+			return turn;
 		}
 
 		private bool phase2;
