@@ -80,11 +80,11 @@ public class ExplorableAreaManager : Singleton<ExplorableAreaManager>
 			if (isLight)
 			{
 				// An entry marked isLight needs a Light component on obj.
-				Light component = obj.GetComponent<Light>();
+				Light light = obj.GetComponent<Light>();
 				float intensity = (toExploration ? explorationIntensity : boardIntensity);
 				float lightRange = (toExploration ? explorationRange : boardRange);
-				Tween.LightIntensity(component, intensity, duration, 0f, Tween.EaseInOut);
-				Tween.LightRange(component, lightRange, duration, 0f, Tween.EaseInOut);
+				Tween.LightIntensity(light, intensity, duration, 0f, Tween.EaseInOut);
+				Tween.LightRange(light, lightRange, duration, 0f, Tween.EaseInOut);
 			}
 		}
 	}
