@@ -77,9 +77,9 @@ namespace DiskCardGame
 				// leaves more of the text readable. Empty text skips the loop.
 				for (int j = 0; j < finalText.Length - degarbleProgress; j++)
 				{
-					int num = UnityEngine.Random.Range(0, tempText.Length);
-					tempText = tempText.Remove(num, 1);
-					tempText = tempText.Insert(num, this.GARBLED_CHARS[UnityEngine.Random.Range(0, this.GARBLED_CHARS.Count)].ToString());
+					int garbleIndex = UnityEngine.Random.Range(0, tempText.Length);
+					tempText = tempText.Remove(garbleIndex, 1);
+					tempText = tempText.Insert(garbleIndex, this.GARBLED_CHARS[UnityEngine.Random.Range(0, this.GARBLED_CHARS.Count)].ToString());
 				}
 				this.text.text = tempText;
 				yield return new WaitForSeconds(0.01f);
