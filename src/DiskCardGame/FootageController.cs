@@ -225,10 +225,10 @@ public class FootageController : ManagedBehaviour
 	private void UpdateTimeCode()
 	{
 		// Example: 75.37 s gives 1 minute, 15.37 s and 0.37 s, shown as "00:01:15:37".
-		float num = Mathf.Floor((float)player.time / 60f);
-		float num2 = (float)player.time - num * 60f;
-		float num3 = (float)player.time - Mathf.Floor(num2) - num * 60f;
-		timeCode.text = "00:" + num.ToString("00") + ":" + Mathf.Floor(num2).ToString("00") + ":" + num3.ToString(".00").Replace(".", "");
+		float minutes = Mathf.Floor((float)player.time / 60f);
+		float seconds = (float)player.time - minutes * 60f;
+		float fraction = (float)player.time - Mathf.Floor(seconds) - minutes * 60f;
+		timeCode.text = "00:" + minutes.ToString("00") + ":" + Mathf.Floor(seconds).ToString("00") + ":" + fraction.ToString(".00").Replace(".", "");
 	}
 
 	private void UpdateSubtitles()
@@ -240,21 +240,21 @@ public class FootageController : ManagedBehaviour
 			// which clears it between lines.
 			if ((currentLine != lineAtTime) | (lineAtTime == null))
 			{
-				string text = "";
+				string subtitle = "";
 				if (lineAtTime != null)
 				{
 					// The localization id is used only outside English and only when set;
 					// otherwise the raw line is translated.
 					if (Localization.CurrentLanguage != Language.English && !string.IsNullOrEmpty(lineAtTime.locId))
 					{
-						text = Localization.TranslateWithID(lineAtTime.locId);
+						subtitle = Localization.TranslateWithID(lineAtTime.locId);
 					}
 					else
 					{
-						text = Localization.Translate(lineAtTime.line);
+						subtitle = Localization.Translate(lineAtTime.line);
 					}
 				}
-				subtitlesText.text = text;
+				subtitlesText.text = subtitle;
 				currentLine = lineAtTime;
 			}
 		}
