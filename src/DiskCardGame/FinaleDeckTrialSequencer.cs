@@ -108,21 +108,21 @@ namespace DiskCardGame
 		/// </summary>
 		protected override List<CardInfo> GenerateRewardChoices(int randomSeed)
 		{
-			List<BoonData> list = new List<BoonData>(ScriptableObjectLoader<BoonData>.AllData);
-			list.RemoveAll((BoonData x) => x.minorEffect);
-			list.RemoveAll((BoonData x) => RunState.Run.playerDeck.HasBoonOfType(x.type));
-			List<CardInfo> list2 = new List<CardInfo>();
+			List<BoonData> boons = new List<BoonData>(ScriptableObjectLoader<BoonData>.AllData);
+			boons.RemoveAll((BoonData x) => x.minorEffect);
+			boons.RemoveAll((BoonData x) => RunState.Run.playerDeck.HasBoonOfType(x.type));
+			List<CardInfo> rewardCards = new List<CardInfo>();
 			for (int i = 0; i < 3; i++)
 			{
-				if (list.Count == 0)
+				if (boons.Count == 0)
 				{
 					break;
 				}
-				BoonData boonData = list[SeededRandom.Range(0, list.Count, randomSeed++)];
-				list.Remove(boonData);
-				list2.Add(BoonsUtil.CreateCardForBoon(boonData));
+				BoonData boonData = boons[SeededRandom.Range(0, boons.Count, randomSeed++)];
+				boons.Remove(boonData);
+				rewardCards.Add(BoonsUtil.CreateCardForBoon(boonData));
 			}
-			return list2;
+			return rewardCards;
 		}
 
 		protected override void OnRewardCardFlipped(SelectableCard rewardCard)
