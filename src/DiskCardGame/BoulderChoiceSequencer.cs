@@ -31,14 +31,14 @@ public class BoulderChoiceSequencer : CardChoicesSequencer
         SelectableCard selectedCard = null;
         // Three boulders, starting at x -1.5 with 1.5 spacing.
         selectableCards = SpawnCards(3, transform, new Vector3(-CARD_SPACING, 5.01f, 0f), CARD_SPACING);
-        foreach (SelectableCard item in selectableCards)
+        foreach (SelectableCard boulder in selectableCards)
         {
-            PlaceSelectableCard(item, SPAWNED_CARD_OFFSET);
-            item.Initialize(CardLoader.GetCardByName("Boulder"), delegate (SelectableCard c)
+            PlaceSelectableCard(boulder, SPAWNED_CARD_OFFSET);
+            boulder.Initialize(CardLoader.GetCardByName("Boulder"), delegate (SelectableCard c)
             {
                 selectedCard = c;
             });
-            item.PickupCursorType = CursorType.Pickaxe;
+            boulder.PickupCursorType = CursorType.Pickaxe;
             yield return new WaitForSeconds(0.1f);
         }
         // All boulders are enabled together only after all three are placed.
@@ -62,9 +62,9 @@ public class BoulderChoiceSequencer : CardChoicesSequencer
         // The struck boulder leaves the list so only the others exit the board. It is destroyed on
         // its own after its death animation.
         selectableCards.Remove(selectedCard);
-        foreach (SelectableCard item2 in selectableCards)
+        foreach (SelectableCard boulder in selectableCards)
         {
-            item2.Anim.ExitBoard(0.3f, new Vector3(-1f, -1f, 6f));
+            boulder.Anim.ExitBoard(0.3f, new Vector3(-1f, -1f, 6f));
             yield return new WaitForSeconds(0.05f);
         }
         yield return new WaitForSeconds(0.75f);
@@ -114,11 +114,11 @@ public class BoulderChoiceSequencer : CardChoicesSequencer
         rewardCard.transform.position = spawnPos;
         PlaceSelectableCard(rewardCard, SPAWNED_CARD_OFFSET);
         CardInfo rewardInfo = null;
-        // Each num++ hands over the current seed and then advances it. The gold roll uses seed n
+        // Each randomSeed++ hands over the current seed and then advances it. The gold roll uses seed n
         // and the pool draw uses n+1, so the same save seed gives the same reward.
-        int num = SaveManager.SaveFile.GetCurrentRandomSeed();
+        int randomSeed = SaveManager.SaveFile.GetCurrentRandomSeed();
         // Gold only when the roll is strictly above 0.66.
-        bool isGold = SeededRandom.Value(num++) > 0.66f;
+        bool isGold = SeededRandom.Value(randomSeed++) > 0.66f;
         if (isGold)
         {
             rewardInfo = CardLoader.GetCardByName("PeltGolden");
@@ -128,11 +128,11 @@ public class BoulderChoiceSequencer : CardChoicesSequencer
             List<CardInfo> unlockedCards = CardLoader.GetUnlockedCards(CardMetaCategory.ChoiceNode, CardTemple.Nature);
             // Keeps only insect-tribe cards and drops any that satisfy the ring trial.
             unlockedCards.RemoveAll((CardInfo x) => !x.tribes.Contains(Tribe.Insect) || x.traits.Contains(Trait.SatisfiesRingTrial));
-            List<CardInfo> list = CardLoader.GetDistinctCardsFromPool(num++, 1, unlockedCards, true, false);
+            List<CardInfo> insectCards = CardLoader.GetDistinctCardsFromPool(randomSeed++, 1, unlockedCards, true, false);
             // An empty pool falls back to MantisGod.
-            if (list.Count > 0)
+            if (insectCards.Count > 0)
             {
-                rewardInfo = list[0];
+                rewardInfo = insectCards[0];
             }
             else
             {
