@@ -69,11 +69,11 @@ namespace DiskCardGame
 			// Moves to the world origin with zero rotation. Enabling again re-applies the current
 			// zone through OnEnable.
 			base.enabled = false;
-			Transform obj = base.transform;
+			Transform controllerTransform = base.transform;
 			Vector3 position = Vector3.zero;
-			Tween.Position(obj, position, 0.225f, 0f, Tween.EaseInOut);
+			Tween.Position(controllerTransform, position, 0.225f, 0f, Tween.EaseInOut);
 			Vector3 eulerAngles = Vector3.zero;
-			Tween.Rotation(obj, eulerAngles, 0.1f, 0f, Tween.EaseInOut);
+			Tween.Rotation(controllerTransform, eulerAngles, 0.1f, 0f, Tween.EaseInOut);
 		}
 
 		public override void ManagedUpdate()
@@ -181,15 +181,15 @@ namespace DiskCardGame
 		{
 			LookDirection = dir;
 			// Each enum step is 90° of yaw, so value 2 faces 180°.
-			float num = (float)dir * 90f;
+			float yaw = (float)dir * 90f;
 			if (immediate)
 			{
-				base.transform.eulerAngles = new Vector3(0f, num, 0f);
+				base.transform.eulerAngles = new Vector3(0f, yaw, 0f);
 			}
 			else
 			{
 				PlayLookWhooshSound();
-				Tween.Rotation(base.transform, new Vector3(0f, num, 0f), 0.1f, 0f, Tween.EaseInOut);
+				Tween.Rotation(base.transform, new Vector3(0f, yaw, 0f), 0.1f, 0f, Tween.EaseInOut);
 			}
 			UpdateViewOffset(0.1f);
 			if (currentZone != null)
@@ -257,8 +257,8 @@ namespace DiskCardGame
 		private LookDirection GetOppositeDirection(LookDirection dir)
 		{
 			// E.g. 3 + 2 = 5, and 5 % 4 = 1.
-			int num = (int)dir + 2;
-			return (LookDirection)(num % 4);
+			int oppositeIndex = (int)dir + 2;
+			return (LookDirection)(oppositeIndex % 4);
 		}
 	}
 }
