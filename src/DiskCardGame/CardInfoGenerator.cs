@@ -14,25 +14,25 @@ namespace DiskCardGame
 			CardModificationInfo cardModificationInfo = new CardModificationInfo();
 			int availableStatPoints = totalStatPoints - minAttack * 2 - minHealth;
 			validAbilities.RemoveAll((AbilityInfo x) => x.powerLevel > availableStatPoints);
-			float num = 0.25f;
+			float stopChance = 0.25f;
 			// Each extra ability is less likely: 75% for the first, then 50%, then 25%. The loop
 			// stops after at most three.
-			while (validAbilities.Count > 0 && Random.value > num)
+			while (validAbilities.Count > 0 && Random.value > stopChance)
 			{
 				AbilityInfo abilityInfo = validAbilities[Random.Range(0, validAbilities.Count)];
 				cardModificationInfo.abilities.Add(abilityInfo.ability);
 				availableStatPoints -= abilityInfo.powerLevel;
 				validAbilities.Remove(abilityInfo);
 				validAbilities.RemoveAll((AbilityInfo x) => x.powerLevel > availableStatPoints);
-				num += 0.25f;
+				stopChance += 0.25f;
 			}
 			// Example: 9 total with minimums 1 and 2 leaves 5; no abilities and a roll of 3 gives
 			// health 5 and attack 2. An odd leftover point is dropped.
-			int num2 = Random.Range(0, availableStatPoints + 1);
-			availableStatPoints -= num2;
-			int num3 = availableStatPoints / 2;
-			cardModificationInfo.attackAdjustment = minAttack + num3;
-			cardModificationInfo.healthAdjustment = minHealth + num2;
+			int healthPoints = Random.Range(0, availableStatPoints + 1);
+			availableStatPoints -= healthPoints;
+			int attackPoints = availableStatPoints / 2;
+			cardModificationInfo.attackAdjustment = minAttack + attackPoints;
+			cardModificationInfo.healthAdjustment = minHealth + healthPoints;
 			return cardModificationInfo;
 		}
 	}
