@@ -97,30 +97,30 @@ public class CardRenderCamera : Singleton<CardRenderCamera> {
 		}
 		// Only a RenderLiveStatsLayer can be Giant; every other layer uses the regular prefab and
 		// texture.
-		bool flag = layer is RenderLiveStatsLayer && (layer as RenderLiveStatsLayer).Giant;
-		GameObject gameObject = Object.Instantiate(flag ? giantLiveCardCameraPrefab : liveCardCameraPrefab, base.transform.parent);
+		bool giant = layer is RenderLiveStatsLayer && (layer as RenderLiveStatsLayer).Giant;
+		GameObject cameraObject = Object.Instantiate(giant ? giantLiveCardCameraPrefab : liveCardCameraPrefab, base.transform.parent);
 		// Cameras are spread 20 units apart on x so their views don't overlap. The counter never
 		// goes down, so the third camera ever made sits at +40 even if the first two are gone.
-		gameObject.transform.localPosition += new Vector3(totalLiveCamerasCreated * 20f, 0f, 0f);
+		cameraObject.transform.localPosition += new Vector3(totalLiveCamerasCreated * LIVE_CAMERA_SPACING, 0f, 0f);
 		totalLiveCamerasCreated++;
-		Camera component = gameObject.GetComponent<Camera>();
+		Camera liveCamera = cameraObject.GetComponent<Camera>();
 		// A fresh texture copied from the template gives each layer its own target.
-		RenderTexture renderTexture = new RenderTexture(flag ? giantLiveRenderTexture : liveRenderTexture);
+		RenderTexture renderTexture = new RenderTexture(giant ? giantLiveRenderTexture : liveRenderTexture);
 		renderTexture.filterMode = FilterMode.Point;
-		component.targetTexture = renderTexture;
+		liveCamera.targetTexture = renderTexture;
 		SetRenderLayerMainTexture(layer, renderTexture);
 		// Emission uses the regular template even for giant cards.
-		RenderTexture renderTexture2 = new RenderTexture(liveEmissionRenderTexture);
-		renderTexture2.filterMode = FilterMode.Point;
-		component.transform.Find("EmissionRenderCamera").GetComponent<Camera>().targetTexture = renderTexture2;
+		RenderTexture emissionTexture = new RenderTexture(liveEmissionRenderTexture);
+		emissionTexture.filterMode = FilterMode.Point;
+		liveCamera.transform.Find("EmissionRenderCamera").GetComponent<Camera>().targetTexture = emissionTexture;
 		// The live layer keeps the emission texture so its own RenderCard can bind it directly.
 		if (layer is RenderLiveStatsLayer)
 		{
-			(layer as RenderLiveStatsLayer).EmissionTexture = renderTexture2;
+			(layer as RenderLiveStatsLayer).EmissionTexture = emissionTexture;
 		}
-		SetRenderLayerEmissionTexture(layer, renderTexture2);
+		SetRenderLayerEmissionTexture(layer, emissionTexture);
 		// The early return above keeps this key unique.
-		liveRenderCameras.Add(layer, component);
+		liveRenderCameras.Add(layer, liveCamera);
 	}
 
 	/// <summary>
