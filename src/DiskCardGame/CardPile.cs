@@ -111,7 +111,7 @@ namespace DiskCardGame
 				Tween.LocalRotation(card.transform, eulers, 0.25f, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, true);
 				Vector3 cardRestPos = new Vector3(0f, (float)i * cardYSpacing, 0f);
 				card.transform.localPosition = cardRestPos + spawnPositionOffset;
-				Tween.LocalPosition(card.transform, cardRestPos, 0.3f, 0f, Tween.EaseOut, Tween.LoopType.None, null, delegate()
+				Tween.LocalPosition(card.transform, cardRestPos, SPAWN_TWEEN_LENGTH, 0f, Tween.EaseOut, Tween.LoopType.None, null, delegate()
 				{
 					tapSoundEvent.Play(transform);
 				}, true);
@@ -122,7 +122,7 @@ namespace DiskCardGame
 			SetFigurineShown(true, false);
 			// Only part of the 0.3s landing tween is left after the last card's pause. For
 			// example, 3 cards give a pause of 0.15, so 0.15 more is waited.
-			yield return new WaitForSeconds(0.3f - pauseTime);
+			yield return new WaitForSeconds(SPAWN_TWEEN_LENGTH - pauseTime);
 			SetEnabled(true);
 			DoingCardOperation = false;
 		}
@@ -246,12 +246,12 @@ namespace DiskCardGame
 		{
 			if (cards.Count > 0)
 			{
-				Transform transform = cards[cards.Count - 1];
-				Tween.Position(transform, transform.transform.position + this.drawCardFlyOffDirection, 0.5f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
-				Tween.Rotation(transform, this.drawCardFlyOffRotation, 0.5f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
-				cards.Remove(transform);
+				Transform topCard = cards[cards.Count - 1];
+				Tween.Position(topCard, topCard.transform.position + this.drawCardFlyOffDirection, 0.5f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
+				Tween.Rotation(topCard, this.drawCardFlyOffRotation, 0.5f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
+				cards.Remove(topCard);
 				TryUpdateColliderSize();
-				UnityEngine.Object.Destroy(transform.gameObject, 2f);
+				UnityEngine.Object.Destroy(topCard.gameObject, 2f);
 				if (cards.Count == 0)
 				{
 					shadow.SetActive(false);
