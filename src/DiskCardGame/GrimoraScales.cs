@@ -16,13 +16,13 @@ namespace DiskCardGame
 		{
 			// The arms tilt 6 degrees per point, capped at ±30, so a balance beyond ±5 no longer
 			// moves them.
-			float num = (float)weight * 6f;
-			num = Mathf.Clamp(num, -30f, 30f);
-			Tween.LocalRotation(rotator, Quaternion.Euler(num, rotator.localEulerAngles.y, rotator.localEulerAngles.z), 0.3f, 0f, Tween.EaseOut);
+			float armsAngle = (float)weight * ARMS_INCREMENT;
+			armsAngle = Mathf.Clamp(armsAngle, -30f, 30f);
+			Tween.LocalRotation(rotator, Quaternion.Euler(armsAngle, rotator.localEulerAngles.y, rotator.localEulerAngles.z), 0.3f, 0f, Tween.EaseOut);
 			// The pointer swings 16 degrees per point, capped at ±80, which also saturates at ±5.
-			float num2 = (float)weight * 16f;
-			num2 = Mathf.Clamp(num2, -80f, 80f);
-			Tween.LocalRotation(pointer, Quaternion.Euler(num2, 0f, 0f), 0.3f, 0f, Tween.EaseSpring);
+			float pointerAngle = (float)weight * POINTER_INCREMENT;
+			pointerAngle = Mathf.Clamp(pointerAngle, -80f, 80f);
+			Tween.LocalRotation(pointer, Quaternion.Euler(pointerAngle, 0f, 0f), 0.3f, 0f, Tween.EaseSpring);
 			// The tick pitch drops 0.05 per point: weight 4 plays at 0.8 and weight −4 at 1.2.
 			AudioController.Instance.PlaySound3D("scale_tick", MixerGroup.TableObjectsSFX, rotator.position, 1f, 0f, new AudioParams.Pitch(1f + (float)weight * -0.05f));
 		}
