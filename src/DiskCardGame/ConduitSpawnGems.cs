@@ -10,21 +10,21 @@ public class ConduitSpawnGems : ConduitSpawn
 
 	protected override string GetSpawnCardId()
 	{
-		List<CardSlot> list = (base.Card.OpponentCard ? Singleton<BoardManager>.Instance.OpponentSlotsCopy : Singleton<BoardManager>.Instance.PlayerSlotsCopy);
+		List<CardSlot> ownerSlots = (base.Card.OpponentCard ? Singleton<BoardManager>.Instance.OpponentSlotsCopy : Singleton<BoardManager>.Instance.PlayerSlotsCopy);
 		// Prefers gem vessels not already on the owner's side. With a green one on board, the pick
 		// is orange or blue. If all three are present, any of the three may be picked.
-		List<string> list2 = new List<string>(POSSIBLE_CARDS);
+		List<string> missingGems = new List<string>(POSSIBLE_CARDS);
 		foreach (string id in POSSIBLE_CARDS)
 		{
-			if (list.Exists((CardSlot x) => x.Card != null && x.Card.Info.name == id))
+			if (ownerSlots.Exists((CardSlot x) => x.Card != null && x.Card.Info.name == id))
 			{
-				list2.Remove(id);
+				missingGems.Remove(id);
 			}
 		}
-		if (list2.Count == 0)
+		if (missingGems.Count == 0)
 		{
 			return POSSIBLE_CARDS[SeededRandom.Range(0, POSSIBLE_CARDS.Count, GetRandomSeed())];
 		}
-		return list2[SeededRandom.Range(0, list2.Count, GetRandomSeed())];
+		return missingGems[SeededRandom.Range(0, missingGems.Count, GetRandomSeed())];
 	}
 }
