@@ -40,8 +40,8 @@ public class CharacterFace : ManagedBehaviour
 		this.HandleVoiceLilt(message, index);
 		// Random.Range with ints excludes the upper bound, so the factor is 0.95–1.04. With
 		// voiceSoundPitch 1 and a lilt of 0.07, pitch falls between 1.02 and 1.11.
-		float num = (float)UnityEngine.Random.Range(95, 105) * 0.01f * this.voiceSoundPitch + this.voiceLiltPitch;
-		AudioSource audioSource = AudioController.Instance.PlaySound3D(this.voiceSoundId, MixerGroup.CardVoiceSFX, source.position, 1f, 0f, new AudioParams.Pitch(num), new AudioParams.Repetition(0.075f, ""), null, null, false);
+		float pitch = (float)UnityEngine.Random.Range(95, 105) * 0.01f * this.voiceSoundPitch + this.voiceLiltPitch;
+		AudioSource audioSource = AudioController.Instance.PlaySound3D(this.voiceSoundId, MixerGroup.CardVoiceSFX, source.position, 1f, 0f, new AudioParams.Pitch(pitch), new AudioParams.Repetition(0.075f, ""), null, null, false);
 		if (audioSource != null)
 		{
 			audioSource.dopplerLevel = 0f;
@@ -63,15 +63,15 @@ public class CharacterFace : ManagedBehaviour
 	{
 		if (!string.IsNullOrEmpty(message))
 		{
-			bool flag = false;
+			bool questionMarkNear = false;
 			for (int i = index; i < index + 2; i++)
 			{
 				if (message.Length > i && message[i] == '?')
 				{
-					flag = true;
+					questionMarkNear = true;
 				}
 			}
-			if (flag)
+			if (questionMarkNear)
 			{
 				this.voiceLiltPitch += 0.035f;
 				return;
