@@ -16,12 +16,12 @@ public class CardStatIcons : ManagedBehaviour
 	/// </summary>
 	public void AssignStatIcon(SpecialStatIcon icon, PlayableCard playableCard)
 	{
-		StatIconInteractable component = attackIconRenderer.GetComponent<StatIconInteractable>();
-		StatIconInteractable component2 = healthIconRenderer.GetComponent<StatIconInteractable>();
+		StatIconInteractable attackIcon = attackIconRenderer.GetComponent<StatIconInteractable>();
+		StatIconInteractable healthIcon = healthIconRenderer.GetComponent<StatIconInteractable>();
 		attackIconRenderer.material.mainTexture = null;
-		component.AssignStat(SpecialStatIcon.None, playableCard);
+		attackIcon.AssignStat(SpecialStatIcon.None, playableCard);
 		healthIconRenderer.material.mainTexture = null;
-		component2.AssignStat(SpecialStatIcon.None, playableCard);
+		healthIcon.AssignStat(SpecialStatIcon.None, playableCard);
 		if (icon != SpecialStatIcon.None)
 		{
 			StatIconInfo iconInfo = StatIconInfo.GetIconInfo(icon);
@@ -29,12 +29,12 @@ public class CardStatIcons : ManagedBehaviour
 			if (iconInfo.appliesToAttack)
 			{
 				attackIconRenderer.material.mainTexture = iconInfo.iconGraphic;
-				component.AssignStat(icon, playableCard);
+				attackIcon.AssignStat(icon, playableCard);
 			}
 			if (iconInfo.appliesToHealth)
 			{
 				healthIconRenderer.material.mainTexture = iconInfo.iconGraphic;
-				component2.AssignStat(icon, playableCard);
+				healthIcon.AssignStat(icon, playableCard);
 			}
 		}
 	}
