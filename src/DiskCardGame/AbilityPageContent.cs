@@ -20,12 +20,12 @@ public class AbilityPageContent : ManagedBehaviour
 		nameTextMesh.text = Localization.Translate(info.rulebookName);
 		// The placeholder is replaced before capitalising, so a description that starts with
 		// "[creature]" still begins with an upper-case letter.
-		string text = info.LocalizedRulebookDescription.Replace("[creature]", Localization.Translate("a card bearing this sigil"));
+		string description = info.LocalizedRulebookDescription.Replace("[creature]", Localization.Translate("a card bearing this sigil"));
 		// Only the first character is upper-cased. Substring(0, 1) needs a non-empty description.
-		string text2 = text.Substring(0, 1);
-		text = text.Remove(0, 1);
-		text = text.Insert(0, Localization.ToUpper(text2));
-		descriptionTextMesh.text = text;
+		string firstLetter = description.Substring(0, 1);
+		description = description.Remove(0, 1);
+		description = description.Insert(0, Localization.ToUpper(firstLetter));
+		descriptionTextMesh.text = description;
 		iconRenderer.material.mainTexture = AbilitiesUtil.LoadAbilityIcon(ability.ToString(), fillerAbility, false);
 	}
 }
