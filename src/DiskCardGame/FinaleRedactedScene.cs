@@ -249,14 +249,14 @@ namespace DiskCardGame
 			float maxAudioVolume = 0.25f;
 			while (true)
 			{
-				float num = Vector2.Distance(Singleton<InteractionCursor>.Instance.transform.position, oldDataInteractable.transform.position);
+				float cursorDistance = Vector2.Distance(Singleton<InteractionCursor>.Instance.transform.position, oldDataInteractable.transform.position);
 				maxAudioVolume += Time.deltaTime * 0.5f;
-				oldDataAudio.volume = Mathf.Clamp(1f - num * 0.35f, 0.25f, maxAudioVolume);
+				oldDataAudio.volume = Mathf.Clamp(1f - cursorDistance * 0.35f, 0.25f, maxAudioVolume);
 				timer += Time.deltaTime;
 				if (timer > 0.1f)
 				{
 					Singleton<GBC.CameraEffects>.Instance.StopShake();
-					Singleton<GBC.CameraEffects>.Instance.Shake(Mathf.Clamp(0.05f - num * 0.075f, 0f, 0.05f), 100f);
+					Singleton<GBC.CameraEffects>.Instance.Shake(Mathf.Clamp(0.05f - cursorDistance * 0.075f, 0f, 0.05f), 100f);
 					timer = 0f;
 				}
 				yield return new WaitForEndOfFrame();
