@@ -34,12 +34,12 @@ namespace DiskCardGame
 			case EncounterLimitation.Type.QueuedPerGame:
 				cardPool.RemoveAll(delegate(CardInfo card)
 				{
-					int num = currentTurn.FindAll((CardInfo x) => x == card).Count;
-					foreach (List<CardInfo> list in pastTurns)
+					int timesQueued = currentTurn.FindAll((CardInfo x) => x == card).Count;
+					foreach (List<CardInfo> pastTurn in pastTurns)
 					{
-						num += list.FindAll((CardInfo x) => x == card).Count;
+						timesQueued += pastTurn.FindAll((CardInfo x) => x == card).Count;
 					}
-					return num >= intParam;
+					return timesQueued >= intParam;
 				});
 				break;
 			}
