@@ -28,9 +28,9 @@ public class CabinInteractable : MainInputInteractable
 	{
 		get
 		{
-			bool num = interactableFromZones.Contains((NavigationZone)Singleton<FirstPersonController>.Instance.CurrentZone);
-			bool flag = interactableFromDirections.Contains(Singleton<FirstPersonController>.Instance.LookDirection);
-			return num && flag;
+			bool inAllowedZone = interactableFromZones.Contains(Singleton<FirstPersonController>.Instance.CurrentZone);
+			bool facingAllowedDirection = interactableFromDirections.Contains(Singleton<FirstPersonController>.Instance.LookDirection);
+			return inAllowedZone && facingAllowedDirection;
 		}
 	}
 
