@@ -117,13 +117,13 @@ namespace DiskCardGame
 		{
 			// Attack counts double, health single, plus each ability's power level: +1/+2 with one
 			// level-3 ability gives 7. This matches the pricing in CardInfoGenerator.
-			int num = attackAdjustment * 2 + healthAdjustment;
+			int powerLevel = attackAdjustment * 2 + healthAdjustment;
 			foreach (Ability ability in abilities)
 			{
 				AbilityInfo info = AbilitiesUtil.GetInfo(ability);
-				num += info.powerLevel;
+				powerLevel += info.powerLevel;
 			}
-			return num;
+			return powerLevel;
 		}
 
 		public object Clone()
