@@ -91,10 +91,10 @@ namespace DiskCardGame
 		/// </summary>
 		private void OnEnable()
 		{
-			ShelfInteractable component = base.transform.parent.GetComponent<ShelfInteractable>();
-			if (component != null)
+			ShelfInteractable shelf = base.transform.parent.GetComponent<ShelfInteractable>();
+			if (shelf != null)
 			{
-				component.PlaceHoldable(this, playSound: false);
+				shelf.PlaceHoldable(this, playSound: false);
 			}
 		}
 
