@@ -77,18 +77,18 @@ namespace DiskCardGame
 		public void PaintStarStreak(int index)
 		{
 			starStreakParents[index].gameObject.SetActive(true);
-			int num = 0;
+			int starIndex = 0;
 			SpriteRenderer[] componentsInChildren = starStreakParents[index].GetComponentsInChildren<SpriteRenderer>();
 			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
 				SpriteRenderer star = componentsInChildren[i];
 				Vector3 destinationScale = star.transform.localScale;
 				star.transform.localScale = Vector3.zero;
-				Tween.LocalScale(star.transform, destinationScale, 0.25f, num * 0.05f, Tween.EaseOut, Tween.LoopType.None, null, delegate
+				Tween.LocalScale(star.transform, destinationScale, 0.25f, starIndex * 0.05f, Tween.EaseOut, Tween.LoopType.None, null, delegate
 				{
 					Tween.LocalScale(star.transform, destinationScale * 0.75f, 1f, 0f, Tween.EaseInOut, Tween.LoopType.PingPong, null, null, obeyTimescale: true);
 				}, obeyTimescale: true);
-				num++;
+				starIndex++;
 			}
 		}
 
