@@ -10,9 +10,9 @@ namespace DiskCardGame
 		/// </summary>
 		private void Start()
 		{
-			bool flag = StoryEventsData.EventCompleted(this.unblockStoryEvent);
-			this.lockNodeParent.gameObject.SetActive(!flag);
-			this.door.gameObject.SetActive(!flag);
+			bool doorUnlocked = StoryEventsData.EventCompleted(this.unblockStoryEvent);
+			this.lockNodeParent.gameObject.SetActive(!doorUnlocked);
+			this.door.gameObject.SetActive(!doorUnlocked);
 		}
 
 		public void OnLockPressed()
