@@ -292,9 +292,9 @@ namespace DiskCardGame
 			this.unusedCracks = this.cracks.FindAll((GameObject x) => !x.activeSelf);
 			if (this.unusedCracks.Count > 0)
 			{
-				GameObject gameObject = this.unusedCracks[UnityEngine.Random.Range(0, this.unusedCracks.Count)];
-				gameObject.SetActive(true);
-				gameObject.transform.localEulerAngles = new Vector3(gameObject.transform.localEulerAngles.x, gameObject.transform.localEulerAngles.y, UnityEngine.Random.value * 360f);
+				GameObject crack = this.unusedCracks[UnityEngine.Random.Range(0, this.unusedCracks.Count)];
+				crack.SetActive(true);
+				crack.transform.localEulerAngles = new Vector3(crack.transform.localEulerAngles.x, crack.transform.localEulerAngles.y, UnityEngine.Random.value * 360f);
 				return;
 			}
 		}
