@@ -29,19 +29,19 @@ namespace DiskCardGame
 
 		public static PlayableCard SpawnPlayableCard(CardInfo info)
 		{
-			GameObject gameObject;
+			GameObject cardObject;
 			// Giant cards need their own prefab.
 			if (info.HasTrait(Trait.Giant))
 			{
-				gameObject = UnityEngine.Object.Instantiate<GameObject>(Singleton<CardSpawner>.Instance.GiantPlayableCardPrefab);
+				cardObject = UnityEngine.Object.Instantiate<GameObject>(Singleton<CardSpawner>.Instance.GiantPlayableCardPrefab);
 			}
 			else
 			{
-				gameObject = UnityEngine.Object.Instantiate<GameObject>(Singleton<CardSpawner>.Instance.PlayableCardPrefab);
+				cardObject = UnityEngine.Object.Instantiate<GameObject>(Singleton<CardSpawner>.Instance.PlayableCardPrefab);
 			}
-			PlayableCard component = gameObject.GetComponent<PlayableCard>();
-			component.SetInfo(info);
-			return component;
+			PlayableCard card = cardObject.GetComponent<PlayableCard>();
+			card.SetInfo(info);
+			return card;
 		}
 
 		public static PlayableCard SpawnPlayableCardWithCopiedMods(CardInfo info, PlayableCard copyFrom, Ability excludedAbility)
