@@ -13,11 +13,11 @@ namespace DiskCardGame
 		/// </summary>
 		public override IEnumerator CardSelectionSequence(SpecialNodeData choicesData)
 		{
-			List<List<CardInfo>> list = this.GenerateBundles(choicesData);
-			foreach (SelectableCardArray item in this.bundles)
+			List<List<CardInfo>> bundleCards = this.GenerateBundles(choicesData);
+			foreach (SelectableCardArray bundle in this.bundles)
 			{
-				List<CardInfo> cards = list[this.bundles.IndexOf(item)];
-				base.StartCoroutine(item.SelectCardFrom(cards, null, null, null, true));
+				List<CardInfo> cards = bundleCards[this.bundles.IndexOf(bundle)];
+				base.StartCoroutine(bundle.SelectCardFrom(cards, null, null, null, true));
 			}
 			// Never completes; it yields once per frame until stopped from outside.
 			for (;;)
