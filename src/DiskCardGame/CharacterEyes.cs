@@ -22,7 +22,7 @@ public class CharacterEyes : ManagedBehaviour
 		this.blinkTimer += Time.deltaTime;
 		if (this.blinking)
 		{
-			if (this.blinkTimer > 0.25f)
+			if (this.blinkTimer > BLINK_LENGTH)
 			{
 				this.SetBlinking(false);
 				this.blinkTimer = 0f;
@@ -67,7 +67,7 @@ public class CharacterEyes : ManagedBehaviour
 
 	private void TryDoubleBlink()
 	{
-		if (UnityEngine.Random.value < 0.25f)
+		if (UnityEngine.Random.value < DOUBLE_BLINK_CHANCE)
 		{
 			// Puts the timer 0.25s short of the next blink. With blinkRate 4 it is set to 3.75, so
 			// the second blink starts 0.25s after the eyes reopen.
