@@ -23,9 +23,9 @@ public class AudioController : MonoBehaviour
                 AudioController.instance = UnityEngine.Object.FindObjectOfType<AudioController>();
                 if (AudioController.instance == null)
                 {
-                    GameObject gameObject = new GameObject("AudioController");
-                    UnityEngine.Object.DontDestroyOnLoad(gameObject);
-                    AudioController.instance = gameObject.AddComponent<AudioController>();
+                    GameObject audioControllerObject = new GameObject("AudioController");
+                    UnityEngine.Object.DontDestroyOnLoad(audioControllerObject);
+                    AudioController.instance = audioControllerObject.AddComponent<AudioController>();
                 }
             }
             return AudioController.instance;
