@@ -30,14 +30,14 @@ public class DiscoverableCardInteractable : DiscoverableObjectInteractable
 	{
 		if (!requireStoryEventToAddToDeck || StoryEventsData.EventCompleted(requiredStoryEvent))
 		{
-			foreach (CardInfo item in cardsToUnlock)
+			foreach (CardInfo card in cardsToUnlock)
 			{
-				SaveManager.SaveFile.CurrentDeck.AddCard(item);
+				SaveManager.SaveFile.CurrentDeck.AddCard(card);
 			}
 			// Rigged draws are stored by card name.
-			foreach (CardInfo item2 in rigDraws)
+			foreach (CardInfo riggedCard in rigDraws)
 			{
-				SaveManager.SaveFile.RiggedDraws.Add(item2.name);
+				SaveManager.SaveFile.RiggedDraws.Add(riggedCard.name);
 			}
 		}
 	}
