@@ -18,15 +18,15 @@ namespace DiskCardGame
 		public static void SetObjectFirstPersonLit(GameObject obj, bool firstPersonLit)
 		{
 			Transform[] componentsInChildren = obj.GetComponentsInChildren<Transform>();
-			foreach (Transform transform in componentsInChildren)
+			foreach (Transform child in componentsInChildren)
 			{
-				if (transform.gameObject.layer == LayerMask.NameToLayer("Default") && firstPersonLit)
+				if (child.gameObject.layer == LayerMask.NameToLayer("Default") && firstPersonLit)
 				{
-					transform.gameObject.layer = LayerMask.NameToLayer("FirstPersonLighting");
+					child.gameObject.layer = LayerMask.NameToLayer("FirstPersonLighting");
 				}
-				else if (LayerMask.LayerToName(transform.gameObject.layer) == "FirstPersonLighting" && !firstPersonLit)
+				else if (LayerMask.LayerToName(child.gameObject.layer) == "FirstPersonLighting" && !firstPersonLit)
 				{
-					transform.gameObject.layer = LayerMask.NameToLayer("Default");
+					child.gameObject.layer = LayerMask.NameToLayer("Default");
 				}
 			}
 		}
