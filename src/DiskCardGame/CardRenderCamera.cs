@@ -72,8 +72,8 @@ public class CardRenderCamera : Singleton<CardRenderCamera> {
 	{
 		if (liveRenderCameras.ContainsKey(layer))
 		{
-			Camera[] componentsInChildren = liveRenderCameras[layer].GetComponentsInChildren<Camera>();
-			foreach (Camera camera in componentsInChildren)
+			Camera[] cameras = liveRenderCameras[layer].GetComponentsInChildren<Camera>();
+			foreach (Camera camera in cameras)
 			{
 				RenderTexture targetTexture = camera.targetTexture;
 				camera.targetTexture = null;
