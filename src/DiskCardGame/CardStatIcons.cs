@@ -47,8 +47,8 @@ public class CardStatIcons : ManagedBehaviour
 
 	public void SetInteractionEnabled(bool interactionEnabled)
 	{
-		StatIconInteractable[] componentsInChildren = GetComponentsInChildren<StatIconInteractable>(includeInactive: true);
-		foreach (StatIconInteractable statIconInteractable in componentsInChildren)
+		StatIconInteractable[] statIcons = GetComponentsInChildren<StatIconInteractable>(includeInactive: true);
+		foreach (StatIconInteractable statIconInteractable in statIcons)
 		{
 			// Enabling only affects icons that have a stat assigned. Inactive icons are included
 			// so hidden ones stay in step.
