@@ -17,8 +17,8 @@ namespace DiskCardGame
 		/// </summary>
 		public static void SetObjectFirstPersonLit(GameObject obj, bool firstPersonLit)
 		{
-			Transform[] componentsInChildren = obj.GetComponentsInChildren<Transform>();
-			foreach (Transform child in componentsInChildren)
+			Transform[] allTransforms = obj.GetComponentsInChildren<Transform>();
+			foreach (Transform child in allTransforms)
 			{
 				if (child.gameObject.layer == LayerMask.NameToLayer("Default") && firstPersonLit)
 				{
