@@ -78,10 +78,10 @@ namespace DiskCardGame
 		{
 			starStreakParents[index].gameObject.SetActive(true);
 			int starIndex = 0;
-			SpriteRenderer[] componentsInChildren = starStreakParents[index].GetComponentsInChildren<SpriteRenderer>();
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			SpriteRenderer[] stars = starStreakParents[index].GetComponentsInChildren<SpriteRenderer>();
+			for (int i = 0; i < stars.Length; i++)
 			{
-				SpriteRenderer star = componentsInChildren[i];
+				SpriteRenderer star = stars[i];
 				Vector3 destinationScale = star.transform.localScale;
 				star.transform.localScale = Vector3.zero;
 				Tween.LocalScale(star.transform, destinationScale, 0.25f, starIndex * 0.05f, Tween.EaseOut, Tween.LoopType.None, null, delegate
