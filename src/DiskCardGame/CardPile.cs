@@ -172,11 +172,11 @@ namespace DiskCardGame
 			// Reversed so the top card flies off first. The list is cleared afterwards, so the
 			// reordering is never seen outside.
 			cards.Reverse();
-			using (List<Transform>.Enumerator enumerator2 = cards.GetEnumerator())
+			using (List<Transform>.Enumerator enumerator = cards.GetEnumerator())
 			{
-				while (enumerator2.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					Transform card = enumerator2.Current;
+					Transform card = enumerator.Current;
 					Vector3 euler = new Vector3(rotationOffset, card.transform.localRotation.eulerAngles.y, card.transform.localRotation.eulerAngles.z);
 					Tween.LocalRotation(card, euler, 0.3f * waitTimeModifier, 0f, Tween.EaseIn, Tween.LoopType.None, null, null, true);
 					Vector3 pos = card.transform.position + tweenOffset;
