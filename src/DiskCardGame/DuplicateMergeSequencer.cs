@@ -245,11 +245,11 @@ namespace DiskCardGame
 					{
 						duplicateMod.fromCardMerge = true;
 					}
-					using (List<Ability>.Enumerator enumerator2 = card2Mod.abilities.GetEnumerator())
+					using (List<Ability>.Enumerator abilityEnumerator = card2Mod.abilities.GetEnumerator())
 					{
-						while (enumerator2.MoveNext())
+						while (abilityEnumerator.MoveNext())
 						{
-							Ability ability = enumerator2.Current;
+							Ability ability = abilityEnumerator.Current;
 							// Combined card-merge abilities stay below four. For example, if card1
 							// has 3 and card2 brings 2, only the first of card2's abilities is
 							// added.
