@@ -109,9 +109,9 @@ namespace DiskCardGame
 
 		protected Deck SpawnDeckObject(List<CardInfo> cardList)
 		{
-			GameObject obj = UnityEngine.Object.Instantiate<GameObject>(ResourceBank.Get<GameObject>("Prefabs/CardBattle/Deck"));
-			obj.GetComponent<Deck>().Initialize(cardList, SaveManager.SaveFile.GetCurrentRandomSeed());
-			return obj.GetComponent<Deck>();
+			GameObject deckObject = UnityEngine.Object.Instantiate<GameObject>(ResourceBank.Get<GameObject>("Prefabs/CardBattle/Deck"));
+			deckObject.GetComponent<Deck>().Initialize(cardList, SaveManager.SaveFile.GetCurrentRandomSeed());
+			return deckObject.GetComponent<Deck>();
 		}
 
 		/// <summary>
@@ -127,8 +127,8 @@ namespace DiskCardGame
 			// advances.
 			if (Singleton<TurnManager>.Instance.Opponent is LeshyBossOpponent && Singleton<TurnManager>.Instance.Opponent.NumLives == 1)
 			{
-				CardSlot cardSlot = Singleton<BoardManager>.Instance.GetSlots(false).Find((CardSlot x) => x.Card != null && x.Card.Info.HasTrait(Trait.Giant));
-				if (cardSlot != null)
+				CardSlot giantSlot = Singleton<BoardManager>.Instance.GetSlots(false).Find((CardSlot x) => x.Card != null && x.Card.Info.HasTrait(Trait.Giant));
+				if (giantSlot != null)
 				{
 					if (this.turnsSinceExhausted == 0)
 					{
@@ -136,8 +136,8 @@ namespace DiskCardGame
 					}
 					Singleton<ViewManager>.Instance.SwitchToView(View.Board, false, true);
 					yield return new WaitForSeconds(0.25f);
-					cardSlot.Card.AddTemporaryMod(new CardModificationInfo(1, 0));
-					cardSlot.Card.Anim.StrongNegationEffect();
+					giantSlot.Card.AddTemporaryMod(new CardModificationInfo(1, 0));
+					giantSlot.Card.Anim.StrongNegationEffect();
 					yield return new WaitForSeconds(1f);
 				}
 			}
@@ -150,31 +150,31 @@ namespace DiskCardGame
 				Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;
 				Singleton<ViewManager>.Instance.SwitchToView(View.Default, false, false);
 				yield return new WaitForSeconds(0.1f);
-				CardSlot cardSlot2 = Singleton<BoardManager>.Instance.OpponentSlotsCopy.Find((CardSlot x) => x.Card == null);
-				if (cardSlot2 == null)
+				CardSlot starvationSlot = Singleton<BoardManager>.Instance.OpponentSlotsCopy.Find((CardSlot x) => x.Card == null);
+				if (starvationSlot == null)
 				{
 					// Reached only when every opponent slot is occupied, so the chosen slot has a
 					// card to kill.
-					CardSlot cardSlot3 = Singleton<BoardManager>.Instance.OpponentSlotsCopy[UnityEngine.Random.Range(0, Singleton<BoardManager>.Instance.OpponentSlotsCopy.Count)];
-					yield return cardSlot3.Card.Die(false, null, true);
+					CardSlot slotToClear = Singleton<BoardManager>.Instance.OpponentSlotsCopy[UnityEngine.Random.Range(0, Singleton<BoardManager>.Instance.OpponentSlotsCopy.Count)];
+					yield return slotToClear.Card.Die(false, null, true);
 					yield return new WaitForSeconds(0.25f);
-					cardSlot2 = cardSlot3;
+					starvationSlot = slotToClear;
 				}
-				CardInfo cardByName = CardLoader.GetCardByName("Starvation");
+				CardInfo starvationCard = CardLoader.GetCardByName("Starvation");
 				// Mod values equal the count of prior exhausted turns: 0 on the first, 3 on the
 				// fourth. From the fifth (count 4) it flies; from the ninth (count 8) the player
 				// also takes 1 damage.
-				CardModificationInfo cardModificationInfo = new CardModificationInfo(this.turnsSinceExhausted, this.turnsSinceExhausted);
+				CardModificationInfo starvationMod = new CardModificationInfo(this.turnsSinceExhausted, this.turnsSinceExhausted);
 				if (this.turnsSinceExhausted >= 4)
 				{
-					cardModificationInfo.abilities.Add(Ability.Flying);
+					starvationMod.abilities.Add(Ability.Flying);
 				}
 				if (this.turnsSinceExhausted >= 8)
 				{
 					yield return Singleton<LifeManager>.Instance.ShowDamageSequence(1, 1, true, 0.125f, null, 0f);
 				}
-				cardByName.Mods.Add(cardModificationInfo);
-				yield return Singleton<BoardManager>.Instance.CreateCardInSlot(cardByName, cardSlot2, 0.1f, false);
+				starvationCard.Mods.Add(starvationMod);
+				yield return Singleton<BoardManager>.Instance.CreateCardInSlot(starvationCard, starvationSlot, 0.1f, false);
 			}
 			Singleton<ViewManager>.Instance.SwitchToView(View.Default, false, false);
 			Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;
