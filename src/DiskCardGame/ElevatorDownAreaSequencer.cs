@@ -21,11 +21,11 @@ namespace DiskCardGame
 			Pixelplacement.Tween.Position(PlayerMarker.Instance.transform, PlayerMarker.Instance.transform.position + Vector3.down * 1f, 0.5f, 0f, Pixelplacement.Tween.EaseOut, Pixelplacement.Tween.LoopType.None, null, null, true);
 			yield return new WaitForSeconds(0.1f);
 			yield return base.WaitThenMoveToNewArea();
-			// a is the new area's center. The marker is placed 6 units above it, then tweened down
+			// areaCenter is the new area's center. The marker is placed 6 units above it, then tweened down
 			// onto it over 0.75 s.
-			Vector3 a = PlayerMarker.Instance.transform.position;
+			Vector3 areaCenter = PlayerMarker.Instance.transform.position;
 			PlayerMarker.Instance.transform.position += Vector3.up * 6f;
-			Pixelplacement.Tween.Position(PlayerMarker.Instance.transform, a, 0.75f, 0f, Pixelplacement.Tween.EaseOut, Pixelplacement.Tween.LoopType.None, null, null, true);
+			Pixelplacement.Tween.Position(PlayerMarker.Instance.transform, areaCenter, 0.75f, 0f, Pixelplacement.Tween.EaseOut, Pixelplacement.Tween.LoopType.None, null, null, true);
 			yield break;
 		}
 	}
