@@ -43,12 +43,12 @@ namespace DiskCardGame
 
 		public void SetHidden(bool hidden, bool immediate = false)
 		{
-			Animator component = base.GetComponent<Animator>();
-			if (component != null)
+			Animator animator = base.GetComponent<Animator>();
+			if (animator != null)
 			{
 				// When immediate, playback starts at normalized time 1, so the clip jumps to its
 				// end pose.
-				component.Play(hidden ? "select" : "show", 0, immediate ? 1f : 0f);
+				animator.Play(hidden ? "select" : "show", 0, immediate ? 1f : 0f);
 			}
 			base.SetActive(!hidden);
 		}
