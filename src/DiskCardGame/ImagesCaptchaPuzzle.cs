@@ -32,19 +32,19 @@ namespace DiskCardGame
             {
                 // Local copy so each closure keeps its own button.
                 ImageCaptchaButton imageButton = this.imageButtons[i - 1];
-                interactables[i].CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(interactables[i].CursorEntered, new Action<MainInputInteractable>(delegate (MainInputInteractable m)
+                interactables[i].CursorEntered += delegate (MainInputInteractable m)
                 {
                     imageButton.OnCursorEnter(this.highlightedColor);
-                }));
-                interactables[i].CursorExited = (Action<MainInputInteractable>)Delegate.Combine(interactables[i].CursorExited, new Action<MainInputInteractable>(delegate (MainInputInteractable m)
+                };
+                interactables[i].CursorExited += delegate (MainInputInteractable m)
                 {
                     imageButton.OnCursorExit(this.defaultColor);
-                }));
-                interactables[i].CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(interactables[i].CursorSelectStarted, new Action<MainInputInteractable>(delegate (MainInputInteractable m)
+                };
+                interactables[i].CursorSelectStarted += delegate (MainInputInteractable m)
                 {
                     imageButton.OnPressed();
                     PlayInteractSound();
-                }));
+                };
             }
         }
 
