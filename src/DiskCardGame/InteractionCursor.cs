@@ -111,8 +111,8 @@ public class InteractionCursor : Singleton<InteractionCursor>
 	{
 		get
 		{
-			float num = Mathf.Clamp(base.transform.localPosition.x / 8.5f, -1f, 1f);
-			return new Vector2(num, Mathf.Clamp(base.transform.localPosition.y / 5f, -1f, 1f));
+			float normalizedX = Mathf.Clamp(base.transform.localPosition.x / 8.5f, -1f, 1f);
+			return new Vector2(normalizedX, Mathf.Clamp(base.transform.localPosition.y / 5f, -1f, 1f));
 		}
 	}
 
@@ -200,7 +200,7 @@ public class InteractionCursor : Singleton<InteractionCursor>
 
 	public void UpdatePosition()
 	{
-		Vector2 vector = Input.mousePosition;
+		Vector2 mousePosition = Input.mousePosition;
 		Cursor.visible = OSCursorShown;
 		if (ScriptDefines.DEBUG_KEYS_ENABLED && Input.GetKey(KeyCode.BackQuote))
 		{
@@ -208,15 +208,15 @@ public class InteractionCursor : Singleton<InteractionCursor>
 		}
 		// The cursor sits on rayCamera's near clip plane. Raycasts convert it back to screen space
 		// and cast from the main camera.
-		Vector2 vector2 = rayCamera.ScreenToWorldPoint(Input.mousePosition);
-		base.transform.position = new Vector3(vector2.x, vector2.y, rayCamera.nearClipPlane);
+		Vector2 cursorWorldPosition = rayCamera.ScreenToWorldPoint(Input.mousePosition);
+		base.transform.position = new Vector3(cursorWorldPosition.x, cursorWorldPosition.y, rayCamera.nearClipPlane);
 	}
 
 	public void MatchWorldPosition(Vector3 worldPosition)
 	{
-		Vector2 vector = Camera.main.WorldToScreenPoint(worldPosition);
-		Vector2 vector2 = rayCamera.ScreenToWorldPoint(vector);
-		base.transform.position = new Vector3(vector2.x, vector2.y, rayCamera.nearClipPlane);
+		Vector2 screenPosition = Camera.main.WorldToScreenPoint(worldPosition);
+		Vector2 cursorWorldPosition = rayCamera.ScreenToWorldPoint(screenPosition);
+		base.transform.position = new Vector3(cursorWorldPosition.x, cursorWorldPosition.y, rayCamera.nearClipPlane);
 	}
 
 	/// <summary>
@@ -225,9 +225,9 @@ public class InteractionCursor : Singleton<InteractionCursor>
 	/// </summary>
 	public MainInputInteractable CastForInteractableAtWorldPosition(Vector3 worldPosition)
 	{
-		Vector2 vector = Camera.main.WorldToScreenPoint(worldPosition);
-		Vector2 vector2 = rayCamera.ScreenToWorldPoint(vector);
-		return RaycastForInteractable<MainInputInteractable>(~LayerMask.GetMask(excludedLayers.ToArray()), vector2);
+		Vector2 screenPosition = Camera.main.WorldToScreenPoint(worldPosition);
+		Vector2 cursorWorldPosition = rayCamera.ScreenToWorldPoint(screenPosition);
+		return RaycastForInteractable<MainInputInteractable>(~LayerMask.GetMask(excludedLayers.ToArray()), cursorWorldPosition);
 	}
 
 	private void ShowGamepadMode(bool gamepadMode)
@@ -329,22 +329,22 @@ public class InteractionCursor : Singleton<InteractionCursor>
 
 	private InteractableBase UpdateCurrentInteractable<T>(InteractableBase current, string[] excludeLayers) where T : InteractableBase
 	{
-		T val = RaycastForInteractable<T>(~LayerMask.GetMask(excludeLayers), base.transform.position);
+		T hovered = RaycastForInteractable<T>(~LayerMask.GetMask(excludeLayers), base.transform.position);
 		// On a change, the old object gets CursorExit only if it is still Enabled. A blocked or
 		// missing new object returns null, so it is tested again next frame.
-		if (val != current)
+		if (hovered != current)
 		{
 			if (current != null && current.Enabled)
 			{
 				current.CursorExit();
 			}
-			if (!(val != null) || InteractionDisabledWith(val))
+			if (!(hovered != null) || InteractionDisabledWith(hovered))
 			{
 				return null;
 			}
-			val.CursorEnter();
+			hovered.CursorEnter();
 		}
-		return val;
+		return hovered;
 	}
 
 	/// <summary>
@@ -354,10 +354,10 @@ public class InteractionCursor : Singleton<InteractionCursor>
 	protected virtual T RaycastForInteractable<T>(int layerMask, Vector3 cursorPosition) where T : InteractableBase
 	{
 		T result = null;
-		Vector2 vector = rayCamera.WorldToScreenPoint(cursorPosition);
-		if (Physics.Raycast(Camera.main.ScreenPointToRay(vector), out var hitInfo, 1000f, layerMask))
+		Vector2 screenPosition = rayCamera.WorldToScreenPoint(cursorPosition);
+		if (Physics.Raycast(Camera.main.ScreenPointToRay(screenPosition), out var hitInfo, 1000f, layerMask))
 		{
-			result = ((Component)hitInfo.transform).GetComponent<T>();
+			result = hitInfo.transform.GetComponent<T>();
 		}
 		return result;
 	}
@@ -380,13 +380,13 @@ public class InteractionCursor : Singleton<InteractionCursor>
 	{
 		// The type index is clamped to the last sprite. With 4 sprites, a type value of 6 uses
 		// index 3. cursorDownTextures needs at least as many entries as cursorTextures.
-		int num = Mathf.Min(cursorTextures.Count - 1, (int)type);
-		cursor.sprite = (down ? cursorDownTextures[num] : cursorTextures[num]);
+		int spriteIndex = Mathf.Min(cursorTextures.Count - 1, (int)type);
+		cursor.sprite = (down ? cursorDownTextures[spriteIndex] : cursorTextures[spriteIndex]);
 	}
 
 	private void SetAltInputHintActive(bool active)
 	{
-		((Component)altInputHint).gameObject.SetActive(active);
-		((Component)altInputCursor).gameObject.SetActive(!active);
+		altInputHint.gameObject.SetActive(active);
+		altInputCursor.gameObject.SetActive(!active);
 	}
 }
