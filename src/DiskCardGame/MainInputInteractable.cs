@@ -25,10 +25,10 @@ public class MainInputInteractable : InteractableBase
 	{
 		get
 		{
-			List<MainInputInteractable> list = new List<MainInputInteractable>();
-			list.AddRange(GetComponentsInParent<MainInputInteractable>());
-			list.Remove(this);
-			return list;
+			List<MainInputInteractable> parents = new List<MainInputInteractable>();
+			parents.AddRange(GetComponentsInParent<MainInputInteractable>());
+			parents.Remove(this);
+			return parents;
 		}
 	}
 
