@@ -12,7 +12,7 @@ public class Item : ManagedBehaviour
 	/// <summary>
 	/// Looked up again on every access.
 	/// </summary>
-	public Animator Anim => ((Component)this).GetComponentInChildren<Animator>();
+	public Animator Anim => GetComponentInChildren<Animator>();
 
 	public virtual void SetData(ItemData data)
 	{
@@ -56,7 +56,7 @@ public class Item : ManagedBehaviour
 	{
 		if (Data != null)
 		{
-			AudioController.Instance.PlaySound3D(Data.examineSoundId, MixerGroup.TableObjectsSFX, ((Component)this).transform.position, 0.6f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.VerySmall), null, new AudioParams.Randomization(randomizePlayhead: true));
+			AudioController.Instance.PlaySound3D(Data.examineSoundId, MixerGroup.TableObjectsSFX, transform.position, 0.6f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.VerySmall), null, new AudioParams.Randomization(randomizePlayhead: true));
 		}
 	}
 
@@ -64,7 +64,7 @@ public class Item : ManagedBehaviour
 	{
 		if (Data != null)
 		{
-			AudioController.Instance.PlaySound3D(Data.pickupSoundId, MixerGroup.TableObjectsSFX, ((Component)this).transform.position, 1f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.VerySmall), null, new AudioParams.Randomization(randomizePlayhead: true));
+			AudioController.Instance.PlaySound3D(Data.pickupSoundId, MixerGroup.TableObjectsSFX, transform.position, 1f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.VerySmall), null, new AudioParams.Randomization(randomizePlayhead: true));
 		}
 	}
 
@@ -72,7 +72,7 @@ public class Item : ManagedBehaviour
 	{
 		if (Data != null)
 		{
-			AudioController.Instance.PlaySound3D(Data.placedSoundId, MixerGroup.TableObjectsSFX, ((Component)this).transform.position, 1f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.VerySmall), null, new AudioParams.Randomization(randomizePlayhead: true));
+			AudioController.Instance.PlaySound3D(Data.placedSoundId, MixerGroup.TableObjectsSFX, transform.position, 1f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.VerySmall), null, new AudioParams.Randomization(randomizePlayhead: true));
 		}
 	}
 
