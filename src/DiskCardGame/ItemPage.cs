@@ -32,17 +32,17 @@ public class ItemPage : RuleBookPage
 			{
 				Object.Destroy(itemModel);
 			}
-			GameObject original = ResourceBank.Get<GameObject>("Prefabs/Items/" + consumableByName.PrefabId);
-			itemModel = Object.Instantiate(original, itemModelParent);
+			GameObject itemPrefab = ResourceBank.Get<GameObject>("Prefabs/Items/" + consumableByName.PrefabId);
+			itemModel = Object.Instantiate(itemPrefab, itemModelParent);
 			// The model's animator is turned off. GetComponentInChildren must find an Animator, or
 			// this line throws.
 			itemModel.GetComponentInChildren<Animator>().enabled = false;
 			itemModel.transform.localPosition = Vector3.zero;
-			Transform[] componentsInChildren = itemModel.GetComponentsInChildren<Transform>();
+			Transform[] childTransforms = itemModel.GetComponentsInChildren<Transform>();
 			// Every child, not just the root, is moved onto the parent's layer.
-			foreach (Transform obj in componentsInChildren)
+			foreach (Transform child in childTransforms)
 			{
-				obj.gameObject.layer = itemModelParent.gameObject.layer;
+				child.gameObject.layer = itemModelParent.gameObject.layer;
 			}
 		}
 		else
@@ -50,10 +50,10 @@ public class ItemPage : RuleBookPage
 			iconRenderer.sprite = consumableByName.rulebookSprite;
 		}
 		nameTextMesh.text = Localization.Translate(consumableByName.rulebookName);
-		string text = RuleBookPage.ParseCardDefinition(consumableByName.rulebookDescription);
+		string parsedDescription = RuleBookPage.ParseCardDefinition(consumableByName.rulebookDescription);
 		// Sprite pages wrap the text in "To the user: {0}". Model pages show the parsed text
 		// alone.
-		string text2 = ((!(itemModel != null)) ? string.Format(Localization.Translate("To the user: {0}"), text) : text);
-		descriptionTextMesh.text = Localization.Translate(text2);
+		string description = ((!(itemModel != null)) ? string.Format(Localization.Translate("To the user: {0}"), parsedDescription) : parsedDescription);
+		descriptionTextMesh.text = Localization.Translate(description);
 	}
 }
