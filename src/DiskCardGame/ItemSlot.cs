@@ -22,11 +22,11 @@ public class ItemSlot : MainInputInteractable
 	{
 		if (Item != null)
 		{
-			Object.Destroy(((Component)Item).gameObject);
+			Object.Destroy(Item.gameObject);
 		}
-		GameObject obj = Object.Instantiate(ResourceBank.Get<GameObject>("Prefabs/Items/" + data.PrefabId), base.transform);
-		obj.transform.localPosition = Vector3.zero;
-		Item = obj.GetComponent<Item>();
+		GameObject itemObject = Object.Instantiate(ResourceBank.Get<GameObject>("Prefabs/Items/" + data.PrefabId), base.transform);
+		itemObject.transform.localPosition = Vector3.zero;
+		Item = itemObject.GetComponent<Item>();
 		Item.SetData(data);
 		if (skipDropAnimation)
 		{
@@ -39,7 +39,7 @@ public class ItemSlot : MainInputInteractable
 	/// </summary>
 	public void DestroyItem()
 	{
-		Object.Destroy(((Component)Item).gameObject);
+		Object.Destroy(Item.gameObject);
 		Item = null;
 	}
 }
