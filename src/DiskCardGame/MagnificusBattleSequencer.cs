@@ -179,16 +179,16 @@ namespace DiskCardGame
 
         private void RemoveExistingPaintMods(PlayableCard card)
         {
-            List<CardModificationInfo> list = new List<CardModificationInfo>();
+            List<CardModificationInfo> paintMods = new List<CardModificationInfo>();
             foreach (var mod in card.TemporaryMods)
             {
                 if (mod.singletonId == "paint")
                 {
-                    list.Add(mod);
+                    paintMods.Add(mod);
                 }
             }
             // Removed after the loop, so TemporaryMods isn't changed while it is being enumerated.
-            list.ForEach((x) => card.RemoveTemporaryMod(x));
+            paintMods.ForEach((x) => card.RemoveTemporaryMod(x));
 
             foreach (var transform in GetCardPaintPrefabParent(card).GetComponentsInChildren<Transform>())
             {
