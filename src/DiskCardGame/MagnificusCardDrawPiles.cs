@@ -67,27 +67,23 @@ namespace DiskCardGame
 				CardLoader.GetCardByName("MoxEmerald"),
 				CardLoader.GetCardByName("MoxEmerald")
 			};
-			CardPile cardPile = pile;
 			// Delegate.Combine keeps any handlers already attached to the piles' cursor events.
-			cardPile.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(cardPile.CursorEntered, (Action<MainInputInteractable>)delegate
+			pile.CursorEntered += delegate
 			{
 				OnPileCursorEnter(mainPile: true);
-			});
-			CardPile cardPile2 = pile;
-			cardPile2.CursorExited = (Action<MainInputInteractable>)Delegate.Combine(cardPile2.CursorExited, (Action<MainInputInteractable>)delegate
+			};
+			pile.CursorExited += delegate
 			{
 				OnPileCursorExit(mainPile: true);
-			});
-			CardPile cardPile3 = sidePile;
-			cardPile3.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(cardPile3.CursorEntered, (Action<MainInputInteractable>)delegate
+			};
+			sidePile.CursorEntered += delegate
 			{
 				OnPileCursorEnter(mainPile: false);
-			});
-			CardPile cardPile4 = sidePile;
-			cardPile4.CursorExited = (Action<MainInputInteractable>)Delegate.Combine(cardPile4.CursorExited, (Action<MainInputInteractable>)delegate
+			};
+			sidePile.CursorExited += delegate
 			{
 				OnPileCursorExit(mainPile: false);
-			});
+			};
 			// The default icon colour is read once from the main pile's renderer. Side pile icons
 			// are also returned to this colour when the cursor leaves.
 			pileIconDefaultColor = mainPileLitRenderer.material.GetColor("_EmissionColor");
