@@ -80,16 +80,16 @@ public class MagnificusDuelDisk : Singleton<MagnificusDuelDisk>
 
 	private void SetRetracted(bool retracted, bool immediate = false)
 	{
-		float num = (retracted ? (basePosition.z - retractAmountZ) : basePosition.z);
-		Vector3 vector = new Vector3(basePosition.x, basePosition.y, num);
+		float targetZ = (retracted ? (basePosition.z - retractAmountZ) : basePosition.z);
+		Vector3 targetPosition = new Vector3(basePosition.x, basePosition.y, targetZ);
 		if (immediate)
 		{
-			base.transform.position = vector;
+			base.transform.position = targetPosition;
 			return;
 		}
 		// Stops the previous move on this transform so quick view changes don't leave two position
 		// tweens fighting.
 		Tween.Stop(base.transform.GetInstanceID());
-		Tween.Position(base.transform, vector, 0.2f, 0f, Tween.EaseInOut);
+		Tween.Position(base.transform, targetPosition, 0.2f, 0f, Tween.EaseInOut);
 	}
 }
