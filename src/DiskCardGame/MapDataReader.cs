@@ -40,14 +40,14 @@ namespace DiskCardGame
 			{
 				// Shifts y so it is relative to the slice start. With start 0.4, y 0.6 becomes
 				// 0.2.
-				Vector3 vector = (Vector2)(mapElement.Data.position - new Vector2(0f, this.currentSampleRange.x));
-				if (this.ElementWithinRange(vector, visibleRange))
+				Vector3 relativePosition = (Vector2)(mapElement.Data.position - new Vector2(0f, this.currentSampleRange.x));
+				if (this.ElementWithinRange(relativePosition, visibleRange))
 				{
 					mapElement.gameObject.SetActive(value: true);
 					// Within 0.1 of either edge, scale is distance/0.1 clamped to [0.5, 1]. For
 					// example, 0.07 gives 0.7 and 0.03 gives 0.5.
-					float num = Mathf.Clamp(Mathf.Min(Mathf.Abs(vector.y - visibleRange.x), Mathf.Abs(vector.y - visibleRange.y)) / 0.1f, 0.5f, 1f);
-					mapElement.transform.localScale = (mapElement.Data as SceneryElementData).scale * num;
+					float edgeScale = Mathf.Clamp(Mathf.Min(Mathf.Abs(relativePosition.y - visibleRange.x), Mathf.Abs(relativePosition.y - visibleRange.y)) / EDGE_BUFFER, MIN_SCENERY_SCALE, 1f);
+					mapElement.transform.localScale = (mapElement.Data as SceneryElementData).scale * edgeScale;
 				}
 				else
 				{
@@ -64,44 +64,44 @@ namespace DiskCardGame
 
 			MaterialPropertyBlock properties = new MaterialPropertyBlock();
 			// Built from the saved seed, so the same map data always yields the same scenery.
-			List<SceneryElementData> array = MapGenerator.GenerateScenery(mapData.sceneryRandomSeed, RunState.CurrentMapRegion, mapData.nodeData, mapData.mapLength, RunState.CurrentMapRegion.predefinedScenery);
-			foreach (SceneryElementData elementData in array)
+			List<SceneryElementData> sceneryData = MapGenerator.GenerateScenery(mapData.sceneryRandomSeed, RunState.CurrentMapRegion, mapData.nodeData, mapData.mapLength, RunState.CurrentMapRegion.predefinedScenery);
+			foreach (SceneryElementData elementData in sceneryData)
 			{
 				if (this.ElementWithinRange(elementData.position, sampleRange))
 				{
-					GameObject item = this.SpawnAndPlaceElement(elementData, sampleRange, isScenery: true);
-					item.transform.localScale = elementData.scale;
-					item.transform.eulerAngles = elementData.rotation;
+					GameObject sceneryObject = this.SpawnAndPlaceElement(elementData, sampleRange, isScenery: true);
+					sceneryObject.transform.localScale = elementData.scale;
+					sceneryObject.transform.eulerAngles = elementData.rotation;
 
-					Renderer renderer = item.GetComponent<Renderer>();
+					Renderer renderer = sceneryObject.GetComponent<Renderer>();
 					// Blend grows with distance from the centre line. Local x 2.5 gives 0.5, and
 					// the paper edge at 4.125 gives 0.825.
-					properties.SetFloat("_Blend", Mathf.Abs(item.transform.localPosition.x) / 5f);
+					properties.SetFloat("_Blend", Mathf.Abs(sceneryObject.transform.localPosition.x) / 5f);
 					renderer.SetPropertyBlock(properties);
 				}
 			}
 
-			List<MapNode> list = new List<MapNode>();
+			List<MapNode> spawnedNodes = new List<MapNode>();
 			foreach (NodeData nodeData in mapData.nodeData)
 			{
 				if (this.ElementWithinRange(nodeData.position, sampleRange))
 				{
-					MapNode component = this.SpawnAndPlaceElement(nodeData, sampleRange, isScenery: false).GetComponent<MapNode>();
-					component.nodeId = nodeData.id;
-					component.Data = nodeData;
-					component.SetActive(active: false);
-					list.Add(component);
+					MapNode spawnedNode = this.SpawnAndPlaceElement(nodeData, sampleRange, isScenery: false).GetComponent<MapNode>();
+					spawnedNode.nodeId = nodeData.id;
+					spawnedNode.Data = nodeData;
+					spawnedNode.SetActive(active: false);
+					spawnedNodes.Add(spawnedNode);
 				}
 			}
 
-			List<PathSegment> list2 = new List<PathSegment>();
-			foreach (MapNode node in list)
+			List<PathSegment> paths = new List<PathSegment>();
+			foreach (MapNode node in spawnedNodes)
 			{
-				NodeData nodeData2 = mapData.nodeData.Find((NodeData x) => x.id == node.nodeId);
-				foreach (NodeData connectedData in nodeData2.connectedNodes)
+				NodeData sourceNodeData = mapData.nodeData.Find((NodeData x) => x.id == node.nodeId);
+				foreach (NodeData connectedData in sourceNodeData.connectedNodes)
 				{
 					// Connected nodes outside the slice get a path to the visible edge instead.
-					MapNode mapNode = list.Find((MapNode x) => x.nodeId == connectedData.id);
+					MapNode mapNode = spawnedNodes.Find((MapNode x) => x.nodeId == connectedData.id);
 					if (mapNode != null)
 					{
 						node.connectedNodes.Add(mapNode);
@@ -117,46 +117,46 @@ namespace DiskCardGame
 						}
 
 						PathSegment pathSegment = this.InstantiatePathSegment(node.transform.localPosition, localPosition);
-						list2.Add(pathSegment);
+						paths.Add(pathSegment);
 						pathSegment.Nodes.Add(node);
 						pathSegment.Nodes.Add(mapNode);
 					}
 					else
 					{
-						list2.Add(this.DrawPathToOffscreenNode(node, nodeData2, connectedData, sampleRange, new Vector2(0f, 1f)));
+						paths.Add(this.DrawPathToOffscreenNode(node, sourceNodeData, connectedData, sampleRange, new Vector2(0f, 1f)));
 					}
 				}
 				// Predecessors outside the slice get an edge path too. Predecessors inside it are
 				// drawn by their own forward loop, so each visible pair gets one segment.
-				foreach (NodeData previousNode in mapData.nodeData.FindAll((NodeData x) => x.connectedNodes.Find((NodeData y) => y.id == nodeData2.id) != null))
+				foreach (NodeData previousNode in mapData.nodeData.FindAll((NodeData x) => x.connectedNodes.Find((NodeData y) => y.id == sourceNodeData.id) != null))
 				{
-					if (list.Find((MapNode x) => x.nodeId == previousNode.id) == null)
+					if (spawnedNodes.Find((MapNode x) => x.nodeId == previousNode.id) == null)
 					{
-						list2.Add(this.DrawPathToOffscreenNode(node, nodeData2, previousNode, sampleRange, new Vector2(0f, 1f)));
+						paths.Add(this.DrawPathToOffscreenNode(node, sourceNodeData, previousNode, sampleRange, new Vector2(0f, 1f)));
 					}
 				}
 			}
 
 			// add death node godray
-			MapNode mapNode2 = list.Find((MapNode x) => x.Data == mapData.EndNode);
-			if (mapNode2 != null && mapNode2.Data is BossBattleNodeData)
+			MapNode endNode = spawnedNodes.Find((MapNode x) => x.Data == mapData.EndNode);
+			if (endNode != null && endNode.Data is BossBattleNodeData)
 			{
 				GameObject pathObj = Instantiate(ResourceBank.Get<GameObject>("Prefabs/Map/EndNodePath"));
 				pathObj.transform.SetParent(this.nodesParent);
 				// Kept in miscMapObjects so ClearMapObjects removes it.
-				pathObj.transform.position = mapNode2.transform.position + Vector3.forward * 0.65f;
+				pathObj.transform.position = endNode.transform.position + Vector3.forward * 0.65f;
 				this.miscMapObjects.Add(pathObj);
 			}
 
 			// If the current node is outside the slice, colors are left unchanged.
-			MapNode mapNode3 = list.Find((MapNode x) => x.Data.id == currentNodeId);
-			if (mapNode3 != null)
+			MapNode currentNode = spawnedNodes.Find((MapNode x) => x.Data.id == currentNodeId);
+			if (currentNode != null)
 			{
-				this.SetNodeAndPathColors(list, list2, mapNode3);
+				this.SetNodeAndPathColors(spawnedNodes, paths, currentNode);
 			}
 
 			// set neighbors
-			base.GetComponentInChildren<MapNodeManager>().nodes = list;
+			base.GetComponentInChildren<MapNodeManager>().nodes = spawnedNodes;
 		}
 
 		public void OnMapRollStart()
@@ -171,9 +171,9 @@ namespace DiskCardGame
 
 		public void DestroyScenery()
 		{
-			foreach (MapElement item in this.scenery)
+			foreach (MapElement sceneryElement in this.scenery)
 			{
-				Destroy(item.gameObject);
+				Destroy(sceneryElement.gameObject);
 			}
 			this.scenery.Clear();
 		}
@@ -193,13 +193,13 @@ namespace DiskCardGame
 			else
 			{
 				MapNode left = nextRowNodes[0];
-				float num = left.Data.position.y;
+				float lowestY = left.Data.position.y;
 				foreach (MapNode mapNode in nextRowNodes)
 				{
-					if (mapNode.Data.position.y < num)
+					if (mapNode.Data.position.y < lowestY)
 					{
 						left = mapNode;
-						num = mapNode.Data.position.y;
+						lowestY = mapNode.Data.position.y;
 					}
 				}
 
@@ -228,11 +228,11 @@ namespace DiskCardGame
 
 		private PathSegment DrawPathToOffscreenNode(MapNode node, NodeData nodeData, NodeData offscreenNode, Vector2 sampleRange, Vector2 visibleRange)
 		{
-			Vector2 position = offscreenNode.position;
-			Vector2 position2 = nodeData.position;
-			bool isAbove = position.y > position2.y;
-			float slope = (position.y - position2.y) / (position.x - position2.x);
-			float bIncpt = position2.y - slope * position2.x;
+			Vector2 offscreenPosition = offscreenNode.position;
+			Vector2 nodePosition = nodeData.position;
+			bool isAbove = offscreenPosition.y > nodePosition.y;
+			float slope = (offscreenPosition.y - nodePosition.y) / (offscreenPosition.x - nodePosition.x);
+			float bIncpt = nodePosition.y - slope * nodePosition.x;
 			// Converts the relative edge to absolute data y. With start 0.4, the top edge is 1.4.
 			float edgeToDrawTo = (isAbove ? visibleRange.y : visibleRange.x) + sampleRange.x;
 			float xCoord = (edgeToDrawTo - bIncpt) / slope;
@@ -252,12 +252,12 @@ namespace DiskCardGame
 
 		private PathSegment InstantiatePathSegment(Vector3 startPoint, Vector3 endPoint)
 		{
-			GameObject gameObject = Instantiate(ResourceBank.Get<GameObject>("Prefabs/Map/PathSegment"));
-			gameObject.transform.SetParent(this.nodesParent);
-			gameObject.transform.position = base.transform.position;
-			PathSegment component = gameObject.GetComponent<PathSegment>();
-			component.SetPoints(startPoint, endPoint, 0.9f, true);
-			return component;
+			GameObject pathObject = Instantiate(ResourceBank.Get<GameObject>("Prefabs/Map/PathSegment"));
+			pathObject.transform.SetParent(this.nodesParent);
+			pathObject.transform.position = base.transform.position;
+			PathSegment pathSegment = pathObject.GetComponent<PathSegment>();
+			pathSegment.SetPoints(startPoint, endPoint, 0.9f, true);
+			return pathSegment;
 		}
 
 		private bool ElementWithinRange(Vector2 elementPos, Vector2 range)
@@ -268,63 +268,63 @@ namespace DiskCardGame
 
 		private GameObject SpawnAndPlaceElement(MapElementData data, Vector2 sampleRange, bool isScenery)
 		{
-			GameObject gameObject = null;
+			GameObject elementObject = null;
 			if (isScenery)
 			{
 				// Scenery comes from a pool and goes back with ReturnToPool. Nodes are fresh
 				// instances and are destroyed.
-				gameObject = ResourceBank.Get<GameObject>(this.GetPrefabPath(data)).GetComponent<MapElement>().GetPooledInstance<MapElement>().gameObject;
+				elementObject = ResourceBank.Get<GameObject>(this.GetPrefabPath(data)).GetComponent<MapElement>().GetPooledInstance<MapElement>().gameObject;
 			}
 			else
 			{
-				gameObject = Instantiate(ResourceBank.Get<GameObject>(GetPrefabPath(data)));
+				elementObject = Instantiate(ResourceBank.Get<GameObject>(GetPrefabPath(data)));
 			}
 
-			gameObject.transform.SetParent(isScenery ? this.sceneryParent : this.nodesParent);
-			gameObject.transform.localPosition = this.GetRealPosFromDataPos(data.position, sampleRange);
+			elementObject.transform.SetParent(isScenery ? this.sceneryParent : this.nodesParent);
+			elementObject.transform.localPosition = this.GetRealPosFromDataPos(data.position, sampleRange);
 			if (isScenery)
 			{
-				MapElement component = gameObject.GetComponent<MapElement>();
-				this.scenery.Add(component);
-				component.Data = data;
+				MapElement mapElement = elementObject.GetComponent<MapElement>();
+				this.scenery.Add(mapElement);
+				mapElement.Data = data;
 			}
-			return gameObject;
+			return elementObject;
 		}
 
 		// expects position.y to be in range [0,1]
 		private Vector3 GetRealPosFromDataPos(Vector2 mapPos, Vector2 sampleRange)
 		{
 			// Data x 0 maps to -4.125 and x 1 to 4.125. Relative y 0.5 maps to z 0.
-			float num = PHYSICAL_MAP_SIZE.x * mapPos.x - PHYSICAL_MAP_SIZE.x * 0.5f;
-			float num2 = PHYSICAL_MAP_SIZE.y * (mapPos.y - sampleRange.x) - PHYSICAL_MAP_SIZE.y * 0.5f;
+			float realX = PHYSICAL_MAP_SIZE.x * mapPos.x - PHYSICAL_MAP_SIZE.x * 0.5f;
+			float realZ = PHYSICAL_MAP_SIZE.y * (mapPos.y - sampleRange.x) - PHYSICAL_MAP_SIZE.y * 0.5f;
 
-			return new Vector3(num, 0.025f, num2);
+			return new Vector3(realX, 0.025f, realZ);
 		}
 
 		private void ClearMapObjects()
 		{
-			foreach (GameObject item in this.miscMapObjects)
+			foreach (GameObject miscObject in this.miscMapObjects)
 			{
-				Destroy(item);
+				Destroy(miscObject);
 			}
 			this.miscMapObjects.Clear();
 
-			foreach (MapElement item2 in this.scenery)
+			foreach (MapElement sceneryElement in this.scenery)
 			{
-				item2.ReturnToPool();
+				sceneryElement.ReturnToPool();
 			}
 			this.scenery.Clear();
 
-			foreach (MapNode componentsInChild in base.GetComponentsInChildren<MapNode>())
+			foreach (MapNode childNode in base.GetComponentsInChildren<MapNode>())
 			{
 				// Immediate destruction removes old nodes and paths before the new slice spawns in
 				// the same frame.
-				DestroyImmediate(componentsInChild.gameObject);
+				DestroyImmediate(childNode.gameObject);
 			}
 
-			foreach (PathSegment componentsInChild2 in base.GetComponentsInChildren<PathSegment>())
+			foreach (PathSegment childPath in base.GetComponentsInChildren<PathSegment>())
 			{
-				DestroyImmediate(componentsInChild2.gameObject);
+				DestroyImmediate(childPath.gameObject);
 			}
 		}
 
