@@ -54,11 +54,11 @@ namespace DiskCardGame
 		{
 			// Acts only when a move crosses this room's boundary. Before any entry currentZone is
 			// null, so the first entry counts as entering.
-			bool flag = zones.Contains(currentZone);
-			bool flag2 = zones.Contains(zone);
-			if (flag != flag2)
+			bool wasInRoom = zones.Contains(currentZone);
+			bool nowInRoom = zones.Contains(zone);
+			if (wasInRoom != nowInRoom)
 			{
-				if (flag2)
+				if (nowInRoom)
 				{
 					EnterRoom((!(currentZone == null)) ? currentZone.Room : null);
 				}
