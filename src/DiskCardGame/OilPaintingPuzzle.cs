@@ -19,7 +19,7 @@ namespace DiskCardGame
             /// <summary>
             /// Indexed by rewardIndex, in the same order as the reward item lists.
             /// </summary>
-            public static readonly StoryEvent[] REDEEM_EVENTS = new StoryEvent[3]
+            public static readonly StoryEvent[] REDEEM_EVENTS = new StoryEvent[NUM_REWARDS]
             {
                 StoryEvent.CloverFound,
                 StoryEvent.CandleArmFound,
@@ -82,19 +82,18 @@ namespace DiskCardGame
                 state.rewardTaken = false;
             }
             DisplaySaveState(state);
-            GenericMainInputInteractable genericMainInputInteractable = takeRewardInteractable;
-            genericMainInputInteractable.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(genericMainInputInteractable.CursorSelectStarted, new Action<MainInputInteractable>(delegate
+            takeRewardInteractable.CursorSelectStarted += delegate
             {
                 OnRewardTaken();
-            }));
+            };
             zoomInteractable.DidZoomIn += OnZoomedIntoPainting;
         }
 
         public override void ManagedUpdate()
         {
             // The render camera is on only in first-person view while looking south or east.
-            bool flag = DoRenderPainting();
-            paintingRenderCamera.gameObject.SetActive(flag);
+            bool renderPainting = DoRenderPainting();
+            paintingRenderCamera.gameObject.SetActive(renderPainting);
             // Solution cards are filled on the first active frame after DisplaySaveState requests
             // it.
             if (paintingRenderCamera.gameObject.activeInHierarchy && displayPuzzleWhenActive)
@@ -110,44 +109,44 @@ namespace DiskCardGame
             // from regions 0, 1 or 2, chosen by rewardIndex (1 and 2 pick their own region, any
             // other value picks region 0). Every draw uses the save seed plus a counter, so the
             // same save gives the same solution.
-            List<string> list = new List<string>
+            List<string> solution = new List<string>
             {
                 null,
                 null,
                 null,
                 null
             };
-            List<CardInfo> list2 = new List<CardInfo>();
-            int num = SaveManager.SaveFile.GetCurrentRandomSeed();
-            list2.Add(CardLoader.GetCardByName("Squirrel"));
-            List<Tribe> dominantTribes = RegionProgression.Instance.regions[0][0].dominantTribes;
-            List<Tribe> dominantTribes2 = RegionProgression.Instance.regions[1][0].dominantTribes;
-            List<Tribe> dominantTribes3 = RegionProgression.Instance.regions[2][0].dominantTribes;
-            List<Tribe> list3 = ((SaveManager.SaveFile.oilPaintingState.rewardIndex != 1) ? dominantTribes : dominantTribes2);
+            List<CardInfo> chosenCards = new List<CardInfo>();
+            int seed = SaveManager.SaveFile.GetCurrentRandomSeed();
+            chosenCards.Add(CardLoader.GetCardByName("Squirrel"));
+            List<Tribe> region0Tribes = RegionProgression.Instance.regions[0][0].dominantTribes;
+            List<Tribe> region1Tribes = RegionProgression.Instance.regions[1][0].dominantTribes;
+            List<Tribe> region2Tribes = RegionProgression.Instance.regions[2][0].dominantTribes;
+            List<Tribe> tribePool = ((SaveManager.SaveFile.oilPaintingState.rewardIndex != 1) ? region0Tribes : region1Tribes);
             if (SaveManager.SaveFile.oilPaintingState.rewardIndex == 2)
             {
-                list3 = dominantTribes3;
+                tribePool = region2Tribes;
             }
-            Tribe tribe = list3[SeededRandom.Range(0, list3.Count, num++)];
-            list2.Add(CardLoader.GetRandomChoosableCardOfTribe(num++, tribe));
+            Tribe tribe = tribePool[SeededRandom.Range(0, tribePool.Count, seed++)];
+            chosenCards.Add(CardLoader.GetRandomChoosableCardOfTribe(seed++, tribe));
             // Wolf is used when the tribe yields no card.
-            if (list2[1] == null)
+            if (chosenCards[1] == null)
             {
-                list2[1] = CardLoader.GetCardByName("Wolf");
+                chosenCards[1] = CardLoader.GetCardByName("Wolf");
             }
-            int num2 = SeededRandom.Range(0, list.Count, num++);
-            if (list2[0] != null)
+            int slotIndex = SeededRandom.Range(0, solution.Count, seed++);
+            if (chosenCards[0] != null)
             {
-                list[num2] = list2[0].name;
+                solution[slotIndex] = chosenCards[0].name;
             }
             // Redraws until it lands on a slot not taken by Squirrel. If Squirrel was null, its
             // slot stayed null and this loop exits at once.
-            while (list[num2] != null)
+            while (solution[slotIndex] != null)
             {
-                num2 = SeededRandom.Range(0, list.Count, num++);
+                slotIndex = SeededRandom.Range(0, solution.Count, seed++);
             }
-            list[num2] = list2[1].name;
-            return list;
+            solution[slotIndex] = chosenCards[1].name;
+            return solution;
         }
 
         public override bool RespondsToOtherCardAssignedToSlot(PlayableCard otherCard)
@@ -197,9 +196,9 @@ namespace DiskCardGame
         {
             // The puzzle shows only while unsolved and after the first run. Otherwise the reward
             // area shows.
-            bool flag = !saveState.puzzleSolved && !FirstRun;
-            SetPuzzleShown(flag);
-            displayPuzzleWhenActive = flag;
+            bool showPuzzle = !saveState.puzzleSolved && !FirstRun;
+            SetPuzzleShown(showPuzzle);
+            displayPuzzleWhenActive = showPuzzle;
             rewardDisplayedItems.ForEach(delegate(GameObject x)
             {
                 x.SetActive(value: false);
