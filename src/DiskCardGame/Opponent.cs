@@ -118,8 +118,8 @@ namespace DiskCardGame
 
 		public static Opponent SpawnOpponent(EncounterData encounterData)
 		{
-			GameObject gameObject = new GameObject();
-			gameObject.name = "Opponent";
+			GameObject opponentObject = new GameObject();
+			opponentObject.name = "Opponent";
 			// Until the player has learned the opponent-queue mechanic, every encounter uses
 			// NoPlayQueue, whatever type it asks for.
 			Opponent.Type type = ProgressionData.LearnedMechanic(MechanicsConcept.OpponentQueue) ? encounterData.opponentType : Opponent.Type.NoPlayQueue;
@@ -131,90 +131,90 @@ namespace DiskCardGame
 			default:
 				if (LeshyAnimationController.Instance != null)
 				{
-					opponent = gameObject.AddComponent<Part1Opponent>();
+					opponent = opponentObject.AddComponent<Part1Opponent>();
 				}
 				else if (P03AnimationController.Instance != null)
 				{
-					opponent = gameObject.AddComponent<Part3Opponent>();
+					opponent = opponentObject.AddComponent<Part3Opponent>();
 				}
 				else if (SaveManager.SaveFile.IsMagnificus)
 				{
-					opponent = gameObject.AddComponent<FinaleWizardBattleOpponent>();
+					opponent = opponentObject.AddComponent<FinaleWizardBattleOpponent>();
 				}
 				else if (SaveManager.SaveFile.IsGrimora)
 				{
-					opponent = gameObject.AddComponent<FinaleGrimoraOpponent>();
+					opponent = opponentObject.AddComponent<FinaleGrimoraOpponent>();
 				}
 				else
 				{
-					opponent = gameObject.AddComponent<PixelOpponent>();
+					opponent = opponentObject.AddComponent<PixelOpponent>();
 				}
 				break;
 			case Opponent.Type.NoPlayQueue:
-				opponent = gameObject.AddComponent<NoPlayQueueOpponent>();
+				opponent = opponentObject.AddComponent<NoPlayQueueOpponent>();
 				break;
 			case Opponent.Type.Totem:
-				opponent = gameObject.AddComponent<TotemOpponent>();
+				opponent = opponentObject.AddComponent<TotemOpponent>();
 				break;
 			case Opponent.Type.ProspectorBoss:
-				opponent = gameObject.AddComponent<ProspectorBossOpponent>();
+				opponent = opponentObject.AddComponent<ProspectorBossOpponent>();
 				break;
 			case Opponent.Type.AnglerBoss:
-				opponent = gameObject.AddComponent<AnglerBossOpponent>();
+				opponent = opponentObject.AddComponent<AnglerBossOpponent>();
 				break;
 			case Opponent.Type.WoodcarverBoss:
-				opponent = gameObject.AddComponent<WoodcarverBossOpponent>();
+				opponent = opponentObject.AddComponent<WoodcarverBossOpponent>();
 				break;
 			case Opponent.Type.TrapperTraderBoss:
-				opponent = gameObject.AddComponent<TrapperTraderBossOpponent>();
+				opponent = opponentObject.AddComponent<TrapperTraderBossOpponent>();
 				break;
 			case Opponent.Type.LeshyBoss:
-				opponent = gameObject.AddComponent<LeshyBossOpponent>();
+				opponent = opponentObject.AddComponent<LeshyBossOpponent>();
 				break;
 			case Opponent.Type.GrimoraBoss:
-				opponent = gameObject.AddComponent<GrimoraBossOpponent>();
+				opponent = opponentObject.AddComponent<GrimoraBossOpponent>();
 				break;
 			case Opponent.Type.PixelLeshyBoss:
-				opponent = gameObject.AddComponent<PixelLeshyBossOpponent>();
+				opponent = opponentObject.AddComponent<PixelLeshyBossOpponent>();
 				break;
 			case Opponent.Type.P03Boss:
-				opponent = gameObject.AddComponent<P03BossOpponent>();
+				opponent = opponentObject.AddComponent<P03BossOpponent>();
 				break;
 			case Opponent.Type.MagnificusBoss:
-				opponent = gameObject.AddComponent<MagnificusBossOpponent>();
+				opponent = opponentObject.AddComponent<MagnificusBossOpponent>();
 				break;
 			case Opponent.Type.PixelP03FinaleBoss:
-				opponent = gameObject.AddComponent<PixelP03FinaleBossOpponent>();
+				opponent = opponentObject.AddComponent<PixelP03FinaleBossOpponent>();
 				break;
 			case Opponent.Type.ArchivistBoss:
-				opponent = gameObject.AddComponent<ArchivistBossOpponent>();
+				opponent = opponentObject.AddComponent<ArchivistBossOpponent>();
 				break;
 			case Opponent.Type.PhotographerBoss:
-				opponent = gameObject.AddComponent<PhotographerBossOpponent>();
+				opponent = opponentObject.AddComponent<PhotographerBossOpponent>();
 				break;
 			case Opponent.Type.TelegrapherBoss:
-				opponent = gameObject.AddComponent<TelegrapherBossOpponent>();
+				opponent = opponentObject.AddComponent<TelegrapherBossOpponent>();
 				break;
 			case Opponent.Type.CanvasBoss:
-				opponent = gameObject.AddComponent<CanvasBossOpponent>();
+				opponent = opponentObject.AddComponent<CanvasBossOpponent>();
 				break;
 			case Opponent.Type.MycologistsBoss:
-				opponent = gameObject.AddComponent<MycologistsBossOpponent>();
+				opponent = opponentObject.AddComponent<MycologistsBossOpponent>();
 				break;
 			case Opponent.Type.DamageRace:
-				opponent = gameObject.AddComponent<DamageRaceOpponent>();
+				opponent = opponentObject.AddComponent<DamageRaceOpponent>();
 				break;
 			case Opponent.Type.RoyalBoss:
-				opponent = gameObject.AddComponent<RoyalBossOpponent>();
+				opponent = opponentObject.AddComponent<RoyalBossOpponent>();
 				break;
 			}
 			// An empty aiId falls back to the type named "AI" in the DiskCardGame namespace.
-			string text = encounterData.aiId;
-			if (string.IsNullOrEmpty(text))
+			string aiId = encounterData.aiId;
+			if (string.IsNullOrEmpty(aiId))
 			{
-				text = "AI";
+				aiId = "AI";
 			}
-			opponent.AI = (Activator.CreateInstance(CustomType.GetType("DiskCardGame", text)) as AI);
+			opponent.AI = (Activator.CreateInstance(CustomType.GetType("DiskCardGame", aiId)) as AI);
 			opponent.NumLives = opponent.StartingLives;
 			opponent.OpponentType = type;
 			// Subclasses can reshape the plan before it is stored.
@@ -335,26 +335,26 @@ namespace DiskCardGame
 			List<CardSlot> slots = Singleton<BoardManager>.Instance.OpponentSlotsCopy;
 			slots.RemoveAll(delegate(CardSlot x)
 			{
-				PlayableCard playableCard;
-				return (playableCard = this.queuedCards.Find((PlayableCard y) => y.QueuedSlot == x)) != null;
+				PlayableCard queuedCard;
+				return (queuedCard = this.queuedCards.Find((PlayableCard y) => y.QueuedSlot == x)) != null;
 			});
-			bool flag = false;
+			bool queuedAny = false;
 			if (this.NumTurnsTaken < this.TurnPlan.Count)
 			{
 				// Copied so that removing nulls leaves the stored plan untouched.
 				List<CardInfo> turnCards = new List<CardInfo>(this.TurnPlan[this.NumTurnsTaken]);
 				turnCards.RemoveAll((CardInfo x) => x == null);
-				List<CardSlot> list = this.AI.SelectSlotsForCards(turnCards, slots.ToArray());
+				List<CardSlot> selectedSlots = this.AI.SelectSlotsForCards(turnCards, slots.ToArray());
 				for (int i = 0; i < turnCards.Count; i++)
 				{
-					if (list.Count > i)
+					if (selectedSlots.Count > i)
 					{
-						yield return this.QueueCard(turnCards[i], list[i], doTween, changeView, true);
-						flag = true;
+						yield return this.QueueCard(turnCards[i], selectedSlots[i], doTween, changeView, true);
+						queuedAny = true;
 					}
 				}
 			}
-			if (flag)
+			if (queuedAny)
 			{
 				yield return new WaitForSeconds(0.5f);
 			}
@@ -380,11 +380,11 @@ namespace DiskCardGame
 		/// </summary>
 		public IEnumerator ReturnCardToQueue(PlayableCard card, float transitionDuration)
 		{
-			PlayableCard playableCard = this.Queue.Find((PlayableCard x) => x.QueuedSlot == card.Slot);
-			if (playableCard != null)
+			PlayableCard existingQueuedCard = this.Queue.Find((PlayableCard x) => x.QueuedSlot == card.Slot);
+			if (existingQueuedCard != null)
 			{
-				playableCard.ExitBoard(transitionDuration, new Vector3(-1f, -2f, 5f));
-				this.Queue.Remove(playableCard);
+				existingQueuedCard.ExitBoard(transitionDuration, new Vector3(-1f, -2f, 5f));
+				this.Queue.Remove(existingQueuedCard);
 			}
 			this.Queue.Add(card);
 			Singleton<BoardManager>.Instance.ReturnCardToQueue(card, transitionDuration);
@@ -553,38 +553,38 @@ namespace DiskCardGame
 		/// </summary>
 		protected virtual bool CanOfferSurrender()
 		{
-			if (!this.TurnPlan.Exists((List<CardInfo> x) => x != null && x.Count > 0 && this.TurnPlan.IndexOf(x) >= this.NumTurnsTaken) && this.Queue.Count == 0 && Singleton<TurnManager>.Instance.SpecialSequencer == null && this.NumTurnsTaken > 2)
+			if (!this.TurnPlan.Exists((List<CardInfo> x) => x != null && x.Count > 0 && this.TurnPlan.IndexOf(x) >= this.NumTurnsTaken) && this.Queue.Count == 0 && Singleton<TurnManager>.Instance.SpecialSequencer == null && this.NumTurnsTaken > MIN_TURNS_FOR_SURRENDER)
 			{
-				PlayableCard playableCard = null;
-				int num = 0;
-				int num2 = 0;
-				foreach (PlayableCard playableCard2 in Singleton<BoardManager>.Instance.CardsOnBoard)
+				PlayableCard strongestAttacker = null;
+				int opponentAttack = 0;
+				int playerAttack = 0;
+				foreach (PlayableCard boardCard in Singleton<BoardManager>.Instance.CardsOnBoard)
 				{
-					PlayableCard card = playableCard2.Slot.opposingSlot.Card;
-					if (!(card != null) || !card.HasAbility(Ability.PreventAttack) || playableCard2.HasAbility(Ability.Flying))
+					PlayableCard opposingCard = boardCard.Slot.opposingSlot.Card;
+					if (!(opposingCard != null) || !opposingCard.HasAbility(Ability.PreventAttack) || boardCard.HasAbility(Ability.Flying))
 					{
-						if (playableCard2.OpponentCard)
+						if (boardCard.OpponentCard)
 						{
-							num += playableCard2.Attack;
-							if (!playableCard2.HasAbility(Ability.Flying) && (playableCard == null || playableCard2.Attack > playableCard.Attack))
+							opponentAttack += boardCard.Attack;
+							if (!boardCard.HasAbility(Ability.Flying) && (strongestAttacker == null || boardCard.Attack > strongestAttacker.Attack))
 							{
-								playableCard = playableCard2;
+								strongestAttacker = boardCard;
 							}
 						}
 						else
 						{
-							num2 += playableCard2.Attack;
+							playerAttack += boardCard.Attack;
 						}
 					}
 				}
-				if (playableCard != null)
+				if (strongestAttacker != null)
 				{
-					num -= playableCard.Attack;
+					opponentAttack -= strongestAttacker.Attack;
 				}
 				// The player must match the opponent's remaining attack but still fall short of
 				// winning outright. For example, opponent attacks of 3 and 2 leave 2; a player
 				// total of 4 offers surrender if DamageUntilPlayerWin is 5 or more.
-				return num2 >= num && num2 < Singleton<LifeManager>.Instance.DamageUntilPlayerWin;
+				return playerAttack >= opponentAttack && playerAttack < Singleton<LifeManager>.Instance.DamageUntilPlayerWin;
 			}
 			return false;
 		}
