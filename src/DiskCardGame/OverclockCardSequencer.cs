@@ -38,8 +38,7 @@ namespace DiskCardGame
 			// Delegates are cleared before adding the handler, so repeat runs do not stack
 			// OnSlotSelected calls.
 			this.selectionSlot.ClearDelegates();
-			SelectCardFromDeckSlot selectCardFromDeckSlot = this.selectionSlot;
-			selectCardFromDeckSlot.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(selectCardFromDeckSlot.CursorSelectStarted, new Action<MainInputInteractable>(this.OnSlotSelected));
+			this.selectionSlot.CursorSelectStarted += new Action<MainInputInteractable>(this.OnSlotSelected);
 			if (!ProgressionData.LearnedMechanic(MechanicsConcept.Part3OverclockCard))
 			{
 				yield return new WaitForSeconds(0.25f);
@@ -151,10 +150,10 @@ namespace DiskCardGame
 		/// </summary>
 		private void OnCursorEnterScreen(MainInputInteractable screen)
 		{
-			P03AddModFace component = P03AnimationController.Instance.SwitchToFace(P03AnimationController.Face.AddMod, false, true).GetComponent<P03AddModFace>();
+			P03AddModFace addModFace = P03AnimationController.Instance.SwitchToFace(P03AnimationController.Face.AddMod, false, true).GetComponent<P03AddModFace>();
 			CardModificationInfo mod = new CardModificationInfo(Ability.PermaDeath);
 			mod.attackAdjustment = 1;
-			component.DisplayCardWithMod(this.selectionSlot.Card.Info, mod);
+			addModFace.DisplayCardWithMod(this.selectionSlot.Card.Info, mod);
 		}
 
 		private void OnCursorExitScreen(MainInputInteractable screen)
@@ -253,9 +252,9 @@ namespace DiskCardGame
 				this.leftCoilHead.material.EnableKeyword("_EMISSION");
 				this.rightCoilHead.material.EnableKeyword("_EMISSION");
 			}
-			Color value = glowing ? GameColors.Instance.blue : Color.black;
-			Tween.ShaderColor(this.leftCoilHead.material, "_EmissionColor", value, 0.1f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
-			Tween.ShaderColor(this.rightCoilHead.material, "_EmissionColor", value, 0.1f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
+			Color emissionColor = glowing ? GameColors.Instance.blue : Color.black;
+			Tween.ShaderColor(this.leftCoilHead.material, "_EmissionColor", emissionColor, 0.1f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
+			Tween.ShaderColor(this.rightCoilHead.material, "_EmissionColor", emissionColor, 0.1f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
 		}
 
 		[SerializeField]
