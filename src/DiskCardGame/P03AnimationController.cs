@@ -79,12 +79,12 @@ namespace DiskCardGame
 		public void UnparentInputCableKeyframe()
 		{
 			this.inputCableEnd.transform.parent = this.cableParent;
-			Action action = this.pluggedCallback;
-			if (action == null)
+			Action pluggedAction = this.pluggedCallback;
+			if (pluggedAction == null)
 			{
 				return;
 			}
-			action();
+			pluggedAction();
 		}
 
 		/// <summary>
@@ -97,12 +97,12 @@ namespace DiskCardGame
 			this.inputCableEnd.transform.localPosition = Vector3.zero;
 			this.inputCableEnd.transform.localScale = Vector3.one;
 			this.inputCableEnd.localEulerAngles = new Vector3(0f, -90f, 90f);
-			Action action = this.unpluggedCallback;
-			if (action == null)
+			Action unpluggedAction = this.unpluggedCallback;
+			if (unpluggedAction == null)
 			{
 				return;
 			}
-			action();
+			unpluggedAction();
 		}
 
 		public GameObject SwitchToFace(P03AnimationController.Face face, bool showEffects = true, bool playSound = true)
@@ -152,8 +152,8 @@ namespace DiskCardGame
 				Singleton<ViewManager>.Instance.SwitchToView(View.P03Face, false, true);
 			}
 			yield return new WaitForSeconds(0.1f);
-			P03CurrencyFace component = this.SwitchToFace(P03AnimationController.Face.Currency, true, true).GetComponent<P03CurrencyFace>();
-			yield return component.ShowCurrency(Part3SaveData.Data.currency, Part3SaveData.Data.currency + change);
+			P03CurrencyFace currencyFace = this.SwitchToFace(P03AnimationController.Face.Currency, true, true).GetComponent<P03CurrencyFace>();
+			yield return currencyFace.ShowCurrency(Part3SaveData.Data.currency, Part3SaveData.Data.currency + change);
 			if (changeView)
 			{
 				Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;
@@ -405,13 +405,13 @@ namespace DiskCardGame
 		/// </summary>
 		public P03AnimationController()
 		{
-			List<P03AnimationController.Face> list = new List<P03AnimationController.Face>();
-			list.Add(P03AnimationController.Face.Projecting);
-			list.Add(P03AnimationController.Face.AbilityIcon);
-			list.Add(P03AnimationController.Face.AddMod);
-			list.Add(P03AnimationController.Face.GemIcon);
-			list.Add(P03AnimationController.Face.CreateRule);
-			this.dialogueImmutableFaces = list;
+			List<P03AnimationController.Face> immutableFaces = new List<P03AnimationController.Face>();
+			immutableFaces.Add(P03AnimationController.Face.Projecting);
+			immutableFaces.Add(P03AnimationController.Face.AbilityIcon);
+			immutableFaces.Add(P03AnimationController.Face.AddMod);
+			immutableFaces.Add(P03AnimationController.Face.GemIcon);
+			immutableFaces.Add(P03AnimationController.Face.CreateRule);
+			this.dialogueImmutableFaces = immutableFaces;
 		}
 
 		private P03AnimationController.Face dialogueEventCachedFace;
