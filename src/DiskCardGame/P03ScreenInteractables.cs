@@ -38,13 +38,13 @@ namespace DiskCardGame
 		public MainInputInteractable AssignFaceMainInteractable(CursorType cursorType, Action<MainInputInteractable> enteredCallback, Action<MainInputInteractable> exitedCallback, Action<MainInputInteractable> selectStartedCallback, Action<MainInputInteractable> selectEndedCallback)
 		{
 			faceCollider.enabled = true;
-			GenericMainInputInteractable genericMainInputInteractable = faceCollider.gameObject.AddComponent<GenericMainInputInteractable>();
-			genericMainInputInteractable.SetCursorType(cursorType);
-			genericMainInputInteractable.CursorEntered = enteredCallback;
-			genericMainInputInteractable.CursorExited = exitedCallback;
-			genericMainInputInteractable.CursorSelectStarted = selectStartedCallback;
-			genericMainInputInteractable.CursorSelectEnded = selectEndedCallback;
-			return genericMainInputInteractable;
+			GenericMainInputInteractable faceInteractable = faceCollider.gameObject.AddComponent<GenericMainInputInteractable>();
+			faceInteractable.SetCursorType(cursorType);
+			faceInteractable.CursorEntered = enteredCallback;
+			faceInteractable.CursorExited = exitedCallback;
+			faceInteractable.CursorSelectStarted = selectStartedCallback;
+			faceInteractable.CursorSelectEnded = selectEndedCallback;
+			return faceInteractable;
 		}
 
 		/// <summary>
@@ -54,11 +54,11 @@ namespace DiskCardGame
 		public AlternateInputInteractable AssignFaceAltInteractable(CursorType cursorType, Action<AlternateInputInteractable> selectStartedCallback, Action<AlternateInputInteractable> selectEndedCallback)
 		{
 			faceCollider.enabled = true;
-			GenericAltInputInteractable genericAltInputInteractable = faceCollider.gameObject.AddComponent<GenericAltInputInteractable>();
-			genericAltInputInteractable.SetCursorType(cursorType);
-			genericAltInputInteractable.AlternateSelectStarted = selectStartedCallback;
-			genericAltInputInteractable.AlternateSelectEnded = selectEndedCallback;
-			return genericAltInputInteractable;
+			GenericAltInputInteractable faceAltInteractable = faceCollider.gameObject.AddComponent<GenericAltInputInteractable>();
+			faceAltInteractable.SetCursorType(cursorType);
+			faceAltInteractable.AlternateSelectStarted = selectStartedCallback;
+			faceAltInteractable.AlternateSelectEnded = selectEndedCallback;
+			return faceAltInteractable;
 		}
 
 		/// <summary>
@@ -82,14 +82,14 @@ namespace DiskCardGame
 		{
 			leftArrowButton.gameObject.SetActive(true);
 			rightArrowButton.gameObject.SetActive(true);
-			leftArrowButton.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(leftArrowButton.CursorSelectStarted, (Action<MainInputInteractable>)delegate
+			leftArrowButton.CursorSelectStarted += delegate
 			{
 				leftPressedCallback();
-			});
-			rightArrowButton.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(rightArrowButton.CursorSelectStarted, (Action<MainInputInteractable>)delegate
+			};
+			rightArrowButton.CursorSelectStarted += delegate
 			{
 				rightPressedCallback();
-			});
+			};
 		}
 
 		/// <summary>
@@ -101,22 +101,22 @@ namespace DiskCardGame
 			rightUpperArrowButton.gameObject.SetActive(true);
 			leftLowerArrowButton.gameObject.SetActive(true);
 			rightLowerArrowButton.gameObject.SetActive(true);
-			leftUpperArrowButton.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(leftUpperArrowButton.CursorSelectStarted, (Action<MainInputInteractable>)delegate
+			leftUpperArrowButton.CursorSelectStarted += delegate
 			{
 				leftUpperPressedCallback();
-			});
-			rightUpperArrowButton.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(rightUpperArrowButton.CursorSelectStarted, (Action<MainInputInteractable>)delegate
+			};
+			rightUpperArrowButton.CursorSelectStarted += delegate
 			{
 				rightUpperPressedCallback();
-			});
-			leftLowerArrowButton.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(leftLowerArrowButton.CursorSelectStarted, (Action<MainInputInteractable>)delegate
+			};
+			leftLowerArrowButton.CursorSelectStarted += delegate
 			{
 				leftLowerPressedCallback();
-			});
-			rightLowerArrowButton.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(rightLowerArrowButton.CursorSelectStarted, (Action<MainInputInteractable>)delegate
+			};
+			rightLowerArrowButton.CursorSelectStarted += delegate
 			{
 				rightLowerPressedCallback();
-			});
+			};
 		}
 
 		/// <summary>
