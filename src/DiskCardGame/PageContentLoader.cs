@@ -39,33 +39,33 @@ public class PageContentLoader : ManagedBehaviour
 		{
 			if (additivePrefab != null)
 			{
-				GameObject gameObject = Object.Instantiate(additivePrefab, base.transform.position, base.transform.rotation, base.transform);
-				gameObject.SetActive(value: true);
-				currentAdditiveObjects.Add(gameObject);
+				GameObject additiveObject = Object.Instantiate(additivePrefab, base.transform.position, base.transform.rotation, base.transform);
+				additiveObject.SetActive(value: true);
+				currentAdditiveObjects.Add(additiveObject);
 			}
 		}
 		// Each branch passes the arguments that page type reads from otherArgs[0], so this order
 		// must match its FillPage.
-		RuleBookPage component = currentPageObj.GetComponent<RuleBookPage>();
-		if (component is AbilityPage)
+		RuleBookPage page = currentPageObj.GetComponent<RuleBookPage>();
+		if (page is AbilityPage)
 		{
-			component.FillPage(pageInfo.headerText, pageInfo.ability, pageInfo.fillerAbilityIds);
+			page.FillPage(pageInfo.headerText, pageInfo.ability, pageInfo.fillerAbilityIds);
 		}
-		else if (component is StatIconPage)
+		else if (page is StatIconPage)
 		{
-			component.FillPage(pageInfo.headerText, pageInfo.pageId);
+			page.FillPage(pageInfo.headerText, pageInfo.pageId);
 		}
-		else if (component is BoonPage)
+		else if (page is BoonPage)
 		{
-			component.FillPage(pageInfo.headerText, pageInfo.boon);
+			page.FillPage(pageInfo.headerText, pageInfo.boon);
 		}
-		else if (component is ItemPage)
+		else if (page is ItemPage)
 		{
-			component.FillPage(pageInfo.headerText, pageInfo.pageId);
+			page.FillPage(pageInfo.headerText, pageInfo.pageId);
 		}
 		else
 		{
-			component.FillPage(pageInfo.headerText);
+			page.FillPage(pageInfo.headerText);
 		}
 	}
 }
