@@ -158,13 +158,13 @@ namespace DiskCardGame
 		public override void PlaySacrificeParticles()
 		{
 			// The template is cloned so that it is not used up; each clone is destroyed after 6 s.
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.deathParticles);
-			gameObject.SetActive(true);
-			gameObject.transform.SetParent(base.transform);
-			gameObject.transform.position = this.deathParticles.transform.position;
-			gameObject.transform.localScale = this.deathParticles.transform.localScale;
-			gameObject.transform.rotation = this.deathParticles.transform.rotation;
-			UnityEngine.Object.Destroy(gameObject, 6f);
+			GameObject particlesClone = UnityEngine.Object.Instantiate<GameObject>(this.deathParticles);
+			particlesClone.SetActive(true);
+			particlesClone.transform.SetParent(base.transform);
+			particlesClone.transform.position = this.deathParticles.transform.position;
+			particlesClone.transform.localScale = this.deathParticles.transform.localScale;
+			particlesClone.transform.rotation = this.deathParticles.transform.rotation;
+			UnityEngine.Object.Destroy(particlesClone, 6f);
 		}
 
 		public override void PlayJumpAnimation()
@@ -234,24 +234,24 @@ namespace DiskCardGame
 			// The sign is flipped for opponent slots. For example, a player card in slot 1
 			// targeting slot 2 gives 1 and the trigger "attack_creature_right". An opponent card
 			// there gives -1 and "_left". The same index gives no suffix.
-			int num = (targetSlot.Index - this.PlayableCard.Slot.Index) * (this.PlayableCard.Slot.IsPlayerSlot ? 1 : -1);
-			string text = "";
-			if (num < 0)
+			int direction = (targetSlot.Index - this.PlayableCard.Slot.Index) * (this.PlayableCard.Slot.IsPlayerSlot ? 1 : -1);
+			string directionSuffix = "";
+			if (direction < 0)
 			{
-				text = "_left";
+				directionSuffix = "_left";
 			}
-			else if (num > 0)
+			else if (direction > 0)
 			{
-				text = "_right";
+				directionSuffix = "_right";
 			}
-			this.Anim.SetTrigger((attackPlayer ? "attack_player" : "attack_creature") + text);
+			this.Anim.SetTrigger((attackPlayer ? "attack_player" : "attack_creature") + directionSuffix);
 			this.PlayQuickRiffleSound();
 		}
 
 		protected override void OnAttackImpactKeyframe(bool attackPlayer)
 		{
-			string text = attackPlayer ? "card_attack_directly" : "card_attack_creature";
-			AudioController.Instance.PlaySound3D(text, MixerGroup.CardPaperSFX, base.transform.position, 1f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.Small), null, null, null, false);
+			string soundId = attackPlayer ? "card_attack_directly" : "card_attack_creature";
+			AudioController.Instance.PlaySound3D(soundId, MixerGroup.CardPaperSFX, base.transform.position, 1f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.Small), null, null, null, false);
 		}
 
 		private void FlashDamageMarks()
@@ -259,10 +259,10 @@ namespace DiskCardGame
 			this.damageParticles.Play();
 			// Alpha snaps to 1, holds about 0.275 s, then fades to 0 over 0.15 s. The current RGB
 			// is kept.
-			Color colorTo = new Color(this.damageMarks.material.color.r, this.damageMarks.material.color.g, this.damageMarks.material.color.b, 0f);
-			Color colorTo2 = new Color(this.damageMarks.material.color.r, this.damageMarks.material.color.g, this.damageMarks.material.color.b, 1f);
-			Pixelplacement.Tween.ShaderColor(this.damageMarks.material, "_Color", colorTo2, 0.01f, 0f, null, Pixelplacement.Tween.LoopType.None, null, null, true);
-			Pixelplacement.Tween.ShaderColor(this.damageMarks.material, "_Color", colorTo, 0.15f, 0.275f, null, Pixelplacement.Tween.LoopType.None, null, null, true);
+			Color fadedColor = new Color(this.damageMarks.material.color.r, this.damageMarks.material.color.g, this.damageMarks.material.color.b, 0f);
+			Color flashColor = new Color(this.damageMarks.material.color.r, this.damageMarks.material.color.g, this.damageMarks.material.color.b, 1f);
+			Pixelplacement.Tween.ShaderColor(this.damageMarks.material, "_Color", flashColor, 0.01f, 0f, null, Pixelplacement.Tween.LoopType.None, null, null, true);
+			Pixelplacement.Tween.ShaderColor(this.damageMarks.material, "_Color", fadedColor, 0.15f, 0.275f, null, Pixelplacement.Tween.LoopType.None, null, null, true);
 		}
 
 		private void PlayDeathParticles()
