@@ -23,7 +23,7 @@ public abstract class PaperTalkingCard : TalkingCard
 		}
 		else
 		{
-			clearDialogueTimer = 0.25f;
+			clearDialogueTimer = CLEAR_DIALOGUE_TIME;
 		}
 	}
 
@@ -32,10 +32,10 @@ public abstract class PaperTalkingCard : TalkingCard
 		if (Text != null)
 		{
 			Text.SetText(base.Card.Info.DisplayedNameLocalized);
-			TextMeshPro component = Text.GetComponent<TextMeshPro>();
-			if (component != null)
+			TextMeshPro textMesh = Text.GetComponent<TextMeshPro>();
+			if (textMesh != null)
 			{
-				component.fontSizeMax = 4f;
+				textMesh.fontSizeMax = 4f;
 			}
 		}
 	}
@@ -47,8 +47,8 @@ public abstract class PaperTalkingCard : TalkingCard
 		{
 			return true;
 		}
-		bool flag = base.PlayableCard.InHand && (Singleton<ViewManager>.Instance.CurrentView == View.Hand || Singleton<ViewManager>.Instance.CurrentView == View.Default);
-		bool flag2 = base.PlayableCard.OnBoard && (Singleton<ViewManager>.Instance.CurrentView == View.Board || Singleton<ViewManager>.Instance.CurrentView == View.OpponentQueue || Singleton<ViewManager>.Instance.CurrentView == View.Default || Singleton<ViewManager>.Instance.CurrentView == View.Scales || Singleton<ViewManager>.Instance.CurrentView == View.CardPiles);
-		return flag || flag2;
+		bool visibleInHand = base.PlayableCard.InHand && (Singleton<ViewManager>.Instance.CurrentView == View.Hand || Singleton<ViewManager>.Instance.CurrentView == View.Default);
+		bool visibleOnBoard = base.PlayableCard.OnBoard && (Singleton<ViewManager>.Instance.CurrentView == View.Board || Singleton<ViewManager>.Instance.CurrentView == View.OpponentQueue || Singleton<ViewManager>.Instance.CurrentView == View.Default || Singleton<ViewManager>.Instance.CurrentView == View.Scales || Singleton<ViewManager>.Instance.CurrentView == View.CardPiles);
+		return visibleInHand || visibleOnBoard;
 	}
 }
