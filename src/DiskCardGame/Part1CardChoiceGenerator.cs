@@ -35,9 +35,9 @@ public class Part1CardChoiceGenerator : CardChoiceGenerator {
         if (SeededRandom.Value(randomSeed++) < GetDeathCardProbability(choosableDeathcardMods.Count)) {
             // Blood mods must match the cost exactly. Bone mods qualify for any cost as long as
             // their bone adjustment is positive.
-            List<CardModificationInfo> list = choosableDeathcardMods.FindAll(x => (isBloodCost && x.bloodCostAdjustment == cost) || (!isBloodCost && x.bonesCostAdjustment > 0));
-            if (list.Count > 0) {
-                return CardLoader.CreateDeathCard(list[SeededRandom.Range(0, list.Count, randomSeed)]);
+            List<CardModificationInfo> matchingMods = choosableDeathcardMods.FindAll(x => (isBloodCost && x.bloodCostAdjustment == cost) || (!isBloodCost && x.bonesCostAdjustment > 0));
+            if (matchingMods.Count > 0) {
+                return CardLoader.CreateDeathCard(matchingMods[SeededRandom.Range(0, matchingMods.Count, randomSeed)]);
             }
         }
 
@@ -49,151 +49,151 @@ public class Part1CardChoiceGenerator : CardChoiceGenerator {
     /// stays capped at 0.26.
     /// </summary>
     private float GetDeathCardProbability(int numPossible) {
-        return Mathf.Min(0.1f + (float)numPossible * 0.02f, 0.26f);
+        return Mathf.Min(MIN_DEATHCARD_PROBABILITY + (float)numPossible * DEATHCARD_PROBABILITY_INCREMENT, MAX_DEATHCARD_PROBABILITY);
     }
 
     private List<CardChoice> GenerateDirectChoices(int randomSeed) {
-        List<CardChoice> list = new List<CardChoice>();
+        List<CardChoice> choices = new List<CardChoice>();
         // An empty dominantTribes list makes this index throw.
         Tribe tribe = RunState.CurrentMapRegion.dominantTribes[SeededRandom.Range(0, RunState.CurrentMapRegion.dominantTribes.Count, randomSeed++)];
         CardInfo cardInfo = CardLoader.GetRandomChoosableCardOfTribe(randomSeed++, tribe);
         if (cardInfo != null) {
-            CardChoice item = new CardChoice {
+            CardChoice tribeChoice = new CardChoice {
                 CardInfo = cardInfo
             };
-            list.Add(item);
+            choices.Add(tribeChoice);
         }
 
         // Only unlocked Nature choice cards the region lists as likely. The tribe card is removed
         // below so the same card is not offered twice.
-        List<CardInfo> list2 = CardLoader.GetUnlockedCards(CardMetaCategory.ChoiceNode, CardTemple.Nature).FindAll((CardInfo x) => RunState.CurrentMapRegion.likelyCards.Contains(x));
+        List<CardInfo> likelyCards = CardLoader.GetUnlockedCards(CardMetaCategory.ChoiceNode, CardTemple.Nature).FindAll((CardInfo x) => RunState.CurrentMapRegion.likelyCards.Contains(x));
         if (cardInfo != null) {
-            list2.RemoveAll((CardInfo x) => x.name == cardInfo.name);
+            likelyCards.RemoveAll((CardInfo x) => x.name == cardInfo.name);
         }
 
-        if (list2.Count > 0) {
-            CardChoice item2 = new CardChoice {
-                CardInfo = list2[SeededRandom.Range(0, list2.Count, randomSeed++)]
+        if (likelyCards.Count > 0) {
+            CardChoice regionChoice = new CardChoice {
+                CardInfo = likelyCards[SeededRandom.Range(0, likelyCards.Count, randomSeed++)]
             };
-            list.Add(item2);
+            choices.Add(regionChoice);
         }
 
         if (ProgressionData.LearnedMechanic(MechanicsConcept.DeathCardCreation)) {
             List<CardModificationInfo> choosableDeathcardMods = SaveManager.SaveFile.GetChoosableDeathcardMods();
             // The last choosable mod is treated as the most recent one. It is null when none
             // exist.
-            CardModificationInfo cardModificationInfo = choosableDeathcardMods.Count > 0 ? choosableDeathcardMods[^1] : null;
+            CardModificationInfo newestMod = choosableDeathcardMods.Count > 0 ? choosableDeathcardMods[^1] : null;
             // Before DeathCardSelection is learned, this branch is always taken so the newest mod
             // is guaranteed to be offered once.
             if (SeededRandom.Value(randomSeed++) < GetDeathCardProbability(choosableDeathcardMods.Count) || !ProgressionData.LearnedMechanic(MechanicsConcept.DeathCardSelection)) {
-                CardModificationInfo cardModificationInfo2 = null;
+                CardModificationInfo chosenMod = null;
                 if (!ProgressionData.LearnedMechanic(MechanicsConcept.DeathCardSelection)) {
-                    cardModificationInfo2 = cardModificationInfo;
+                    chosenMod = newestMod;
                     // Generating choices marks the mechanic learned, so every later call goes
                     // through the random roll instead.
                     ProgressionData.SetMechanicLearned(MechanicsConcept.DeathCardSelection);
                 }
-                else if (SeededRandom.Value(randomSeed++) < 0.5f && choosableDeathcardMods.Contains(cardModificationInfo)) {
-                    cardModificationInfo2 = cardModificationInfo;
+                else if (SeededRandom.Value(randomSeed++) < RECENT_DEATHCARD_PROBABILITY && choosableDeathcardMods.Contains(newestMod)) {
+                    chosenMod = newestMod;
                 }
                 else if (choosableDeathcardMods.Count > 0) {
-                    cardModificationInfo2 = choosableDeathcardMods[SeededRandom.Range(0, choosableDeathcardMods.Count, randomSeed++)];
+                    chosenMod = choosableDeathcardMods[SeededRandom.Range(0, choosableDeathcardMods.Count, randomSeed++)];
                 }
 
-                if (cardModificationInfo2 != null) {
-                    CardChoice item3 = new CardChoice {
-                        CardInfo = CardLoader.CreateDeathCard(cardModificationInfo2)
+                if (chosenMod != null) {
+                    CardChoice deathcardChoice = new CardChoice {
+                        CardInfo = CardLoader.CreateDeathCard(chosenMod)
                     };
-                    list.Add(item3);
+                    choices.Add(deathcardChoice);
                 }
             }
         }
 
         // Pads the offer to three cards with random Nature cards, rerolling on a name clash. Every
         // roll advances the seed, so the same seed still gives the same cards.
-        while (list.Count < 3) {
+        while (choices.Count < 3) {
             CardInfo card = CardLoader.GetRandomChoosableCard(randomSeed++, CardTemple.Nature);
-            while (list.Exists(x => x.CardInfo.name == card.name)) {
+            while (choices.Exists(x => x.CardInfo.name == card.name)) {
                 card = CardLoader.GetRandomChoosableCard(randomSeed++, CardTemple.Nature);
             }
 
-            CardChoice item4 = new CardChoice {
+            CardChoice fillerChoice = new CardChoice {
                 CardInfo = card
             };
-            list.Add(item4);
+            choices.Add(fillerChoice);
         }
 
         // Shuffled so the tribe, region and death card choices do not always sit in the same
         // slots.
-        return new List<CardChoice>(list.Randomize());
+        return new List<CardChoice>(choices.Randomize());
     }
 
     private List<CardChoice> GenerateDeathcardChoices(int randomSeed) {
-        List<CardChoice> list = new List<CardChoice>();
+        List<CardChoice> choices = new List<CardChoice>();
         List<CardModificationInfo> choosableDeathcardMods = SaveManager.SaveFile.GetChoosableDeathcardMods();
         if (choosableDeathcardMods.Count > 0) {
             // Each picked mod is removed from the list, so up to three distinct death cards come
             // out, fewer if fewer mods exist.
-            while (list.Count < 3 && choosableDeathcardMods.Count > 0) {
-                CardModificationInfo cardModificationInfo = choosableDeathcardMods[SeededRandom.Range(0, choosableDeathcardMods.Count, randomSeed)];
-                choosableDeathcardMods.Remove(cardModificationInfo);
-                CardChoice item = new CardChoice {
+            while (choices.Count < 3 && choosableDeathcardMods.Count > 0) {
+                CardModificationInfo mod = choosableDeathcardMods[SeededRandom.Range(0, choosableDeathcardMods.Count, randomSeed)];
+                choosableDeathcardMods.Remove(mod);
+                CardChoice choice = new CardChoice {
                     isDeathcardChoice = true,
-                    CardInfo = CardLoader.CreateDeathCard(cardModificationInfo)
+                    CardInfo = CardLoader.CreateDeathCard(mod)
                 };
-                list.Add(item);
+                choices.Add(choice);
             }
 
-            return list;
+            return choices;
         }
 
         // With no saved mods there is a single fixed 4/4 choice.
-        CardModificationInfo cardModificationInfo2 = new CardModificationInfo();
-        cardModificationInfo2.nameReplacement = "Jordan Sleeve";
-        cardModificationInfo2.deathCardInfo = new DeathCardInfo(CompositeFigurine.FigurineType.Gravedigger, 0, 0);
-        cardModificationInfo2.attackAdjustment = 4;
-        cardModificationInfo2.healthAdjustment = 4;
-        CardModificationInfo modInfo = cardModificationInfo2;
-        CardChoice item2 = new CardChoice {
+        CardModificationInfo defaultMod = new CardModificationInfo();
+        defaultMod.nameReplacement = "Jordan Sleeve";
+        defaultMod.deathCardInfo = new DeathCardInfo(CompositeFigurine.FigurineType.Gravedigger, 0, 0);
+        defaultMod.attackAdjustment = 4;
+        defaultMod.healthAdjustment = 4;
+        CardModificationInfo modInfo = defaultMod;
+        CardChoice defaultChoice = new CardChoice {
             isDeathcardChoice = true,
             CardInfo = CardLoader.CreateDeathCard(modInfo)
         };
-        list.Add(item2);
-        return list;
+        choices.Add(defaultChoice);
+        return choices;
     }
 
     private List<CardChoice> GenerateCostChoices(int randomSeed) {
-        List<CardChoice> list = new List<CardChoice>();
+        List<CardChoice> choices = new List<CardChoice>();
         // Four candidates are built: blood costs 1 to 3 and one bone option. One of them is
         // removed below, leaving three.
         for (int i = 1; i <= 3; i++) {
-            CardChoice item = new CardChoice {
+            CardChoice bloodChoice = new CardChoice {
                 resourceType = ResourceType.Blood,
                 resourceAmount = i
             };
-            list.Add(item);
+            choices.Add(bloodChoice);
         }
 
-        CardChoice cardChoice = new CardChoice();
-        cardChoice.resourceType = ResourceType.Bone;
-        CardChoice cardChoice2 = cardChoice;
-        list.Add(cardChoice2);
-        CardChoice item2 = null;
+        CardChoice newBoneChoice = new CardChoice();
+        newBoneChoice.resourceType = ResourceType.Bone;
+        CardChoice boneChoice = newBoneChoice;
+        choices.Add(boneChoice);
+        CardChoice removedChoice = null;
         // Until Bones is learned, the bone option is always the one dropped, leaving the three
         // blood costs.
         if (!ProgressionData.LearnedMechanic(MechanicsConcept.Bones)) {
-            item2 = cardChoice2;
+            removedChoice = boneChoice;
         }
         else {
-            item2 = list[SeededRandom.Range(0, list.Count, randomSeed++)];
+            removedChoice = choices[SeededRandom.Range(0, choices.Count, randomSeed++)];
         }
 
-        list.Remove(item2);
-        return list;
+        choices.Remove(removedChoice);
+        return choices;
     }
 
     private List<CardChoice> GenerateTribeChoices(int randomSeed) {
-        List<Tribe> obj = new List<Tribe>
+        List<Tribe> otherTribes = new List<Tribe>
         {
             Tribe.Bird,
             Tribe.Canine,
@@ -204,25 +204,25 @@ public class Part1CardChoiceGenerator : CardChoiceGenerator {
         // Dominant tribes are always kept first. Random tribes from the rest of the five fill up
         // to three, and extra dominant tribes are dropped at random down to three.
         List<Tribe> tribes = new List<Tribe>(RunState.CurrentMapRegion.dominantTribes);
-        obj.RemoveAll((Tribe x) => tribes.Contains(x));
+        otherTribes.RemoveAll((Tribe x) => tribes.Contains(x));
         while (tribes.Count < 3) {
-            Tribe tribe = obj[SeededRandom.Range(0, obj.Count, randomSeed++)];
+            Tribe tribe = otherTribes[SeededRandom.Range(0, otherTribes.Count, randomSeed++)];
             tribes.Add(tribe);
-            obj.Remove(tribe);
+            otherTribes.Remove(tribe);
         }
 
         while (tribes.Count > 3) {
             tribes.RemoveAt(SeededRandom.Range(0, tribes.Count, randomSeed++));
         }
 
-        List<CardChoice> list = new List<CardChoice>();
-        foreach (Tribe item2 in tribes.Randomize()) {
-            CardChoice item = new CardChoice {
-                tribe = item2
+        List<CardChoice> choices = new List<CardChoice>();
+        foreach (Tribe shuffledTribe in tribes.Randomize()) {
+            CardChoice choice = new CardChoice {
+                tribe = shuffledTribe
             };
-            list.Add(item);
+            choices.Add(choice);
         }
 
-        return list;
+        return choices;
     }
 }
