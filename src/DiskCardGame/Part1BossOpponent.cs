@@ -236,10 +236,10 @@ public abstract class Part1BossOpponent : Part1Opponent
 	/// </summary>
 	protected T InstantiateBossBehaviour<T>() where T : BossBehaviour
 	{
-		T val = base.gameObject.AddComponent<T>();
-		bossBehaviours.Add(val);
-		StartCoroutine(((BossBehaviour)val).Initialize());
-		return val;
+		T behaviour = base.gameObject.AddComponent<T>();
+		bossBehaviours.Add(behaviour);
+		StartCoroutine(behaviour.Initialize());
+		return behaviour;
 	}
 
 	protected void CleanUpBossBehaviours()
@@ -279,8 +279,8 @@ public abstract class Part1BossOpponent : Part1Opponent
 	private IEnumerator BitSummitDemoEnd()
 	{
 		yield return new WaitForSeconds(0.5f);
-		string text = "素晴らしい。しかし、あなたの時間は終わりました。";
-		yield return Singleton<TextDisplayer>.Instance.ShowUntilInput(text, -2.5f, 0.5f, Emotion.Neutral, TextDisplayer.LetterAnimation.Jitter);
+		string message = "素晴らしい。しかし、あなたの時間は終わりました。";
+		yield return Singleton<TextDisplayer>.Instance.ShowUntilInput(message, -2.5f, 0.5f, Emotion.Neutral, TextDisplayer.LetterAnimation.Jitter);
 		yield return new WaitForSeconds(0.1f);
 		// DontDestroyOnLoad keeps the sound playing through the scene load below.
 		UnityEngine.Object.DontDestroyOnLoad(AudioController.Instance.PlaySound2D("candle_loseLife", MixerGroup.TableObjectsSFX).gameObject);
