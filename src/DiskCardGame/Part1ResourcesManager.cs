@@ -41,28 +41,28 @@ public class Part1ResourcesManager : ResourcesManager
 		// Piles start 5 high and grow by 5 until every token fits across the markers. With 3
 		// markers and 17 tokens, 15 < 17, so piles hold 10 and take 10 and 7. Nothing happens with
 		// 5 or fewer tokens.
-		int num = 5;
-		if (!isOrganized && boneTokens.Count > num)
+		int pileHeight = 5;
+		if (!isOrganized && boneTokens.Count > pileHeight)
 		{
-			while (num * pileMarkers.Length < boneTokens.Count)
+			while (pileHeight * pileMarkers.Length < boneTokens.Count)
 			{
-				num += 5;
+				pileHeight += 5;
 			}
 			for (int i = 0; i < boneTokens.Count; i++)
 			{
-				int num2 = Mathf.FloorToInt((float)i / (float)num);
-				int num3 = i % num;
-				Vector3 vector = pileMarkers[num2].position + Vector3.up * (float)num3 * 0.1f;
+				int pileIndex = Mathf.FloorToInt((float)i / (float)pileHeight);
+				int heightInPile = i % pileHeight;
+				Vector3 tokenPosition = pileMarkers[pileIndex].position + Vector3.up * (float)heightInPile * 0.1f;
 				BoneTokenInteractable token = boneTokens[i];
 				token.GetComponent<Collider>().enabled = false;
 				// Every token except the top of a full pile and the last token becomes kinematic.
 				// Colliders stay off during the move and come back on arrival.
-				if (num3 < num - 1 && i < boneTokens.Count - 1)
+				if (heightInPile < pileHeight - 1 && i < boneTokens.Count - 1)
 				{
 					token.GetComponent<Rigidbody>().isKinematic = true;
 				}
 				Tween.Rotation(token.transform, new Vector3(-90f, 0f, 0f), 0.1f, 0f, Tween.EaseInOut);
-				Tween.Position(token.transform, vector, 0.15f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, delegate
+				Tween.Position(token.transform, tokenPosition, 0.15f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, delegate
 				{
 					token.GetComponent<Collider>().enabled = true;
 				});
@@ -89,18 +89,18 @@ public class Part1ResourcesManager : ResourcesManager
 		}
 		for (int i = 0; i < amount; i++)
 		{
-			GameObject gameObject = Object.Instantiate(boneTokenPrefab);
-			BoneTokenInteractable component = gameObject.GetComponent<BoneTokenInteractable>();
-			Rigidbody tokenRB = gameObject.GetComponent<Rigidbody>();
+			GameObject tokenObject = Object.Instantiate(boneTokenPrefab);
+			BoneTokenInteractable boneToken = tokenObject.GetComponent<BoneTokenInteractable>();
+			Rigidbody tokenRB = tokenObject.GetComponent<Rigidbody>();
 			if (slot != null)
 			{
 				// The token sleeps above the slot, waits 0.5 s, glides for 0.25 s, then wakes and
 				// is pushed down.
 				tokenRB.Sleep();
-				gameObject.transform.position = slot.transform.position + Vector3.up;
+				tokenObject.transform.position = slot.transform.position + Vector3.up;
 				PushTokenDown(tokenRB);
 				Vector3 position = GetRandomLandingPosition() + Vector3.up;
-				Tween.Position(component.transform, position, 0.25f, 0.5f, Tween.EaseInOut, Tween.LoopType.None, null, delegate
+				Tween.Position(boneToken.transform, position, 0.25f, 0.5f, Tween.EaseInOut, Tween.LoopType.None, null, delegate
 				{
 					tokenRB.WakeUp();
 					PushTokenDown(tokenRB);
@@ -108,10 +108,10 @@ public class Part1ResourcesManager : ResourcesManager
 			}
 			else
 			{
-				gameObject.transform.position = GetRandomLandingPosition() + Vector3.up * 5f;
+				tokenObject.transform.position = GetRandomLandingPosition() + Vector3.up * 5f;
 				PushTokenDown(tokenRB);
 			}
-			boneTokens.Add(component);
+			boneTokens.Add(boneToken);
 			isOrganized = false;
 			yield return new WaitForSeconds(0.05f);
 		}
@@ -145,9 +145,9 @@ public class Part1ResourcesManager : ResourcesManager
 			if (boneTokens.Count > 0)
 			{
 				// The newest token is removed first.
-				BoneTokenInteractable component = boneTokens[boneTokens.Count - 1].GetComponent<BoneTokenInteractable>();
-				component.FlyOffBoard();
-				boneTokens.Remove(component);
+				BoneTokenInteractable boneToken = boneTokens[boneTokens.Count - 1].GetComponent<BoneTokenInteractable>();
+				boneToken.FlyOffBoard();
+				boneTokens.Remove(boneToken);
 				yield return new WaitForSeconds(0.075f);
 			}
 		}
