@@ -50,13 +50,13 @@ public class Part3Scales : Scales3D
 	{
 		float time = (immediate ? 0f : 0.3f);
 		this.weight = weight;
-		float num = (float)weight * 6f;
-		num = Mathf.Clamp(num, -30f, 30f);
+		float tiltAngle = (float)weight * TICKER_INCREMENT;
+		tiltAngle = Mathf.Clamp(tiltAngle, -30f, 30f);
 		// Pitch falls 0.05 per point of weight, e.g. weight 4 plays at 0.8.
 		AudioController.Instance.PlaySound3D("scale_tick_light", MixerGroup.TableObjectsSFX, rotator.position, 1f, 0f, new AudioParams.Pitch(1f + (float)weight * -0.05f));
 		AudioController.Instance.PlaySound3D("robo_scale_tick", MixerGroup.TableObjectsSFX, rotator.position, 1f, 0f, new AudioParams.Pitch(1f + (float)weight * -0.05f));
-		Tween.LocalRotation(rotator, Quaternion.Euler(num, 0f, rotator.localEulerAngles.z), time, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, obeyTimescale: true);
-		screenPointer.transform.localPosition = new Vector3((float)(-weight) * 0.985f, screenPointer.transform.localPosition.y, screenPointer.transform.localPosition.y);
+		Tween.LocalRotation(rotator, Quaternion.Euler(tiltAngle, 0f, rotator.localEulerAngles.z), time, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, obeyTimescale: true);
+		screenPointer.transform.localPosition = new Vector3((float)(-weight) * SCREEN_POINTER_INCREMENT, screenPointer.transform.localPosition.y, screenPointer.transform.localPosition.y);
 		if (weight > 0)
 		{
 			// Mathf.Lerp clamps t, so weight 5 or more gives full red.
@@ -72,10 +72,10 @@ public class Part3Scales : Scales3D
 		dangerText.SetActive(weight >= 4);
 		// Each side's factor is 1 at weight 0 and runs 0..2 over weights 5..-5; halved, it drives
 		// glow scale 0.2..0.6 (weight 0 gives 0.4 on both sides).
-		float num2 = (5f - (float)weight) / 5f;
-		float num3 = (5f + (float)weight) / 5f;
-		Tween.LocalScale(playerSideGlow.transform, Vector3.one * Mathf.Lerp(0.2f, 0.6f, num2 * 0.5f), time, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
-		Tween.LocalScale(opponentSideGlow.transform, Vector3.one * Mathf.Lerp(0.2f, 0.6f, num3 * 0.5f), time, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
+		float playerSideFactor = (5f - (float)weight) / 5f;
+		float opponentSideFactor = (5f + (float)weight) / 5f;
+		Tween.LocalScale(playerSideGlow.transform, Vector3.one * Mathf.Lerp(0.2f, 0.6f, playerSideFactor * 0.5f), time, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
+		Tween.LocalScale(opponentSideGlow.transform, Vector3.one * Mathf.Lerp(0.2f, 0.6f, opponentSideFactor * 0.5f), time, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
 		UpdateDishGlowAlpha();
 	}
 
@@ -98,22 +98,22 @@ public class Part3Scales : Scales3D
 		main.startColor = c;
 		// startColor only affects new particles, so live ones are recoloured here, keeping each
 		// particle's current alpha so their fade continues.
-		int num = playerSideParticles.particleCount;
-		ParticleSystem.Particle[] array = new ParticleSystem.Particle[num];
-		playerSideParticles.GetParticles(array, num);
-		for (int i = 0; i < num; i++)
+		int particleCount = playerSideParticles.particleCount;
+		ParticleSystem.Particle[] particles = new ParticleSystem.Particle[particleCount];
+		playerSideParticles.GetParticles(particles, particleCount);
+		for (int i = 0; i < particleCount; i++)
 		{
-			array[i].color = new Color(c.r, c.g, c.b, array[i].GetCurrentColor(playerSideParticles).a);
+			particles[i].color = new Color(c.r, c.g, c.b, particles[i].GetCurrentColor(playerSideParticles).a);
 		}
-		playerSideParticles.SetParticles(array);
-		num = opponentSideParticles.particleCount;
-		array = new ParticleSystem.Particle[num];
-		opponentSideParticles.GetParticles(array, num);
-		for (int j = 0; j < num; j++)
+		playerSideParticles.SetParticles(particles);
+		particleCount = opponentSideParticles.particleCount;
+		particles = new ParticleSystem.Particle[particleCount];
+		opponentSideParticles.GetParticles(particles, particleCount);
+		for (int j = 0; j < particleCount; j++)
 		{
-			array[j].color = new Color(c.r, c.g, c.b, array[j].GetCurrentColor(opponentSideParticles).a);
+			particles[j].color = new Color(c.r, c.g, c.b, particles[j].GetCurrentColor(opponentSideParticles).a);
 		}
-		opponentSideParticles.SetParticles(array);
+		opponentSideParticles.SetParticles(particles);
 	}
 
 	protected override void CancelOnSpawnWeightEffects(GameObject weight)
@@ -127,22 +127,22 @@ public class Part3Scales : Scales3D
 	/// </summary>
 	private void UpdateDishGlowAlpha(bool immediate = false)
 	{
-		float num = (5f - (float)weight) / 5f;
-		float num2 = (5f + (float)weight) / 5f;
+		float playerSideFactor = (5f - (float)weight) / 5f;
+		float opponentSideFactor = (5f + (float)weight) / 5f;
 		Color color = playerSideGlow.color;
-		Color color2 = color;
-		color2.a = (2f - num) * 0.1f;
-		Color color3 = color;
-		color3.a = (2f - num2) * 0.1f;
+		Color playerGlowColor = color;
+		playerGlowColor.a = (2f - playerSideFactor) * 0.1f;
+		Color opponentGlowColor = color;
+		opponentGlowColor.a = (2f - opponentSideFactor) * 0.1f;
 		if (immediate)
 		{
-			playerSideGlow.color = color2;
-			opponentSideGlow.color = color3;
+			playerSideGlow.color = playerGlowColor;
+			opponentSideGlow.color = opponentGlowColor;
 		}
 		else
 		{
-			Tween.Color(playerSideGlow, color2, 0.3f, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
-			Tween.Color(opponentSideGlow, color3, 0.3f, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
+			Tween.Color(playerSideGlow, playerGlowColor, 0.3f, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
+			Tween.Color(opponentSideGlow, opponentGlowColor, 0.3f, 0f, null, Tween.LoopType.None, null, null, obeyTimescale: true);
 		}
 	}
 
