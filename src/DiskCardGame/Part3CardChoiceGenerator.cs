@@ -5,43 +5,43 @@ namespace DiskCardGame;
 
 public class Part3CardChoiceGenerator : CardChoiceGenerator {
     public override List<CardChoice> GenerateChoices(CardChoicesNodeData data, int randomSeed) {
-        List<CardChoice> list = new List<CardChoice>();
+        List<CardChoice> choices = new List<CardChoice>();
         // At most two choices come from the current world's own list, drawn without repeats, and
         // the rest from random Tech cards.
         if (Singleton<HoloMapAreaManager>.Instance != null) {
-            List<CardInfo> list2 = new List<CardInfo>(Singleton<HoloMapAreaManager>.Instance.CurrentWorld.worldSpecificCardChoices);
-            while (list2 != null && list2.Count > 0 && list.Count < 2) {
-                CardInfo worldCard = list2[SeededRandom.Range(0, list2.Count, randomSeed++)];
-                list2.Remove(worldCard);
-                CardChoice item = new CardChoice {
+            List<CardInfo> worldCards = new List<CardInfo>(Singleton<HoloMapAreaManager>.Instance.CurrentWorld.worldSpecificCardChoices);
+            while (worldCards != null && worldCards.Count > 0 && choices.Count < 2) {
+                CardInfo worldCard = worldCards[SeededRandom.Range(0, worldCards.Count, randomSeed++)];
+                worldCards.Remove(worldCard);
+                CardChoice worldChoice = new CardChoice {
                     CardInfo = worldCard.Clone() as CardInfo
                 };
-                list.Add(item);
+                choices.Add(worldChoice);
             }
         }
 
-        while (list.Count < 3) {
+        while (choices.Count < 3) {
             CardInfo card = CardLoader.GetRandomChoosableCard(randomSeed++, CardTemple.Tech);
-            while (list.Exists(x => x.CardInfo.name == card.name)) {
+            while (choices.Exists(x => x.CardInfo.name == card.name)) {
                 card = CardLoader.GetRandomChoosableCard(randomSeed++, CardTemple.Tech);
             }
 
-            CardChoice item2 = new CardChoice {
+            CardChoice techChoice = new CardChoice {
                 CardInfo = card
             };
-            list.Add(item2);
+            choices.Add(techChoice);
         }
 
         // Gemify is added as a mod on every offered card, including the world cards.
         if (data.gemifyChoices) {
-            foreach (CardChoice item4 in list) {
-                CardModificationInfo item3 = new CardModificationInfo {
+            foreach (CardChoice choice in choices) {
+                CardModificationInfo gemifyMod = new CardModificationInfo {
                     gemify = true
                 };
-                item4.CardInfo.Mods.Add(item3);
+                choice.CardInfo.Mods.Add(gemifyMod);
             }
         }
 
-        return new List<CardChoice>(list.Randomize());
+        return new List<CardChoice>(choices.Randomize());
     }
 }
