@@ -15,16 +15,16 @@ public class Part3CombatPhaseManager : CombatPhaseManager3D
 		Singleton<ViewManager>.Instance.SwitchToView(View.Scales, immediate: false, lockAfter: true);
 		// At most 20 coins are shown, but the full excessDamage is credited. The gap shrinks as
 		// coins increase: 20 coins wait 0.5 × 0.34 = 0.17 s each.
-		int num = Mathf.Min(20, excessDamage);
-		float num2 = 1f - (float)num * 0.033f;
-		for (int i = 0; i < num; i++)
+		int coinCount = Mathf.Min(20, excessDamage);
+		float delayFactor = 1f - (float)coinCount * 0.033f;
+		for (int i = 0; i < coinCount; i++)
 		{
-			GameObject gameObject = Object.Instantiate(ResourceBank.Get<GameObject>("Prefabs/CardBattle/GainHoloCoinAnim"));
-			gameObject.transform.position = Singleton<LifeManager>.Instance.Scales3D.OpponentSide + Vector3.down * 0.5f;
-			Object.Destroy(gameObject, 2f);
-			yield return new WaitForSeconds(0.5f * num2);
+			GameObject coinAnim = Object.Instantiate(ResourceBank.Get<GameObject>("Prefabs/CardBattle/GainHoloCoinAnim"));
+			coinAnim.transform.position = Singleton<LifeManager>.Instance.Scales3D.OpponentSide + Vector3.down * 0.5f;
+			Object.Destroy(coinAnim, 2f);
+			yield return new WaitForSeconds(0.5f * delayFactor);
 			// Pitch rises 0.01 per coin from 0.95.
-			AudioController.Instance.PlaySound3D("holomap_node_pickup_alt", MixerGroup.TableObjectsSFX, gameObject.transform.position, 1f, 0f, new AudioParams.Pitch(0.95f + (float)i * 0.01f)).spatialBlend = 0.25f;
+			AudioController.Instance.PlaySound3D("holomap_node_pickup_alt", MixerGroup.TableObjectsSFX, coinAnim.transform.position, 1f, 0f, new AudioParams.Pitch(0.95f + (float)i * 0.01f)).spatialBlend = 0.25f;
 		}
 		yield return new WaitForSeconds(0.5f);
 		yield return P03AnimationController.Instance.ShowChangeCurrency(excessDamage, changeView: true);
@@ -54,10 +54,10 @@ public class Part3CombatPhaseManager : CombatPhaseManager3D
 			sniperIconPrefab = ResourceBank.Get<GameObject>("Prefabs/Cards/SpecificCardModels/SniperTargetIcon");
 		}
 		// Parented to the target slot, 0.25 above it, and tracked so clearing removes every icon.
-		GameObject item = Object.Instantiate(sniperIconPrefab, targetSlot.transform);
-		item.transform.localPosition = new Vector3(0f, 0.25f, 0f);
-		item.transform.localRotation = Quaternion.identity;
-		sniperIcons.Add(item);
+		GameObject sniperIcon = Object.Instantiate(sniperIconPrefab, targetSlot.transform);
+		sniperIcon.transform.localPosition = new Vector3(0f, 0.25f, 0f);
+		sniperIcon.transform.localRotation = Quaternion.identity;
+		sniperIcons.Add(sniperIcon);
 	}
 
 	protected override void VisualizeClearSniperAbility()
