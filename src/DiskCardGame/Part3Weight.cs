@@ -35,15 +35,15 @@ public class Part3Weight : ManagedBehaviour
 		AudioController.Instance.PlaySound3D("hologram_on", MixerGroup.TableObjectsSFX, Singleton<LifeManager>.Instance.Scales.transform.position, 1f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.Small));
 		weightRenderer.material = holoMat;
 		yield return new WaitForSeconds(0.2f);
-		int num = 0;
-		while (num < 2)
+		int flickerCount = 0;
+		while (flickerCount < 2)
 		{
 			weightRenderer.material = holoMat;
 			yield return new WaitForSeconds(0.05f);
 			weightRenderer.material = defaultMat;
 			yield return new WaitForSeconds(0.05f);
-			int num2 = num + 1;
-			num = num2;
+			int nextFlickerCount = flickerCount + 1;
+			flickerCount = nextFlickerCount;
 		}
 	}
 }
