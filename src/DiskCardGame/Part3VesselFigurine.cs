@@ -26,16 +26,16 @@ public class Part3VesselFigurine : MonoBehaviour
 		{
 			x.gameObject.SetActive(value: false);
 		});
-		int num = 0;
+		int iconIndex = 0;
 		foreach (Ability sideDeckAbility in Part3SaveData.Data.sideDeckAbilities)
 		{
 			AbilityInfo info = AbilitiesUtil.GetInfo(sideDeckAbility);
-			if (num < abilityIcons.Count)
+			if (iconIndex < abilityIcons.Count)
 			{
-				abilityIcons[num].gameObject.SetActive(value: true);
-				abilityIcons[num].mesh = info.mesh3D;
+				abilityIcons[iconIndex].gameObject.SetActive(value: true);
+				abilityIcons[iconIndex].mesh = info.mesh3D;
 			}
-			num++;
+			iconIndex++;
 		}
 		gems.ForEach(delegate(GameObject x)
 		{
@@ -45,11 +45,11 @@ public class Part3VesselFigurine : MonoBehaviour
 		// the gems module event.
 		if (StoryEventsData.EventCompleted(StoryEvent.GemsModuleFetched))
 		{
-			int num2 = 0;
-			foreach (int item in Part3SaveData.Data.deckGemsDistribution)
+			int gemIndex = 0;
+			foreach (int gemCount in Part3SaveData.Data.deckGemsDistribution)
 			{
-				gems[num2].SetActive(item > 0);
-				num2++;
+				gems[gemIndex].SetActive(gemCount > 0);
+				gemIndex++;
 			}
 		}
 	}
