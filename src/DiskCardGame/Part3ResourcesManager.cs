@@ -45,10 +45,10 @@ public class Part3ResourcesManager : ResourcesManager
 	{
 		// PlayerEnergy is already reduced, and cells turn off from the top down: going from 5 to 2
 		// clears 4, 3, 2 at pitches 1.2, 1.15 and 1.1.
-		for (int num = PlayerEnergy + amount - 1; num >= PlayerEnergy; num--)
+		for (int cellIndex = PlayerEnergy + amount - 1; cellIndex >= PlayerEnergy; cellIndex--)
 		{
-			AudioController.Instance.PlaySound3D("crushBlip3", MixerGroup.TableObjectsSFX, base.transform.position, 0.4f, 0f, new AudioParams.Pitch(0.9f + (float)(PlayerEnergy + num) * 0.05f));
-			Singleton<ResourceDrone>.Instance.SetCellOn(num, on: false);
+			AudioController.Instance.PlaySound3D("crushBlip3", MixerGroup.TableObjectsSFX, base.transform.position, 0.4f, 0f, new AudioParams.Pitch(0.9f + (float)(PlayerEnergy + cellIndex) * 0.05f));
+			Singleton<ResourceDrone>.Instance.SetCellOn(cellIndex, on: false);
 			yield return new UnityEngine.WaitForSeconds(0.05f);
 		}
 	}
