@@ -63,16 +63,14 @@ public class Part3DeckReviewSequencer : DeckReviewSequencer
 	/// </summary>
 	private void Start()
 	{
-		GenericMainInputInteractable obj = mainDeckInteractable;
-		obj.CursorSelectStarted = (System.Action<MainInputInteractable>)System.Delegate.Combine(obj.CursorSelectStarted, (System.Action<MainInputInteractable>)delegate
+		mainDeckInteractable.CursorSelectStarted += delegate
 		{
 			OnMainDeckSelected();
-		});
-		GenericMainInputInteractable obj2 = sideDeckInteractable;
-		obj2.CursorSelectStarted = (System.Action<MainInputInteractable>)System.Delegate.Combine(obj2.CursorSelectStarted, (System.Action<MainInputInteractable>)delegate
+		};
+		sideDeckInteractable.CursorSelectStarted += delegate
 		{
 			OnSideDeckSelected();
-		});
+		};
 		defaultMainPilePos = mainDeckPile.transform.position;
 		defaultSidePilePos = sideDeckPile.transform.position;
 		figurineDefaultPos = vesselFigurine.transform.position;
