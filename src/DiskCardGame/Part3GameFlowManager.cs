@@ -261,10 +261,10 @@ public class Part3GameFlowManager : GameFlowManager
         UIManager.Instance.Effects.GetEffect<ScreenColorEffect>().SetAlpha(1f);
         UIManager.Instance.Effects.GetEffect<ScreenColorEffect>().SetIntensity(0f, 0.4f);
         yield return new WaitForSeconds(0.25f);
-        GameObject gameObject = GameObject.Find("GlitchTransitionSound");
-        if (gameObject != null)
+        GameObject glitchTransitionSound = GameObject.Find("GlitchTransitionSound");
+        if (glitchTransitionSound != null)
         {
-            AudioController.Instance.FadeSourceVolume(gameObject.GetComponent<AudioSource>(), 0f, 4f, true);
+            AudioController.Instance.FadeSourceVolume(glitchTransitionSound.GetComponent<AudioSource>(), 0f, 4f, true);
         }
         yield return new WaitForSeconds(5.5f);
         AudioController.Instance.PlaySound2D("part3_intro", MixerGroup.None, 1f, 0f, null, null, null, null, false);
