@@ -109,12 +109,12 @@ namespace DiskCardGame
 			}
 			// The face only switches when its state disagrees with surrenderEnabled, so a
 			// surrender face already showing is not restarted.
-			bool flag = P03AnimationController.Instance.CurrentFace == P03AnimationController.Face.SurrenderFlag || P03AnimationController.Instance.CurrentFace == P03AnimationController.Face.SurrenderAccept;
-			if (surrenderEnabled && !flag)
+			bool showingSurrenderFace = P03AnimationController.Instance.CurrentFace == P03AnimationController.Face.SurrenderFlag || P03AnimationController.Instance.CurrentFace == P03AnimationController.Face.SurrenderAccept;
+			if (surrenderEnabled && !showingSurrenderFace)
 			{
 				P03AnimationController.Instance.SwitchToFace(P03AnimationController.Face.SurrenderFlag, true, true);
 			}
-			else if (!surrenderEnabled && flag)
+			else if (!surrenderEnabled && showingSurrenderFace)
 			{
 				P03AnimationController.Instance.SwitchToFace(P03AnimationController.Face.Default, true, true);
 			}
