@@ -19,7 +19,7 @@ namespace DiskCardGame
 			get
 			{
 				// Every 45 bounty is one tier: 44 gives tier 0, 45 gives 1, 100 gives 2.
-				return Mathf.FloorToInt((float)this.bounty / 45f);
+				return Mathf.FloorToInt((float)this.bounty / Part3SaveData.BOUNTY_TIER_AMOUNT);
 			}
 		}
 
@@ -45,24 +45,24 @@ namespace DiskCardGame
 
 		public static int GetNumBossesDefeated()
 		{
-			int num = 0;
+			int bossesDefeated = 0;
 			if (StoryEventsData.EventCompleted(StoryEvent.PhotographerDefeated))
 			{
-				num++;
+				bossesDefeated++;
 			}
 			if (StoryEventsData.EventCompleted(StoryEvent.ArchivistDefeated))
 			{
-				num++;
+				bossesDefeated++;
 			}
 			if (StoryEventsData.EventCompleted(StoryEvent.TelegrapherDefeated))
 			{
-				num++;
+				bossesDefeated++;
 			}
 			if (StoryEventsData.EventCompleted(StoryEvent.CanvasDefeated))
 			{
-				num++;
+				bossesDefeated++;
 			}
-			return num;
+			return bossesDefeated;
 		}
 
 		public static HoloMapWorldData GetCurrentWorld()
@@ -208,8 +208,8 @@ namespace DiskCardGame
 			{
 				while (enumerator.MoveNext())
 				{
-					Part3SaveData.ItemUnlock item = enumerator.Current;
-					this.items.Add(item.ToString());
+					Part3SaveData.ItemUnlock unlockedItem = enumerator.Current;
+					this.items.Add(unlockedItem.ToString());
 				}
 			}
 		}
