@@ -17,12 +17,12 @@ namespace DiskCardGame
         {
             // The newest runs fill the figurines. With 7 runs and 5 figurines, runs 2 to 6 show.
             // With 3 runs, figurines 0 to 2 show and the rest are hidden.
-            int num = Mathf.Max(0, SaveManager.SaveFile.pastRuns.Count - figurines.Count);
+            int runIndex = Mathf.Max(0, SaveManager.SaveFile.pastRuns.Count - figurines.Count);
             foreach (CompositeFigurine figurine in figurines)
             {
-                if (num < SaveManager.SaveFile.pastRuns.Count)
+                if (runIndex < SaveManager.SaveFile.pastRuns.Count)
                 {
-                    RunState runState = SaveManager.SaveFile.pastRuns[num];
+                    RunState runState = SaveManager.SaveFile.pastRuns[runIndex];
                     figurine.gameObject.SetActive(value: true);
                     figurine.Generate(runState.playerAvatarHead, runState.playerAvatarArms, runState.playerAvatarBody);
                 }
@@ -30,7 +30,7 @@ namespace DiskCardGame
                 {
                     figurine.gameObject.SetActive(value: false);
                 }
-                num++;
+                runIndex++;
             }
         }
     }
