@@ -17,16 +17,16 @@ public class PastVictoryDeathcards : ManagedBehaviour
 		}
 		// Counts completed runs only: the nth completed run fills slot n. Completed runs beyond
 		// the number of slots are counted but get no card.
-		int num = 0;
+		int completedRunIndex = 0;
 		foreach (RunState pastRun in SaveManager.SaveFile.pastRuns)
 		{
 			if (pastRun != null && pastRun.completed)
 			{
-				if (num < victoryDeathcards.Count)
+				if (completedRunIndex < victoryDeathcards.Count)
 				{
-					InitializeDeathcard(victoryDeathcards[num], pastRun.deathcardName, pastRun.playerAvatarHead, pastRun.eyeState == EyeballState.Missing);
+					InitializeDeathcard(victoryDeathcards[completedRunIndex], pastRun.deathcardName, pastRun.playerAvatarHead, pastRun.eyeState == EyeballState.Missing);
 				}
-				num++;
+				completedRunIndex++;
 			}
 		}
 	}
