@@ -27,10 +27,10 @@ public class PhotographerBattleSequencer : BossBattleSequencer
 
 	public override EncounterData BuildCustomEncounter(CardBattleNodeData nodeData)
 	{
-		EncounterData obj = base.BuildCustomEncounter(nodeData);
+		EncounterData encounter = base.BuildCustomEncounter(nodeData);
 		EncounterBlueprintData encounterBlueprintData = ResourceBank.Get<EncounterBlueprintData>("Data/EncounterBlueprints/Part3/PhotographerBossP1");
-		obj.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(encounterBlueprintData, 0);
-		return obj;
+		encounter.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(encounterBlueprintData, 0);
+		return encounter;
 	}
 
 	public override IEnumerator PlayerUpkeep()
