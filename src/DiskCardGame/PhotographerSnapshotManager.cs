@@ -118,14 +118,14 @@ public class PhotographerSnapshotManager : ManagedBehaviour
 
 	private void RevertToBoardSnapshot(Snapshot snapshot)
 	{
-		foreach (CardSlot allSlot in Singleton<BoardManager>.Instance.AllSlots)
+		foreach (CardSlot slot in Singleton<BoardManager>.Instance.AllSlots)
 		{
-			if (allSlot.Card != null)
+			if (slot.Card != null)
 			{
-				PlayableCard card = allSlot.Card;
+				PlayableCard card = slot.Card;
 				// Unassigned first so the slot is empty at once. Destroy itself only happens at
 				// the end of the frame.
-				allSlot.Card.UnassignFromSlot();
+				slot.Card.UnassignFromSlot();
 				Object.Destroy(card.gameObject);
 			}
 		}
@@ -163,12 +163,12 @@ public class PhotographerSnapshotManager : ManagedBehaviour
 
 	private IEnumerator CaptureSnapshotTexture(Snapshot snapshot)
 	{
-		Camera component = Singleton<CameraEffects>.Instance.GetComponent<Camera>();
+		Camera snapshotCamera = Singleton<CameraEffects>.Instance.GetComponent<Camera>();
 		// The camera renders into the texture for one frame. It is then reset to null so it draws
 		// to the screen again.
-		component.targetTexture = renderTexture;
+		snapshotCamera.targetTexture = renderTexture;
 		yield return new WaitForEndOfFrame();
 		snapshot.texture = RenderTextureSnapshotter.CopyRenderTexture(renderTexture, FilterMode.Bilinear);
-		component.targetTexture = null;
+		snapshotCamera.targetTexture = null;
 	}
 }
