@@ -76,13 +76,13 @@ public class PlayerHand : Singleton<PlayerHand>
 	public virtual IEnumerator CleanUp()
 	{
 		base.enabled = false;
-		List<PlayableCard> list = new List<PlayableCard>(cardsInHand);
+		List<PlayableCard> cardsToCleanUp = new List<PlayableCard>(cardsInHand);
 		cardsInHand.Clear();
-		foreach (PlayableCard item in list)
+		foreach (PlayableCard card in cardsToCleanUp)
 		{
-			if (item != null)
+			if (card != null)
 			{
-				yield return CleanUpCard(item);
+				yield return CleanUpCard(card);
 			}
 		}
 	}
@@ -110,15 +110,15 @@ public class PlayerHand : Singleton<PlayerHand>
 			return;
 		}
 		card.Anim.PlayRiffleSound();
-		int num = cardsInHand.IndexOf(card);
+		int inspectedIndex = cardsInHand.IndexOf(card);
 		CurrentInspectedCard = card;
-		foreach (PlayableCard item in cardsInHand)
+		foreach (PlayableCard otherCard in cardsInHand)
 		{
-			if (item != null && item != card)
+			if (otherCard != null && otherCard != card)
 			{
-				int num2 = cardsInHand.IndexOf(item);
-				int num3 = cardsInHand.Count - 1 - Mathf.Abs(num2 - num);
-				item.transform.localPosition = new Vector3(item.transform.localPosition.x, item.transform.localPosition.y, (0f - cardZSpacing) * (float)num3);
+				int otherIndex = cardsInHand.IndexOf(otherCard);
+				int stackDepth = cardsInHand.Count - 1 - Mathf.Abs(otherIndex - inspectedIndex);
+				otherCard.transform.localPosition = new Vector3(otherCard.transform.localPosition.x, otherCard.transform.localPosition.y, (0f - cardZSpacing) * (float)stackDepth);
 			}
 		}
 		float z = Mathf.Max(0.25f, ((float)cardsInHand.Count + 1f) * cardZSpacing);
@@ -265,16 +265,16 @@ public class PlayerHand : Singleton<PlayerHand>
 		bool cardWasPlayed = false;
 		// A blood cost makes the player pick sacrifices among occupied slots first; cancelling
 		// that skips slot choice entirely.
-		bool flag = card.Info.BloodCost > 0;
-		if (flag)
+		bool hasBloodCost = card.Info.BloodCost > 0;
+		if (hasBloodCost)
 		{
-			List<CardSlot> list = Singleton<BoardManager>.Instance.PlayerSlotsCopy.FindAll((CardSlot x) => x.Card != null);
-			yield return Singleton<BoardManager>.Instance.ChooseSacrificesForCard(list, card);
+			List<CardSlot> occupiedSlots = Singleton<BoardManager>.Instance.PlayerSlotsCopy.FindAll((CardSlot x) => x.Card != null);
+			yield return Singleton<BoardManager>.Instance.ChooseSacrificesForCard(occupiedSlots, card);
 		}
 		if (!Singleton<BoardManager>.Instance.CancelledSacrifice)
 		{
-			List<CardSlot> list2 = Singleton<BoardManager>.Instance.PlayerSlotsCopy.FindAll((CardSlot x) => x.Card == null);
-			yield return Singleton<BoardManager>.Instance.ChooseSlot(list2, !flag);
+			List<CardSlot> emptySlots = Singleton<BoardManager>.Instance.PlayerSlotsCopy.FindAll((CardSlot x) => x.Card == null);
+			yield return Singleton<BoardManager>.Instance.ChooseSlot(emptySlots, !hasBloodCost);
 			CardSlot lastSelectedSlot = Singleton<BoardManager>.Instance.LastSelectedSlot;
 			if (lastSelectedSlot != null)
 			{
