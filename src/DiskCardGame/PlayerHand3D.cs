@@ -117,13 +117,13 @@ public class PlayerHand3D : PlayerHand
 	{
 		// Cards are centred on the marker, 1.75 apart: 3 cards sit at -1.75, 0 and +1.75 from its
 		// x.
-		float num = cardAboveHandMarker.position.x + 1.75f * (float)(aboveHandCards.Count - 1) * -0.5f;
+		float leftmostX = cardAboveHandMarker.position.x + ABOVE_HAND_CARD_SPACING * (float)(aboveHandCards.Count - 1) * -0.5f;
 		for (int i = 0; i < aboveHandCards.Count; i++)
 		{
-			float x = num + (float)i * 1.75f;
-			Vector3 vector = new Vector3(x, cardAboveHandMarker.position.y, cardAboveHandMarker.position.z);
+			float x = leftmostX + (float)i * ABOVE_HAND_CARD_SPACING;
+			Vector3 targetPosition = new Vector3(x, cardAboveHandMarker.position.y, cardAboveHandMarker.position.z);
 			Tween.Cancel(aboveHandCards[i].transform.GetInstanceID());
-			Tween.Position(aboveHandCards[i].transform, vector, 0.2f, 0f, Tween.EaseOut);
+			Tween.Position(aboveHandCards[i].transform, targetPosition, 0.2f, 0f, Tween.EaseOut);
 		}
 	}
 
@@ -160,13 +160,13 @@ public class PlayerHand3D : PlayerHand
 	{
 		// The wider range and anchor apply only in the default view with at least numCardsToExpand
 		// cards.
-		bool flag = Singleton<ViewManager>.Instance.CurrentView == View.Default && base.CardsInHand.Count >= numCardsToExpand;
-		float num = (flag ? expandedCardPlacementRangeX : cardPlacementRangeX);
-		float num2 = (flag ? expandedCardPlacementLeftAnchor : cardPlacementLeftAnchor);
+		bool expanded = Singleton<ViewManager>.Instance.CurrentView == View.Default && base.CardsInHand.Count >= numCardsToExpand;
+		float placementRange = (expanded ? expandedCardPlacementRangeX : cardPlacementRangeX);
+		float leftAnchor = (expanded ? expandedCardPlacementLeftAnchor : cardPlacementLeftAnchor);
 		// Spacing is range / count. With 4 cards over 1.75, step is 0.4375; t runs -1, -0.5, 0,
 		// 0.5, giving tilts of 11, 5.5, 0 and -5.5 degrees. Since t never reaches +1, the fan is
 		// not symmetric.
-		float num3 = num / (float)base.CardsInHand.Count;
+		float cardSpacing = placementRange / (float)base.CardsInHand.Count;
 		foreach (PlayableCard card in base.CardsInHand)
 		{
 			// The card choosing a slot is skipped so its selection pose is not overwritten.
@@ -177,21 +177,21 @@ public class PlayerHand3D : PlayerHand
 				{
 					card.transform.parent = cardsParent;
 				}
-				int num4 = base.CardsInHand.IndexOf(card);
-				float num5 = num2 + num3 * (float)num4;
-				float num6 = Mathf.Abs(num5 - num2) / num;
-				num6 = num6 * 2f - 1f;
-				float zRot = num6 * CARD_PLACEMENT_BEND_ROTATION;
+				int cardIndex = base.CardsInHand.IndexOf(card);
+				float xPos = leftAnchor + cardSpacing * (float)cardIndex;
+				float bendT = Mathf.Abs(xPos - leftAnchor) / placementRange;
+				bendT = bendT * 2f - 1f;
+				float zRot = bendT * CARD_PLACEMENT_BEND_ROTATION;
 				// Edge cards sit up to 0.1 lower than the centre: 1.0 at t = ±1, 1.1 at t = 0.
-				float num7 = CARD_PLACEMENT_BOTTOM_ANCHOR + 0.1f * (0f - Mathf.Abs(num6));
+				float yPos = CARD_PLACEMENT_BOTTOM_ANCHOR + CARD_PLACEMENT_BEND_HEIGHT * (0f - Mathf.Abs(bendT));
 				float renderYPos = 0f;
 				MainInputInteractable currentInteractable = Singleton<InteractionCursor>.Instance.CurrentInteractable;
 				// Hovering raises a card's renderer by 0.1, but not while interaction is locked.
 				if (currentInteractable != null && (currentInteractable == card || currentInteractable.ParentInteractables.Contains(card)) && !CardInteractionLocked())
 				{
-					renderYPos = 0.1f;
+					renderYPos = SELECTED_CARD_RAISED_Y;
 				}
-				card.UpdateHandPosition(new Vector3(num5, num7, card.transform.localPosition.z));
+				card.UpdateHandPosition(new Vector3(xPos, yPos, card.transform.localPosition.z));
 				((CardAnimationController3D)card.Anim).SetRendererYPos(renderYPos);
 				SetCardRotation(card, zRot);
 			}
