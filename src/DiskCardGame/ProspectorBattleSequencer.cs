@@ -18,9 +18,9 @@ public class ProspectorBattleSequencer : Part1BossBattleSequencer
 		EncounterData encounterData = base.BuildCustomEncounter(nodeData);
 		EncounterBlueprintData encounterBlueprintData = ResourceBank.Get<EncounterBlueprintData>("Data/EncounterBlueprints/Part1/ProspectorBossP1");
 		// Adds one extra difficulty step until the tutorial run is completed.
-		int num = (StoryEventsData.EventCompleted(StoryEvent.TutorialRunCompleted) ? 0 : 1);
+		int tutorialDifficultyBonus = (StoryEventsData.EventCompleted(StoryEvent.TutorialRunCompleted) ? 0 : 1);
 		// Example: difficultyModifier 2 with the tutorial unfinished gives 5 + 2 + 1 = 8.
-		encounterData.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(encounterBlueprintData, 5 + RunState.Run.difficultyModifier + num, false);
+		encounterData.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(encounterBlueprintData, 5 + RunState.Run.difficultyModifier + tutorialDifficultyBonus, false);
 		EncounterData.StartCondition startCondition = new EncounterData.StartCondition();
 		// Starts the player with a Boulder in slot index 3.
 		startCondition.cardsInPlayerSlots[3] = CardLoader.GetCardByName("Boulder");
