@@ -54,22 +54,22 @@ public class ProspectorBossOpponent : Part1BossOpponent
 	{
 		// The count only chooses between the gold and no-gold lines; the strikes below check each
 		// slot again.
-		int num = 0;
-		foreach (CardSlot item in Singleton<BoardManager>.Instance.PlayerSlotsCopy)
+		int occupiedSlotCount = 0;
+		foreach (CardSlot slot in Singleton<BoardManager>.Instance.PlayerSlotsCopy)
 		{
-			if (item.Card != null)
+			if (slot.Card != null)
 			{
-				num++;
+				occupiedSlotCount++;
 			}
 		}
-		if (num > 0)
+		if (occupiedSlotCount > 0)
 		{
 			yield return Singleton<TextDisplayer>.Instance.ShowUntilInput("THAR'S GOLD IN THEM CARDS!", -0.65f, 0.4f);
-			foreach (CardSlot item2 in Singleton<BoardManager>.Instance.PlayerSlotsCopy)
+			foreach (CardSlot slot in Singleton<BoardManager>.Instance.PlayerSlotsCopy)
 			{
-				if (item2.Card != null)
+				if (slot.Card != null)
 				{
-					yield return pickAxeSlam.StrikeCardSlot(item2);
+					yield return pickAxeSlam.StrikeCardSlot(slot);
 					// Locks the view again after every strike so the view stays locked until the
 					// phase ends.
 					Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Locked;
