@@ -165,7 +165,7 @@ public class RecycleCardSequencer : ManagedBehaviour
 	/// </summary>
 	private int GetCardCurrencyValue(CardInfo info)
 	{
-		return 4 + 3 * info.Mods.Count;
+		return BASE_CARD_VALUE + MOD_VALUE * info.Mods.Count;
 	}
 
 	/// <summary>
