@@ -42,21 +42,18 @@ public class RecycleMachine : ManagedBehaviour
 
 	private void Start()
 	{
-		GenericMainInputInteractable obj = screenInteractable;
-		obj.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(obj.CursorEntered, (Action<MainInputInteractable>)delegate
+		screenInteractable.CursorEntered += delegate
 		{
 			OnScreenCursorEnter();
-		});
-		GenericMainInputInteractable obj2 = screenInteractable;
-		obj2.CursorExited = (Action<MainInputInteractable>)Delegate.Combine(obj2.CursorExited, (Action<MainInputInteractable>)delegate
+		};
+		screenInteractable.CursorExited += delegate
 		{
 			OnScreenCursorExit();
-		});
-		GenericMainInputInteractable obj3 = screenInteractable;
-		obj3.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(obj3.CursorSelectEnded, (Action<MainInputInteractable>)delegate
+		};
+		screenInteractable.CursorSelectEnded += delegate
 		{
 			OnScreenPressed();
-		});
+		};
 		// The screen starts unclickable. DisplayCard enables it once the card flicker ends.
 		screenInteractable.SetEnabled(enabled: false);
 	}
