@@ -54,12 +54,12 @@ public class RenderStatsLayer : ManagedBehaviour
 	{
 		if (Renderer != null)
 		{
-			bool flag = CardDisplayer3D.EmissionEnabledForCard(info, PlayableCard);
-			if (!flag)
+			bool emissionEnabled = CardDisplayer3D.EmissionEnabledForCard(info, PlayableCard);
+			if (!emissionEnabled)
 			{
 				DisableEmission();
 			}
-			Singleton<CardRenderCamera>.Instance.QueueStatsLayerForRender(info, this, PlayableCard, RenderToMainTexture, flag);
+			Singleton<CardRenderCamera>.Instance.QueueStatsLayerForRender(info, this, PlayableCard, RenderToMainTexture, emissionEnabled);
 		}
 	}
 
