@@ -61,7 +61,7 @@ namespace DiskCardGame
             // The gems module's visibility is tied to the story flag on every call, including when
             // the drone is hidden.
             this.Gems.gameObject.SetActive(StoryEventsData.EventCompleted(StoryEvent.GemsModuleFetched));
-            Vector3 vector = this.boardPosition + ((!onBoard) ? (Vector3.up * 5f) : Vector3.zero);
+            Vector3 targetPosition = this.boardPosition + ((!onBoard) ? (Vector3.up * 5f) : Vector3.zero);
             // The drone must be active before it tweens down so it is seen while descending. When
             // it leaves, it stays active until the tween's completion callback turns it off.
             if (onBoard)
@@ -72,7 +72,7 @@ namespace DiskCardGame
             }
             if (immediate)
             {
-                base.transform.position = vector;
+                base.transform.position = targetPosition;
                 if (!onBoard)
                 {
                     base.gameObject.SetActive(false);
@@ -81,7 +81,7 @@ namespace DiskCardGame
             }
             else
             {
-                Tween.Position(base.transform, vector, 1.5f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, delegate
+                Tween.Position(base.transform, targetPosition, 1.5f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, delegate
                 {
                     base.gameObject.SetActive(onBoard);
                 }, true);
@@ -200,10 +200,10 @@ namespace DiskCardGame
             // coloured and the gems show only whether they are owned.
             if (!Singleton<PlayerHand>.Instance.InspectingLocked)
             {
-                PlayableCard playableCard2 = Singleton<InteractionCursor>.Instance.CurrentInteractable as PlayableCard;
-                if (playableCard2 != null)
+                PlayableCard hoveredCard = Singleton<InteractionCursor>.Instance.CurrentInteractable as PlayableCard;
+                if (hoveredCard != null)
                 {
-                    playableCard = playableCard2;
+                    playableCard = hoveredCard;
                     // The first EnergyCost cells take the colour. For example, cost 3 with 2
                     // energy turns three cells the invalid colour. A cost of 0 colours no cell.
                     if ((numCellsToColor = playableCard.EnergyCost) <= Singleton<ResourcesManager>.Instance.PlayerEnergy)
