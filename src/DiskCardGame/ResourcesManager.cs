@@ -191,8 +191,8 @@ namespace DiskCardGame
                     {
                         this.gems.Add(gainGem.Gem);
                     }
-                    GainGemTriple[] components2 = cardSlot.Card.GetComponents<GainGemTriple>();
-                    for (int j = 0; j < components2.Length; j++)
+                    GainGemTriple[] gemTriples = cardSlot.Card.GetComponents<GainGemTriple>();
+                    for (int j = 0; j < gemTriples.Length; j++)
                     {
                         this.gems.Add(GemType.Green);
                         this.gems.Add(GemType.Orange);
