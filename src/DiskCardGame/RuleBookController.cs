@@ -243,21 +243,21 @@ public class RuleBookController : Singleton<RuleBookController>
 	{
 		// The offset runs along the camera's up axis: -1.25 units, or -0.75 in the Default and
 		// Choices views.
-		float num = -1.25f;
+		float offsetDistance = -1.25f;
 		if (Singleton<ViewManager>.Instance.CurrentView == View.Default || Singleton<ViewManager>.Instance.CurrentView == View.Choices)
 		{
-			num = -0.75f;
+			offsetDistance = -0.75f;
 		}
 		ViewInfo viewInfo = ViewManager.GetViewInfo(Singleton<ViewManager>.Instance.CurrentView);
 		// A temporary child of PixelCameraParent copies the view's camera pose to get its up
 		// vector. It is destroyed right after. The line below throws if that object is not found.
-		GameObject obj = new GameObject();
-		GameObject obj2 = GameObject.Find("PixelCameraParent");
-		obj.transform.parent = obj2.transform;
-		obj.transform.localPosition = viewInfo.camPosition;
-		obj.transform.eulerAngles = viewInfo.camRotation;
-		Vector3 position = obj.transform.up * num;
-		Object.Destroy(obj);
+		GameObject cameraPose = new GameObject();
+		GameObject pixelCameraParent = GameObject.Find("PixelCameraParent");
+		cameraPose.transform.parent = pixelCameraParent.transform;
+		cameraPose.transform.localPosition = viewInfo.camPosition;
+		cameraPose.transform.eulerAngles = viewInfo.camRotation;
+		Vector3 position = cameraPose.transform.up * offsetDistance;
+		Object.Destroy(cameraPose);
 		Singleton<ViewManager>.Instance.OffsetPosition(position);
 	}
 }
