@@ -15,7 +15,7 @@ public class RuleBookInfo : ScriptableObject
 	/// </summary>
 	public List<RuleBookPageInfo> ConstructPageData(AbilityMetaCategory metaCategory)
 	{
-		List<RuleBookPageInfo> list = new List<RuleBookPageInfo>();
+		List<RuleBookPageInfo> pages = new List<RuleBookPageInfo>();
 		foreach (PageRangeInfo pageRange in pageRanges)
 		{
 			switch (pageRange.type)
@@ -23,32 +23,32 @@ public class RuleBookInfo : ScriptableObject
 			case PageRangeType.Abilities:
 				// Loops run from startIndex up to, not including, numPages. That gives abilities 1
 				// to 98, stat icons 1 to 6, boons 1 to 7 and items 0 to Count - 1.
-				list.AddRange(ConstructPages(pageRange, 99, 1, (int index) => AbilitiesUtil.GetInfo((Ability)index).metaCategories.Contains(metaCategory), FillAbilityPage, Localization.Translate("APPENDIX XII, SUBSECTION VI - ABILITIES {0}")));
+				pages.AddRange(ConstructPages(pageRange, 99, 1, (int index) => AbilitiesUtil.GetInfo((Ability)index).metaCategories.Contains(metaCategory), FillAbilityPage, Localization.Translate("APPENDIX XII, SUBSECTION VI - ABILITIES {0}")));
 				break;
 			case PageRangeType.StatIcons:
-				list.AddRange(ConstructPages(pageRange, 7, 1, (int index) => StatIconInfo.GetIconInfo((SpecialStatIcon)index).metaCategories.Contains(metaCategory), FillStatIconPage, Localization.Translate("APPENDIX XII, SUBSECTION VII - VARIABLE STATS {0}")));
+				pages.AddRange(ConstructPages(pageRange, 7, 1, (int index) => StatIconInfo.GetIconInfo((SpecialStatIcon)index).metaCategories.Contains(metaCategory), FillStatIconPage, Localization.Translate("APPENDIX XII, SUBSECTION VII - VARIABLE STATS {0}")));
 				break;
 			case PageRangeType.Boons:
 				// Boon pages exist only for Part1Rulebook, and only for boons with an icon.
-				list.AddRange(ConstructPages(pageRange, 8, 1, (int index) => metaCategory == AbilityMetaCategory.Part1Rulebook && BoonsUtil.GetData((BoonData.Type)index).icon != null, FillBoonPage, Localization.Translate("APPENDIX XII, SUBSECTION VIII - BOONS {0}")));
+				pages.AddRange(ConstructPages(pageRange, 8, 1, (int index) => metaCategory == AbilityMetaCategory.Part1Rulebook && BoonsUtil.GetData((BoonData.Type)index).icon != null, FillBoonPage, Localization.Translate("APPENDIX XII, SUBSECTION VIII - BOONS {0}")));
 				break;
 			case PageRangeType.Items:
 			{
 				List<ConsumableItemData> allConsumables = ItemsUtil.AllConsumables;
-				list.AddRange(ConstructPages(pageRange, allConsumables.Count, 0, (int index) => allConsumables[index].rulebookCategory == metaCategory, FillItemPage, Localization.Translate("APPENDIX XII, SUBSECTION IX - ITEMS {0}")));
+				pages.AddRange(ConstructPages(pageRange, allConsumables.Count, 0, (int index) => allConsumables[index].rulebookCategory == metaCategory, FillItemPage, Localization.Translate("APPENDIX XII, SUBSECTION IX - ITEMS {0}")));
 				break;
 			}
 			}
 		}
-		return list;
+		return pages;
 	}
 
 	private List<RuleBookPageInfo> ConstructPages(PageRangeInfo pageRange, int numPages, int startIndex, Func<int, bool> doAddPageFunc, Action<RuleBookPageInfo, PageRangeInfo, int> fillPageFunc, string sectionText)
 	{
-		List<RuleBookPageInfo> list = new List<RuleBookPageInfo>();
+		List<RuleBookPageInfo> pages = new List<RuleBookPageInfo>();
 		// Counts only pages actually added, so headers have no gaps. If indices 1, 4 and 7 pass,
 		// they get headers 1, 2 and 3.
-		int num = 1;
+		int headerNumber = 1;
 		for (int i = startIndex; i < numPages; i++)
 		{
 			if (doAddPageFunc(i))
@@ -57,13 +57,13 @@ public class RuleBookInfo : ScriptableObject
 				// Every page in a range shares rangePrefab, which lets PageContentLoader reuse its
 				// page object.
 				ruleBookPageInfo.pagePrefab = pageRange.rangePrefab;
-				ruleBookPageInfo.headerText = string.Format(sectionText, num);
+				ruleBookPageInfo.headerText = string.Format(sectionText, headerNumber);
 				fillPageFunc(ruleBookPageInfo, pageRange, i);
-				list.Add(ruleBookPageInfo);
-				num++;
+				pages.Add(ruleBookPageInfo);
+				headerNumber++;
 			}
 		}
-		return list;
+		return pages;
 	}
 
 	private void FillAbilityPage(RuleBookPageInfo page, PageRangeInfo pageRange, int abilityIndex)
