@@ -16,30 +16,30 @@ public class RuleBookPage : ManagedBehaviour
 	/// </summary>
 	public static string ParseCardDefinition(string baseText)
 	{
-		string text = Localization.Translate(baseText);
-		while (text.Contains("[define:"))
+		string parsedText = Localization.Translate(baseText);
+		while (parsedText.Contains("[define:"))
 		{
-			int startIndex = text.IndexOf("[define:");
-			string text2 = text.Substring(startIndex);
-			if (!text2.Contains("]"))
+			int startIndex = parsedText.IndexOf("[define:");
+			string defineTag = parsedText.Substring(startIndex);
+			if (!defineTag.Contains("]"))
 			{
 				break;
 			}
-			int num = text2.IndexOf("]");
-			text2 = text2.Substring(0, num + 1);
+			int closeIndex = defineTag.IndexOf("]");
+			defineTag = defineTag.Substring(0, closeIndex + 1);
 			// The card name is the text between the first ':' and the "]".
-			CardInfo cardByName = CardLoader.GetCardByName(text2.Split(':')[1].Replace("]", ""));
-			string text3 = "";
+			CardInfo cardByName = CardLoader.GetCardByName(defineTag.Split(':')[1].Replace("]", ""));
+			string abilityNames = "";
 			CardInfo cardInfo = cardByName;
 			foreach (Ability defaultAbility in cardInfo.DefaultAbilities)
 			{
-				text3 += string.Format(Localization.Translate(", {0}"), Localization.Translate(AbilitiesUtil.GetInfo(defaultAbility).rulebookName));
+				abilityNames += string.Format(Localization.Translate(", {0}"), Localization.Translate(AbilitiesUtil.GetInfo(defaultAbility).rulebookName));
 			}
-			string newValue = string.Format(Localization.Translate("A {0} is defined as: {1} Power, {2} Health{3}."), cardByName.DisplayedNameLocalized, cardByName.Attack, cardByName.Health, text3);
+			string newValue = string.Format(Localization.Translate("A {0} is defined as: {1} Power, {2} Health{3}."), cardByName.DisplayedNameLocalized, cardByName.Attack, cardByName.Health, abilityNames);
 			// Replace swaps every identical tag at once, so a repeated card resolves in one pass.
-			text = text.Replace(text2, newValue);
+			parsedText = parsedText.Replace(defineTag, newValue);
 		}
-		return text;
+		return parsedText;
 	}
 
 	/// <summary>
