@@ -60,34 +60,34 @@ public class RulebookPageFlipper : PageFlipper
 		if (forwards)
 		{
 			// A forward flip swaps the top page first, so the incoming page is on top.
-			Transform transform = ((topPage == page1) ? page2 : page1);
-			topPage = transform;
+			Transform newTopPage = ((topPage == page1) ? page2 : page1);
+			topPage = newTopPage;
 		}
-		Transform transform2 = ((topPage == page1) ? page2 : page1);
-		RenderPages(topPage, transform2, forwards);
+		Transform bottomPage = ((topPage == page1) ? page2 : page1);
+		RenderPages(topPage, bottomPage, forwards);
 		topPage.transform.localPosition = topPagePos;
-		transform2.transform.localPosition = (forwards ? topPagePos : bottomPagePos);
-		RandomRotationAdjustment(forwards ? topPage : transform2);
-		AnimateFlip(topPage, transform2, forwards, duration);
-		TweenPagesForFlip(topPage, transform2, forwards, duration);
+		bottomPage.transform.localPosition = (forwards ? topPagePos : bottomPagePos);
+		RandomRotationAdjustment(forwards ? topPage : bottomPage);
+		AnimateFlip(topPage, bottomPage, forwards, duration);
+		TweenPagesForFlip(topPage, bottomPage, forwards, duration);
 	}
 
 	private void RenderPages(Transform topPage, Transform bottomPage, bool forwardsFlip)
 	{
 		// Each page transform has its own loader, and this pairing must match page1 and page2.
-		PageContentLoader pageContentLoader = ((topPage == page1) ? pageLoader1 : pageLoader2);
-		PageContentLoader pageContentLoader2 = ((topPage == page1) ? pageLoader2 : pageLoader1);
+		PageContentLoader topPageLoader = ((topPage == page1) ? pageLoader1 : pageLoader2);
+		PageContentLoader bottomPageLoader = ((topPage == page1) ? pageLoader2 : pageLoader1);
 		if (forwardsFlip)
 		{
 			// Forward: top shows the current page and bottom the previous one. Backward: bottom
 			// shows the current page and top the next one.
-			LoadPageContent(pageContentLoader, currentPageIndex);
-			LoadPageContent(pageContentLoader2, WrapIndex(currentPageIndex - 1));
+			LoadPageContent(topPageLoader, currentPageIndex);
+			LoadPageContent(bottomPageLoader, WrapIndex(currentPageIndex - 1));
 		}
 		else
 		{
-			LoadPageContent(pageContentLoader2, currentPageIndex);
-			LoadPageContent(pageContentLoader, WrapIndex(currentPageIndex + 1));
+			LoadPageContent(bottomPageLoader, currentPageIndex);
+			LoadPageContent(topPageLoader, WrapIndex(currentPageIndex + 1));
 		}
 	}
 
