@@ -14,10 +14,10 @@ public class RunIntroSequencer : ManagedBehaviour
 	{
 		// Fades a leftover "flashSound" source to silence over 2 seconds, if such an object
 		// exists.
-		GameObject gameObject = GameObject.Find("flashSound");
-		if (gameObject != null)
+		GameObject flashSound = GameObject.Find("flashSound");
+		if (flashSound != null)
 		{
-			AudioController.Instance.FadeSourceVolume(gameObject.GetComponent<AudioSource>(), 0f, 2f);
+			AudioController.Instance.FadeSourceVolume(flashSound.GetComponent<AudioSource>(), 0f, 2f);
 		}
 		FadeIn();
 	}
