@@ -17,8 +17,8 @@ namespace DiskCardGame
             {
                 this.tokens[i].Show();
                 yield return new WaitForSeconds(0.1f);
-                int num = i;
-                i = num + 1;
+                int shownIndex = i;
+                i = shownIndex + 1;
             }
             yield break;
         }
