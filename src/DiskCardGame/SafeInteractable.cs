@@ -107,9 +107,9 @@ public class SafeInteractable : ZoomInteractable
 				}
 			});
 		});
-		foreach (SpinningLockInteractable item in locks)
+		foreach (SpinningLockInteractable spinningLock in locks)
 		{
-			item.Disabled = true;
+			spinningLock.Disabled = true;
 		}
 	}
 
