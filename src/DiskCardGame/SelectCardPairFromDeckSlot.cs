@@ -19,16 +19,16 @@ public class SelectCardPairFromDeckSlot : SelectCardFromDeckSlot
 
 	protected override void FlyOffCard(SelectableCard card)
 	{
-		SelectableCardPair component = card.GetComponentInParent<SelectableCardPair>();
+		SelectableCardPair pair = card.GetComponentInParent<SelectableCardPair>();
 		// The whole pair is cleaned up over 0.25 s, with no offset.
-		StartCoroutine(component.CleanUp(0.25f, Vector3.zero));
+		StartCoroutine(pair.CleanUp(0.25f, Vector3.zero));
 	}
 
 	protected override void SetCardDisabled(SelectableCard card)
 	{
-		SelectableCardPair componentInParent = card.GetComponentInParent<SelectableCardPair>();
-		componentInParent.LeftCard.SetInteractionEnabled(enabled: false);
-		componentInParent.RightCard.SetInteractionEnabled(enabled: false);
+		SelectableCardPair pair = card.GetComponentInParent<SelectableCardPair>();
+		pair.LeftCard.SetInteractionEnabled(enabled: false);
+		pair.RightCard.SetInteractionEnabled(enabled: false);
 	}
 
 	protected override void DestroyCard(SelectableCard card)
