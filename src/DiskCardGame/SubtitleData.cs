@@ -26,9 +26,9 @@ public class SubtitleData : ScriptableObject
 	{
 		// Searched from the end so a later line wins where ranges overlap; both bounds are
 		// exclusive, so a time exactly at startTime or endTime matches nothing.
-		for (int num = lines.Count - 1; num >= 0; num--)
+		for (int lineIndex = lines.Count - 1; lineIndex >= 0; lineIndex--)
 		{
-			SubtitleLine subtitleLine = lines[num];
+			SubtitleLine subtitleLine = lines[lineIndex];
 			if (subtitleLine != null && time > subtitleLine.startTime && time < subtitleLine.endTime)
 			{
 				return subtitleLine;
