@@ -537,12 +537,12 @@ namespace DiskCardGame
             AsyncOperation asyncOp;
             // This is read after NewPart1Run, so it reflects any change that call makes to
             // pastRuns.
-            int num = SaveManager.SaveFile.pastRuns.Count;
+            int pastRunCount = SaveManager.SaveFile.pastRuns.Count;
             // Vision is loaded only outside the demo, before the film roll is found, and after
             // more than three past runs when the count is even or the run was won. For example, 4
             // runs gives Vision, 5 runs after a loss gives Cabin, and 5 runs after a win gives
             // Vision.
-            if (!ScriptDefines.STEAM_DEMO && !StoryEventsData.EventCompleted(StoryEvent.FilmRollDiscovered) && num > 3 && (num % 2 == 0 || RunState.Run.completed))
+            if (!ScriptDefines.STEAM_DEMO && !StoryEventsData.EventCompleted(StoryEvent.FilmRollDiscovered) && pastRunCount > 3 && (pastRunCount % 2 == 0 || RunState.Run.completed))
             {
                 asyncOp = SceneLoader.StartAsyncLoad("Part1_Vision");
             }
