@@ -107,8 +107,8 @@ namespace DiskCardGame
                     }
                     this.PlayWeightImpactSound(weightId);
                 }, false);
-                int num = i;
-                i = num + 1;
+                int droppedIndex = i;
+                i = droppedIndex + 1;
             }
             this.highlightedInteractable.ShowState(HighlightedInteractable.State.NonInteractable, false, 0.2f);
             this.highlightedInteractable.SetEnabled(true);
@@ -138,19 +138,19 @@ namespace DiskCardGame
                 {
                     // Each weight gets a random point on a circle of radius 0.2 and a height of
                     // 0.3 to 0.5 above the side's parent.
-                    Vector2 vector = Random.insideUnitCircle.normalized * 0.2f;
-                    Vector3 a = new Vector3(vector.x, 0.3f + Random.value * 0.2f, vector.y);
-                    GameObject gameObject = WeightUtil.SpawnWeight(base.transform, this.playerSide.parent.position + a, false, null);
-                    this.playerWeights.Add(gameObject);
-                    this.CancelOnSpawnWeightEffects(gameObject);
+                    Vector2 playerCirclePoint = Random.insideUnitCircle.normalized * 0.2f;
+                    Vector3 playerSpawnOffset = new Vector3(playerCirclePoint.x, 0.3f + Random.value * 0.2f, playerCirclePoint.y);
+                    GameObject newPlayerWeight = WeightUtil.SpawnWeight(base.transform, this.playerSide.parent.position + playerSpawnOffset, false, null);
+                    this.playerWeights.Add(newPlayerWeight);
+                    this.CancelOnSpawnWeightEffects(newPlayerWeight);
                 }
                 for (int j = 0; j < opponentWeight; j++)
                 {
-                    Vector2 vector2 = Random.insideUnitCircle.normalized * 0.2f;
-                    Vector3 a2 = new Vector3(vector2.x, 0.3f + Random.value * 0.2f, vector2.y);
-                    GameObject gameObject2 = WeightUtil.SpawnWeight(base.transform, this.opponentSide.parent.position + a2, false, null);
-                    this.opponentWeights.Add(gameObject2);
-                    this.CancelOnSpawnWeightEffects(gameObject2);
+                    Vector2 opponentCirclePoint = Random.insideUnitCircle.normalized * 0.2f;
+                    Vector3 opponentSpawnOffset = new Vector3(opponentCirclePoint.x, 0.3f + Random.value * 0.2f, opponentCirclePoint.y);
+                    GameObject newOpponentWeight = WeightUtil.SpawnWeight(base.transform, this.opponentSide.parent.position + opponentSpawnOffset, false, null);
+                    this.opponentWeights.Add(newOpponentWeight);
+                    this.CancelOnSpawnWeightEffects(newOpponentWeight);
                 }
                 // Physics is stepped 30 fixed steps by hand so the spawned weights settle within
                 // this callback. Automatic simulation is off during the steps and restored
@@ -194,9 +194,9 @@ namespace DiskCardGame
                 this.DestroyWeight(weight);
             }
             this.playerWeights.Clear();
-            foreach (GameObject weight2 in this.opponentWeights)
+            foreach (GameObject weight in this.opponentWeights)
             {
-                this.DestroyWeight(weight2);
+                this.DestroyWeight(weight);
             }
             this.opponentWeights.Clear();
         }
