@@ -83,10 +83,10 @@ namespace DiskCardGame
                 if (pair != null)
                 {
                     pair.SetCardInfos(cards[i], cards[i + 1]);
-                    pair.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(pair.CursorSelectStarted, new Action<MainInputInteractable>(delegate(MainInputInteractable p)
+                    pair.CursorSelectStarted += delegate(MainInputInteractable p)
                     {
                         cardSelected(pair.LeftCard);
-                    }));
+                    };
                 }
                 else
                 {
