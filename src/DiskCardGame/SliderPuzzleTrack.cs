@@ -83,10 +83,10 @@ namespace DiskCardGame
 			// The target index is computed while the slider is still at its old index. The old
 			// slot is cleared before the new one is written, so IndexOf still finds the old
 			// position.
-			int num = sliders.IndexOf(slider) + (up ? (-1) : 1);
-			MoveSliderToPosition(slider, num, immediate: false);
+			int targetIndex = sliders.IndexOf(slider) + (up ? (-1) : 1);
+			MoveSliderToPosition(slider, targetIndex, immediate: false);
 			sliders[sliders.IndexOf(slider)] = null;
-			sliders[num] = slider;
+			sliders[targetIndex] = slider;
 			UpdateSliderColor(slider);
 			TrySaveState();
 		}
@@ -152,27 +152,27 @@ namespace DiskCardGame
 				TrySaveState();
 				return;
 			}
-			List<SliderPuzzleSlider> list = new List<SliderPuzzleSlider>
+			List<SliderPuzzleSlider> restoredSliders = new List<SliderPuzzleSlider>
 			{
 				null,
 				null,
 				null,
 				null
 			};
-			int num = 0;
+			int savedPositionIndex = 0;
 			// Saved positions are handed out in list order to the non-null sliders. Sliders only
 			// move into adjacent empty slots and never pass each other, so this order matches the
 			// order at save time. Saved positions must be 0 to 3.
 			for (int i = 0; i < sliders.Count; i++)
 			{
-				if (sliders[i] != null && num < saveState.sliderPositions.Count)
+				if (sliders[i] != null && savedPositionIndex < saveState.sliderPositions.Count)
 				{
-					list[saveState.sliderPositions[num]] = sliders[i];
-					MoveSliderToPosition(sliders[i], saveState.sliderPositions[num], immediate: true);
-					num++;
+					restoredSliders[saveState.sliderPositions[savedPositionIndex]] = sliders[i];
+					MoveSliderToPosition(sliders[i], saveState.sliderPositions[savedPositionIndex], immediate: true);
+					savedPositionIndex++;
 				}
 			}
-			sliders = list;
+			sliders = restoredSliders;
 		}
 
 		private void TrySaveState()
