@@ -117,10 +117,10 @@ namespace DiskCardGame
 
 		protected virtual int GetSortingOrder()
 		{
-			SortingGroup component = GetComponent<SortingGroup>();
-			if (component != null)
+			SortingGroup sortingGroup = GetComponent<SortingGroup>();
+			if (sortingGroup != null)
 			{
-				return component.sortingOrder;
+				return sortingGroup.sortingOrder;
 			}
 			// Without a SortingGroup, a SpriteRenderer is required on this object.
 			return GetComponent<SpriteRenderer>().sortingOrder;
@@ -128,10 +128,10 @@ namespace DiskCardGame
 
 		protected virtual void SetSortingOrder(int sortingOrder)
 		{
-			SortingGroup component = GetComponent<SortingGroup>();
-			if (component != null)
+			SortingGroup sortingGroup = GetComponent<SortingGroup>();
+			if (sortingGroup != null)
 			{
-				component.sortingOrder = sortingOrder;
+				sortingGroup.sortingOrder = sortingOrder;
 			}
 			else
 			{
