@@ -44,62 +44,62 @@ namespace DiskCardGame
 		/// </summary>
 		public void ThumpTable(float intensity)
 		{
-			List<Transform> list = new List<Transform>();
+			List<Transform> looseObjects = new List<Transform>();
 			if (Singleton<CandleHolder>.Instance != null)
 			{
-				list.Add(Singleton<CandleHolder>.Instance.transform);
+				looseObjects.Add(Singleton<CandleHolder>.Instance.transform);
 			}
 			if (Singleton<CardDrawPiles>.Instance != null)
 			{
-				list.Add((Singleton<CardDrawPiles>.Instance as CardDrawPiles3D).Pile.transform);
-				list.Add((Singleton<CardDrawPiles>.Instance as CardDrawPiles3D).SidePile.transform);
+				looseObjects.Add((Singleton<CardDrawPiles>.Instance as CardDrawPiles3D).Pile.transform);
+				looseObjects.Add((Singleton<CardDrawPiles>.Instance as CardDrawPiles3D).SidePile.transform);
 			}
 			if (Singleton<BoardManager>.Instance != null)
 			{
-				list.Add((Singleton<BoardManager>.Instance as BoardManager3D).Bell.transform);
+				looseObjects.Add((Singleton<BoardManager>.Instance as BoardManager3D).Bell.transform);
 				if (Singleton<LifeManager>.Instance.Scales != null)
 				{
-					list.Add(Singleton<LifeManager>.Instance.Scales.transform);
+					looseObjects.Add(Singleton<LifeManager>.Instance.Scales.transform);
 				}
 			}
 			if (Singleton<ItemsManager>.Instance != null)
 			{
 				foreach (ItemSlot slot in Singleton<ItemsManager>.Instance.Slots)
 				{
-					list.Add(slot.transform);
+					looseObjects.Add(slot.transform);
 				}
 			}
 			// Base pieces are the table plus the parents of the first player and opponent slot.
 			// They settle with the table rather than bouncing.
-			List<Transform> list2 = new List<Transform>();
-			list2.Add(table);
-			List<Transform> list3 = list2;
+			List<Transform> initialBasePieces = new List<Transform>();
+			initialBasePieces.Add(table);
+			List<Transform> basePieces = initialBasePieces;
 			if (Singleton<BoardManager>.Instance != null)
 			{
-				list3.Add(Singleton<BoardManager>.Instance.PlayerSlotsCopy[0].transform.parent);
-				list3.Add(Singleton<BoardManager>.Instance.OpponentSlotsCopy[0].transform.parent);
+				basePieces.Add(Singleton<BoardManager>.Instance.PlayerSlotsCopy[0].transform.parent);
+				basePieces.Add(Singleton<BoardManager>.Instance.OpponentSlotsCopy[0].transform.parent);
 			}
-			List<Transform> list4 = new List<Transform>();
-			list4.AddRange(list3);
-			list4.AddRange(list);
-			float num = 0.02f;
-			float num2 = 0.04f;
-			foreach (Transform item in list4)
+			List<Transform> allPieces = new List<Transform>();
+			allPieces.AddRange(basePieces);
+			allPieces.AddRange(looseObjects);
+			float dipDuration = 0.02f;
+			float bounceDuration = 0.04f;
+			foreach (Transform piece in allPieces)
 			{
 				// Targets are absolute local heights, so each object is taken to rest at local y
 				// 0. Its x and z are read now and kept.
-				Tween.LocalPosition(item, new Vector3(item.localPosition.x, -0.5f * intensity, item.localPosition.z), num, 0f);
+				Tween.LocalPosition(piece, new Vector3(piece.localPosition.x, -0.5f * intensity, piece.localPosition.z), dipDuration, 0f);
 			}
-			foreach (Transform item2 in list3)
+			foreach (Transform basePiece in basePieces)
 			{
-				Tween.LocalPosition(item2, new Vector3(item2.localPosition.x, 0f, item2.localPosition.z), num2, num);
+				Tween.LocalPosition(basePiece, new Vector3(basePiece.localPosition.x, 0f, basePiece.localPosition.z), bounceDuration, dipDuration);
 			}
-			foreach (Transform item3 in list)
+			foreach (Transform looseObject in looseObjects)
 			{
 				// The pop waits until the base has settled (0.02 + 0.04 s), so loose objects look
 				// thrown up by the table.
-				Tween.LocalPosition(item3, new Vector3(item3.localPosition.x, 0.75f * intensity, item3.localPosition.z), num2, num2 + num);
-				Tween.LocalPosition(item3, new Vector3(item3.localPosition.x, 0f, item3.localPosition.z), num2, num2 * 2f + num);
+				Tween.LocalPosition(looseObject, new Vector3(looseObject.localPosition.x, 0.75f * intensity, looseObject.localPosition.z), bounceDuration, bounceDuration + dipDuration);
+				Tween.LocalPosition(looseObject, new Vector3(looseObject.localPosition.x, 0f, looseObject.localPosition.z), bounceDuration, bounceDuration * 2f + dipDuration);
 			}
 		}
 
