@@ -114,14 +114,14 @@ public abstract class TalkingCard : SpecialCardBehaviour
 		pokedDuringDialogue = false;
 		// Added for each line and removed afterwards. Delegate.Remove matches a new delegate with
 		// the same target and method.
-		base.Card.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(base.Card.CursorSelectStarted, new Action<MainInputInteractable>(OnPokedCard));
+		base.Card.CursorSelectStarted += OnPokedCard;
 	}
 
 	private void ClearPokeInteraction()
 	{
 		if (base.Card != null)
 		{
-			base.Card.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Remove(base.Card.CursorSelectStarted, new Action<MainInputInteractable>(OnPokedCard));
+			base.Card.CursorSelectStarted -= OnPokedCard;
 		}
 	}
 
@@ -138,10 +138,10 @@ public abstract class TalkingCard : SpecialCardBehaviour
 	{
 		// Each finished line gets a fresh clone of the text object while the old one fades and is
 		// destroyed after 0.5s. Text changes after every line, so it must not be cached.
-		GameObject gameObject = UnityEngine.Object.Instantiate(Text.gameObject, Text.transform.parent);
+		GameObject textClone = UnityEngine.Object.Instantiate(Text.gameObject, Text.transform.parent);
 		Text.GetComponent<Animator>().Play("fade", 0, 0f);
 		UnityEngine.Object.Destroy(Text.gameObject, 0.5f);
-		Text = gameObject.GetComponent<SequentialText>();
+		Text = textClone.GetComponent<SequentialText>();
 		SubscribeToTextEvents();
 	}
 
@@ -187,35 +187,35 @@ public abstract class TalkingCard : SpecialCardBehaviour
 	{
 		yield return InterruptCurrentDialogue();
 		DialogueEvent e = DialogueDataUtil.Data.GetEvent(eventId);
-		List<CardInfo> list = new List<CardInfo>();
+		List<CardInfo> otherSpeakerInfos = new List<CardInfo>();
 		foreach (DialogueEvent.Speaker speaker in e.speakers)
 		{
 			CardInfo cardByName = Singleton<CardDrawPiles>.Instance.Deck.GetCardByName(speaker.ToString() + "_Talking");
 			if (cardByName != null)
 			{
-				list.Add(cardByName);
+				otherSpeakerInfos.Add(cardByName);
 			}
 		}
 		bool completedMultiDialogue = false;
 		// Every other speaker needs its Speaker_Talking card in the deck, e.g. three speakers need
 		// two found. This card is taken as the remaining one; otherwise the solo fallback plays.
-		if (list.Count == e.speakers.Count - 1)
+		if (otherSpeakerInfos.Count == e.speakers.Count - 1)
 		{
 			List<TalkingCard> speakerCards = new List<TalkingCard> { this };
-			foreach (CardInfo info in list)
+			foreach (CardInfo info in otherSpeakerInfos)
 			{
 				(Singleton<CardDrawPiles>.Instance as CardDrawPiles3D).Pile.Draw();
 				StartCoroutine(Singleton<CardDrawPiles>.Instance.DrawCardFromDeck(info, delegate(PlayableCard c)
 				{
-					TalkingCard component = c.GetComponent<TalkingCard>();
+					TalkingCard talkingCard = c.GetComponent<TalkingCard>();
 					// Added to CurrentSpeakers so the drawn card's own OnDrawn waits instead of
 					// speaking.
-					Singleton<TalkingCardDialogueHandler>.Instance.CurrentSpeakers.Add(component);
-					speakerCards.Add(component);
+					Singleton<TalkingCardDialogueHandler>.Instance.CurrentSpeakers.Add(talkingCard);
+					speakerCards.Add(talkingCard);
 				}));
 				yield return new WaitForSeconds(0.25f);
 			}
-			if (speakerCards.Count - 1 == list.Count)
+			if (speakerCards.Count - 1 == otherSpeakerInfos.Count)
 			{
 				yield return Singleton<TalkingCardDialogueHandler>.Instance.DialogueSequence(eventId, speakerCards);
 				completedMultiDialogue = true;
