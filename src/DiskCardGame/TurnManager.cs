@@ -116,16 +116,16 @@ namespace DiskCardGame
 		public void StartGame(EncounterData encounterData, string specialBattleId)
 		{
 			this.UpdateSpecialSequencer(specialBattleId);
-			EncounterData encounterData2 = null;
+			EncounterData customEncounter = null;
 			if (this.SpecialSequencer != null)
 			{
 				// The sequencer gets no node data here. If it returns null, the passed encounter
 				// is used as given.
-				encounterData2 = this.SpecialSequencer.BuildCustomEncounter(null);
+				customEncounter = this.SpecialSequencer.BuildCustomEncounter(null);
 			}
-			if (encounterData2 != null)
+			if (customEncounter != null)
 			{
-				this.StartGame(encounterData2);
+				this.StartGame(customEncounter);
 				return;
 			}
 			this.StartGame(encounterData);
@@ -192,21 +192,21 @@ namespace DiskCardGame
 				}
 				for (int i = 0; i < startCondition.cardsInOpponentSlots.Length; i++)
 				{
-					CardInfo card2 = startCondition.cardsInOpponentSlots[i];
-					if (card2 != null)
+					CardInfo card = startCondition.cardsInOpponentSlots[i];
+					if (card != null)
 					{
-						CardSlot slot2 = Singleton<BoardManager>.Instance.OpponentSlotsCopy[i];
-						yield return Singleton<BoardManager>.Instance.CreateCardInSlot(card2, slot2, 0.25f, true);
+						CardSlot slot = Singleton<BoardManager>.Instance.OpponentSlotsCopy[i];
+						yield return Singleton<BoardManager>.Instance.CreateCardInSlot(card, slot, 0.25f, true);
 						yield return new WaitForSeconds(0.1f);
 					}
 				}
 				for (int i = 0; i < startCondition.cardsInOpponentQueue.Length; i++)
 				{
-					CardInfo card3 = startCondition.cardsInOpponentQueue[i];
-					if (card3 != null)
+					CardInfo card = startCondition.cardsInOpponentQueue[i];
+					if (card != null)
 					{
-						CardSlot slot3 = Singleton<BoardManager>.Instance.OpponentSlotsCopy[i];
-						yield return this.opponent.QueueCard(card3, slot3, true, false, true);
+						CardSlot slot = Singleton<BoardManager>.Instance.OpponentSlotsCopy[i];
+						yield return this.opponent.QueueCard(card, slot, true, false, true);
 						yield return new WaitForSeconds(0.1f);
 					}
 				}
@@ -313,14 +313,14 @@ namespace DiskCardGame
 		{
 			// A sequencer's fixed hand takes precedence. Rigged draws are used only when it
 			// returns null.
-			List<CardInfo> list = null;
+			List<CardInfo> fixedHand = null;
 			if (this.SpecialSequencer != null)
 			{
-				list = this.SpecialSequencer.GetFixedOpeningHand();
+				fixedHand = this.SpecialSequencer.GetFixedOpeningHand();
 			}
-			if (list == null)
+			if (fixedHand == null)
 			{
-				list = new List<CardInfo>();
+				fixedHand = new List<CardInfo>();
 				using (List<string>.Enumerator enumerator = SaveManager.SaveFile.RiggedDraws.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
@@ -332,14 +332,14 @@ namespace DiskCardGame
 						CardInfo cardFromCards = SaveManager.SaveFile.CurrentDeck.Cards.Find((CardInfo x) => x.name == riggedDrawCardName);
 						if (cardFromCards != null)
 						{
-							list.Add(cardFromCards);
+							fixedHand.Add(cardFromCards);
 						}
 					}
 				}
 				// Rigged draws are cleared from the save, so they apply to one battle only.
 				SaveManager.SaveFile.RiggedDraws.Clear();
 			}
-			return list;
+			return fixedHand;
 		}
 
 		private IEnumerator CleanupPhase()
