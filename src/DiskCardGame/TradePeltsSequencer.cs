@@ -93,10 +93,10 @@ namespace DiskCardGame
 					{
 						card.SetEnabled(true);
 						card.SetInteractionEnabled(true);
-						card.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(card.CursorSelectStarted, new Action<MainInputInteractable>(delegate (MainInputInteractable c)
+						card.CursorSelectStarted += delegate (MainInputInteractable c)
 						{
 							this.OnCardSelected(c as SelectableCard);
-						}));
+						};
 					}
 					yield return new WaitForSeconds(0.25f);
 					Singleton<ViewManager>.Instance.Controller.LockState = ViewLockState.Unlocked;
@@ -207,17 +207,17 @@ namespace DiskCardGame
 			}
 			for (int i = 0; i < numPelts; i++)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.selectableCardPrefab, base.transform);
-				gameObject.gameObject.SetActive(true);
-				SelectableCard card = gameObject.GetComponent<SelectableCard>();
+				GameObject peltObject = UnityEngine.Object.Instantiate<GameObject>(this.selectableCardPrefab, base.transform);
+				peltObject.gameObject.SetActive(true);
+				SelectableCard card = peltObject.GetComponent<SelectableCard>();
 				card.SetInfo(cardInfos[i]);
 				// Pelts are laid out diagonally. x wraps every 4 cards while y and z keep growing.
 				// For example, i = 5 gives x = anchor.x + 0.3, y = anchor.y + 0.2 and z = anchor.z
 				// - 1.5.
-				Vector3 vector = this.PELT_CARDS_ANCHOR + this.PELT_CARD_SPACING * (float)i;
-				vector.x = this.PELT_CARDS_ANCHOR.x + this.PELT_CARD_SPACING.x * (float)(i % 4);
-				card.transform.position = vector + Vector3.back * 4f;
-				Tween.Position(card.transform, vector, 0.15f, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, true);
+				Vector3 peltPosition = this.PELT_CARDS_ANCHOR + this.PELT_CARD_SPACING * (float)i;
+				peltPosition.x = this.PELT_CARDS_ANCHOR.x + this.PELT_CARD_SPACING.x * (float)(i % 4);
+				card.transform.position = peltPosition + Vector3.back * 4f;
+				Tween.Position(card.transform, peltPosition, 0.15f, 0f, Tween.EaseOut, Tween.LoopType.None, null, null, true);
 				card.Anim.PlayRiffleSound();
 				this.peltCards.Add(card);
 				card.SetEnabled(false);
@@ -234,9 +234,9 @@ namespace DiskCardGame
 				int column = i % cardsPerRow;
 				// The first cardsPerRow cards go in row 1 and all later ones go in row 0.
 				int row = (i < cardsPerRow) ? 1 : 0;
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.selectableCardPrefab, base.transform);
-				gameObject.gameObject.SetActive(true);
-				SelectableCard card = gameObject.GetComponent<SelectableCard>();
+				GameObject cardObject = UnityEngine.Object.Instantiate<GameObject>(this.selectableCardPrefab, base.transform);
+				cardObject.gameObject.SetActive(true);
+				SelectableCard card = cardObject.GetComponent<SelectableCard>();
 				card.SetInfo(cards[i]);
 				// CARD_SPACING.y is applied to z. For example, column 2 in row 1 lands at (2.1,
 				// 5.01, -2.47), and row 0 stays at z -0.4.
@@ -278,45 +278,45 @@ namespace DiskCardGame
 
 		private List<int> GetTradingTiers()
 		{
-			List<int> list = new List<int>();
+			List<int> tiers = new List<int>();
 			for (int i = 0; i < CardLoader.PeltNames.Length; i++)
 			{
 				// Exists runs at once, so the lambda sees the current value of i.
 				if (RunState.DeckList.Exists((CardInfo x) => x.name == CardLoader.PeltNames[i]))
 				{
-					list.Add(i);
+					tiers.Add(i);
 				}
 			}
-			return list;
+			return tiers;
 		}
 
 		private List<CardInfo> GetTradeCardInfos(int tier, bool mergedPelt)
 		{
-			List<CardInfo> list = new List<CardInfo>();
+			List<CardInfo> offers = new List<CardInfo>();
 			List<CardInfo> cardPool;
-			int num;
+			int numOffers;
 			if (tier == 2)
 			{
 				cardPool = CardLoader.GetUnlockedCards(CardMetaCategory.Rare, CardTemple.Nature);
-				num = 4;
+				numOffers = 4;
 			}
 			else
 			{
 				cardPool = CardLoader.GetUnlockedCards(CardMetaCategory.TraderOffer, CardTemple.Nature);
-				num = 8;
+				numOffers = 8;
 			}
 			// Adding tier * 1000 to the save's current seed gives each tier its own repeatable
 			// draw. For example, tier 1 uses seed + 1000.
-			list = CardLoader.GetDistinctCardsFromPool(SaveManager.SaveFile.GetCurrentRandomSeed() + tier * 1000, num, cardPool, tier == 1, false);
+			offers = CardLoader.GetDistinctCardsFromPool(SaveManager.SaveFile.GetCurrentRandomSeed() + tier * 1000, numOffers, cardPool, tier == 1, false);
 			if (mergedPelt)
 			{
-				list.ForEach(delegate (CardInfo x)
+				offers.ForEach(delegate (CardInfo x)
 				{
 					// Each mod is built from that card's own attack and health.
 					x.Mods.Add(DuplicateMergeSequencer.GetDuplicateMod(x.Attack, x.Health));
 				});
 			}
-			return list;
+			return offers;
 		}
 
 		private string GetTierName(int tier)
