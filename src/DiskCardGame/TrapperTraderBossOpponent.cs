@@ -73,33 +73,33 @@ public class TrapperTraderBossOpponent : Part1BossOpponent
 	{
 		// Opponent cards leave first, then the queue is cleared, then player pelts are removed and
 		// returned.
-		foreach (CardSlot item in Singleton<BoardManager>.Instance.OpponentSlotsCopy)
+		foreach (CardSlot slot in Singleton<BoardManager>.Instance.OpponentSlotsCopy)
 		{
-			if (item.Card != null)
+			if (slot.Card != null)
 			{
-				item.Card.ExitBoard(0.4f, Vector3.zero);
+				slot.Card.ExitBoard(0.4f, Vector3.zero);
 				yield return new WaitForSeconds(0.1f);
 			}
 		}
 		yield return ClearQueue();
 		List<CardInfo> playedPelts = new List<CardInfo>();
-		foreach (CardSlot item2 in Singleton<BoardManager>.Instance.PlayerSlotsCopy)
+		foreach (CardSlot slot in Singleton<BoardManager>.Instance.PlayerSlotsCopy)
 		{
-			if (item2.Card != null && item2.Card.Info.HasTrait(Trait.Pelt))
+			if (slot.Card != null && slot.Card.Info.HasTrait(Trait.Pelt))
 			{
 				// The CardInfo is kept before the card leaves, so new playable copies can be made
 				// from it below.
-				playedPelts.Add(item2.Card.Info);
-				item2.Card.ExitBoard(0.4f, Vector3.zero);
+				playedPelts.Add(slot.Card.Info);
+				slot.Card.ExitBoard(0.4f, Vector3.zero);
 				yield return new WaitForSeconds(0.1f);
 			}
 		}
 		yield return new WaitForSeconds(0.4f);
-		foreach (CardInfo item3 in playedPelts)
+		foreach (CardInfo pelt in playedPelts)
 		{
 			// The returned pelts are new cards built from the recorded CardInfo and spawned into
 			// the hand.
-			yield return Singleton<PlayerHand>.Instance.AddCardToHand(CardSpawner.SpawnPlayableCard(item3), new Vector3(0f, 8f, 2.5f), 0f);
+			yield return Singleton<PlayerHand>.Instance.AddCardToHand(CardSpawner.SpawnPlayableCard(pelt), new Vector3(0f, 8f, 2.5f), 0f);
 			yield return new WaitForSeconds(0.1f);
 		}
 	}
