@@ -66,8 +66,8 @@ namespace DiskCardGame
 
 		public override IEnumerator PlayerUpkeep()
 		{
-			int num = base.TurnNumber;
-			if (num == 1)
+			int turnNumber = base.TurnNumber;
+			if (turnNumber == 1)
 			{
 				yield return Singleton<TextDisplayer>.Instance.ShowUntilInput("You may now see my moves ahead of time.", -0.65f, 0.4f, Emotion.Neutral, TextDisplayer.LetterAnimation.Jitter, DialogueEvent.Speaker.Single, null, true);
 			}
@@ -82,8 +82,8 @@ namespace DiskCardGame
 
 		public override IEnumerator OpponentCombatStart()
 		{
-			int num = base.TurnNumber;
-			if (num == 2)
+			int turnNumber = base.TurnNumber;
+			if (turnNumber == 2)
 			{
 				// Assumes the Bat is on the board by turn 2. If no slot holds it, Find returns
 				// null and .Card throws.
@@ -96,8 +96,8 @@ namespace DiskCardGame
 
 		public override IEnumerator OpponentCombatEnd()
 		{
-			int num = base.TurnNumber;
-			if (num == 1)
+			int turnNumber = base.TurnNumber;
+			if (turnNumber == 1)
 			{
 				PlayableCard card = Singleton<BoardManager>.Instance.OpponentSlotsCopy.Find((CardSlot x) => x.Card != null && x.Card.Info.name == "WolfCub").Card;
 				yield return this.LearnCardSequence(card, "Mind the ambitious [c:bR]Wolf Cub[c:]. It ages swiftly.");
