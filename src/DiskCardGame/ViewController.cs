@@ -78,17 +78,17 @@ namespace DiskCardGame
             {
                 return;
             }
-            ViewManager instance = Singleton<ViewManager>.Instance;
-            View view = instance.CurrentView;
+            ViewManager viewManager = Singleton<ViewManager>.Instance;
+            View view = viewManager.CurrentView;
             // allowedViews runs from bottom to top. LookDown steps one index back and LookUp one
             // forward, clamped at both ends. If both are pressed, down applies first, so at index
             // 2 the result is still 2, but at index 0 it becomes 1.
-            if (this.allowedViews.Contains(instance.CurrentView))
+            if (this.allowedViews.Contains(viewManager.CurrentView))
             {
-                int num = this.allowedViews.IndexOf(instance.CurrentView);
+                int viewIndex = this.allowedViews.IndexOf(viewManager.CurrentView);
                 if (InputButtons.GetButtonRepeating(Button.LookDown))
                 {
-                    num = Mathf.Max(0, num - 1);
+                    viewIndex = Mathf.Max(0, viewIndex - 1);
                 }
                 if (InputButtons.GetButtonRepeating(Button.LookUp))
                 {
@@ -99,9 +99,9 @@ namespace DiskCardGame
                         Singleton<RuleBookController>.Instance.SetShown(false, true);
                         return;
                     }
-                    num = Mathf.Min(this.allowedViews.Count - 1, num + 1);
+                    viewIndex = Mathf.Min(this.allowedViews.Count - 1, viewIndex + 1);
                 }
-                view = this.allowedViews[num];
+                view = this.allowedViews[viewIndex];
             }
             // Shortcuts only work while a rule book controller exists and is closed. They match
             // against the view at the start of the frame, not the one just stepped to.
@@ -119,9 +119,9 @@ namespace DiskCardGame
             }
             // If the current view is outside allowedViews and no shortcut matches, the view stays
             // where it is.
-            if (instance.CurrentView != view)
+            if (viewManager.CurrentView != view)
             {
-                instance.SwitchToView(view, false, false);
+                viewManager.SwitchToView(view, false, false);
             }
         }
 
@@ -405,20 +405,20 @@ namespace DiskCardGame
         /// </summary>
         public ViewController()
         {
-            List<ViewController.ViewTransitionInput> list = new List<ViewController.ViewTransitionInput>();
-            list.Add(new ViewController.ViewTransitionInput(View.Default, View.Consumables, Button.LookRight));
-            list.Add(new ViewController.ViewTransitionInput(View.Board, View.Consumables, Button.LookRight));
-            list.Add(new ViewController.ViewTransitionInput(View.OpponentQueue, View.Consumables, Button.LookRight));
-            list.Add(new ViewController.ViewTransitionInput(View.Consumables, View.Default, Button.LookLeft));
-            list.Add(new ViewController.ViewTransitionInput(View.Consumables, View.Default, Button.LookDown));
-            list.Add(new ViewController.ViewTransitionInput(View.Consumables, View.OpponentQueue, Button.LookUp));
-            list.Add(new ViewController.ViewTransitionInput(View.Default, View.Scales, Button.LookLeft));
-            list.Add(new ViewController.ViewTransitionInput(View.Board, View.Scales, Button.LookLeft));
-            list.Add(new ViewController.ViewTransitionInput(View.OpponentQueue, View.Scales, Button.LookLeft));
-            list.Add(new ViewController.ViewTransitionInput(View.Scales, View.Default, Button.LookRight));
-            list.Add(new ViewController.ViewTransitionInput(View.Scales, View.Default, Button.LookDown));
-            list.Add(new ViewController.ViewTransitionInput(View.Scales, View.OpponentQueue, Button.LookUp));
-            this.CARDBATTLE_ALT_TRANSITION_INPUTS = list;
+            List<ViewController.ViewTransitionInput> cardBattleTransitions = new List<ViewController.ViewTransitionInput>();
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.Default, View.Consumables, Button.LookRight));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.Board, View.Consumables, Button.LookRight));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.OpponentQueue, View.Consumables, Button.LookRight));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.Consumables, View.Default, Button.LookLeft));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.Consumables, View.Default, Button.LookDown));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.Consumables, View.OpponentQueue, Button.LookUp));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.Default, View.Scales, Button.LookLeft));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.Board, View.Scales, Button.LookLeft));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.OpponentQueue, View.Scales, Button.LookLeft));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.Scales, View.Default, Button.LookRight));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.Scales, View.Default, Button.LookDown));
+            cardBattleTransitions.Add(new ViewController.ViewTransitionInput(View.Scales, View.OpponentQueue, Button.LookUp));
+            this.CARDBATTLE_ALT_TRANSITION_INPUTS = cardBattleTransitions;
         }
 
         private ViewController.ControlMode controlMode;
