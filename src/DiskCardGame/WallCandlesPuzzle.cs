@@ -53,12 +53,12 @@ public class WallCandlesPuzzle : ManagedBehaviour
 		{
 			// Even progress lights candle progress / 2: 0 lights candle 0, 2 lights candle 1, 4
 			// lights candle 2. Odd progress lights none here.
-			int num = SaveManager.SaveFile.wallCandlesProgress / 2;
-			if (num < candleFlames.Count)
+			int litCandleIndex = SaveManager.SaveFile.wallCandlesProgress / 2;
+			if (litCandleIndex < candleFlames.Count)
 			{
-				candleFlames[num].SetActive(value: true);
+				candleFlames[litCandleIndex].SetActive(value: true);
 				// Only the lit candle gets the click handler.
-				candleFlames[num].GetComponent<MainInputInteractable>().CursorSelectEnded += OnCandleClicked;
+				candleFlames[litCandleIndex].GetComponent<MainInputInteractable>().CursorSelectEnded += OnCandleClicked;
 			}
 		}
 		UpdateSmokeLevel();
@@ -87,10 +87,10 @@ public class WallCandlesPuzzle : ManagedBehaviour
 	{
 		// Level is floor((progress + 1) / 2), and emission is 5 per level. Progress 0 gives 0, 1–2
 		// give 5, 3–4 give 10, and 5 gives 15.
-		int num = Mathf.FloorToInt((float)(SaveManager.SaveFile.wallCandlesProgress + 1) / 2f);
+		int smokeLevel = Mathf.FloorToInt((float)(SaveManager.SaveFile.wallCandlesProgress + 1) / 2f);
 		ParticleSystem.EmissionModule mainEmission = mainSmoke.emission;
 		ParticleSystem.EmissionModule fumingEmission = fumingSmoke.emission;
-		mainEmission.rateOverTime = (fumingEmission.rateOverTime = num * 5);
+		mainEmission.rateOverTime = (fumingEmission.rateOverTime = smokeLevel * 5);
 	}
 
 	private IEnumerator UnlockCardSequence()
