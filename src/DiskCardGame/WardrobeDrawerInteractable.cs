@@ -147,17 +147,17 @@ public class WardrobeDrawerInteractable : ZoomInteractable
 		}
 		// press_fail plays on every press, whether or not the solution is correct.
 		button.GetComponentInChildren<Animator>().Play("press_fail", 0, 0f);
-		int num = SliderPuzzleCalculator.CalculateDamage(sliderTracks);
+		int damage = SliderPuzzleCalculator.CalculateDamage(sliderTracks);
 		// 5 matches the "/5" shown on the scales. The event is saved before the sequence plays, so
 		// the drawer counts as solved even if the sequence is interrupted.
-		if (num >= 5)
+		if (damage >= 5)
 		{
 			StoryEventsData.SetEventCompleted(completedEvent);
 			StartCoroutine(ShowCorrectSolution());
 		}
 		else
 		{
-			StartCoroutine(ShowIncorrectSolution(num));
+			StartCoroutine(ShowIncorrectSolution(damage));
 		}
 	}
 
