@@ -212,34 +212,34 @@ namespace DiskCardGame
 		public void PlayProjectileImpact(Vector3 position, GemType attackerGemType)
 		{
 			AudioController.Instance.PlaySound3D("wizard_projectileimpact", MixerGroup.TableObjectsSFX, position, 1f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.Small), null, null, null, false);
-			Color a;
-			Color b;
+			Color smokeColor;
+			Color dustColor;
 			// Orange uses gold, Blue uses blue, and any other gem uses lime green.
 			switch (attackerGemType)
 			{
 			case GemType.Orange:
-				a = GameColors.Instance.gold;
-				b = GameColors.Instance.brightGold;
+				smokeColor = GameColors.Instance.gold;
+				dustColor = GameColors.Instance.brightGold;
 				break;
 			case GemType.Blue:
-				a = GameColors.Instance.blue;
-				b = GameColors.Instance.brightBlue;
+				smokeColor = GameColors.Instance.blue;
+				dustColor = GameColors.Instance.brightBlue;
 				break;
 			default:
-				a = GameColors.Instance.darkLimeGreen;
-				b = GameColors.Instance.limeGreen;
+				smokeColor = GameColors.Instance.darkLimeGreen;
+				dustColor = GameColors.Instance.limeGreen;
 				break;
 			}
-			ParticleSystem.MainModule main = projectileSmoke.main;
-			main.startColor = a;
-			ParticleSystem.MainModule main2 = projectileDust.main;
-			main2.startColor = b;
+			ParticleSystem.MainModule smokeMain = projectileSmoke.main;
+			smokeMain.startColor = smokeColor;
+			ParticleSystem.MainModule dustMain = projectileDust.main;
+			dustMain.startColor = dustColor;
 			// Smoke and dust colours are set on the template before copying, so the copy carries
 			// them. The copy removes itself after 10s.
-			GameObject gameObject = Object.Instantiate<GameObject>(projectileImpactEffects, base.transform);
-			gameObject.transform.position = position;
-			gameObject.SetActive(true);
-			Object.Destroy(gameObject, 10f);
+			GameObject impactEffects = Object.Instantiate<GameObject>(projectileImpactEffects, base.transform);
+			impactEffects.transform.position = position;
+			impactEffects.SetActive(true);
+			Object.Destroy(impactEffects, 10f);
 			Singleton<CameraEffects>.Instance.Shake(0.08f, 0.25f);
 		}
 
@@ -318,9 +318,9 @@ namespace DiskCardGame
 				{
 					ShowStatsPanel();
 				}
-				foreach (Renderer renderer2 in glowEdgeRenderers)
+				foreach (Renderer renderer in glowEdgeRenderers)
 				{
-					Tween.ShaderColor(renderer2.material, "_Color", new Color(glowColor.r, glowColor.g, glowColor.b, 0f), 0.5f, 0f, Tween.EaseIn, Tween.LoopType.None, null, null, true);
+					Tween.ShaderColor(renderer.material, "_Color", new Color(glowColor.r, glowColor.g, glowColor.b, 0f), 0.5f, 0f, Tween.EaseIn, Tween.LoopType.None, null, null, true);
 				}
 				yield return new WaitForSeconds(0.25f);
 				Tween.ShaderColor(glowQuadRenderer.material, "_Color", new Color(glowColor.r, glowColor.g, glowColor.b, 0f), 0.5f, 0f, Tween.EaseIn, Tween.LoopType.None, null, null, true);
@@ -368,11 +368,10 @@ namespace DiskCardGame
 			{
 				abilityMeshFilter.mesh = AbilitiesUtil.GetInfo(cardAbilities[0]).mesh3D;
 				abilityIconInteractable.gameObject.SetActive(true);
-				GenericAltInputInteractable genericAltInputInteractable = abilityIconInteractable;
-				genericAltInputInteractable.AlternateSelectStarted = (Action<AlternateInputInteractable>)Delegate.Combine(genericAltInputInteractable.AlternateSelectStarted, new Action<AlternateInputInteractable>(delegate(AlternateInputInteractable i)
+				abilityIconInteractable.AlternateSelectStarted += delegate(AlternateInputInteractable i)
 				{
 					Singleton<RuleBookController>.Instance.OpenToAbilityPage(cardAbilities[0].ToString(), null, false);
-				}));
+				};
 				return;
 			}
 			abilityIconInteractable.gameObject.SetActive(false);
