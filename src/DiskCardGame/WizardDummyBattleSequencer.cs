@@ -65,9 +65,9 @@ namespace DiskCardGame
 			// The ability is a temporary mod. The icon prefab is loaded from Resources and
 			// parented to the card's elements at local origin.
 			card.AddTemporaryMod(new CardModificationInfo(ability));
-			GameObject obj = Object.Instantiate(Resources.Load<GameObject>("Prefabs/GBCUI/TextAdditive/" + iconPrefabName));
-			obj.transform.parent = card.GetComponentInChildren<PixelCardDisplayer>().CardElements.transform;
-			obj.transform.localPosition = Vector3.zero;
+			GameObject abilityIcon = Object.Instantiate(Resources.Load<GameObject>("Prefabs/GBCUI/TextAdditive/" + iconPrefabName));
+			abilityIcon.transform.parent = card.GetComponentInChildren<PixelCardDisplayer>().CardElements.transform;
+			abilityIcon.transform.localPosition = Vector3.zero;
 		}
 	}
 }
