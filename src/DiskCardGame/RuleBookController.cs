@@ -123,31 +123,31 @@ public class RuleBookController : Singleton<RuleBookController>
 			{
 				ProgressionData.SetMechanicLearned(MechanicsConcept.Rulebook);
 				Singleton<TextDisplayer>.Instance.StartCoroutine(Singleton<TextDisplayer>.Instance.ShowThenClear("Behold. The [c:bR]Rule Book[c:]."));
-				Card[] componentsInChildren = Singleton<BoardManager>.Instance.GetComponentsInChildren<Card>();
-				for (int i = 0; i < componentsInChildren.Length; i++)
+				Card[] cards = Singleton<BoardManager>.Instance.GetComponentsInChildren<Card>();
+				for (int i = 0; i < cards.Length; i++)
 				{
-					if ((bool)componentsInChildren[i].Info)
+					if ((bool)cards[i].Info)
 					{
-						componentsInChildren[i].UpdateInteractableIcons();
+						cards[i].UpdateInteractableIcons();
 					}
 				}
-				componentsInChildren = Singleton<PlayerHand>.Instance.GetComponentsInChildren<Card>();
-				for (int i = 0; i < componentsInChildren.Length; i++)
+				cards = Singleton<PlayerHand>.Instance.GetComponentsInChildren<Card>();
+				for (int i = 0; i < cards.Length; i++)
 				{
-					if ((bool)componentsInChildren[i].Info)
+					if ((bool)cards[i].Info)
 					{
-						componentsInChildren[i].UpdateInteractableIcons();
+						cards[i].UpdateInteractableIcons();
 					}
 				}
-				componentsInChildren = Singleton<SpecialNodeHandler>.Instance.GetComponentsInChildren<Card>();
-				for (int i = 0; i < componentsInChildren.Length; i++)
+				cards = Singleton<SpecialNodeHandler>.Instance.GetComponentsInChildren<Card>();
+				for (int i = 0; i < cards.Length; i++)
 				{
-					if ((bool)componentsInChildren[i].Info)
+					if ((bool)cards[i].Info)
 					{
-						componentsInChildren[i].UpdateInteractableIcons();
-						if (componentsInChildren[i].FaceDown)
+						cards[i].UpdateInteractableIcons();
+						if (cards[i].FaceDown)
 						{
-							componentsInChildren[i].SetInteractionEnabled(enabled: false);
+							cards[i].SetInteractionEnabled(enabled: false);
 						}
 					}
 				}
