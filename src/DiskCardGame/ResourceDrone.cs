@@ -242,8 +242,8 @@ namespace DiskCardGame
             for (int i = 0; i < this.cellRenderers.Count; i++)
             {
                 Renderer cell = this.cellRenderers[i];
-                Color a = cell.material.GetColor("_EmissionColor");
-                Color newColor = a;
+                Color currentColor = cell.material.GetColor("_EmissionColor");
+                Color newColor = currentColor;
                 // Cells below the cost take the preview colour. All other cells go back to the
                 // base colour.
                 if (i < cellsToColor)
@@ -256,7 +256,7 @@ namespace DiskCardGame
                 }
                 // Only cells whose emission colour actually changes flicker. newColor is captured
                 // separately for each cell.
-                if (a != newColor)
+                if (currentColor != newColor)
                 {
                     Action onAction = delegate
                     {
