@@ -116,9 +116,9 @@ namespace DiskCardGame
 			{
 				Singleton<ResourceDrone>.Instance.SetEmissiveColor(interactablesColor);
 			}
-			foreach (CardSlot allSlot in Singleton<BoardManager>.Instance.AllSlots)
+			foreach (CardSlot slot in Singleton<BoardManager>.Instance.AllSlots)
 			{
-				allSlot.SetColors(slotDefaultColor, slotInteractableColor, slotHighlightedColor);
+				slot.SetColors(slotDefaultColor, slotInteractableColor, slotHighlightedColor);
 			}
 			foreach (HighlightedInteractable opponentQueueSlot in Singleton<BoardManager>.Instance.OpponentQueueSlots)
 			{
@@ -138,9 +138,9 @@ namespace DiskCardGame
 			{
 				Singleton<ResourceDrone>.Instance.ResetEmissiveColor();
 			}
-			foreach (CardSlot allSlot in Singleton<BoardManager>.Instance.AllSlots)
+			foreach (CardSlot slot in Singleton<BoardManager>.Instance.AllSlots)
 			{
-				allSlot.ResetColors();
+				slot.ResetColors();
 			}
 			foreach (HighlightedInteractable opponentQueueSlot in Singleton<BoardManager>.Instance.OpponentQueueSlots)
 			{
