@@ -81,7 +81,7 @@ namespace DiskCardGame
 					yield return new WaitForSeconds(0.15f);
 					// Tier 2 gets 4 rare offers on a single row at z -2. Other tiers get 8 offers
 					// across two rows of 4.
-					yield return this.CreateTradeCards(this.GetTradeCardInfos(tier, hasMergedPelt), 4, tier == 2);
+					yield return this.CreateTradeCards(this.GetTradeCardInfos(tier, hasMergedPelt), CARDS_PER_ROW, tier == RARE_CARD_TIER);
 					Singleton<TableRuleBook>.Instance.SetOnBoard(true);
 					if (!tutorialDialogueShown && !ProgressionData.LearnedMechanic(MechanicsConcept.TradingPelts))
 					{
@@ -183,8 +183,8 @@ namespace DiskCardGame
 				yield return Singleton<TextDisplayer>.Instance.PlayDialogueEvent("TraderNoPelts1", TextDisplayer.MessageAdvanceMode.Input, TextDisplayer.EventIntersectMode.Wait, null, null);
 			}
 			// The same 5 coins are paid in the final region, only without the dialogue.
-			yield return Singleton<CurrencyBowl>.Instance.ShowGain(5, false, true);
-			RunState.Run.currency += 5;
+			yield return Singleton<CurrencyBowl>.Instance.ShowGain(NO_PELTS_CURRENCY, false, true);
+			RunState.Run.currency += NO_PELTS_CURRENCY;
 			yield return new WaitForSeconds(0.2f);
 			if (!this.FinalRegion)
 			{
@@ -199,7 +199,7 @@ namespace DiskCardGame
 			List<CardInfo> cardInfos = RunState.DeckList.FindAll((CardInfo x) => x.name == CardLoader.PeltNames[tier]);
 			// At most 8 pelts per round (4 for tier 2), matching the number of offers. Any extra
 			// pelts stay in the deck.
-			int numPelts = Mathf.Min((tier == 2) ? 4 : 8, cardInfos.Count);
+			int numPelts = Mathf.Min((tier == RARE_CARD_TIER) ? NUM_RARE_CARDS : NUM_CARDS, cardInfos.Count);
 			for (int j = 0; j < numPelts; j++)
 			{
 				this.deckPile.Draw();
@@ -243,7 +243,7 @@ namespace DiskCardGame
 				Vector3 position = this.CARDS_ANCHOR + new Vector3(this.CARD_SPACING.x * (float)column, 0f, this.CARD_SPACING.y * (float)row);
 				if (rareCards)
 				{
-					position.z = -2f;
+					position.z = RARE_CARDS_ANCHOR_Z;
 				}
 				Vector3 rotation = new Vector3(90f, 90f, 90f);
 				card.transform.position = position + new Vector3(0f, 0.25f, 3f);
@@ -295,15 +295,15 @@ namespace DiskCardGame
 			List<CardInfo> offers = new List<CardInfo>();
 			List<CardInfo> cardPool;
 			int numOffers;
-			if (tier == 2)
+			if (tier == RARE_CARD_TIER)
 			{
 				cardPool = CardLoader.GetUnlockedCards(CardMetaCategory.Rare, CardTemple.Nature);
-				numOffers = 4;
+				numOffers = NUM_RARE_CARDS;
 			}
 			else
 			{
 				cardPool = CardLoader.GetUnlockedCards(CardMetaCategory.TraderOffer, CardTemple.Nature);
-				numOffers = 8;
+				numOffers = NUM_CARDS;
 			}
 			// Adding tier * 1000 to the save's current seed gives each tier its own repeatable
 			// draw. For example, tier 1 uses seed + 1000.
