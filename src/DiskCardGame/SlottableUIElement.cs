@@ -61,12 +61,12 @@ namespace DiskCardGame
 				// The angle advances 2 radians per unscaled second, so the orbit continues while
 				// game time is paused or slowed. The horizontal radius is half the vertical: with
 				// rotationRadius 0.05 the path is 0.025 wide by 0.05 tall.
-				rotationAngle += 2f * Time.unscaledDeltaTime;
+				rotationAngle += ROTATE_SPEED * Time.unscaledDeltaTime;
 				Vector2 orbitOffset = new Vector2(Mathf.Sin(rotationAngle) * 0.5f, Mathf.Cos(rotationAngle)) * rotationRadius;
 				targetPosition = rotationCenter + orbitOffset;
 			}
 			// Moves toward the target at 1 unit per unscaled second.
-			base.transform.localPosition = Vector2.MoveTowards(base.transform.localPosition, targetPosition, Time.unscaledDeltaTime * 1f);
+			base.transform.localPosition = Vector2.MoveTowards(base.transform.localPosition, targetPosition, Time.unscaledDeltaTime * MOVE_SPEED);
 		}
 
 		public void SetSelected(bool selected)
