@@ -318,8 +318,8 @@ namespace DiskCardGame
 
             // This is where the camera is tweened to before it is hidden. The lost camera uses a
             // different offset.
-            Vector3 vector = shelfCamera.transform.position + new Vector3(3f, 0.5f, -0.5f);
-            yield return PickupCamera(shelfCamera.transform, vector);
+            Vector3 cameraTweenTarget = shelfCamera.transform.position + new Vector3(3f, 0.5f, -0.5f);
+            yield return PickupCamera(shelfCamera.transform, cameraTweenTarget);
 
             if (StoryEventsData.EventCompleted(StoryEvent.FilmRollDiscovered))
             {
@@ -457,8 +457,8 @@ namespace DiskCardGame
             };
             yield return new WaitUntil(() => cameraPickedUp);
 
-            Vector3 vector = lostCamera.transform.position + new Vector3(2f, 0.5f, -2f);
-            yield return PickupCamera(lostCamera.transform, vector);
+            Vector3 cameraTweenTarget = lostCamera.transform.position + new Vector3(2f, 0.5f, -2f);
+            yield return PickupCamera(lostCamera.transform, cameraTweenTarget);
 
             Singleton<UIManager>.Instance.Effects.GetEffect<CrackedLensEffect>().SetIntensity(1f, 0f);
             Singleton<ViewManager>.Instance.SwitchToView(View.SanctumFloorUp, false, true);
