@@ -121,16 +121,16 @@ namespace DiskCardGame
 		{
 			// Position 0 sits at the track's y, and each later slot is slotSpacing lower. With a
 			// spacing of 0.5, position 2 is 1 unit below.
-			Vector3 vector = new Vector3(slider.transform.position.x, base.transform.position.y - slotSpacing * position, slider.transform.position.z);
+			Vector3 sliderPosition = new Vector3(slider.transform.position.x, base.transform.position.y - slotSpacing * position, slider.transform.position.z);
 			if (immediate)
 			{
-				slider.transform.position = vector;
+				slider.transform.position = sliderPosition;
 				return;
 			}
 			// All sliders stay disabled until the tween ends, so no second move can start
 			// mid-slide.
 			SetSlidersEnabled(slidersEnabled: false);
-			Tween.Position(slider.transform, vector, 0.1f, 0f, Tween.EaseOut, Tween.LoopType.None, null, delegate
+			Tween.Position(slider.transform, sliderPosition, 0.1f, 0f, Tween.EaseOut, Tween.LoopType.None, null, delegate
 			{
 				SetSlidersEnabled(slidersEnabled: true);
 			});
