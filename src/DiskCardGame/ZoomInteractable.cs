@@ -119,7 +119,7 @@ namespace DiskCardGame
 			if (adjustLight)
 			{
 				// The light always moves in 0.2 s, whatever zoomDuration is.
-				Tween.Position(movingLight.transform, zoomed ? lightMarker.position : originalLightPos, 0.2f, 0f, Tween.EaseInOut);
+				Tween.Position(movingLight.transform, zoomed ? lightMarker.position : originalLightPos, ZOOM_DURATION, 0f, Tween.EaseInOut);
 			}
 		}
 
@@ -147,18 +147,18 @@ namespace DiskCardGame
 				}
 				yield return new WaitForSeconds(zoomDuration);
 			}
-			foreach (MainInputInteractable item in enableWhenZoomed)
+			foreach (MainInputInteractable toEnable in enableWhenZoomed)
 			{
-				if ((bool)item)
+				if ((bool)toEnable)
 				{
-					item.SetEnabled(Zoomed);
+					toEnable.SetEnabled(Zoomed);
 				}
 			}
-			foreach (MainInputInteractable item2 in disableWhenZoomed)
+			foreach (MainInputInteractable toDisable in disableWhenZoomed)
 			{
-				if ((bool)item2)
+				if ((bool)toDisable)
 				{
-					item2.SetEnabled(!Zoomed);
+					toDisable.SetEnabled(!Zoomed);
 				}
 			}
 			Zooming = false;
