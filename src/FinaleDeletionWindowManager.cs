@@ -106,12 +106,12 @@ public class FinaleDeletionWindowManager : ManagedBehaviour
 		while (i < subFiles.Count)
 		{
 			yield return new WaitForSeconds(0.05f + UnityEngine.Random.value * 0.1f);
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.windowPrefab, base.transform);
+			GameObject windowObject = UnityEngine.Object.Instantiate<GameObject>(this.windowPrefab, base.transform);
 			// Each window steps diagonally from the main window; the third (i = 2) sits at +150,
 			// -75.
-			gameObject.GetComponent<RectTransform>().anchoredPosition = this.MainWindowPos + new Vector2(50f * (float)(i + 1), -25f * (float)(i + 1));
-			createdWindows.Add(gameObject);
-			FinaleDeletionWindow window = gameObject.GetComponent<FinaleDeletionWindow>();
+			windowObject.GetComponent<RectTransform>().anchoredPosition = this.MainWindowPos + new Vector2(50f * (float)(i + 1), -25f * (float)(i + 1));
+			createdWindows.Add(windowObject);
+			FinaleDeletionWindow window = windowObject.GetComponent<FinaleDeletionWindow>();
 			window.SetHeaderText(string.Format(Localization.Translate("DELETING {0}"), subFiles[i]));
 			window.FileText.text = "Z:/FLOPPY/New_Data/Inscryption/" + subFiles[i];
 			// One frame lets the new window's Start measure its bar and reset it before progress

@@ -18,10 +18,10 @@ namespace GBC
 			assemblerAnim.StartFromBeginning();
 			if (parts is PartsRider)
 			{
-				ConveyorBeltRider component = Instantiate((parts as PartsRider).botPrefab).GetComponent<ConveyorBeltRider>();
-				component.Initialize(mover, parts.NextPoint, transform.position);
-				component.GetComponent<SpriteRenderer>().sortingLayerName = parts.GetComponent<SpriteRenderer>().sortingLayerName;
-				component.GetComponent<SpriteRenderer>().sortingOrder = parts.GetComponent<SpriteRenderer>().sortingOrder;
+				ConveyorBeltRider bot = Instantiate((parts as PartsRider).botPrefab).GetComponent<ConveyorBeltRider>();
+				bot.Initialize(mover, parts.NextPoint, transform.position);
+				bot.GetComponent<SpriteRenderer>().sortingLayerName = parts.GetComponent<SpriteRenderer>().sortingLayerName;
+				bot.GetComponent<SpriteRenderer>().sortingOrder = parts.GetComponent<SpriteRenderer>().sortingOrder;
 				Destroy(parts.gameObject);
 			}
 			// Sound plays only when the saved Tech room id equals this room object's name.
