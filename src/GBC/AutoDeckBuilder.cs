@@ -281,7 +281,7 @@ namespace GBC
 			cardLists.Sort(delegate(List<CardInfo> a, List<CardInfo> b) {
 				return GetAverageCostPowerRatioOfCards(b) - GetAverageCostPowerRatioOfCards(a);
 			});
-			List<GemType> list = new List<GemType>();
+			List<GemType> dominantGemTypes = new List<GemType>();
 			foreach (List<CardInfo> currentCardCategory in cardLists) {
 				if (currentCardCategory == nonGemCards) {
 					int numDuplicates = cards.FindAll((CardInfo x) => {
@@ -295,15 +295,15 @@ namespace GBC
 				}
 				if (currentCardCategory.Count >= 6) {
 					if (currentCardCategory == greenCostCards && greenGemSources.Count >= 3) {
-						list.Add(GemType.Green);
+						dominantGemTypes.Add(GemType.Green);
 					} else if (currentCardCategory == orangeCostCards && orangeGemSources.Count >= 3) {
-						list.Add(GemType.Orange);
+						dominantGemTypes.Add(GemType.Orange);
 					} else if (currentCardCategory == blueCostCards && blueGemSources.Count >= 3) {
-						list.Add(GemType.Blue);
+						dominantGemTypes.Add(GemType.Blue);
 					}
 				}
 			}
-			return list;
+			return dominantGemTypes;
 		}
 
 		/// <summary>
@@ -312,7 +312,7 @@ namespace GBC
 		/// </summary>
 		private static List<GemType> GetDominantGemTypesFromDeck(List<CardInfo> cards)
 		{
-			List<GemType> list = new List<GemType>();
+			List<GemType> dominantGemTypes = new List<GemType>();
 			List<CardInfo> greenCostCards = cards.FindAll((CardInfo x) => {
 				return x.GemsCost.Contains(GemType.Green) || CardIsGemSource(x, Ability.GainGemGreen);
 			});
@@ -336,17 +336,17 @@ namespace GBC
 			foreach (List<CardInfo> cardCategory in cardLists) {
 				if (cardCategory.Count > 0) {
 					if (cardCategory == greenCostCards) {
-						list.Add(GemType.Green);
+						dominantGemTypes.Add(GemType.Green);
 					} else if (cardCategory == orangeCostCards) {
-						list.Add(GemType.Orange);
+						dominantGemTypes.Add(GemType.Orange);
 					} else if (cardCategory == blueCostCards) {
-						list.Add(GemType.Blue);
+						dominantGemTypes.Add(GemType.Blue);
 					} else {
 						break;
 					}
 				}
 			}
-			return list;
+			return dominantGemTypes;
 		}
 
 		private static bool CardIsLowCost(CardInfo card)
