@@ -36,9 +36,9 @@ namespace GBC
 			// The brush comes in 0.85 left of the first opponent slot, dropping 2 units over 0.2
 			// seconds.
 			var position = Singleton<BoardManager>.Instance.GetSlots(false)[0].transform.position;
-			Vector2 vector = position + (Vector3.left * 0.85f);
-			base.transform.position = vector + (Vector2.up * 2f);
-			Tween.Position(base.transform, vector, 0.2f, 0f, Tween.EaseOutStrong, Tween.LoopType.None, null, null, true);
+			Vector2 targetPosition = position + (Vector3.left * 0.85f);
+			base.transform.position = targetPosition + (Vector2.up * 2f);
+			Tween.Position(base.transform, targetPosition, 0.2f, 0f, Tween.EaseOutStrong, Tween.LoopType.None, null, null, true);
 		}
 
 		public void MoveAcrossOpponentSlotsThenHide()
@@ -46,11 +46,11 @@ namespace GBC
 			Shown = false;
 			// Needs at least four opponent slots; index 3 is the end the brush sweeps to.
 			Vector2 position = Singleton<BoardManager>.Instance.GetSlots(false)[3].transform.position;
-			Vector3 b = position + (Vector2.right * 0.85f);
-			Tween.Position(base.transform, b, 0.2f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
+			Vector3 sweepEnd = position + (Vector2.right * 0.85f);
+			Tween.Position(base.transform, sweepEnd, 0.2f, 0f, Tween.EaseInOut, Tween.LoopType.None, null, null, true);
 			// Starts after a 0.3 second delay, so the 0.2 second sweep ends first, then rises 5
 			// units.
-			Tween.Position(base.transform, b + (Vector3.up * 5f), 0.2f, 0.3f, Tween.EaseInStrong, Tween.LoopType.None, null, null, true);
+			Tween.Position(base.transform, sweepEnd + (Vector3.up * 5f), 0.2f, 0.3f, Tween.EaseInStrong, Tween.LoopType.None, null, null, true);
 		}
 
 		public IEnumerator Bleach()
@@ -72,10 +72,10 @@ namespace GBC
 		public void InstantiateParticles(bool isBleach, Vector2 position)
 		{
 			// The clone is activated and removed after 3 seconds, leaving the template in place.
-			GameObject gameObject = Instantiate(isBleach ? bleachParticles : paintParticles);
-			gameObject.SetActive(true);
-			gameObject.transform.position = position;
-			Destroy(gameObject.gameObject, 3f);
+			GameObject particles = Instantiate(isBleach ? bleachParticles : paintParticles);
+			particles.SetActive(true);
+			particles.transform.position = position;
+			Destroy(particles.gameObject, 3f);
 		}
 
 		public void SetSprite(bool isBleach)
