@@ -54,10 +54,10 @@ namespace GBC
             };
             foreach (PixelSelectableCard slot in this.cardSlots)
             {
-                slot.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(slot.CursorEntered, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+                slot.CursorEntered += delegate(MainInputInteractable i)
                 {
                     this.OnCardHovered(slot);
-                }));
+                };
             }
         }
 
@@ -81,10 +81,10 @@ namespace GBC
         {
             foreach (PixelSelectableCard slot in this.cardSlots)
             {
-                slot.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(slot.CursorSelectStarted, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+                slot.CursorSelectStarted += delegate(MainInputInteractable i)
                 {
                     onButtonDown(slot);
-                }));
+                };
             }
         }
 
