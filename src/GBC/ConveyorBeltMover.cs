@@ -65,11 +65,11 @@ namespace GBC
 				{
 					// Each frame the rider moves moveSpeed * deltaTime toward its next point;
 					// speed 2 at 60 fps is about 0.033 units.
-					Vector3 vector = (conveyorBeltRider.NextPoint.transform.position - conveyorBeltRider.transform.position).normalized;
-					conveyorBeltRider.transform.position += vector * moveSpeed * Time.deltaTime;
+					Vector3 direction = (conveyorBeltRider.NextPoint.transform.position - conveyorBeltRider.transform.position).normalized;
+					conveyorBeltRider.transform.position += direction * moveSpeed * Time.deltaTime;
 					// On overshoot the rider snaps to the point, triggers it, then advances. A
 					// rider with no next point stays still.
-					if (CustomMath.PassedTargetPoint(conveyorBeltRider.transform.position, vector, conveyorBeltRider.NextPoint.transform.position, false, false))
+					if (CustomMath.PassedTargetPoint(conveyorBeltRider.transform.position, direction, conveyorBeltRider.NextPoint.transform.position, false, false))
 					{
 						conveyorBeltRider.transform.position = conveyorBeltRider.NextPoint.transform.position;
 						conveyorBeltRider.NextPoint.OnRiderReachedPoint(conveyorBeltRider);
@@ -86,10 +86,10 @@ namespace GBC
 		{
 			// IndexOf takes the first match, so a point listed twice leads back to its first slot.
 			// The last point yields null.
-			int num = this.points.IndexOf(point);
-			if (num + 1 < this.points.Count)
+			int pointIndex = this.points.IndexOf(point);
+			if (pointIndex + 1 < this.points.Count)
 			{
-				return this.points[num + 1];
+				return this.points[pointIndex + 1];
 			}
 			return null;
 		}

@@ -43,16 +43,16 @@ namespace GBC
 			{
 				// The integer Random.Range excludes its upper bound, so every prefab can be
 				// picked. An empty list fails on the index.
-				GameObject gameObject = Instantiate((specificPrefab != null) ? specificPrefab : this.riderPrefabs[UnityEngine.Random.Range(0, this.riderPrefabs.Count)]);
-				rider = gameObject.GetComponent<ConveyorBeltRider>();
+				GameObject riderObject = Instantiate((specificPrefab != null) ? specificPrefab : this.riderPrefabs[UnityEngine.Random.Range(0, this.riderPrefabs.Count)]);
+				rider = riderObject.GetComponent<ConveyorBeltRider>();
 			}
 			else
 			{
 				rider = this.queuedRiders.Dequeue();
 			}
-			SpriteRenderer component = rider.GetComponent<SpriteRenderer>();
-			component.sortingOrder = this.startSortOrder;
-			component.sortingLayerName = this.startSortingLayer;
+			SpriteRenderer riderRenderer = rider.GetComponent<SpriteRenderer>();
+			riderRenderer.sortingOrder = this.startSortOrder;
+			riderRenderer.sortingLayerName = this.startSortingLayer;
 			// Materials and dredge spawners require a PartsRider.
 			if (this.isMaterialsSpawner)
 			{
