@@ -96,8 +96,8 @@ namespace GBC
 			AudioController.Instance.PlaySound2D("chipDelay_2", MixerGroup.GBCSFX, 0.75f, 0f, null, null, null, null, false);
 			AudioController.Instance.PlaySound2D("toneless_plonklow", MixerGroup.GBCSFX, 0.4f, 0f, null, null, null, null, false);
 			// Iterate over a copy, because RemoveCard changes the deck's own list.
-			List<CardInfo> list = new List<CardInfo>(SaveData.Data.deck.Cards);
-			foreach (var cardInfo in list)
+			List<CardInfo> deckCardsCopy = new List<CardInfo>(SaveData.Data.deck.Cards);
+			foreach (var cardInfo in deckCardsCopy)
 			{
 				SaveData.Data.deck.RemoveCard(cardInfo);
 			}
@@ -177,12 +177,12 @@ namespace GBC
 		{
 			// Copies of this card still owned but not in the deck; zero means the press is
 			// refused.
-			int num = this.collection.AvailableCopiesOfCard(card.Info, SaveData.Data.deck.Cards);
-			if (num > 0)
+			int availableCopies = this.collection.AvailableCopiesOfCard(card.Info, SaveData.Data.deck.Cards);
+			if (availableCopies > 0)
 			{
 				// Pitch rises 0.05 per available copy from 0.9 and is capped at 1.2. With 3 copies
 				// it is 1.05.
-				AudioController.Instance.PlaySound2D("crushBlip2", MixerGroup.None, 0.4f, 0f, new AudioParams.Pitch(Mathf.Min(0.9f + (float)num * SCROLLWHEEL_THRESHOLD, 1.2f)), null, null, null, false);
+				AudioController.Instance.PlaySound2D("crushBlip2", MixerGroup.None, 0.4f, 0f, new AudioParams.Pitch(Mathf.Min(0.9f + (float)availableCopies * SCROLLWHEEL_THRESHOLD, 1.2f)), null, null, null, false);
 				SaveData.Data.deck.AddCard(card.Info);
 				this.UpdatePanelContents();
 				return;
@@ -193,8 +193,8 @@ namespace GBC
 		
 		private void OnNamePanelPressed(CardNamePanel panel)
 		{
-			int num = this.collection.AvailableCopiesOfCard(panel.Card, SaveData.Data.deck.Cards);
-			AudioController.Instance.PlaySound2D("chipBlip2", MixerGroup.None, 0.4f, 0f, new AudioParams.Pitch(Mathf.Min(0.9f + (float)num * SCROLLWHEEL_THRESHOLD, 1.2f)), null, null, null, false);
+			int availableCopies = this.collection.AvailableCopiesOfCard(panel.Card, SaveData.Data.deck.Cards);
+			AudioController.Instance.PlaySound2D("chipBlip2", MixerGroup.None, 0.4f, 0f, new AudioParams.Pitch(Mathf.Min(0.9f + (float)availableCopies * SCROLLWHEEL_THRESHOLD, 1.2f)), null, null, null, false);
 			// Removes the last-added copy with the panel's name.
 			SaveData.Data.deck.RemoveCard(SaveData.Data.deck.Cards.FindLast((x) => x.name == panel.Card.name));
 			this.UpdatePanelContents();
@@ -252,18 +252,18 @@ namespace GBC
 		/// </summary>
 		private void UpdateDeckPanelEntries(DeckInfo deck)
 		{
-			Dictionary<string, int> dictionary = new Dictionary<string, int>();
+			Dictionary<string, int> repeatedNameCounts = new Dictionary<string, int>();
 			this.deckPanelEntries.Clear();
 			foreach (CardInfo info in deck.Cards)
 			{
-				if (!dictionary.ContainsKey(info.name))
+				if (!repeatedNameCounts.ContainsKey(info.name))
 				{
-					List<CardInfo> list = deck.Cards.FindAll((x) => x.name == info.name);
-					if (list.Count > 1)
+					List<CardInfo> copies = deck.Cards.FindAll((x) => x.name == info.name);
+					if (copies.Count > 1)
 					{
-						dictionary.Add(info.name, list.Count);
+						repeatedNameCounts.Add(info.name, copies.Count);
 					}
-					this.deckPanelEntries.Add(info, list.Count);
+					this.deckPanelEntries.Add(info, copies.Count);
 				}
 			}
 		}
@@ -275,21 +275,21 @@ namespace GBC
 		private void DisplayDeck(Dictionary<CardInfo, int> deckEntries, int scrollAmount)
 		{
 			this.cardPanels.ForEach((x) => x.gameObject.SetActive(false));
-			int num = 0;
-			int num2 = 0;
+			int panelIndex = 0;
+			int entriesSeen = 0;
 			foreach (KeyValuePair<CardInfo, int> keyValuePair in deckEntries)
 			{
-				if (num >= this.cardPanels.Count)
+				if (panelIndex >= this.cardPanels.Count)
 				{
 					break;
 				}
-				num2++;
-				if (num2 <= scrollAmount)
+				entriesSeen++;
+				if (entriesSeen <= scrollAmount)
 				{
 					continue;
 				}
-				this.cardPanels[num].ShowCard(keyValuePair.Key, keyValuePair.Value);
-				num++;
+				this.cardPanels[panelIndex].ShowCard(keyValuePair.Key, keyValuePair.Value);
+				panelIndex++;
 			}
 		}
 
