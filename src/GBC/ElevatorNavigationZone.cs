@@ -33,15 +33,15 @@ public class ElevatorNavigationZone : NavigationZone2D
         Vector3 position = OverworldPlayerController.Instance.transform.position;
         // Overshoots to 1.2 times elevationDist, then settles; elevationDist 1 rises to 1.2 and
         // drops to 1.0.
-        Vector3 vector = position + Vector3.up * elevationDist;
-        Vector3 vector2 = position + Vector3.up * elevationDist * 1.2f;
+        Vector3 risenPosition = position + Vector3.up * elevationDist;
+        Vector3 overshootPosition = position + Vector3.up * elevationDist * 1.2f;
         AudioController.Instance.PlaySound2D("laser_fade", MixerGroup.None, 0.3f);
-        Tween.Position(OverworldPlayerController.Instance.transform, vector2, 0.15f, 0f, Tween.EaseOut);
+        Tween.Position(OverworldPlayerController.Instance.transform, overshootPosition, 0.15f, 0f, Tween.EaseOut);
         yield return new WaitForSeconds(0.05f);
         AudioController.Instance.PlaySound2D("crunch_blip", MixerGroup.None, 0.35f);
         elevatorDoors.Play("close", 0, 0f);
         yield return new WaitForSeconds(0.1f);
-        Tween.Position(OverworldPlayerController.Instance.transform, vector, 0.1f, 0f, Tween.EaseOut);
+        Tween.Position(OverworldPlayerController.Instance.transform, risenPosition, 0.1f, 0f, Tween.EaseOut);
         yield return new WaitForSeconds(0.1f);
         OverworldPlayerController.Instance.Anim.SetShadowActive(active: true);
     }

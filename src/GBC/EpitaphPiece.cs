@@ -54,19 +54,19 @@ public class EpitaphPiece : SlottableUIElement
 
     public void DisplayEpitaph(int tombstoneIndex)
     {
-        string text = Localization.Translate(data.descriptionLine1);
+        string epitaphText = Localization.Translate(data.descriptionLine1);
         if (!string.IsNullOrEmpty(data.descriptionLine2))
         {
-            string text2 = Localization.Translate(data.descriptionLine2);
+            string secondLine = Localization.Translate(data.descriptionLine2);
             // If the translated second line is over 19 characters, the short variant is shown
             // instead.
-            if (text2.Length > 19)
+            if (secondLine.Length > 19)
             {
-                text2 = Localization.Translate(data.descriptionLine2Short);
+                secondLine = Localization.Translate(data.descriptionLine2Short);
             }
-            text = text + "\n" + text2;
+            epitaphText = epitaphText + "\n" + secondLine;
         }
-        pixelText[0].SetText(text, false);
+        pixelText[0].SetText(epitaphText, false);
         // A piece placed on a different grave is faded and cannot be picked here. A piece that is
         // unplaced, or placed on this grave, stays usable.
         PlacedInOtherTomb = data.SaveState.placed && data.SaveState.tombstoneIndex != tombstoneIndex;
