@@ -45,11 +45,11 @@ namespace GBC
 			{
 				this.UpdateInputKey();
 			}
-			SpriteRenderer component = base.GetComponent<SpriteRenderer>();
-			if (component != null)
+			SpriteRenderer buttonRenderer = base.GetComponent<SpriteRenderer>();
+			if (buttonRenderer != null)
 			{
 				// Only the sprite is hidden in gamepad mode; the input bindings above still fire.
-				component.enabled = (!this.hiddenInGamepadMode || !Singleton<GamepadInputHandler>.Instance.GamepadMode);
+				buttonRenderer.enabled = (!this.hiddenInGamepadMode || !Singleton<GamepadInputHandler>.Instance.GamepadMode);
 			}
 		}
 

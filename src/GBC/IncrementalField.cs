@@ -46,8 +46,8 @@ namespace GBC
 			{
 				// Pitch rises 0.05 per step from 0.8, so value 4 plays at 1.0; cycling fields pick
 				// a random 0.8 to 1.0 instead.
-				float num = 0.8f + (cycleValue ? (UnityEngine.Random.value * 0.2f) : ((float)Value * 0.05f));
-				AudioController.Instance.PlaySound2D("crushBlip2", MixerGroup.None, 0.5f, 0f, new AudioParams.Pitch(num), null, null, null, false);
+				float pitch = 0.8f + (cycleValue ? (UnityEngine.Random.value * 0.2f) : ((float)Value * 0.05f));
+				AudioController.Instance.PlaySound2D("crushBlip2", MixerGroup.None, 0.5f, 0f, new AudioParams.Pitch(pitch), null, null, null, false);
 			}
 			UpdateShownItem();
 		}
