@@ -112,17 +112,17 @@ namespace GBC
 
 		private void OnIncrementPressed(AnimatingSprite incrementSprite)
 		{
-			int num = incrementSprites.IndexOf(incrementSprite);
+			int clickedIndex = incrementSprites.IndexOf(incrementSprite);
 			// Clicking the only face-up first increment turns it off, e.g. minValue 0 and value 1
 			// go to 0; any other click sets value to its index plus one, so the third increment
 			// gives 3.
-			if (num == 0 && value == minValue + 1)
+			if (clickedIndex == 0 && value == minValue + 1)
 			{
 				value = minValue;
 			}
 			else
 			{
-				value = num + 1;
+				value = clickedIndex + 1;
 			}
 			ShowValue(value, false);
 			ReportValueChanged();

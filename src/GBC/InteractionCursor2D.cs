@@ -22,12 +22,12 @@ namespace GBC
 		{
 			if (excludeOverworldLayers)
 			{
-				foreach (string item in GBC_WORLD_LAYERS)
+				foreach (string layer in GBC_WORLD_LAYERS)
 				{
 					// Skips layers already listed so none is added twice.
-					if (!excludedLayers.Contains(item))
+					if (!excludedLayers.Contains(layer))
 					{
-						excludedLayers.Add(item);
+						excludedLayers.Add(layer);
 					}
 				}
 			}
@@ -54,8 +54,8 @@ namespace GBC
 		{
 			T result = default(T);
 
-			Vector2 vector = rayCamera.WorldToScreenPoint(cursorPosition);
-			Ray ray = rayCamera.ScreenPointToRay(vector);
+			Vector2 screenPoint = rayCamera.WorldToScreenPoint(cursorPosition);
+			Ray ray = rayCamera.ScreenPointToRay(screenPoint);
 			RaycastHit2D raycastHit2D = Physics2D.Raycast(ray.origin, ray.direction, 100f, layerMask);
 			// Returns default when nothing within 100 units is hit or the hit has no T.
 			if (raycastHit2D.transform != null)
