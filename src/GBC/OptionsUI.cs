@@ -35,21 +35,18 @@ namespace GBC
             this.musicVolumeSlider.valueChanged += this.OnMusicVolumeChanged;
             this.soundVolumeSlider.valueChanged += this.OnSoundVolumeChanged;
             this.runInBackgroundToggle.valueChanged += this.OnRunInBackgroundToggled;
-            GenericUIButton genericUIButton = this.resetSaveDataButton;
-            genericUIButton.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(genericUIButton.CursorSelectEnded, new Action<MainInputInteractable>((MainInputInteractable i) =>
+            this.resetSaveDataButton.CursorSelectEnded += (MainInputInteractable i) =>
             {
                 this.OnResetSaveButtonPressed();
-            }));
-            GenericUIButton genericUIButton2 = this.applyGraphicsButton;
-            genericUIButton2.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(genericUIButton2.CursorSelectStarted, new Action<MainInputInteractable>((MainInputInteractable i) =>
+            };
+            this.applyGraphicsButton.CursorSelectStarted += (MainInputInteractable i) =>
             {
                 this.OnApplyGraphicsButtonPressed();
-            }));
-            GenericUIButton genericUIButton3 = this.setLanguageButton;
-            genericUIButton3.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(genericUIButton3.CursorSelectStarted, new Action<MainInputInteractable>((MainInputInteractable i) =>
+            };
+            this.setLanguageButton.CursorSelectStarted += (MainInputInteractable i) =>
             {
                 this.OnSetLanguageButtonPressed();
-            }));
+            };
             this.InitializeLanguageField();
             // Hidden until a language other than the current one is picked; see OnLanguageChanged.
             this.setLanguageButton.gameObject.SetActive(false);
@@ -145,11 +142,11 @@ namespace GBC
             this.availableResolutions.RemoveAll((Resolution x) => x.height < 450);
             // Find returns a zero-sized default Resolution when the current screen size is not
             // listed, and the field then falls back to index 0.
-            Resolution item = this.availableResolutions.Find((Resolution x) => Screen.width == x.width && Screen.height == x.height);
-            int value = 0;
-            if (item.width > 0 && item.height > 0)
+            Resolution currentResolution = this.availableResolutions.Find((Resolution x) => Screen.width == x.width && Screen.height == x.height);
+            int currentResolutionIndex = 0;
+            if (currentResolution.width > 0 && currentResolution.height > 0)
             {
-                value = this.availableResolutions.IndexOf(item);
+                currentResolutionIndex = this.availableResolutions.IndexOf(currentResolution);
             }
             List<string> resolutionStrings = new List<string>();
             this.availableResolutions.ForEach(delegate(Resolution x)
@@ -157,7 +154,7 @@ namespace GBC
                 resolutionStrings.Add(x.width + " x " + x.height);
             });
             this.resolutionField.AssignTextItems(resolutionStrings);
-            this.resolutionField.ShowValue(value, true);
+            this.resolutionField.ShowValue(currentResolutionIndex, true);
         }
 
         private void InitializeLanguageField()
@@ -236,21 +233,21 @@ namespace GBC
 
         private void UpdateResetSaveButtonText()
         {
-            string text = "RESET SAVE DATA";
+            string buttonText = "RESET SAVE DATA";
             // Indexes without a case show the base text.
             switch (this.resetSaveButtonMessageIndex)
             {
                 case 1:
-                    text = "REALLY RESET IT";
+                    buttonText = "REALLY RESET IT";
                     break;
                 case 2:
-                    text = "ALL OF IT";
+                    buttonText = "ALL OF IT";
                     break;
                 case 3:
-                    text = "ARE YOU SURE";
+                    buttonText = "ARE YOU SURE";
                     break;
             }
-            this.resetSaveText.SetText(Localization.Translate(text), false);
+            this.resetSaveText.SetText(Localization.Translate(buttonText), false);
         }
 
         private void OnApplyGraphicsButtonPressed()
@@ -271,13 +268,13 @@ namespace GBC
             // field and button text switch to the chosen language's font so its name renders in
             // it.
             this.setLanguageButton.gameObject.SetActive(newValue != (int)Localization.CurrentLanguage);
-            foreach (LocalizeFont localizeFont in this.languageField.GetComponentsInChildren<LocalizeFont>())
+            foreach (LocalizeFont fieldFont in this.languageField.GetComponentsInChildren<LocalizeFont>())
             {
-                localizeFont.ChangeFontForLanguage((Language)newValue);
+                fieldFont.ChangeFontForLanguage((Language)newValue);
             }
-            foreach (LocalizeFont localizeFont2 in this.languageButtonText.GetComponentsInChildren<LocalizeFont>())
+            foreach (LocalizeFont buttonFont in this.languageButtonText.GetComponentsInChildren<LocalizeFont>())
             {
-                localizeFont2.ChangeFontForLanguage((Language)newValue);
+                buttonFont.ChangeFontForLanguage((Language)newValue);
             }
             // Indexed by the field value, so this table must follow the same order as NAMES.
             this.languageButtonText.SetText(LocalizedLanguageNames.SET_LANGUAGE_BUTTON_TEXT[newValue], false);
@@ -352,14 +349,14 @@ namespace GBC
         private IEnumerator DemoDialogueSpeed()
         {
             yield return new WaitForSecondsRealtime(0.1f);
-            string text = "";
-            this.dialogueSpeedLabel.SetText(text, false);
+            string typedText = "";
+            this.dialogueSpeedLabel.SetText(typedText, false);
             for (int i = 0; i < this.dialogueSpeedText.Length; i++)
             {
                 // Per-character delay is 0.075 s scaled by GameOptions.DialogueTextSpeed.
                 yield return new WaitForSecondsRealtime(0.075f * GameOptions.DialogueTextSpeed);
-                text += this.dialogueSpeedText[i];
-                this.dialogueSpeedLabel.SetText(text, false);
+                typedText += this.dialogueSpeedText[i];
+                this.dialogueSpeedLabel.SetText(typedText, false);
                 if (this.dialogueSpeedText[i] != ' ')
                 {
                     AudioController.Instance.PlaySound2D("chipBlip5", MixerGroup.None, 0.65f, 0f, new AudioParams.Pitch(AudioParams.Pitch.Variation.Small), new AudioParams.Repetition(0.05f, ""), null, null, false);
@@ -386,8 +383,8 @@ namespace GBC
             {
                 while (enumerator.MoveNext())
                 {
-                    GameObject gameObject = enumerator.Current;
-                    gameObject.SetActive(false);
+                    GameObject tabGroup = enumerator.Current;
+                    tabGroup.SetActive(false);
                 }
             }
             this.tabGroups[tabIndex].SetActive(true);
