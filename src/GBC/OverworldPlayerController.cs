@@ -113,28 +113,28 @@ public class OverworldPlayerController : Singleton<OverworldPlayerController>
         // Later checks overwrite earlier ones, so with several keys held the priority is East,
         // West, South, North.
         LookDirection direction = LookDirection.North;
-        bool flag = false;
+        bool directionPressed = false;
         if (InputButtons.GetButton(Button.LookUp) || InputButtons.GetButton(Button.DirUp))
         {
             direction = LookDirection.North;
-            flag = true;
+            directionPressed = true;
         }
         if (InputButtons.GetButton(Button.LookDown) || InputButtons.GetButton(Button.DirDown))
         {
             direction = LookDirection.South;
-            flag = true;
+            directionPressed = true;
         }
         if (InputButtons.GetButton(Button.LookLeft) || InputButtons.GetButton(Button.DirLeft))
         {
             direction = LookDirection.West;
-            flag = true;
+            directionPressed = true;
         }
         if (InputButtons.GetButton(Button.LookRight) || InputButtons.GetButton(Button.DirRight))
         {
             direction = LookDirection.East;
-            flag = true;
+            directionPressed = true;
         }
-        if (flag)
+        if (directionPressed)
         {
             anim.SetDirection(direction);
             // Fires every frame a direction is held while not moving, even if blocked or already
