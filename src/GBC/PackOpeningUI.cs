@@ -27,11 +27,11 @@ namespace GBC
 			// panel.
 			foreach (PixelSelectableCard pixelSelectableCard in this.cards)
 			{
-				pixelSelectableCard.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(pixelSelectableCard.CursorSelectEnded, new Action<MainInputInteractable>(delegate(MainInputInteractable i)
+				pixelSelectableCard.CursorSelectEnded += delegate(MainInputInteractable i)
 				{
 					this.ShakeCloseButton();
-				}));
-				pixelSelectableCard.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(pixelSelectableCard.CursorEntered, new Action<MainInputInteractable>(this.OnCardCursorEntered));
+				};
+				pixelSelectableCard.CursorEntered += this.OnCardCursorEntered;
 			}
 			// Cards stay inert until OpenPack finishes the pack animation.
 			this.SetCardInteractionEnabled(false);
@@ -213,19 +213,19 @@ namespace GBC
 		{
 			(card as PixelSelectableCard).Anim.SetFaceDown(true, false);
 			card.SetEnabled(false);
-			bool flag = true;
+			bool allOthersFaceDown = true;
 			foreach (PixelSelectableCard pixelSelectableCard in this.cards)
 			{
 				if (!pixelSelectableCard.Anim.FaceDown && pixelSelectableCard != card)
 				{
-					flag = false;
+					allOthersFaceDown = false;
 				}
 			}
 			if (this.cards.IndexOf(card as PixelSelectableCard) == 1)
 			{
 				this.rareCardElements.SetActive(false);
 			}
-			if (flag)
+			if (allOthersFaceDown)
 			{
 				base.StartCoroutine(this.HideSequence());
 			}
