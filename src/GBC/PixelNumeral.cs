@@ -13,30 +13,30 @@ namespace GBC
 		/// </summary>
 		public void DisplayValue(int value)
 		{
-			int[] array;
+			int[] digits;
 			if (value > 999)
 			{
-				array = new int[] { 9, 9, 9 };
+				digits = new int[] { 9, 9, 9 };
 			}
 			else if (value == 0)
 			{
-				array = new int[1];
+				digits = new int[1];
 			}
 			else
 			{
-				array = this.ToDigitArray(value);
+				digits = this.ToDigitArray(value);
 			}
 			for (int i = 0; i < this.digitRenderers.Length; i++)
 			{
-				if (i < array.Length)
+				if (i < digits.Length)
 				{
 					this.digitRenderers[i].enabled = true;
-					int num = Mathf.Abs(array[i]);
+					int digit = Mathf.Abs(digits[i]);
 					// The leading digit uses its own sprite set.
-					this.digitRenderers[i].sprite = ((i == 0) ? this.firstDigitSprites[num] : this.nthDigitSprites[num]);
+					this.digitRenderers[i].sprite = ((i == 0) ? this.firstDigitSprites[digit] : this.nthDigitSprites[digit]);
 					if (this.colorOverlayRenderers != null && i < this.colorOverlayRenderers.Length)
 					{
-						this.colorOverlayRenderers[i].sprite = this.colorOverlaySprites[num];
+						this.colorOverlayRenderers[i].sprite = this.colorOverlaySprites[digit];
 						this.colorOverlayRenderers[i].enabled = true;
 					}
 				}

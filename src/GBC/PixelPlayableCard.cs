@@ -21,12 +21,12 @@ public class PixelPlayableCard : PlayableCard
 		{
 			// Sort order grows as z becomes more negative: z = -0.5 gives 15, z = 0 gives 10.
 			// Queued opponent cards get 1000 extra so they draw above board cards.
-			int num = 10 + Mathf.RoundToInt((0f - base.transform.position.z) * 10f);
+			int sortOrder = 10 + Mathf.RoundToInt((0f - base.transform.position.z) * 10f);
 			if (InOpponentQueue)
 			{
-				num += 1000;
+				sortOrder += 1000;
 			}
-			(StatsLayer as RenderPixelStatsLayer).SetSortOrder(num);
+			(StatsLayer as RenderPixelStatsLayer).SetSortOrder(sortOrder);
 		}
 	}
 
@@ -53,13 +53,13 @@ public class PixelPlayableCard : PlayableCard
 			{
 				(Anim as PixelCardAnimationController).PlayTriggerAnimation();
 			}
-			string text = Localization.Translate(AbilitiesUtil.GetInfo(ability).triggerText).Replace("[creature]", Info.DisplayedNameLocalized);
+			string triggerText = Localization.Translate(AbilitiesUtil.GetInfo(ability).triggerText).Replace("[creature]", Info.DisplayedNameLocalized);
 			// An empty trigger text skips the text box, but a living card still returns to idle.
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(triggerText))
 			{
 				// The text box style is cast from the card's temple, so the two enums must keep
 				// matching values.
-				yield return Singleton<TextBox>.Instance.ShowUntilInput(text, (TextBox.Style)Info.temple, null, TextBox.ScreenPosition.ForceBottom, 0f, true, false, null, false);
+				yield return Singleton<TextBox>.Instance.ShowUntilInput(triggerText, (TextBox.Style)Info.temple, null, TextBox.ScreenPosition.ForceBottom, 0f, true, false, null, false);
 			}
 			if (!Dead)
 			{
