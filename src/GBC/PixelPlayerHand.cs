@@ -58,29 +58,29 @@ public class PixelPlayerHand : PlayerHand
 		// Spacing is 3.8 divided by the card count, capped at 0.4425. Four cards use 0.4425 and
 		// sit at about ±0.221 and ±0.664; ten cards use 0.38. With an empty hand the loop never
 		// runs.
-		float num = 3.8f / (float)CardsInHand.Count;
-		num = Mathf.Min(num, 0.4425f);
-		float num2 = (float)CardsInHand.Count * (0f - num) * 0.5f + num * 0.5f;
-		foreach (PlayableCard item in CardsInHand)
+		float spacing = MAX_HAND_AREA_WIDTH / (float)CardsInHand.Count;
+		spacing = Mathf.Min(spacing, DEFAULT_PLACEMENT_SPACING);
+		float firstCardX = (float)CardsInHand.Count * (0f - spacing) * 0.5f + spacing * 0.5f;
+		foreach (PlayableCard card in CardsInHand)
 		{
-			if (!(item != null))
+			if (!(card != null))
 			{
 				continue;
 			}
 			// The card that is choosing a slot keeps its position and gets a sort order above
 			// every other hand card.
-			if (choosingSlotCard != item)
+			if (choosingSlotCard != card)
 			{
-				int num3 = CardsInHand.IndexOf(item);
-				float x = num2 + num * (float)num3;
+				int cardIndex = CardsInHand.IndexOf(card);
+				float x = firstCardX + spacing * (float)cardIndex;
 				// Z decreases with index, so later cards sit in front of earlier ones.
-				item.transform.localPosition = new Vector3(item.transform.localPosition.x, item.transform.localPosition.y, 1f - cardZSpacing * (float)num3);
-				item.UpdateHandPosition(new Vector3(x, 0f, 0f));
-				(item.StatsLayer as RenderPixelStatsLayer).SetSortOrder((num3 + 1) * 10);
+				card.transform.localPosition = new Vector3(card.transform.localPosition.x, card.transform.localPosition.y, 1f - cardZSpacing * (float)cardIndex);
+				card.UpdateHandPosition(new Vector3(x, 0f, 0f));
+				(card.StatsLayer as RenderPixelStatsLayer).SetSortOrder((cardIndex + 1) * 10);
 			}
 			else
 			{
-				(item.StatsLayer as RenderPixelStatsLayer).SetSortOrder((CardsInHand.Count + 1) * 10);
+				(card.StatsLayer as RenderPixelStatsLayer).SetSortOrder((CardsInHand.Count + 1) * 10);
 			}
 		}
 	}
