@@ -196,9 +196,9 @@ namespace GBC
 		{
 			// The rest height is local y 0, so a renderer placed elsewhere snaps to 0. The rise
 			// ends at 0.025s, and the fall starts at 0.075s.
-			Vector3 vector = new Vector3(rendererTransform.localPosition.x, 0f);
-			Tween.LocalPosition(rendererTransform, vector + Vector3.up * 0.02f, 0.025f, 0f, Tween.EaseOut);
-			Tween.LocalPosition(rendererTransform, vector, 0.025f, 0.075f, Tween.EaseIn);
+			Vector3 restPosition = new Vector3(rendererTransform.localPosition.x, 0f);
+			Tween.LocalPosition(rendererTransform, restPosition + Vector3.up * 0.02f, 0.025f, 0f, Tween.EaseOut);
+			Tween.LocalPosition(rendererTransform, restPosition, 0.025f, 0.075f, Tween.EaseIn);
 		}
 
 		private IEnumerator BonelordFemurAnimation()
