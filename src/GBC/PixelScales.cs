@@ -93,12 +93,12 @@ namespace GBC
 		{
 			// The difference is clamped to ±5, which limits the tilt to 20° and the marker to
 			// 0.45. For example, a lead of 3 for the player gives 12° and marker x -0.27.
-			int num = Mathf.Clamp(playerWeight - opponentWeight, -5, 5);
-			rotator.eulerAngles = new Vector3(0f, 0f, (float)num * 4f);
+			int weightDifference = Mathf.Clamp(playerWeight - opponentWeight, -5, 5);
+			rotator.eulerAngles = new Vector3(0f, 0f, (float)weightDifference * ROTATION_INCREMENT);
 			// Bowls snap to their markers after the rotation so they follow the arm.
 			leftBowl.position = leftBowlMarker.position;
 			rightBowl.position = rightBowlMarker.position;
-			trackMarker.localPosition = new Vector2((float)(-num) * 0.09f, trackMarker.localPosition.y);
+			trackMarker.localPosition = new Vector2((float)(-weightDifference) * TRACK_SPACING, trackMarker.localPosition.y);
 		}
 	}
 }
