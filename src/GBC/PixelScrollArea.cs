@@ -103,7 +103,7 @@ public class PixelScrollArea : ManagedBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		((Behaviour)this).enabled = false;
+		enabled = false;
 		scrollBar.MovedToScrollWhileGrabbing += OnScrollbarGrabbedAndMoved;
 		UpdateScrollBar();
 	}
@@ -114,7 +114,7 @@ public class PixelScrollArea : ManagedBehaviour
 		{
 			boundedText.SetText("");
 			fullLines = null;
-			((Behaviour)this).enabled = false;
+			enabled = false;
 		}
 		else
 		{
@@ -124,7 +124,7 @@ public class PixelScrollArea : ManagedBehaviour
 			currentLineIndex = 0;
 			fullLines = hiddenText.GetRenderedLineText();
 			ShowTextAtCurrentIndex();
-			((Behaviour)this).enabled = true;
+			enabled = true;
 		}
 		UpdateScrollBar();
 	}
@@ -140,12 +140,12 @@ public class PixelScrollArea : ManagedBehaviour
 	{
 		// In gamepad mode a held input repeats at most every 0.1 s; otherwise it can step every
 		// frame. Unscaled time keeps this working while paused.
-		float num = (Singleton<DiskCardGame.GamepadInputHandler>.Instance.GamepadMode ? 0.1f : 0f);
-		if (!(Time.unscaledTime > lastScrollTime + num))
+		float repeatDelay = (Singleton<DiskCardGame.GamepadInputHandler>.Instance.GamepadMode ? 0.1f : 0f);
+		if (!(Time.unscaledTime > lastScrollTime + repeatDelay))
 		{
 			return;
 		}
-		if (InputButtons.GetButtonDown(Button.LookUp) || InputButtons.GetAxis(Button.Scroll) > 0.1f)
+		if (InputButtons.GetButtonDown(Button.LookUp) || InputButtons.GetAxis(Button.Scroll) > SCROLL_SENSITIVITY)
 		{
 			currentLineIndex--;
 			// Sound plays only if the index really moved. A step past the top is undone by the
@@ -159,7 +159,7 @@ public class PixelScrollArea : ManagedBehaviour
 			lastScrollTime = Time.unscaledTime;
 			UpdateScrollBar();
 		}
-		if (InputButtons.GetButtonDown(Button.LookDown) || InputButtons.GetAxis(Button.Scroll) < -0.1f)
+		if (InputButtons.GetButtonDown(Button.LookDown) || InputButtons.GetAxis(Button.Scroll) < -SCROLL_SENSITIVITY)
 		{
 			currentLineIndex++;
 			if (currentLineIndex <= fullLines.Length - NumVisibleLines)
@@ -207,13 +207,13 @@ public class PixelScrollArea : ManagedBehaviour
 	{
 		if (fullLines != null)
 		{
-			string text = "";
-			int num = Mathf.Min(currentLineIndex + NumVisibleLines, fullLines.Length);
-			for (int i = currentLineIndex; i < num; i++)
+			string visibleText = "";
+			int endIndex = Mathf.Min(currentLineIndex + NumVisibleLines, fullLines.Length);
+			for (int i = currentLineIndex; i < endIndex; i++)
 			{
-				text += fullLines[i];
+				visibleText += fullLines[i];
 			}
-			boundedText.SetText(text);
+			boundedText.SetText(visibleText);
 		}
 	}
 
