@@ -40,22 +40,21 @@ public class PixelScrollBar : ManagedBehaviour
 	/// <summary>
 	/// Small insets keep the handle inside the caps.
 	/// </summary>
-	private float TopBound => ((Component)barTop).transform.localPosition.y - 0.1f;
+	private float TopBound => barTop.transform.localPosition.y - 0.1f;
 
-	private float BottomBound => ((Component)barBottom).transform.localPosition.y + 0.09f;
+	private float BottomBound => barBottom.transform.localPosition.y + 0.09f;
 
 	private void Start()
 	{
-		GenericMainInputInteractable genericMainInputInteractable = handle;
-		genericMainInputInteractable.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(genericMainInputInteractable.CursorSelectStarted, (Action<MainInputInteractable>)delegate
+		handle.CursorSelectStarted += delegate
 		{
 			grabbingBar = true;
-		});
+		};
 	}
 
 	public void SetShown(bool shown)
 	{
-		((Component)handle).gameObject.SetActive(shown);
+		handle.gameObject.SetActive(shown);
 		barParent.SetActive(shown);
 	}
 
@@ -66,28 +65,28 @@ public class PixelScrollBar : ManagedBehaviour
 	public void OffsetBottomBound(float amount)
 	{
 		InitializeOriginalBarParams();
-		((Component)barBottom).transform.localPosition = new Vector2(((Component)barBottom).transform.localPosition.x, originalBarBottomPos + amount);
-		((Component)mainBar).transform.localScale = new Vector2(((Component)mainBar).transform.localScale.x, originalMainBarScale - amount * 4f);
+		barBottom.transform.localPosition = new Vector2(barBottom.transform.localPosition.x, originalBarBottomPos + amount);
+		mainBar.transform.localScale = new Vector2(mainBar.transform.localScale.x, originalMainBarScale - amount * 4f);
 	}
 
 	public void MoveHandleToNormalizedScroll(float scroll)
 	{
 		// Scroll 0 puts the handle at TopBound and 1 at BottomBound.
 		float y = BottomBound + (TopBound - BottomBound) * (1f - scroll);
-		((Component)handle).transform.localPosition = new Vector2(((Component)handle).transform.localPosition.x, y);
+		handle.transform.localPosition = new Vector2(handle.transform.localPosition.x, y);
 	}
 
 	public override void ManagedUpdate()
 	{
 		if (grabbingBar)
 		{
-			Vector2 vector = barParent.transform.InverseTransformPoint(Singleton<InteractionCursor>.Instance.transform.position);
+			Vector2 cursorLocalPos = barParent.transform.InverseTransformPoint(Singleton<InteractionCursor>.Instance.transform.position);
 			// Converts the cursor height to 0 at the top and 1 at the bottom. The clamp pins the
 			// value when the cursor is dragged past either end.
-			float num = (TopBound - vector.y) / (TopBound - BottomBound);
-			num = Mathf.Clamp(num, 0f, 1f);
-			this.MovedToScrollWhileGrabbing?.Invoke(num);
-			MoveHandleToNormalizedScroll(num);
+			float scroll = (TopBound - cursorLocalPos.y) / (TopBound - BottomBound);
+			scroll = Mathf.Clamp(scroll, 0f, 1f);
+			this.MovedToScrollWhileGrabbing?.Invoke(scroll);
+			MoveHandleToNormalizedScroll(scroll);
 			// This frame's position is applied before the grab ends on Select release.
 			if (InputButtons.GetButtonUp(Button.Select))
 			{
@@ -102,8 +101,8 @@ public class PixelScrollBar : ManagedBehaviour
 		// accumulate.
 		if (originalMainBarScale == 0f)
 		{
-			originalBarBottomPos = ((Component)barBottom).transform.localPosition.y;
-			originalMainBarScale = ((Component)mainBar).transform.localScale.y;
+			originalBarBottomPos = barBottom.transform.localPosition.y;
+			originalMainBarScale = mainBar.transform.localScale.y;
 		}
 	}
 }
