@@ -38,9 +38,9 @@ public class PixelSliderPuzzleSlider : SliderPuzzleSlider
 		attackText.SetText(sliderInfo.cardInfo.Attack.ToString());
 		healthText.SetText(sliderInfo.cardInfo.Health.ToString());
 		abilityIcons.DisplayAbilities(sliderInfo.cardInfo.Abilities, null);
-		((Component)this).GetComponent<SpriteRenderer>().sprite = (sliderInfo.positionLocked ? lockedSprite : defaultSprite);
-		((Component)moveUpInteractable).gameObject.SetActive(!sliderInfo.positionLocked);
-		((Component)moveDownInteractable).gameObject.SetActive(!sliderInfo.positionLocked);
+		GetComponent<SpriteRenderer>().sprite = (sliderInfo.positionLocked ? lockedSprite : defaultSprite);
+		moveUpInteractable.gameObject.SetActive(!sliderInfo.positionLocked);
+		moveDownInteractable.gameObject.SetActive(!sliderInfo.positionLocked);
 	}
 
 	/// <summary>
@@ -54,12 +54,12 @@ public class PixelSliderPuzzleSlider : SliderPuzzleSlider
 
 	public override void AttackAnimation()
 	{
-		Vector3 startPos = ((Component)this).transform.localPosition;
+		Vector3 startPos = transform.localPosition;
 		// Dips 0.025 down over 0.1 s, bounces 0.025 up over 0.05 s, then returns from 0.15 s over
 		// 0.1 s, about 0.25 s in all. Every target uses the starting position captured before the
 		// tweens.
-		Tween.LocalPosition(((Component)this).transform, startPos + new Vector3(0f, -0.025f), 0.1f, 0f);
-		Tween.LocalPosition(((Component)this).transform, startPos + new Vector3(0f, 0.025f), 0.05f, 0.1f);
-		Tween.LocalPosition(((Component)this).transform, startPos, 0.1f, 0.15f);
+		Tween.LocalPosition(transform, startPos + new Vector3(0f, -0.025f), 0.1f, 0f);
+		Tween.LocalPosition(transform, startPos + new Vector3(0f, 0.025f), 0.05f, 0.1f);
+		Tween.LocalPosition(transform, startPos, 0.1f, 0.15f);
 	}
 }

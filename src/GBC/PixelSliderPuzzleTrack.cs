@@ -9,10 +9,10 @@ public class PixelSliderPuzzleTrack : SliderPuzzleTrack
 	{
 		// Includes inactive sliders. Child order sets each position, so the first child goes to
 		// position 0.
-		PixelSliderPuzzleSlider[] componentsInChildren = ((Component)this).GetComponentsInChildren<PixelSliderPuzzleSlider>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		PixelSliderPuzzleSlider[] sliders = GetComponentsInChildren<PixelSliderPuzzleSlider>(true);
+		for (int i = 0; i < sliders.Length; i++)
 		{
-			MoveSliderToPosition(componentsInChildren[i], i, immediate: true);
+			MoveSliderToPosition(sliders[i], i, immediate: true);
 		}
 	}
 }
