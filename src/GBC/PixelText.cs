@@ -40,27 +40,27 @@ public class PixelText : ManagedBehaviour
 
 	public void SetText(string text, bool parseDialogueCodes = false)
 	{
-		string text2 = text;
+		string shownText = text;
 		if (parseDialogueCodes)
 		{
-			text2 = ConvertCodes(text);
+			shownText = ConvertCodes(text);
 		}
-		mainText.text = text2;
+		mainText.text = shownText;
 	}
 
 	public void SetColor(Color c)
 	{
-		((Graphic)mainText).color = c;
+		mainText.color = c;
 	}
 
 	public void SetShown(bool shown)
 	{
-		((Component)this).gameObject.SetActive(shown);
+		gameObject.SetActive(shown);
 	}
 
 	public void SetSortingOrder(int order)
 	{
-		((Component)this).GetComponent<Canvas>().sortingOrder = order;
+		GetComponent<Canvas>().sortingOrder = order;
 	}
 
 	public void Clear()
@@ -85,28 +85,28 @@ public class PixelText : ManagedBehaviour
 		Canvas.ForceUpdateCanvases();
 		// Each entry spans from a line's start to the next line's start, and the last runs to the
 		// end of the text. An entry stays null when its span is empty or falls outside the string.
-		string[] array = new string[mainText.cachedTextGenerator.lineCount];
-		string text = mainText.text;
+		string[] lineTexts = new string[mainText.cachedTextGenerator.lineCount];
+		string fullText = mainText.text;
 		IList<UILineInfo> lines = mainText.cachedTextGenerator.lines;
 		for (int i = 0; i < lines.Count; i++)
 		{
 			int startCharIdx = lines[i].startCharIdx;
-			int num;
+			int endCharIdx;
 			if (i + 1 != lines.Count)
 			{
-				num = lines[i + 1].startCharIdx;
+				endCharIdx = lines[i + 1].startCharIdx;
 			}
 			else
 			{
-				num = text.Length;
+				endCharIdx = fullText.Length;
 			}
-			int num2 = num - startCharIdx;
-			if (text.Length >= startCharIdx + num2 && num2 > 0)
+			int lineLength = endCharIdx - startCharIdx;
+			if (fullText.Length >= startCharIdx + lineLength && lineLength > 0)
 			{
-				array[i] = text.Substring(startCharIdx, num2);
+				lineTexts[i] = fullText.Substring(startCharIdx, lineLength);
 			}
 		}
-		return array;
+		return lineTexts;
 	}
 
 	public bool IsTruncated(string intendedText)
@@ -136,7 +136,7 @@ public class PixelText : ManagedBehaviour
 	private string ConvertCodes(string text)
 	{
 		Color color = defaultColor;
-		string text2 = "";
+		string convertedText = "";
 		for (int i = 0; text.Length > i; i++)
 		{
 			string dialogueCode = DialogueParser.GetDialogueCode(text, i);
@@ -152,19 +152,19 @@ public class PixelText : ManagedBehaviour
 				}
 				if (dialogueCode.StartsWith("[prefab"))
 				{
-					string stringValue = DialogueParser.GetStringValue(dialogueCode, "prefab");
+					string prefabName = DialogueParser.GetStringValue(dialogueCode, "prefab");
 					// Spawned at the parent's origin and tracked so Clear can destroy it.
-					GameObject item = Object.Instantiate<GameObject>(Resources.Load<GameObject>("Prefabs/GBCUI/TextAdditive/" + stringValue), ((Component)this).transform.parent);
-					item.transform.localPosition = Vector2.zero;
-					additiveObjects.Add(item);
+					GameObject additive = Object.Instantiate<GameObject>(Resources.Load<GameObject>("Prefabs/GBCUI/TextAdditive/" + prefabName), transform.parent);
+					additive.transform.localPosition = Vector2.zero;
+					additiveObjects.Add(additive);
 				}
 			}
 			if (i < text.Length)
 			{
-				string str = GameColors.ColorCharacter(text[i], color);
-				text2 += str;
+				string coloredChar = GameColors.ColorCharacter(text[i], color);
+				convertedText += coloredChar;
 			}
 		}
-		return text2;
+		return convertedText;
 	}
 }
