@@ -120,23 +120,23 @@ public class SaveData
     /// </summary>
     public int GetNumBossesDefeated()
     {
-        int num = 0;
+        int bossesDefeated = 0;
         if (StoryEventsData.EventCompleted(StoryEvent.GBCGrimoraDefeated))
         {
-            num++;
+            bossesDefeated++;
         }
         if (StoryEventsData.EventCompleted(StoryEvent.GBCLeshyDefeated))
         {
-            num++;
+            bossesDefeated++;
         }
         if (StoryEventsData.EventCompleted(StoryEvent.GBCPoeDefeated))
         {
-            num++;
+            bossesDefeated++;
         }
         if (StoryEventsData.EventCompleted(StoryEvent.GBCMagnificusDefeated))
         {
-            num++;
+            bossesDefeated++;
         }
-        return num;
+        return bossesDefeated;
     }
 }
