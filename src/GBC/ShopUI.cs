@@ -50,21 +50,19 @@ public class ShopUI : GBCUIWindow
 
 	private void Start()
 	{
-		packDefaultPosition = ((Component)pack).transform.localPosition;
-		GenericUIButton genericUIButton = pack;
-		genericUIButton.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(genericUIButton.CursorEntered, new Action<MainInputInteractable>(OnPackCursorEntered));
-		GenericUIButton genericUIButton2 = pack;
-		genericUIButton2.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(genericUIButton2.CursorSelectStarted, (Action<MainInputInteractable>)delegate
+		packDefaultPosition = pack.transform.localPosition;
+		pack.CursorEntered += OnPackCursorEntered;
+		pack.CursorSelectStarted += delegate
 		{
 			OnPackSelected();
-		});
+		};
 		foreach (PixelSelectableCard card in cards)
 		{
-			card.CursorEntered = (Action<MainInputInteractable>)Delegate.Combine(card.CursorEntered, new Action<MainInputInteractable>(OnCardCursorEntered));
-			card.CursorSelectStarted = (Action<MainInputInteractable>)Delegate.Combine(card.CursorSelectStarted, (Action<MainInputInteractable>)delegate(MainInputInteractable i)
+			card.CursorEntered += OnCardCursorEntered;
+			card.CursorSelectStarted += delegate(MainInputInteractable i)
 			{
 				OnCardSelected(i as PixelSelectableCard);
-			});
+			};
 		}
 	}
 
@@ -72,7 +70,7 @@ public class ShopUI : GBCUIWindow
 	{
 		this.shopNPC = shopNPC;
 		this.packType = packType;
-		((Component)pack).GetComponent<SpriteRenderer>().sprite = PackOpeningUI.instance.GetPackSprite(packType);
+		pack.GetComponent<SpriteRenderer>().sprite = PackOpeningUI.instance.GetPackSprite(packType);
 		// Slots beyond the inventory count are hidden, and each shown slot is reset to
 		// purchasable.
 		for (int i = 0; i < cards.Count; i++)
@@ -81,9 +79,9 @@ public class ShopUI : GBCUIWindow
 			if (i < inventory.Count)
 			{
 				SetCardPurchasable(pixelSelectableCard, purchasable: true);
-				((Component)pixelSelectableCard).gameObject.SetActive(true);
+				pixelSelectableCard.gameObject.SetActive(true);
 				pixelSelectableCard.SetInfo(inventory[i]);
-				int price = 2;
+				int price = REGULAR_CARD_COST;
 				// Price by slot: slot 0 costs 8 if one-per-deck, otherwise 4; slot 1 costs 1;
 				// every other slot costs 2.
 				switch (i)
@@ -91,22 +89,22 @@ public class ShopUI : GBCUIWindow
 				case 0:
 					if (inventory[i].onePerDeck)
 					{
-						price = 8;
+						price = UNIQUE_CARD_COST;
 					}
 					else
 					{
-						price = 4;
+						price = RARE_CARD_COST;
 					}
 					break;
 				case 1:
-					price = 1;
+					price = RESOURCE_CARD_COST;
 					break;
 				}
-				((Component)pixelSelectableCard).GetComponentInChildren<ShopUIPricetag>().SetPrice(price);
+				pixelSelectableCard.GetComponentInChildren<ShopUIPricetag>().SetPrice(price);
 			}
 			else
 			{
-				((Component)pixelSelectableCard).gameObject.SetActive(false);
+				pixelSelectableCard.gameObject.SetActive(false);
 			}
 		}
 	}
@@ -114,10 +112,10 @@ public class ShopUI : GBCUIWindow
 	protected override void OnShow()
 	{
 		mainPanel.gameObject.SetActive(true);
-		((Component)previewPanel).gameObject.SetActive(true);
-		((Component)exitButton).gameObject.SetActive(true);
-		((Component)pack).GetComponentInChildren<ShopUIPricetag>().SetShown(shown: true);
-		((Component)pack).GetComponentInChildren<ShopUIPricetag>().SetPrice(5);
+		previewPanel.gameObject.SetActive(true);
+		exitButton.gameObject.SetActive(true);
+		pack.GetComponentInChildren<ShopUIPricetag>().SetShown(shown: true);
+		pack.GetComponentInChildren<ShopUIPricetag>().SetPrice(PACK_COST);
 		// The preview starts on the first slot.
 		previewPanel.DisplayCard(cards[0].RenderInfo);
 		UpdateCurrencyText(SaveData.Data.currency);
@@ -127,8 +125,8 @@ public class ShopUI : GBCUIWindow
 	{
 		Singleton<TextBox>.Instance.Hide();
 		mainPanel.gameObject.SetActive(false);
-		((Component)previewPanel).gameObject.SetActive(false);
-		((Component)exitButton).gameObject.SetActive(false);
+		previewPanel.gameObject.SetActive(false);
+		exitButton.gameObject.SetActive(false);
 		// Saving when hiding ends persists the spent currency and collected cards.
 		SaveManager.SaveToFile();
 	}
@@ -152,7 +150,7 @@ public class ShopUI : GBCUIWindow
 	private IEnumerator OpenPackSequence()
 	{
 		Singleton<InteractionCursor>.Instance.InteractionDisabled = true;
-		((Component)pack).GetComponentInChildren<ShopUIPricetag>().SetShown(shown: false);
+		pack.GetComponentInChildren<ShopUIPricetag>().SetShown(shown: false);
 		// 0.6 s matches the pricetag's hide flash (3 x 0.2 s), so the flash finishes before the
 		// window hides.
 		yield return new WaitForSeconds(0.6f);
@@ -166,27 +164,27 @@ public class ShopUI : GBCUIWindow
 	private void OnPackCursorEntered(MainInputInteractable pack)
 	{
 		string packName = PackOpeningUI.GetPackName(packType);
-		string text = Localization.Translate(packName);
-		string text2 = "A pack containing 1 Rare and 2 Common {0} cards and 2 Common cards of any type.";
-		string text3 = Localization.Translate(text2);
-		string text4;
+		string translatedPackName = Localization.Translate(packName);
+		string descriptionTemplate = "A pack containing 1 Rare and 2 Common {0} cards and 2 Common cards of any type.";
+		string translatedTemplate = Localization.Translate(descriptionTemplate);
+		string description;
 		// If the description has no translation, the English template is filled with the raw pack
 		// name and the result is translated. Otherwise the translated template gets the translated
 		// name.
-		if (string.IsNullOrEmpty(text3) || text3 == text2)
+		if (string.IsNullOrEmpty(translatedTemplate) || translatedTemplate == descriptionTemplate)
 		{
-			text4 = Localization.Translate(string.Format(text2, packName));
+			description = Localization.Translate(string.Format(descriptionTemplate, packName));
 		}
 		else
 		{
-			string format = text3;
-			string text5 = text;
-			text4 = string.Format(format, text5);
+			string format = translatedTemplate;
+			string shownPackName = translatedPackName;
+			description = string.Format(format, shownPackName);
 		}
-		string format2 = Localization.Translate("{0} Pack");
-		string text6 = text;
-		string text7 = string.Format(format2, text6);
-		previewPanel.SetNameAndDescriptionText(text7, text4);
+		string titleFormat = Localization.Translate("{0} Pack");
+		string titlePackName = translatedPackName;
+		string title = string.Format(titleFormat, titlePackName);
+		previewPanel.SetNameAndDescriptionText(title, description);
 		cards[0].Anim.PlayRiffleSound();
 	}
 
@@ -221,7 +219,7 @@ public class ShopUI : GBCUIWindow
 	{
 		card.SetFaded(!purchasable);
 		card.CursorTypeOverride = (purchasable ? CursorType.Place : CursorType.Default);
-		((Component)card).GetComponentInChildren<ShopUIPricetag>().SetShown(purchasable);
+		card.GetComponentInChildren<ShopUIPricetag>().SetShown(purchasable);
 	}
 
 	private void ShakeCard(PixelSelectableCard card)
@@ -250,11 +248,11 @@ public class ShopUI : GBCUIWindow
 			flashingFoils = true;
 			Action showCurrency = delegate
 			{
-				((Component)currencyNumeral).gameObject.SetActive(true);
+				currencyNumeral.gameObject.SetActive(true);
 			};
 			Action hideCurrency = delegate
 			{
-				((Component)currencyNumeral).gameObject.SetActive(false);
+				currencyNumeral.gameObject.SetActive(false);
 			};
 			CustomCoroutine.FlickerSequence(showCurrency, hideCurrency, startOn: false, endOn: true, 0.1f, 3, delegate
 			{
@@ -282,7 +280,7 @@ public class ShopUI : GBCUIWindow
 		UpdateCurrencyText(startAmount);
 		yield return new WaitForSeconds(0.1f);
 		// Spreads 0.3 s across the steps; a change of 5 waits 0.06 s per step.
-		float num = 0.3f / (float)Mathf.Abs(startAmount - endAmount);
+		float stepDelay = 0.3f / (float)Mathf.Abs(startAmount - endAmount);
 		int i;
 		if (endAmount > startAmount)
 		{
@@ -290,7 +288,7 @@ public class ShopUI : GBCUIWindow
 			for (i = startAmount; i < endAmount + 1; i++)
 			{
 				UpdateCurrencyText(i);
-				yield return new WaitForSeconds(num);
+				yield return new WaitForSeconds(stepDelay);
 			}
 		}
 		else
@@ -298,7 +296,7 @@ public class ShopUI : GBCUIWindow
 			for (i = startAmount; i > endAmount - 1; i--)
 			{
 				UpdateCurrencyText(i);
-				yield return new WaitForSeconds(num);
+				yield return new WaitForSeconds(stepDelay);
 			}
 		}
 	}
