@@ -23,12 +23,12 @@ public class ShopUIPricetag : ManagedBehaviour
 	{
 		if (shown)
 		{
-			((Renderer)spriteRenderer).enabled = shown;
-			((Component)priceText).gameObject.SetActive(shown);
+			spriteRenderer.enabled = shown;
+			priceText.gameObject.SetActive(shown);
 		}
 		else
 		{
-			((MonoBehaviour)this).StartCoroutine(FlashPriceTagThenHide());
+			StartCoroutine(FlashPriceTagThenHide());
 		}
 	}
 
@@ -43,11 +43,11 @@ public class ShopUIPricetag : ManagedBehaviour
 		// Three on/off cycles of 0.1 s each, 0.6 s in total, ending hidden.
 		for (int i = 0; i < 3; i++)
 		{
-			((Renderer)spriteRenderer).enabled = true;
-			((Component)priceText).gameObject.SetActive(true);
+			spriteRenderer.enabled = true;
+			priceText.gameObject.SetActive(true);
 			yield return new WaitForSeconds(0.1f);
-			((Renderer)spriteRenderer).enabled = false;
-			((Component)priceText).gameObject.SetActive(false);
+			spriteRenderer.enabled = false;
+			priceText.gameObject.SetActive(false);
 			yield return new WaitForSeconds(0.1f);
 		}
 	}
