@@ -35,11 +35,10 @@ public class SingleCardGainUI : GBCUIWindow
 		// Holds the most recently awakened window.
 		instance = this;
 		selectableCard.CursorTypeOverride = CursorType.Pickup;
-		PixelSelectableCard pixelSelectableCard = selectableCard;
-		pixelSelectableCard.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(pixelSelectableCard.CursorSelectEnded, (Action<MainInputInteractable>)delegate
+		selectableCard.CursorSelectEnded += delegate
 		{
 			OnCardClicked();
-		});
+		};
 	}
 
 	public IEnumerator GainCard(CardInfo card, bool adjustAudioVolume = true)
@@ -47,10 +46,10 @@ public class SingleCardGainUI : GBCUIWindow
 		// Stored because AdjustAudioVolume is read again during the hide sequence.
 		this.adjustAudioVolume = adjustAudioVolume;
 		Show();
-		((Component)leftPanel).transform.localPosition = Vector2.zero;
-		((Component)previewPanel).gameObject.SetActive(false);
+		leftPanel.transform.localPosition = Vector2.zero;
+		previewPanel.gameObject.SetActive(false);
 		exitButton.SetEnabled(enabled: false);
-		((Component)leftPanel).gameObject.SetActive(true);
+		leftPanel.gameObject.SetActive(true);
 		currentCard = card;
 		selectableCard.SetInfo(card);
 		// Holds 0.4 s centred, then slides left over 0.1 s; the preview and exit button appear
@@ -59,11 +58,11 @@ public class SingleCardGainUI : GBCUIWindow
 		Tween.LocalPosition(leftPanel, new Vector2(-0.567f, 0f), 0.1f, 0f);
 		yield return new WaitForSeconds(0.1f);
 		exitButton.SetEnabled(enabled: true);
-		((Component)previewPanel).gameObject.SetActive(true);
+		previewPanel.gameObject.SetActive(true);
 		previewPanel.DisplayCard(selectableCard.RenderInfo);
 		// Returns only once OnHideEnd deactivates the left panel, so callers can yield until the
 		// window closes.
-		yield return new WaitUntil(() => !((Component)leftPanel).gameObject.activeSelf);
+		yield return new WaitUntil(() => !leftPanel.gameObject.activeSelf);
 	}
 
 	protected override IEnumerator HideEndingSequence()
@@ -75,17 +74,17 @@ public class SingleCardGainUI : GBCUIWindow
 
 	protected override void OnHideEnd()
 	{
-		((Component)leftPanel).gameObject.SetActive(false);
-		((Component)previewPanel).gameObject.SetActive(false);
+		leftPanel.gameObject.SetActive(false);
+		previewPanel.gameObject.SetActive(false);
 	}
 
 	private void OnCardClicked()
 	{
 		// An active preview marks the window as ready, so clicks during the opening 0.5 s are
 		// ignored.
-		if (((Component)previewPanel).gameObject.activeSelf)
+		if (previewPanel.gameObject.activeSelf)
 		{
-			((MonoBehaviour)this).StartCoroutine(HideSequence());
+			StartCoroutine(HideSequence());
 		}
 	}
 }
