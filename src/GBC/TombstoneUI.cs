@@ -62,11 +62,8 @@ public class TombstoneUI : GBCUIWindow
         foreach (EpitaphSlot pieceSlot in pieceSlots)
         {
             // Appends to any existing handler rather than replacing it.
-            pieceSlot.CursorSelectEnded = (Action<MainInputInteractable>)Delegate.Combine(
-                pieceSlot.CursorSelectEnded,
-                (Action<MainInputInteractable>)delegate (MainInputInteractable i)
-                { OnSlotSelected(i as EpitaphSlot); }
-                );
+            pieceSlot.CursorSelectEnded += delegate (MainInputInteractable i)
+                { OnSlotSelected(i as EpitaphSlot); };
         }
         // A save that is already solved restores passable tombstones and solved ghouls without
         // replaying the sequence.
@@ -200,17 +197,17 @@ public class TombstoneUI : GBCUIWindow
             ShowPanelsForType(pieceType);
             if (slot.Piece != null)
             {
-                EpitaphPiece epitaphPiece = slot.Piece;
+                EpitaphPiece ejectedPiece = slot.Piece;
                 MenuController.PlayMenuCrunchSound();
                 slot.Piece.ReturnToPanel();
                 slot.Piece.Data.SaveState.placed = false;
                 slot.Piece = null;
-                if (epitaphPiece != null)
+                if (ejectedPiece != null)
                 {
                     // Nudged up-left and eased back as a short pop. The pop waits 0.1 s if the
                     // panel is still closed.
-                    epitaphPiece.transform.localPosition += new Vector3(-0.2f, 0.2f, 0f);
-                    Tween.LocalPosition(epitaphPiece.transform, Vector3.zero, 0.15f, piecesPanel.activeSelf ? 0f : 0.1f, Tween.EaseIn);
+                    ejectedPiece.transform.localPosition += new Vector3(-0.2f, 0.2f, 0f);
+                    Tween.LocalPosition(ejectedPiece.transform, Vector3.zero, 0.15f, piecesPanel.activeSelf ? 0f : 0.1f, Tween.EaseIn);
                 }
             }
             else
@@ -280,9 +277,9 @@ public class TombstoneUI : GBCUIWindow
         Singleton<PlayerMovementController>.Instance.SetEnabled(false);
         yield return new WaitForSeconds(0.5f);
         AudioController.Instance.PlaySound2D("tombstones_lowering", volume: 0.5f);
-        foreach (TombstoneVolume tombstone2 in tombstones)
+        foreach (TombstoneVolume tombstone in tombstones)
         {
-            StartCoroutine(tombstone2.SolveSequence());
+            StartCoroutine(tombstone.SolveSequence());
         }
         ghouls.ForEach(delegate (GhoulNPC x)
         {
@@ -316,19 +313,19 @@ public class TombstoneUI : GBCUIWindow
             row.interactables.RemoveRange(1, row.interactables.Count - 1);
         }
 
-        // num advances for every panel of the type, even one not added, so rows stay aligned with
+        // rowIndex advances for every panel of the type, even one not added, so rows stay aligned with
         // panels. Rows must number at least the panels of any one type.
-        int num = 0;
+        int rowIndex = 0;
         foreach (EpitaphPiecePanel piecePanel in piecePanels)
         {
             if (piecePanel.Piece.Data.pieceType == pieceType)
             {
                 if (piecePanel.Piece != null && !piecePanel.Piece.PlacedInOtherTomb)
                 {
-                    gamepadGrid.Rows[num].interactables.Add(piecePanel.Piece);
+                    gamepadGrid.Rows[rowIndex].interactables.Add(piecePanel.Piece);
                 }
                 piecePanel.gameObject.SetActive(value: true);
-                num++;
+                rowIndex++;
             }
             else
             {
@@ -348,15 +345,15 @@ public class TombstoneUI : GBCUIWindow
     private void SetPiecesPanelShown(bool shown, bool immediate = false)
     {
         // Zero centres the main panel. Showing shifts it left by 0.74.
-        Vector2 vector = Vector3.zero;
+        Vector2 mainPanelPos = Vector3.zero;
         if (shown)
         {
-            vector = new Vector2(OFF_CENTER_MAIN_PANEL_X, 0f);
+            mainPanelPos = new Vector2(OFF_CENTER_MAIN_PANEL_X, 0f);
         }
         if (immediate)
         {
             piecesPanel.SetActive(shown);
-            mainPanel.transform.localPosition = vector;
+            mainPanel.transform.localPosition = mainPanelPos;
             return;
         }
         // Hiding removes the pieces panel at once. Showing activates it only after the 0.1 s
@@ -366,7 +363,7 @@ public class TombstoneUI : GBCUIWindow
             piecesPanel.SetActive(value: false);
         }
         SetSlotsEnabled(slotsEnabled: false);
-        Tween.LocalPosition(mainPanel.transform, vector, 0.1f, 0f, null, Tween.LoopType.None, null, delegate
+        Tween.LocalPosition(mainPanel.transform, mainPanelPos, 0.1f, 0f, null, Tween.LoopType.None, null, delegate
         {
             piecesPanel.SetActive(shown);
             SetSlotsEnabled(slotsEnabled: true);
