@@ -122,19 +122,19 @@ public class Localization
 		// the same as the English.
 		if (translation != null && translation.values.ContainsKey(language) && !TranslationIsEmptyOrTheSame(translation, language))
 		{
-			string text;
+			string translatedText;
 			// The female variant is used only if one exists for this language and the save's
 			// avatar is not male.
 			if (translation.femaleGenderValues.ContainsKey(language) && !SaveManager.SaveFile.MalePlayerAvatar)
 			{
-				text = translation.femaleGenderValues[language];
+				translatedText = translation.femaleGenderValues[language];
 			}
 			else
 			{
-				text = translation.values[language];
+				translatedText = translation.values[language];
 			}
 			// Table cells store line breaks as a literal "<br>".
-			return text.Replace("<br>", "\n");
+			return translatedText.Replace("<br>", "\n");
 		}
 		return englishText;
 	}
@@ -159,8 +159,8 @@ public class Localization
 
 	private static bool TranslationIsEmptyOrTheSame(Translation translation, Language language)
 	{
-		string text = translation.values[language];
-		return string.IsNullOrEmpty(text) || translation.englishString == text;
+		string translatedText = translation.values[language];
+		return string.IsNullOrEmpty(translatedText) || translation.englishString == translatedText;
 	}
 
 	private static string FormatString(string unformattedString)
@@ -186,29 +186,29 @@ public class Localization
 		{
 			using (StringReader textReader = new StringReader(textAsset.text))
 			{
-				CSVParser cSVParser = new CSVParser(textReader, ';');
-				List<string> list = new List<string>();
-				int num = 0;
+				CSVParser parser = new CSVParser(textReader, ';');
+				List<string> fields = new List<string>();
+				int rowIndex = 0;
 				// Each line is read as id;English;translation. Lines with fewer than three fields
 				// are skipped and do not advance the row index.
-				while (cSVParser.NextLine(list))
+				while (parser.NextLine(fields))
 				{
-					if (list.Count < 3)
+					if (fields.Count < 3)
 					{
 						continue;
 					}
-					string text = list[0];
+					string rowId = fields[0];
 					// An id ending in "_F" belongs to the row just before it and does not advance
 					// the row index.
-					bool flag = text.EndsWith("_F");
+					bool isFemaleVariant = rowId.EndsWith("_F");
 					Translation translation;
-					if (flag)
+					if (isFemaleVariant)
 					{
-						translation = translations[num - 1];
+						translation = translations[rowIndex - 1];
 					}
-					else if (num < translations.Count)
+					else if (rowIndex < translations.Count)
 					{
-						translation = translations[num];
+						translation = translations[rowIndex];
 					}
 					else
 					{
@@ -219,29 +219,29 @@ public class Localization
 					// rows by position, so every file must keep the same row order.
 					if (string.IsNullOrEmpty(translation.id))
 					{
-						translation.id = text;
-						translation.englishString = list[1];
-						translation.englishStringFormatted = FormatString(list[1]);
+						translation.id = rowId;
+						translation.englishString = fields[1];
+						translation.englishStringFormatted = FormatString(fields[1]);
 					}
-					if (flag)
+					if (isFemaleVariant)
 					{
 						// A female variant is kept only when it is non-empty and differs from the
 						// base translation.
-						if (!string.IsNullOrEmpty(list[2]) && translation.values[language] != list[2])
+						if (!string.IsNullOrEmpty(fields[2]) && translation.values[language] != fields[2])
 						{
-							translation.femaleGenderValues.Add(language, list[2]);
+							translation.femaleGenderValues.Add(language, fields[2]);
 						}
 					}
 					else
 					{
-						if (text != translation.id)
+						if (rowId != translation.id)
 						{
 							// The value is still stored under the row at this position, even when
 							// the ids differ.
 							Debug.Log("Mismatched Translation! Starting at: " + translation.id);
 						}
-						translation.values.Add(language, list[2]);
-						num++;
+						translation.values.Add(language, fields[2]);
+						rowIndex++;
 					}
 				}
 			}
