@@ -23,16 +23,16 @@ public class LocalizationUtils
 
 	private static int GetLongestLineLength(string text)
 	{
-		string[] array = text.Split("\n"[0]);
-		int num = 0;
-		for (int i = 0; i < array.Length; i++)
+		string[] lines = text.Split("\n"[0]);
+		int longestLength = 0;
+		for (int i = 0; i < lines.Length; i++)
 		{
-			if (array[i].Length > num)
+			if (lines[i].Length > longestLength)
 			{
-				num = array[i].Length;
+				longestLength = lines[i].Length;
 			}
 		}
-		return num;
+		return longestLength;
 	}
 
 	/// <summary>
@@ -52,22 +52,22 @@ public class LocalizationUtils
 		{
 			return maxLength;
 		}
-		int num = int.MaxValue;
+		int nextSpaceIndex = int.MaxValue;
 		if (right.Contains(" "))
 		{
-			int num2 = right.IndexOf(" ");
-			num = maxLength + num2;
+			int spaceOffset = right.IndexOf(" ");
+			nextSpaceIndex = maxLength + spaceOffset;
 		}
-		int num3 = int.MaxValue;
+		int previousSpaceIndex = int.MaxValue;
 		if (left.Contains(" "))
 		{
-			num3 = left.LastIndexOf(" ");
+			previousSpaceIndex = left.LastIndexOf(" ");
 		}
-		int num4 = text.Length / 2;
-		if (Mathf.Abs(num4 - num) < Mathf.Abs(num4 - num3))
+		int middleIndex = text.Length / 2;
+		if (Mathf.Abs(middleIndex - nextSpaceIndex) < Mathf.Abs(middleIndex - previousSpaceIndex))
 		{
-			return num;
+			return nextSpaceIndex;
 		}
-		return num3;
+		return previousSpaceIndex;
 	}
 }
