@@ -27,12 +27,12 @@ public class LocalizeFont : MonoBehaviour
 
 	private void Awake()
 	{
-		Text component = GetComponent<Text>();
-		if (component != null)
+		Text uiText = GetComponent<Text>();
+		if (uiText != null)
 		{
 			// The UI font is captured before any swap, so replacements are always looked up from
 			// the original font.
-			originalFont = component.font;
+			originalFont = uiText.font;
 		}
 		if (changeFontTiming == ChangeFontTiming.Awake)
 		{
@@ -50,8 +50,8 @@ public class LocalizeFont : MonoBehaviour
 
 	public void ChangeFontForLanguage(Language language)
 	{
-		TMP_Text component = GetComponent<TMP_Text>();
-		if (component != null)
+		TMP_Text tmpText = GetComponent<TMP_Text>();
+		if (tmpText != null)
 		{
 			Shader shader = null;
 			Color color = Color.black;
@@ -61,7 +61,7 @@ public class LocalizeFont : MonoBehaviour
 				shader = meshRenderer.sharedMaterial.shader;
 				color = meshRenderer.sharedMaterial.GetColor("_FaceColor");
 			}
-			component.font = Localization.GetLocalizedFont(component.font);
+			tmpText.font = Localization.GetLocalizedFont(tmpText.font);
 			if (copyMaterialProperties)
 			{
 				// Accessing .material creates a per-renderer copy, which OnDestroy frees.
@@ -71,20 +71,20 @@ public class LocalizeFont : MonoBehaviour
 		}
 		else
 		{
-			Text component2 = GetComponent<Text>();
-			if (component2 != null)
+			Text uiText = GetComponent<Text>();
+			if (uiText != null)
 			{
 				FontReplacement replacementData = FontReplacementData.GetReplacementData(originalFont, language);
 				if (replacementData != null)
 				{
-					component2.font = replacementData.Font;
+					uiText.font = replacementData.Font;
 					// For example, a size of 16 with a modifier of 1.25 gives 20.
-					component2.fontSize = Mathf.RoundToInt(englishFontSize * replacementData.FontSizeModifier);
+					uiText.fontSize = Mathf.RoundToInt(englishFontSize * replacementData.FontSizeModifier);
 				}
 				else
 				{
-					component2.font = originalFont;
-					component2.fontSize = englishFontSize;
+					uiText.font = originalFont;
+					uiText.fontSize = englishFontSize;
 				}
 			}
 		}
