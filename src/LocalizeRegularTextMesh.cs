@@ -43,7 +43,7 @@ public class LocalizeRegularTextMesh : MonoBehaviour
 	public void ConfigureForCodeLine()
 	{
 		adjustCharacterSize = true;
-		LocalizationUtils.AdjustCharacterSize(GetComponent<TextMesh>(), originalText, localizedText, 0.94f);
+		LocalizationUtils.AdjustCharacterSize(GetComponent<TextMesh>(), originalText, localizedText, CHARACTERSIZE_ADJUST_FACTOR);
 	}
 
 	public void UpdateLocalization()
@@ -66,34 +66,34 @@ public class LocalizeRegularTextMesh : MonoBehaviour
 		// Compound pieces are joined with nothing between them.
 		if (compound != null && compound.Count > 0)
 		{
-			string text = "";
-			foreach (string item in compound)
+			string joinedText = "";
+			foreach (string piece in compound)
 			{
-				text += Localization.Translate(item);
+				joinedText += Localization.Translate(piece);
 			}
-			GetComponent<TextMesh>().text = text;
+			GetComponent<TextMesh>().text = joinedText;
 		}
 		// multiLine overwrites any compound result. Without multiLine, the branch below reads the
 		// current text back, which may be the compound result.
 		if (multiLine != null && multiLine.Count > 0)
 		{
-			string text2 = "";
-			foreach (string item2 in multiLine)
+			string multiLineText = "";
+			foreach (string line in multiLine)
 			{
 				// Every line ends with "\n", including the last one.
-				text2 = text2 + Localization.Translate(item2) + "\n";
+				multiLineText = multiLineText + Localization.Translate(line) + "\n";
 			}
-			GetComponent<TextMesh>().text = text2;
+			GetComponent<TextMesh>().text = multiLineText;
 		}
 		else
 		{
 			originalText = GetComponent<TextMesh>().text;
 			if (ignoreText != null)
 			{
-				foreach (string item3 in ignoreText)
+				foreach (string ignored in ignoreText)
 				{
 					// Ignored substrings are removed before lookup and are not put back.
-					originalText = originalText.Replace(item3, "");
+					originalText = originalText.Replace(ignored, "");
 				}
 			}
 			// Empty text leaves the mesh as it is, so text cleared by hideTextIfNotEnglish stays
@@ -111,7 +111,7 @@ public class LocalizeRegularTextMesh : MonoBehaviour
 			{
 				// Sizing uses the upper-cased text but runs before wrapping, so the inserted break
 				// is not counted.
-				LocalizationUtils.AdjustCharacterSize(GetComponent<TextMesh>(), originalText, localizedText, 0.94f);
+				LocalizationUtils.AdjustCharacterSize(GetComponent<TextMesh>(), originalText, localizedText, CHARACTERSIZE_ADJUST_FACTOR);
 			}
 			if (wrapOverflowingText)
 			{
