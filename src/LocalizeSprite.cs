@@ -20,11 +20,11 @@ public class LocalizeSprite : MonoBehaviour
 		// translates to itself.
 		if (!TranslationIsTheSameAsEnglish())
 		{
-			foreach (TextMeshPro item in nonEnglishText)
+			foreach (TextMeshPro overlay in nonEnglishText)
 			{
-				if (item != null)
+				if (overlay != null)
 				{
-					item.gameObject.SetActive(Localization.CurrentLanguage != Language.English);
+					overlay.gameObject.SetActive(Localization.CurrentLanguage != Language.English);
 				}
 			}
 			if (Localization.CurrentLanguage != 0)
@@ -41,14 +41,14 @@ public class LocalizeSprite : MonoBehaviour
 		{
 			return false;
 		}
-		foreach (TextMeshPro item in nonEnglishText)
+		foreach (TextMeshPro overlay in nonEnglishText)
 		{
-			LocalizeTMPro component = item != null ? item.GetComponent<LocalizeTMPro>() : null;
-			if (item == null || component == null)
+			LocalizeTMPro localizer = overlay != null ? overlay.GetComponent<LocalizeTMPro>() : null;
+			if (overlay == null || localizer == null)
 			{
 				return false;
 			}
-			if (Localization.Translate(item.text) != item.text)
+			if (Localization.Translate(overlay.text) != overlay.text)
 			{
 				return false;
 			}

@@ -9,14 +9,14 @@ public class ManuallyEnteredLocalization : MonoBehaviour
 
 	private void Start()
 	{
-		TextMeshPro component = GetComponent<TextMeshPro>();
+		TextMeshPro tmpText = GetComponent<TextMeshPro>();
 		// The asset replaces the text only for the one set language. Otherwise the scene text
 		// stays.
 		if (Localization.CurrentLanguage == language)
 		{
-			component.text = text.text;
+			tmpText.text = text.text;
 			// Forces TextMeshPro to rebuild the mesh.
-			component.SetAllDirty();
+			tmpText.SetAllDirty();
 		}
 	}
 }
