@@ -12,27 +12,27 @@ public class ObjectPool : ManagedBehaviour
 
 	public static ObjectPool GetPool(PooledObject prefab)
 	{
-		GameObject obj = new GameObject(prefab.name + " Pool");
-		ObjectPool objectPool = obj.AddComponent<ObjectPool>();
+		GameObject poolObject = new GameObject(prefab.name + " Pool");
+		ObjectPool objectPool = poolObject.AddComponent<ObjectPool>();
 		objectPool.prefab = prefab;
 		return objectPool;
 	}
 
 	public PooledObject GetObject()
 	{
-		int num = availableObjects.Count - 1;
+		int lastIndex = availableObjects.Count - 1;
 		// Objects destroyed elsewhere compare equal to null and are dropped from the end of the
 		// list.
-		while (num >= 0 && availableObjects[num] == null)
+		while (lastIndex >= 0 && availableObjects[lastIndex] == null)
 		{
-			availableObjects.RemoveAt(num);
-			num--;
+			availableObjects.RemoveAt(lastIndex);
+			lastIndex--;
 		}
 		PooledObject pooledObject;
-		if (num >= 0)
+		if (lastIndex >= 0)
 		{
-			pooledObject = availableObjects[num];
-			availableObjects.RemoveAt(num);
+			pooledObject = availableObjects[lastIndex];
+			availableObjects.RemoveAt(lastIndex);
 			pooledObject.gameObject.SetActive(true);
 		}
 		else
