@@ -36,8 +36,8 @@ public class PauseMenu : MonoBehaviour
 	private void LateUpdate()
 	{
 		// Pausing is blocked while the main cursor exists but is hidden.
-		bool flag = Singleton<InteractionCursor>.Instance && !Singleton<InteractionCursor>.Instance.gameObject.activeSelf;
-		if (PauseMenu.pausingDisabled || flag)
+		bool cursorHidden = Singleton<InteractionCursor>.Instance && !Singleton<InteractionCursor>.Instance.gameObject.activeSelf;
+		if (PauseMenu.pausingDisabled || cursorHidden)
 		{
 			return;
 		}
