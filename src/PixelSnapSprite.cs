@@ -33,23 +33,23 @@ public class PixelSnapSprite : PixelSnapElement
 		{
 			this.sprite = null;
 		}
-		Camera main = Camera.main;
-		if (main != null && this.sprite != null)
+		Camera mainCamera = Camera.main;
+		if (mainCamera != null && this.sprite != null)
 		{
 			this.shouldRestorePosition = true;
 			this.cachedLocalPos = base.transform.localPosition;
 			// An orthographic camera shows 2 * orthographicSize units vertically. For example, 540
 			// px over size 2.7 gives 100 screen pixels per unit.
-			float screenPixelsPerUnit = (float)main.pixelHeight / (2f * main.orthographicSize);
+			float screenPixelsPerUnit = (float)mainCamera.pixelHeight / (2f * mainCamera.orthographicSize);
 			Vector3 position = base.transform.position;
-			Vector2 cameraPos = (Vector2)main.transform.position;
+			Vector2 cameraPos = (Vector2)mainCamera.transform.position;
 			Vector2 spritePos = (Vector2)position;
 			Vector2 offset = spritePos - cameraPos;
 			Vector2 halfPixelOffset = new Vector2(0f, 0f);
 			// An odd screen width or height puts the camera centre on a half pixel, so the grid is
 			// shifted by half a pixel.
-			halfPixelOffset.x = (((float)main.pixelWidth % 2f == 0f) ? 0f : 0.5f);
-			halfPixelOffset.y = (((float)main.pixelHeight % 2f == 0f) ? 0f : 0.5f);
+			halfPixelOffset.x = (((float)mainCamera.pixelWidth % 2f == 0f) ? 0f : 0.5f);
+			halfPixelOffset.y = (((float)mainCamera.pixelHeight % 2f == 0f) ? 0f : 0.5f);
 			// The fractional part of the pivot is added back, so a pivot that is not on a whole
 			// pixel still ends up on the grid.
 			Vector2 pivotFraction = this.sprite.pivot - new Vector2(Mathf.Round(this.sprite.pivot.x), Mathf.Round(this.sprite.pivot.y));
@@ -59,8 +59,8 @@ public class PixelSnapSprite : PixelSnapElement
 			float screenPixelsPerSpritePixel = screenPixelsPerUnit / pixelsPerUnit;
 			halfPixelOffset.x /= screenPixelsPerSpritePixel;
 			halfPixelOffset.y /= screenPixelsPerSpritePixel;
-			offset.x = ((float)Mathf.Round(offset.x / unitsPerPixel - halfPixelOffset.x) + halfPixelOffset.x + pivotFraction.x) * unitsPerPixel;
-			offset.y = ((float)Mathf.Round(offset.y / unitsPerPixel - halfPixelOffset.y) + halfPixelOffset.y + pivotFraction.y) * unitsPerPixel;
+			offset.x = (Mathf.Round(offset.x / unitsPerPixel - halfPixelOffset.x) + halfPixelOffset.x + pivotFraction.x) * unitsPerPixel;
+			offset.y = (Mathf.Round(offset.y / unitsPerPixel - halfPixelOffset.y) + halfPixelOffset.y + pivotFraction.y) * unitsPerPixel;
 			spritePos = offset + cameraPos;
 			base.transform.position = new Vector3(spritePos.x, spritePos.y, position.z);
 		}
