@@ -34,19 +34,19 @@ public class ReferenceResolutionSetter : MonoBehaviour
 		int height = Screen.height;
 		// On screens narrower than 1.75:1 the height is taken from the width. For example,
 		// 1600x1200 gives 914.
-		if ((float)Screen.width / (float)Screen.height < 1.75f)
+		if ((float)Screen.width / (float)Screen.height < MIN_ASPECT_RATIO)
 		{
-			height = Mathf.RoundToInt((float)Screen.width / 1.75f);
+			height = Mathf.RoundToInt((float)Screen.width / MIN_ASPECT_RATIO);
 		}
 		int divisor = 1;
 		// Picks the largest divisor that keeps the result at or above 450. For example, 1080 gives
 		// divisor 2 and 540, and 1440 gives divisor 3 and 480.
-		while (height / divisor > 550 && height / (divisor + 1) >= 450)
+		while (height / divisor > REFERENCE_HEIGHT_MAX && height / (divisor + 1) >= REFERENCE_HEIGHT_MIN)
 		{
 			divisor++;
 		}
 		height /= divisor;
-		int clampedHeight = Mathf.Clamp(height, 450, 550);
+		int clampedHeight = Mathf.Clamp(height, REFERENCE_HEIGHT_MIN, REFERENCE_HEIGHT_MAX);
 		return MakeEven(clampedHeight);
 	}
 
