@@ -111,10 +111,10 @@ public class SaveManager
 	{
 		if (File.Exists(SaveFilePath))
 		{
-			string text = File.ReadAllText(SaveFilePath);
+			string json = File.ReadAllText(SaveFilePath);
 			try
 			{
-				saveFile = FromJSON<SaveFile>(text);
+				saveFile = FromJSON<SaveFile>(json);
 				// The test loads the corrupted-save scene instead of throwing. Any exception from
 				// the repair step is caught below and leaves saveFile null.
 				TestSaveFileCorrupted(saveFile);
@@ -192,9 +192,9 @@ public class SaveManager
 		if (saveFile.unlockedAchievements == null)
 		{
 			saveFile.unlockedAchievements = new List<Achievement>();
-			foreach (StoryEvent item in saveFile.storyEvents.completedEvents)
+			foreach (StoryEvent completedEvent in saveFile.storyEvents.completedEvents)
 			{
-				Achievement achievementForEvent = StoryEventsData.GetAchievementForEvent(item);
+				Achievement achievementForEvent = StoryEventsData.GetAchievementForEvent(completedEvent);
 				if (achievementForEvent != Achievement.NUM_ACHIEVEMENTS && !saveFile.unlockedAchievements.Contains(achievementForEvent))
 				{
 					saveFile.unlockedAchievements.Add(achievementForEvent);
@@ -218,24 +218,24 @@ public class SaveManager
 
     public static string GetTimeSinceLastSaveString()
 	{
-		float num = Time.time - lastSaveTime;
+		float secondsSinceSave = Time.time - lastSaveTime;
 		// Examples: 1.4s gives "1 SECOND", 45.6s gives "46 SECONDS", 150s gives "2 MINUTES".
-		if (num < 60f)
+		if (secondsSinceSave < 60f)
 		{
-			if (num < 2f)
+			if (secondsSinceSave < 2f)
 			{
 				return Localization.Translate("LAST SAVED 1 SECOND AGO");
 			}
-			return string.Format(Localization.Translate("LAST SAVED {0} SECONDS AGO"), num.ToString("0"));
+			return string.Format(Localization.Translate("LAST SAVED {0} SECONDS AGO"), secondsSinceSave.ToString("0"));
 		}
 		else
 		{
-			float num2 = Mathf.Floor(num / 60f);
-			if (num2 <= 1f)
+			float minutesSinceSave = Mathf.Floor(secondsSinceSave / 60f);
+			if (minutesSinceSave <= 1f)
 			{
 				return Localization.Translate("LAST SAVED 1 MINUTE AGO");
 			}
-			return string.Format(Localization.Translate("LAST SAVED {0} MINUTES AGO"), num2.ToString("0"));
+			return string.Format(Localization.Translate("LAST SAVED {0} MINUTES AGO"), minutesSinceSave.ToString("0"));
 		}
 	}
 
