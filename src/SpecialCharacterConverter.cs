@@ -274,13 +274,13 @@ public class SpecialCharacterConverter : MonoBehaviour
 	/// </summary>
 	public static string ReplaceSpecialCharacters(string text)
 	{
-		string text2 = text;
+		string converted = text;
 		// Every replacement value is plain ASCII, so a later rule never rewrites the output of an
 		// earlier one.
 		foreach (KeyValuePair<string, string> characterConversion in characterConversions)
 		{
-			text2 = text2.Replace(characterConversion.Key, characterConversion.Value);
+			converted = converted.Replace(characterConversion.Key, characterConversion.Value);
 		}
-		return text2;
+		return converted;
 	}
 }
