@@ -124,10 +124,10 @@ public class EpitaphPiece : SlottableUIElement
     protected override void SetSortingOrder(int sortingOrder)
     {
         mainRenderer.sortingOrder = sortingOrder;
-        foreach (PixelText item in pixelText)
+        foreach (PixelText label in pixelText)
         {
             // Text sits one order above the sprite so it draws on top.
-            item.SetSortingOrder(sortingOrder + 1);
+            label.SetSortingOrder(sortingOrder + 1);
         }
     }
 
