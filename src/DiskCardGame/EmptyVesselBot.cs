@@ -12,7 +12,7 @@ namespace DiskCardGame
 	{
 		private void Start()
 		{
-			// Delegate.Combine adds to any handlers already attached instead of replacing them;
+			// += adds to any handlers already attached instead of replacing them;
 			// Start runs once, so each handler is added a single time.
 			this.iconButton.CursorSelectEnded += delegate(MainInputInteractable i)
 			{

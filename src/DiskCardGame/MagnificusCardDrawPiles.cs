@@ -67,7 +67,7 @@ namespace DiskCardGame
 				CardLoader.GetCardByName("MoxEmerald"),
 				CardLoader.GetCardByName("MoxEmerald")
 			};
-			// Delegate.Combine keeps any handlers already attached to the piles' cursor events.
+			// += keeps any handlers already attached to the piles' cursor events.
 			pile.CursorEntered += delegate
 			{
 				OnPileCursorEnter(mainPile: true);

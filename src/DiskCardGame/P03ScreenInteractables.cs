@@ -75,7 +75,7 @@ namespace DiskCardGame
 		}
 
 		/// <summary>
-		/// Delegate.Combine appends rather than replaces. Calling this twice without
+		/// += appends rather than replaces. Calling this twice without
 		/// HideArrowButtons makes one press fire both callbacks.
 		/// </summary>
 		public void ShowArrowButtons(Action leftPressedCallback, Action rightPressedCallback)

@@ -112,7 +112,7 @@ public abstract class TalkingCard : SpecialCardBehaviour
 	private void ConfigureForPokeInteraction()
 	{
 		pokedDuringDialogue = false;
-		// Added for each line and removed afterwards. Delegate.Remove matches a new delegate with
+		// Added for each line and removed afterwards. -= matches a new delegate with
 		// the same target and method.
 		base.Card.CursorSelectStarted += OnPokedCard;
 	}
