@@ -54,9 +54,9 @@ namespace DiskCardGame
             var lines = segment.GenerateFullLineList();
             for (int i = 0; i < lines.Count; i++)
             {
-                // Once i passes the renderer count, the window slides down so the newest lines
-                // stay on screen.
-                var scroll = Mathf.Max(i - NumLineRenderers, 0);
+                // Once i reaches the renderer count, the window slides down so the newest line
+                // stays on the last row.
+                var scroll = Mathf.Max(i - NumLineRenderers + 1, 0);
                 for (int j = Mathf.Min(i, NumLineRenderers - 1); j >= 0; j--)
                 {
                     ApplyTextToLine(lines[j + scroll], j);

@@ -113,8 +113,8 @@ namespace DiskCardGame
 					}
 					yield return this.CleanupTradeCards(this.tradeCards);
 					yield return new WaitForSeconds(0.1f);
-					yield return this.deckPile.DestroyCards(0.5f);
 				}
+				yield return this.deckPile.DestroyCards(0.5f);
 			}
 			else
 			{

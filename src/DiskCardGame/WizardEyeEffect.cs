@@ -28,7 +28,6 @@ namespace DiskCardGame
         public override void SetIntensity(float intensity, float transitionDuration)
         {
             bool show = (intensity > 0f);
-            RunState.Run.eyeState = EyeballState.Wizard;
             Singleton<CameraEffects>.Instance.SetChromaticAberrationEnabled(show);
             spritesParent.SetActive(show);
             audioSource.enabled = show;
@@ -37,6 +36,7 @@ namespace DiskCardGame
             // strength.
             if (show)
             {
+                RunState.Run.eyeState = EyeballState.Wizard;
                 audioSource.volume = 0.6f;
                 ShowHiddenLayer();
                 FadeOutEffect();

@@ -15,7 +15,7 @@ public class WoodcarverBattleSequencer : BossBattleSequencer
 	public override EncounterData BuildCustomEncounter(CardBattleNodeData nodeData)
 	{
 		EncounterData encounterData = base.BuildCustomEncounter(nodeData);
-		EncounterBlueprintData encounterBlueprintData = ResourceBank.Get<EncounterBlueprintData>("Data/EncounterBlueprints/Part1/ProspectorBossP1");
+		EncounterBlueprintData encounterBlueprintData = ResourceBank.Get<EncounterBlueprintData>("Data/EncounterBlueprints/Part1/WoodcarverBossP1");
 		encounterData.opponentTurnPlan = EncounterBuilder.BuildOpponentTurnPlan(encounterBlueprintData, 5, false);
 		return encounterData;
 	}

@@ -71,6 +71,8 @@ namespace Tests.Bosses
             });
             int layer = 1 << LayerMask.NameToLayer(WizardEyeEffect.EYE_LAYER_NAME);
             Assert.Equal(0, camera.cullingMask & layer);
+            Singleton<UIManager>.Instance.Effects.GetEffect<WizardEyeEffect>().SetIntensity(0f, 0f);
+            Assert.Equal(EyeballState.Normal, RunState.Run.eyeState);
 
             Singleton<UIManager>.Instance.Effects.GetEffect<WizardEyeEffect>().SetIntensity(1f, 0f);
             Assert.True(sprites.activeSelf);

@@ -17,6 +17,7 @@ namespace Tests.Bosses
             BattleScene scene = table.Scene;
             scene.StartBattle(BossTable.BossNode(Opponent.Type.WoodcarverBoss), false);
             BossTable.Until(() => scene.PlayerCanAct);
+            Assert.Equal("Stump", scene.Turns.Opponent.Queue[0].Info.name);
             Light[] eyes = Object.FindObjectsOfType<Light>().Where(l => l.transform.parent != null && l.transform.parent.name.StartsWith("WoodcarverTableEffects")).ToArray();
             Assert.NotEmpty(eyes);
             Assert.All(eyes, l => Assert.False(l.enabled));

@@ -24,8 +24,10 @@ namespace Tests.Run
             Assert.Equal(7, TableScene.EnabledCards(scene.Trader).Count);
             scene.Click(TableScene.EnabledCards(scene.Trader)[3]);
 
-            // The wolf pelt round: its offers carry a random learned sigil.
+            // The wolf pelt round: the pile still holds the deck less the pelt laid out, and the
+            // offers carry a random learned sigil.
             TableScene.RunClickingThrough(() => TableScene.EnabledCards(scene.Trader).Count == 8);
+            Assert.Equal(3, scene.DeckPile.NumCards);
             SelectableCard offer = TableScene.EnabledCards(scene.Trader)[5];
             Assert.Contains(offer.Info.Mods, m => m.abilities.Count == 1);
             string picked = offer.Info.name;

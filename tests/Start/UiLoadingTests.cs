@@ -48,6 +48,25 @@ namespace Tests.Start
         }
 
         [Fact]
+        public void ASegmentLongerThanTheRowsScrollsSoTheNewestLineIsOnTheLastRow()
+        {
+            CommandLineTextDisplayer text = null;
+            EngineHost.Build(() =>
+            {
+                text = new GameObject("CommandLineText").AddComponent<CommandLineTextDisplayer>();
+                Set(text, "pixelTexts", new List<PixelText> { StartScene.Text("Line0", text.transform), StartScene.Text("Line1", text.transform) });
+            });
+            CommandLineTextSegment segment = ScriptableObject.CreateInstance<CommandLineTextSegment>();
+            segment.speedCurve = new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 0.5f));
+            Set(segment, "lines", new[] { "a", "b", "c" }.Select(t => new CommandLineTextSegment.Line { text = t }).ToList());
+            text.StartCoroutine(text.PlaySegment(segment));
+
+            EngineHost.RunSeconds(1.2f);
+            Assert.Equal(new[] { "b", "c" }, Lines(text, "Line"));
+            AssertNoEngineErrors();
+        }
+
+        [Fact]
         public void ScenesWithoutTerminalTextLoadThroughThePlainLoadingScene()
         {
             StartScene.RegisterScenes();
